@@ -1,0 +1,1135 @@
+using System.Windows;
+using System.Windows.Controls;
+using Unbroken.ValtaLor.Windows.Converters;
+using Unbroken.ValtaLor.Windows.Data;
+using Unbroken.ValtaLor.Windows.Options;
+using Clipboard = System.Windows.Clipboard;
+using DataFormats = System.Windows.DataFormats;
+
+namespace Unbroken.ValtaLor.Windows.BigBox.Data
+{
+    public static partial class OptionsPages
+    {
+        private sealed partial class kz
+        {
+            /// <summary>
+            /// Each check-box option here is handled by three members, in this order. The first
+            /// copies the item into m_ThreadOrder, the second copies m_ThreadOrder back into the
+            /// item, and the bool one reads the same property from publisherOrder. The first two
+            /// must name the same property; otherwise a toggle is stored in one place and
+            /// redisplayed from another.
+            /// </summary>
+            internal void InstantiateUtils(OptionsCheckBoxItem item)
+            {
+                m_ThreadOrder.ShowGameMenuViewVideoFullscreen = item.Value;
+            }
+
+            /// <summary>
+            /// Must read the property InstantiateUtils writes, so that a reload of the page shows
+            /// the value just chosen.
+            /// </summary>
+            internal void ChangeUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_ThreadOrder.ShowGameMenuViewVideoFullscreen;
+            }
+
+            /// <summary>
+            /// Reads publisherOrder, not m_ThreadOrder. A value written by InstantiateUtils shows
+            /// here only when both fields refer to the same settings object.
+            /// </summary>
+            internal bool InsertUtils()
+            {
+                return publisherOrder.ShowGameMenuViewVideoFullscreen;
+            }
+
+            /// <summary>
+            /// ViewModelFullscreen is a separate setting from ViewVideoFullscreen above. Swapping
+            /// the property names between the two triples would cross-wire their check boxes.
+            /// </summary>
+            internal void PopUtils(OptionsCheckBoxItem item)
+            {
+                m_ThreadOrder.ShowGameMenuViewModelFullscreen = item.Value;
+            }
+
+            internal void MapUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_ThreadOrder.ShowGameMenuViewModelFullscreen;
+            }
+
+            /// <summary>
+            /// Reads publisherOrder, like every bool member of this class. The value toggled
+            /// through PopUtils is not seen here unless both fields refer to the same settings.
+            /// </summary>
+            internal bool CountUtils()
+            {
+                return publisherOrder.ShowGameMenuViewModelFullscreen;
+            }
+
+            /// <summary>
+            /// Member names carry no meaning of their own here. Pair the members by the property
+            /// they touch, not by name.
+            /// </summary>
+            internal void InitUtils(OptionsCheckBoxItem item)
+            {
+                m_ThreadOrder.ShowGameMenuFlipBox = item.Value;
+            }
+
+            internal void DestroyUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_ThreadOrder.ShowGameMenuFlipBox;
+            }
+
+            internal bool PrepareUtils()
+            {
+                return publisherOrder.ShowGameMenuFlipBox;
+            }
+
+            /// <summary>
+            /// Favorite, Hidden, Broken and Completed each have their own triple. Adding a new flag
+            /// needs all three members, or its check box either never saves or never refreshes.
+            /// </summary>
+            internal void CompareUtils(OptionsCheckBoxItem item)
+            {
+                m_ThreadOrder.ShowGameMenuFavorite = item.Value;
+            }
+
+            internal void AwakeUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_ThreadOrder.ShowGameMenuFavorite;
+            }
+
+            internal bool RateUtils()
+            {
+                return publisherOrder.ShowGameMenuFavorite;
+            }
+
+            internal void ResetUtils(OptionsCheckBoxItem item)
+            {
+                m_ThreadOrder.ShowGameMenuHidden = item.Value;
+            }
+
+            internal void PrintUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_ThreadOrder.ShowGameMenuHidden;
+            }
+
+            /// <summary>
+            /// Same split as the other bool members: the write goes to m_ThreadOrder, while this
+            /// reads publisherOrder.
+            /// </summary>
+            internal bool ConcatUtils()
+            {
+                return publisherOrder.ShowGameMenuHidden;
+            }
+
+            internal void InvokeUtils(OptionsCheckBoxItem item)
+            {
+                m_ThreadOrder.ShowGameMenuBroken = item.Value;
+            }
+
+            internal void AssetUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_ThreadOrder.ShowGameMenuBroken;
+            }
+
+            internal bool FillUtils()
+            {
+                return publisherOrder.ShowGameMenuBroken;
+            }
+
+            internal void CloneUtils(OptionsCheckBoxItem item)
+            {
+                m_ThreadOrder.ShowGameMenuCompleted = item.Value;
+            }
+
+            internal void ComputeUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_ThreadOrder.ShowGameMenuCompleted;
+            }
+
+            internal bool ManageUtils()
+            {
+                return publisherOrder.ShowGameMenuCompleted;
+            }
+
+            /// <summary>
+            /// Targets ShowGameLockUnlock, which lacks the ShowGameMenu prefix, but it still
+            /// follows the same write, read-back and bool-read layout.
+            /// </summary>
+            internal void VisitUtils(OptionsCheckBoxItem item)
+            {
+                m_ThreadOrder.ShowGameLockUnlock = item.Value;
+            }
+
+            internal void DeleteUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_ThreadOrder.ShowGameLockUnlock;
+            }
+
+            /// <summary>
+            /// Reads publisherOrder; see InsertUtils for when this matches what the check box last
+            /// wrote.
+            /// </summary>
+            internal bool StopUtils()
+            {
+                return publisherOrder.ShowGameLockUnlock;
+            }
+
+            /// <summary>
+            /// Last game-menu option in this class. Its read-back is CalcUtils and its bool member
+            /// is SearchUtils.
+            /// </summary>
+            internal void ResolveUtils(OptionsCheckBoxItem item)
+            {
+                m_ThreadOrder.ShowGameMenuViewRelatedGames = item.Value;
+            }
+
+            internal void CalcUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_ThreadOrder.ShowGameMenuViewRelatedGames;
+            }
+
+            internal bool SearchUtils()
+            {
+                return publisherOrder.ShowGameMenuViewRelatedGames;
+            }
+        }
+
+        /// <summary>
+        /// Filter detail options, with the same three-member layout as kz. m_RequestOrder both
+        /// receives and supplies the check-box value, while printerOrder is only read by the bool
+        /// members. Both fields are public and are assigned from outside this class before any
+        /// member runs.
+        /// </summary>
+        private sealed class la
+        {
+            public BigBoxSettings m_RequestOrder;
+            public BigBoxSettings printerOrder;
+
+            /// <summary>
+            /// Writes straight into m_RequestOrder with no copy or validation, so the setting
+            /// changes as soon as this runs.
+            /// </summary>
+            internal void MoveUtils(OptionsCheckBoxItem item)
+            {
+                m_RequestOrder.ScrollFilterDetails = item.Value;
+            }
+
+            /// <summary>
+            /// Must name the same property as MoveUtils, or the scroll option would redisplay a
+            /// value other than the one saved.
+            /// </summary>
+            internal void CalculateUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_RequestOrder.ScrollFilterDetails;
+            }
+
+            /// <summary>
+            /// Reads printerOrder, so it reflects what MoveUtils wrote only if printerOrder and
+            /// m_RequestOrder refer to the same settings.
+            /// </summary>
+            internal bool LoginUtils()
+            {
+                return printerOrder.ScrollFilterDetails;
+            }
+
+            internal void SortUtils(OptionsCheckBoxItem item)
+            {
+                m_RequestOrder.ShowFiltersTitle = item.Value;
+            }
+
+            internal void RemoveUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_RequestOrder.ShowFiltersTitle;
+            }
+
+            /// <summary>
+            /// Like LoginUtils, this reads printerOrder rather than m_RequestOrder.
+            /// </summary>
+            internal bool ViewUtils()
+            {
+                return printerOrder.ShowFiltersTitle;
+            }
+
+            internal void SelectUtils(OptionsCheckBoxItem item)
+            {
+                m_RequestOrder.ShowFiltersTotalGames = item.Value;
+            }
+
+            internal void RunUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_RequestOrder.ShowFiltersTotalGames;
+            }
+
+            internal bool RestartUtils()
+            {
+                return printerOrder.ShowFiltersTotalGames;
+            }
+
+            internal void SetupUtils(OptionsCheckBoxItem item)
+            {
+                m_RequestOrder.ShowFiltersGamesCompleted = item.Value;
+            }
+
+            internal void DisableUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_RequestOrder.ShowFiltersGamesCompleted;
+            }
+
+            internal bool ExcludeUtils()
+            {
+                return printerOrder.ShowFiltersGamesCompleted;
+            }
+
+            /// <summary>
+            /// ShowFiltersLastPlayed and ShowFiltersLastPlayedGame are two distinct settings, each
+            /// with its own triple. Keep the names exact when editing either.
+            /// </summary>
+            internal void QueryUtils(OptionsCheckBoxItem item)
+            {
+                m_RequestOrder.ShowFiltersLastPlayed = item.Value;
+            }
+
+            internal void ListUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_RequestOrder.ShowFiltersLastPlayed;
+            }
+
+            internal bool AddUtils()
+            {
+                return printerOrder.ShowFiltersLastPlayed;
+            }
+
+            /// <summary>
+            /// Sets LastPlayedGame, not LastPlayed. ConnectUtils and RegisterUtils below belong to
+            /// it.
+            /// </summary>
+            internal void CancelUtils(OptionsCheckBoxItem item)
+            {
+                m_RequestOrder.ShowFiltersLastPlayedGame = item.Value;
+            }
+
+            internal void ConnectUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_RequestOrder.ShowFiltersLastPlayedGame;
+            }
+
+            internal bool RegisterUtils()
+            {
+                return printerOrder.ShowFiltersLastPlayedGame;
+            }
+
+            /// <summary>
+            /// PlayCount and MostPlayed below are independent flags; turning one off leaves the
+            /// other as it was.
+            /// </summary>
+            internal void IncludeUtils(OptionsCheckBoxItem item)
+            {
+                m_RequestOrder.ShowFiltersPlayCount = item.Value;
+            }
+
+            internal void VerifyUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_RequestOrder.ShowFiltersPlayCount;
+            }
+
+            internal bool NewUtils()
+            {
+                return printerOrder.ShowFiltersPlayCount;
+            }
+
+            internal void LogoutUtils(OptionsCheckBoxItem item)
+            {
+                m_RequestOrder.ShowFiltersMostPlayed = item.Value;
+            }
+
+            internal void GetUtils(OptionsCheckBoxItem item)
+            {
+                item.Value = m_RequestOrder.ShowFiltersMostPlayed;
+            }
+
+            /// <summary>
+            /// Reads printerOrder, like every bool member of this class.
+            /// </summary>
+            internal bool SetUtils()
+            {
+                return printerOrder.ShowFiltersMostPlayed;
+            }
+        }
+
+        /// <summary>
+        /// Platform detail options. _StubOrder is the settings written by and read back into the
+        /// check boxes; managerOrder is only read by the bool members. The suffix switches from
+        /// Utils to Map after the first member, so a triple can mix suffixes. Match members by
+        /// property and by their write, read-back, bool-read position.
+        /// </summary>
+        private sealed class lb
+        {
+            public BigBoxSettings _StubOrder;
+            public BigBoxSettings managerOrder;
+
+            /// <summary>
+            /// Its read-back is CheckMap and its bool member is CollectMap, despite the different
+            /// suffix.
+            /// </summary>
+            internal void RevertUtils(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ScrollPlatformDetails = item.Value;
+            }
+
+            internal void CheckMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ScrollPlatformDetails;
+            }
+
+            /// <summary>
+            /// Reads managerOrder, not _StubOrder. It matches what RevertUtils wrote only when both
+            /// fields refer to the same settings.
+            /// </summary>
+            internal bool CollectMap()
+            {
+                return managerOrder.ScrollPlatformDetails;
+            }
+
+            internal void FindMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformTitle = item.Value;
+            }
+
+            internal void EnableMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformTitle;
+            }
+
+            internal bool WriteMap()
+            {
+                return managerOrder.ShowPlatformTitle;
+            }
+
+            /// <summary>
+            /// Each platform detail line has its own flag, so the number of triples tracks the
+            /// number of lines offered on the page.
+            /// </summary>
+            internal void PatchMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformDefaultEmulator = item.Value;
+            }
+
+            internal void InterruptMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformDefaultEmulator;
+            }
+
+            internal bool TestMap()
+            {
+                return managerOrder.ShowPlatformDefaultEmulator;
+            }
+
+            internal void DefineMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformTotalGames = item.Value;
+            }
+
+            internal void PostMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformTotalGames;
+            }
+
+            /// <summary>
+            /// Like every bool member in this class, this reads managerOrder.
+            /// </summary>
+            internal bool CustomizeMap()
+            {
+                return managerOrder.ShowPlatformTotalGames;
+            }
+
+            internal void ForgotMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformGamesCompleted = item.Value;
+            }
+
+            internal void CreateMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformGamesCompleted;
+            }
+
+            internal bool OrderMap()
+            {
+                return managerOrder.ShowPlatformGamesCompleted;
+            }
+
+            internal void StartMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformLastPlayed = item.Value;
+            }
+
+            internal void FlushMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformLastPlayed;
+            }
+
+            internal bool ValidateMap()
+            {
+                return managerOrder.ShowPlatformLastPlayed;
+            }
+
+            internal void PublishMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformPlayCount = item.Value;
+            }
+
+            internal void ReflectMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformPlayCount;
+            }
+
+            internal bool ReadMap()
+            {
+                return managerOrder.ShowPlatformPlayCount;
+            }
+
+            internal void CallMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformMostPlayed = item.Value;
+            }
+
+            internal void UpdateMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformMostPlayed;
+            }
+
+            internal bool PushMap()
+            {
+                return managerOrder.ShowPlatformMostPlayed;
+            }
+
+            /// <summary>
+            /// ReleaseDate, Developer and Manufacturer follow the same three-member pattern. Their
+            /// names (InstantiateMap, ChangeMap, InsertMap and so on) repeat those in kz with a
+            /// different suffix.
+            /// </summary>
+            internal void InstantiateMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformReleaseDate = item.Value;
+            }
+
+            internal void ChangeMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformReleaseDate;
+            }
+
+            internal bool InsertMap()
+            {
+                return managerOrder.ShowPlatformReleaseDate;
+            }
+
+            internal void PopMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformDeveloper = item.Value;
+            }
+
+            internal void MapMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformDeveloper;
+            }
+
+            internal bool CountMap()
+            {
+                return managerOrder.ShowPlatformDeveloper;
+            }
+
+            internal void InitMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformManufacturer = item.Value;
+            }
+
+            internal void DestroyMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformManufacturer;
+            }
+
+            internal bool PrepareMap()
+            {
+                return managerOrder.ShowPlatformManufacturer;
+            }
+
+            /// <summary>
+            /// Cpu, Memory, Graphics, Sound and Display are separate flags. Each must have both the
+            /// write and the read-back member to round-trip.
+            /// </summary>
+            internal void CompareMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformCpu = item.Value;
+            }
+
+            internal void AwakeMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformCpu;
+            }
+
+            internal bool RateMap()
+            {
+                return managerOrder.ShowPlatformCpu;
+            }
+
+            internal void ResetMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformMemory = item.Value;
+            }
+
+            internal void PrintMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformMemory;
+            }
+
+            internal bool ConcatMap()
+            {
+                return managerOrder.ShowPlatformMemory;
+            }
+
+            internal void InvokeMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformGraphics = item.Value;
+            }
+
+            internal void AssetMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformGraphics;
+            }
+
+            internal bool FillMap()
+            {
+                return managerOrder.ShowPlatformGraphics;
+            }
+
+            internal void CloneMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformSound = item.Value;
+            }
+
+            internal void ComputeMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformSound;
+            }
+
+            internal bool ManageMap()
+            {
+                return managerOrder.ShowPlatformSound;
+            }
+
+            internal void VisitMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformDisplay = item.Value;
+            }
+
+            internal void DeleteMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformDisplay;
+            }
+
+            internal bool StopMap()
+            {
+                return managerOrder.ShowPlatformDisplay;
+            }
+
+            internal void ResolveMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformMedia = item.Value;
+            }
+
+            internal void CalcMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformMedia;
+            }
+
+            internal bool SearchMap()
+            {
+                return managerOrder.ShowPlatformMedia;
+            }
+
+            /// <summary>
+            /// ShowPlatformMaxControllers is a bool like the others here, set and read directly
+            /// from the check box.
+            /// </summary>
+            internal void MoveMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformMaxControllers = item.Value;
+            }
+
+            internal void CalculateMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformMaxControllers;
+            }
+
+            internal bool LoginMap()
+            {
+                return managerOrder.ShowPlatformMaxControllers;
+            }
+
+            internal void SortMap(OptionsCheckBoxItem item)
+            {
+                _StubOrder.ShowPlatformNotes = item.Value;
+            }
+
+            internal void RemoveMap(OptionsCheckBoxItem item)
+            {
+                item.Value = _StubOrder.ShowPlatformNotes;
+            }
+
+            /// <summary>
+            /// Reads managerOrder; see CollectMap for when this matches the stored check-box value.
+            /// </summary>
+            internal bool ViewMap()
+            {
+                return managerOrder.ShowPlatformNotes;
+            }
+        }
+
+        private sealed partial class lc
+        {
+            /// <summary>
+            /// Keyboard bindings. Each action has four slots: Value1 maps to the unsuffixed
+            /// property, and Value2 to Value4 map to the properties ending in 2 to 4. For example,
+            /// KeyboardUp, KeyboardUp2, KeyboardUp3 and KeyboardUp4 hold Value1 through Value4.
+            /// This class has one settings field and no bool readers, so writes and read-backs
+            /// always go through itemOrder.
+            /// </summary>
+            public BigBoxSettings itemOrder;
+
+            /// <summary>
+            /// Copies all four slots unconditionally, so whatever the item holds for an unused slot
+            /// is stored as is. Clearing a slot in the item clears it in the settings.
+            /// </summary>
+            internal void SelectMap(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardUp = item.Value1;
+                itemOrder.KeyboardUp2 = item.Value2;
+                itemOrder.KeyboardUp3 = item.Value3;
+                itemOrder.KeyboardUp4 = item.Value4;
+            }
+
+            /// <summary>
+            /// SetAllValues receives the slots in order 1 to 4. Passing them in a different order
+            /// would shift a binding into another slot on every save and reload.
+            /// </summary>
+            internal void RunMap(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardUp, itemOrder.KeyboardUp2, itemOrder.KeyboardUp3, itemOrder.KeyboardUp4);
+            }
+
+            /// <summary>
+            /// Each action has a write member followed by a read-back member; only the property
+            /// name changes between actions.
+            /// </summary>
+            internal void RestartMap(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardDown = item.Value1;
+                itemOrder.KeyboardDown2 = item.Value2;
+                itemOrder.KeyboardDown3 = item.Value3;
+                itemOrder.KeyboardDown4 = item.Value4;
+            }
+
+            internal void SetupMap(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardDown, itemOrder.KeyboardDown2, itemOrder.KeyboardDown3, itemOrder.KeyboardDown4);
+            }
+
+            internal void DisableMap(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardLeft = item.Value1;
+                itemOrder.KeyboardLeft2 = item.Value2;
+                itemOrder.KeyboardLeft3 = item.Value3;
+                itemOrder.KeyboardLeft4 = item.Value4;
+            }
+
+            internal void ExcludeMap(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardLeft, itemOrder.KeyboardLeft2, itemOrder.KeyboardLeft3, itemOrder.KeyboardLeft4);
+            }
+
+            internal void QueryMap(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardRight = item.Value1;
+                itemOrder.KeyboardRight2 = item.Value2;
+                itemOrder.KeyboardRight3 = item.Value3;
+                itemOrder.KeyboardRight4 = item.Value4;
+            }
+
+            internal void ListMap(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardRight, itemOrder.KeyboardRight2, itemOrder.KeyboardRight3, itemOrder.KeyboardRight4);
+            }
+
+            /// <summary>
+            /// Select and Back are separate actions. A key bound to both is stored in both, because
+            /// nothing here checks for duplicates across actions.
+            /// </summary>
+            internal void AddMap(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardSelect = item.Value1;
+                itemOrder.KeyboardSelect2 = item.Value2;
+                itemOrder.KeyboardSelect3 = item.Value3;
+                itemOrder.KeyboardSelect4 = item.Value4;
+            }
+
+            internal void CancelMap(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardSelect, itemOrder.KeyboardSelect2, itemOrder.KeyboardSelect3, itemOrder.KeyboardSelect4);
+            }
+
+            internal void ConnectMap(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardBack = item.Value1;
+                itemOrder.KeyboardBack2 = item.Value2;
+                itemOrder.KeyboardBack3 = item.Value3;
+                itemOrder.KeyboardBack4 = item.Value4;
+            }
+
+            internal void RegisterMap(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardBack, itemOrder.KeyboardBack2, itemOrder.KeyboardBack3, itemOrder.KeyboardBack4);
+            }
+
+            internal void IncludeMap(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardPlay = item.Value1;
+                itemOrder.KeyboardPlay2 = item.Value2;
+                itemOrder.KeyboardPlay3 = item.Value3;
+                itemOrder.KeyboardPlay4 = item.Value4;
+            }
+
+            internal void VerifyMap(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardPlay, itemOrder.KeyboardPlay2, itemOrder.KeyboardPlay3, itemOrder.KeyboardPlay4);
+            }
+
+            /// <summary>
+            /// PageUp and PageDown follow the same four-slot layout. The suffix numbers must line
+            /// up with Value2 to Value4 exactly.
+            /// </summary>
+            internal void NewMap(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardPageUp = item.Value1;
+                itemOrder.KeyboardPageUp2 = item.Value2;
+                itemOrder.KeyboardPageUp3 = item.Value3;
+                itemOrder.KeyboardPageUp4 = item.Value4;
+            }
+
+            internal void LogoutMap(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardPageUp, itemOrder.KeyboardPageUp2, itemOrder.KeyboardPageUp3, itemOrder.KeyboardPageUp4);
+            }
+
+            internal void GetMap(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardPageDown = item.Value1;
+                itemOrder.KeyboardPageDown2 = item.Value2;
+                itemOrder.KeyboardPageDown3 = item.Value3;
+                itemOrder.KeyboardPageDown4 = item.Value4;
+            }
+
+            internal void SetMap(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardPageDown, itemOrder.KeyboardPageDown2, itemOrder.KeyboardPageDown3, itemOrder.KeyboardPageDown4);
+            }
+
+            /// <summary>
+            /// The suffix changes from Map to Adapter between this writer and its read-back,
+            /// CheckAdapter. Pair them by the FlipBox properties.
+            /// </summary>
+            internal void RevertMap(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardFlipBox = item.Value1;
+                itemOrder.KeyboardFlipBox2 = item.Value2;
+                itemOrder.KeyboardFlipBox3 = item.Value3;
+                itemOrder.KeyboardFlipBox4 = item.Value4;
+            }
+
+            /// <summary>
+            /// Order matches RevertMap: unsuffixed, then 2, 3, 4.
+            /// </summary>
+            internal void CheckAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardFlipBox, itemOrder.KeyboardFlipBox2, itemOrder.KeyboardFlipBox3, itemOrder.KeyboardFlipBox4);
+            }
+
+            /// <summary>
+            /// PlayMusic, NextMusicTrack and PreviousMusicTrack are three independent actions, each
+            /// with its own four slots.
+            /// </summary>
+            internal void CollectAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardPlayMusic = item.Value1;
+                itemOrder.KeyboardPlayMusic2 = item.Value2;
+                itemOrder.KeyboardPlayMusic3 = item.Value3;
+                itemOrder.KeyboardPlayMusic4 = item.Value4;
+            }
+
+            internal void FindAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardPlayMusic, itemOrder.KeyboardPlayMusic2, itemOrder.KeyboardPlayMusic3, itemOrder.KeyboardPlayMusic4);
+            }
+
+            internal void EnableAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardViewImages = item.Value1;
+                itemOrder.KeyboardViewImages2 = item.Value2;
+                itemOrder.KeyboardViewImages3 = item.Value3;
+                itemOrder.KeyboardViewImages4 = item.Value4;
+            }
+
+            internal void WriteAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardViewImages, itemOrder.KeyboardViewImages2, itemOrder.KeyboardViewImages3, itemOrder.KeyboardViewImages4);
+            }
+
+            internal void PatchAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardViewModel = item.Value1;
+                itemOrder.KeyboardViewModel2 = item.Value2;
+                itemOrder.KeyboardViewModel3 = item.Value3;
+                itemOrder.KeyboardViewModel4 = item.Value4;
+            }
+
+            internal void InterruptAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardViewModel, itemOrder.KeyboardViewModel2, itemOrder.KeyboardViewModel3, itemOrder.KeyboardViewModel4);
+            }
+
+            /// <summary>
+            /// ShowAchievements and ShowAchievementProfile are different actions. Mixing their
+            /// property names would swap the bindings between them.
+            /// </summary>
+            internal void TestAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardShowAchievements = item.Value1;
+                itemOrder.KeyboardShowAchievements2 = item.Value2;
+                itemOrder.KeyboardShowAchievements3 = item.Value3;
+                itemOrder.KeyboardShowAchievements4 = item.Value4;
+            }
+
+            internal void DefineAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardShowAchievements, itemOrder.KeyboardShowAchievements2, itemOrder.KeyboardShowAchievements3, itemOrder.KeyboardShowAchievements4);
+            }
+
+            internal void PostAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardShowAchievementProfile = item.Value1;
+                itemOrder.KeyboardShowAchievementProfile2 = item.Value2;
+                itemOrder.KeyboardShowAchievementProfile3 = item.Value3;
+                itemOrder.KeyboardShowAchievementProfile4 = item.Value4;
+            }
+
+            internal void CustomizeAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardShowAchievementProfile, itemOrder.KeyboardShowAchievementProfile2, itemOrder.KeyboardShowAchievementProfile3, itemOrder.KeyboardShowAchievementProfile4);
+            }
+
+            internal void ForgotAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardShowHighScores = item.Value1;
+                itemOrder.KeyboardShowHighScores2 = item.Value2;
+                itemOrder.KeyboardShowHighScores3 = item.Value3;
+                itemOrder.KeyboardShowHighScores4 = item.Value4;
+            }
+
+            internal void CreateAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardShowHighScores, itemOrder.KeyboardShowHighScores2, itemOrder.KeyboardShowHighScores3, itemOrder.KeyboardShowHighScores4);
+            }
+
+            /// <summary>
+            /// Stores the keys for setting a star rating. The rating value itself is not touched
+            /// here.
+            /// </summary>
+            internal void OrderAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardSetStarRating = item.Value1;
+                itemOrder.KeyboardSetStarRating2 = item.Value2;
+                itemOrder.KeyboardSetStarRating3 = item.Value3;
+                itemOrder.KeyboardSetStarRating4 = item.Value4;
+            }
+
+            internal void StartAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardSetStarRating, itemOrder.KeyboardSetStarRating2, itemOrder.KeyboardSetStarRating3, itemOrder.KeyboardSetStarRating4);
+            }
+
+            /// <summary>
+            /// Exit bindings are written like any other action. This code does not require at least
+            /// one slot to be non-empty.
+            /// </summary>
+            internal void FlushAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardExit = item.Value1;
+                itemOrder.KeyboardExit2 = item.Value2;
+                itemOrder.KeyboardExit3 = item.Value3;
+                itemOrder.KeyboardExit4 = item.Value4;
+            }
+
+            internal void ValidateAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardExit, itemOrder.KeyboardExit2, itemOrder.KeyboardExit3, itemOrder.KeyboardExit4);
+            }
+
+            /// <summary>
+            /// VolumeUp and VolumeDown are separate four-slot sets. Copying one block to make the
+            /// other requires renaming all four properties.
+            /// </summary>
+            internal void PublishAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardVolumeUp = item.Value1;
+                itemOrder.KeyboardVolumeUp2 = item.Value2;
+                itemOrder.KeyboardVolumeUp3 = item.Value3;
+                itemOrder.KeyboardVolumeUp4 = item.Value4;
+            }
+
+            internal void ReflectAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardVolumeUp, itemOrder.KeyboardVolumeUp2, itemOrder.KeyboardVolumeUp3, itemOrder.KeyboardVolumeUp4);
+            }
+
+            internal void ReadAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardVolumeDown = item.Value1;
+                itemOrder.KeyboardVolumeDown2 = item.Value2;
+                itemOrder.KeyboardVolumeDown3 = item.Value3;
+                itemOrder.KeyboardVolumeDown4 = item.Value4;
+            }
+
+            internal void CallAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardVolumeDown, itemOrder.KeyboardVolumeDown2, itemOrder.KeyboardVolumeDown3, itemOrder.KeyboardVolumeDown4);
+            }
+
+            /// <summary>
+            /// SwitchView, SwitchTheme and SwitchImageType are distinct actions, each written and
+            /// read through itemOrder in slot order.
+            /// </summary>
+            internal void UpdateAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardSwitchView = item.Value1;
+                itemOrder.KeyboardSwitchView2 = item.Value2;
+                itemOrder.KeyboardSwitchView3 = item.Value3;
+                itemOrder.KeyboardSwitchView4 = item.Value4;
+            }
+
+            internal void PushAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardSwitchView, itemOrder.KeyboardSwitchView2, itemOrder.KeyboardSwitchView3, itemOrder.KeyboardSwitchView4);
+            }
+
+            internal void InstantiateAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardSwitchTheme = item.Value1;
+                itemOrder.KeyboardSwitchTheme2 = item.Value2;
+                itemOrder.KeyboardSwitchTheme3 = item.Value3;
+                itemOrder.KeyboardSwitchTheme4 = item.Value4;
+            }
+
+            internal void ChangeAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardSwitchTheme, itemOrder.KeyboardSwitchTheme2, itemOrder.KeyboardSwitchTheme3, itemOrder.KeyboardSwitchTheme4);
+            }
+
+            internal void InsertAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardSwitchImageType = item.Value1;
+                itemOrder.KeyboardSwitchImageType2 = item.Value2;
+                itemOrder.KeyboardSwitchImageType3 = item.Value3;
+                itemOrder.KeyboardSwitchImageType4 = item.Value4;
+            }
+
+            internal void PopAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardSwitchImageType, itemOrder.KeyboardSwitchImageType2, itemOrder.KeyboardSwitchImageType3, itemOrder.KeyboardSwitchImageType4);
+            }
+
+            /// <summary>
+            /// Writes the bindings for the game details screen; CountAdapter reads the same four
+            /// properties back.
+            /// </summary>
+            internal void MapAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardShowGameDetailsScreen = item.Value1;
+                itemOrder.KeyboardShowGameDetailsScreen2 = item.Value2;
+                itemOrder.KeyboardShowGameDetailsScreen3 = item.Value3;
+                itemOrder.KeyboardShowGameDetailsScreen4 = item.Value4;
+            }
+
+            internal void CountAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardShowGameDetailsScreen, itemOrder.KeyboardShowGameDetailsScreen2, itemOrder.KeyboardShowGameDetailsScreen3, itemOrder.KeyboardShowGameDetailsScreen4);
+            }
+
+            /// <summary>
+            /// Search and Filter below use separate properties, even though both open browsing
+            /// tools.
+            /// </summary>
+            internal void InitAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardSearch = item.Value1;
+                itemOrder.KeyboardSearch2 = item.Value2;
+                itemOrder.KeyboardSearch3 = item.Value3;
+                itemOrder.KeyboardSearch4 = item.Value4;
+            }
+
+            internal void DestroyAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardSearch, itemOrder.KeyboardSearch2, itemOrder.KeyboardSearch3, itemOrder.KeyboardSearch4);
+            }
+
+            internal void PrepareAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardFilter = item.Value1;
+                itemOrder.KeyboardFilter2 = item.Value2;
+                itemOrder.KeyboardFilter3 = item.Value3;
+                itemOrder.KeyboardFilter4 = item.Value4;
+            }
+
+            internal void CompareAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardFilter, itemOrder.KeyboardFilter2, itemOrder.KeyboardFilter3, itemOrder.KeyboardFilter4);
+            }
+
+            internal void AwakeAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardNextMusicTrack = item.Value1;
+                itemOrder.KeyboardNextMusicTrack2 = item.Value2;
+                itemOrder.KeyboardNextMusicTrack3 = item.Value3;
+                itemOrder.KeyboardNextMusicTrack4 = item.Value4;
+            }
+
+            internal void RateAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardNextMusicTrack, itemOrder.KeyboardNextMusicTrack2, itemOrder.KeyboardNextMusicTrack3, itemOrder.KeyboardNextMusicTrack4);
+            }
+
+            internal void ResetAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardPreviousMusicTrack = item.Value1;
+                itemOrder.KeyboardPreviousMusicTrack2 = item.Value2;
+                itemOrder.KeyboardPreviousMusicTrack3 = item.Value3;
+                itemOrder.KeyboardPreviousMusicTrack4 = item.Value4;
+            }
+
+            internal void PrintAdapter(OptionsKeyboardMappingItem item)
+            {
+                item.SetAllValues(itemOrder.KeyboardPreviousMusicTrack, itemOrder.KeyboardPreviousMusicTrack2, itemOrder.KeyboardPreviousMusicTrack3, itemOrder.KeyboardPreviousMusicTrack4);
+            }
+
+            /// <summary>
+            /// Writes the four attract-mode slots in the same order as the other actions:
+            /// unsuffixed, then 2 to 4.
+            /// </summary>
+            internal void ConcatAdapter(OptionsKeyboardMappingItem item)
+            {
+                itemOrder.KeyboardStartAttractMode = item.Value1;
+                itemOrder.KeyboardStartAttractMode2 = item.Value2;
+                itemOrder.KeyboardStartAttractMode3 = item.Value3;
+                itemOrder.KeyboardStartAttractMode4 = item.Value4;
+            }
+        }
+    }
+}

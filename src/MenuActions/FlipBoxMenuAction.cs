@@ -1,0 +1,38 @@
+using System;
+using BigBox.Writers;
+using Unbroken.ValtaLor.Windows;
+using Unbroken.ValtaLor.Windows.Data;
+using Unbroken.ValtaLor.Windows.MenuActions;
+
+namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
+{
+	public class FlipBoxMenuAction : MenuActionBase
+	{
+		private readonly Action m_UpdateImageAction;
+
+		public FlipBoxMenuAction(Game game, Action updateImageAction)
+			: base(game)
+		{
+			m_UpdateImageAction = updateImageAction;
+		}
+
+		/// <summary>
+		/// If the theme settings are null, this falls back to the plain ShowBack toggle.
+		/// </summary>
+		public override void OnEnter()
+		{
+			// With the 3D model image view, the flip is handed to IdentifierAuthenticationWriter
+			// instead.
+			if (Root.DataManager.GetCurrentThemeSpecificBigBoxSettings()?.Use3dModelImageView ?? false)
+			{
+				new IdentifierAuthenticationWriter().OnEnter();
+			}
+			else
+			{
+				Game.ShowBack = !Game.ShowBack;
+
+				m_UpdateImageAction();
+			}
+		}
+	}
+}

@@ -1,0 +1,204 @@
+using Caliburn.Micro;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Runtime;
+using System.Windows.Forms;
+using System.Windows.Threading;
+using Unbroken.ValtaLor;
+using Unbroken.ValtaLor.Plugins.Data;
+using Unbroken.ValtaLor.Properties;
+using Unbroken.ValtaLor.Windows.BigBox.Data;
+using Unbroken.ValtaLor.Windows.BigBox.ViewModels;
+using Unbroken.ValtaLor.Windows.Data;
+using Unbroken.ValtaLor.Windows.GameControllers;
+using Unbroken.ValtaLor.Windows.MediaPlayback;
+using Unbroken.ValtaLor.Windows.Views;
+using Action = System.Action;
+using Screen = System.Windows.Forms.Screen;
+
+#nullable disable
+
+namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
+{
+  public partial class MainViewModel : PropertyChangedBase, IBigBoxMainViewModel
+  {
+    private void FillSchema()
+    {
+      string label = Strings.LabelSelectNewGlobalTheme;
+      string selectedTemplate = Root.CurrentBigBoxTheme;
+      if (this.NonPopupActiveViewModel is GamesViewModelBase nonPopupActiveViewModel)
+      {
+        Platform platform = nonPopupActiveViewModel.Platform;
+        // The platform's own theme is preselected only under a platform filter and only when that
+        // theme is set.
+        if (nonPopupActiveViewModel.FilterType == FilterType.Platform && platform != null && !string.IsNullOrEmpty(platform.BigBoxTheme))
+          selectedTemplate = platform.BigBoxTheme;
+        // No theme popup is shown while a text games view is in game details.
+        if (this.NonPopupActiveViewModel is TextGamesViewModel nonPopupActiveViewModel1 && nonPopupActiveViewModel1.IsInGameDetails)
+          return;
+        // The label falls back to Name when PlatformTitle is empty.
+        if (nonPopupActiveViewModel.FilterType == FilterType.Platform)
+          label = string.Format((IFormatProvider) CultureInfo.CurrentCulture, Strings.LabelSelectNewThemeFor, (object) (string.IsNullOrEmpty(nonPopupActiveViewModel.PlatformTitle) ? nonPopupActiveViewModel.Name : nonPopupActiveViewModel.PlatformTitle));
+      }
+      this.ShowPopup((ChildViewModelBase) new SelectOptionPopupViewModel<string>(label, new Action<string>(MainViewModel.LogoutAuthentication), (IEnumerable<string>) OptionsPages.Themes.Keys, selectedTemplate));
+    }
+
+    public void InitializeController()
+    {
+      Threading.Invoke(new Action(this.LogoutSchema), DispatcherPriority.Input);
+    }
+
+    public void InitializeMouse()
+    {
+      Threading.Invoke(new Action(this.GetSchema), DispatcherPriority.Input);
+    }
+
+    private void CloneSchema()
+    {
+      Threading.Invoke(new Action(this.SetSchema), DispatcherPriority.Input);
+    }
+
+    private void ComputeSchema()
+    {
+      Threading.Invoke(new Action(this.RevertSchema), DispatcherPriority.Input);
+    }
+
+    public void OnDeactivated()
+    {
+      // Under Wine, the pause and ComputeSchema are skipped while importerSchema is less than 10
+      // seconds old. For example, a value 5 s ago skips them and one 11 s ago runs them.
+      // Everywhere else they always run.
+      if (!Root.IsLinuxWine || this.importerSchema < DateTime.Now.AddSeconds(-10.0))
+      {
+        this.ActiveViewModel?.PauseAllScrollableTextBlocks();
+        this.ComputeSchema();
+      }
+      Music.Pause();
+      if (!Root.IsLinuxWine)
+        this.ActiveViewModel?.OnDeactivated();
+      if (this.PopupViewModel == null || this.PopupViewModel is StartupViewModel)
+        App.MainViewModel.HidePopup();
+    }
+
+    public void OnActivated()
+    {
+      // Game time tracking stops once the launcher gets focus back.
+      if (GameTimeTracker.IsActive)
+        GameTimeTracker.Stop((Action<string>) null);
+      App.AttractMode.Initialize();
+      if (!Root.IsLinuxWine || this.importerSchema < DateTime.Now.AddSeconds(-10.0))
+      {
+        this.ActiveViewModel?.ResumeAllScrollableTextBlocks();
+        this.CloneSchema();
+      }
+      Music.Resume();
+      if (this.PopupViewModel == null || this.PopupViewModel is StartupViewModel)
+        App.MainViewModel.HidePopup();
+      this.ActiveViewModel?.Remeasure();
+      if (ScreenCapture.HasScreenshots)
+        this.Confirm(string.Format(Strings.MessageWouldYouLikeToKeepScreenshots, (object) ScreenCapture.ScreenshotCount, (object) ScreenCapture.LastGameLaunched.Title), Strings.LabelKeepScreenshotsQuestion, new Action(MainViewModel.GetAuthentication), true, new Action(ScreenCapture.ClearScreenshots));
+      // regSchema makes sure CheckVisitor is queued only on the first activation.
+      if (!this.regSchema)
+      {
+        this.regSchema = true;
+        Threading.PriorityQueue(new Action(this.CheckVisitor));
+      }
+      // This is the same 10-second test as above, written as a negation, so resuming text and
+      // calling OnActivated follow the same Wine rule.
+      if (!Root.IsLinuxWine || !(this.importerSchema >= DateTime.Now.AddSeconds(-10.0)))
+      {
+        // RefreshAction runs once and is then cleared. On that activation it replaces
+        // ActiveViewModel.OnActivated rather than adding to it.
+        if (this.RefreshAction != null)
+        {
+          this.RefreshAction();
+          this.RefreshAction = (Action) null;
+        }
+        else
+          this.ActiveViewModel?.OnActivated();
+      }
+    }
+
+    private void ManageSchema()
+    {
+      object nonPopupActiveViewModel = (object) this.NonPopupActiveViewModel;
+      string str1;
+      if (nonPopupActiveViewModel == null)
+      {
+        str1 = (string) null;
+      }
+      else
+      {
+        // The view model's type name, minus "Model", goes into the file name, e.g.
+        // "TextGamesViewModel" becomes "TextGamesView". With no view model this part is null and
+        // stays empty in the name.
+        str1 = nonPopupActiveViewModel.GetType().Name.Replace("Model", string.Empty);
+      }
+      string str2 = str1;
+      string path2 = $"Big Box Screenshot - {this.processorSchema} - {str2} - {DateTime.Now.ToString("yyyy-MM-dd HH.mm.ss", (IFormatProvider) CultureInfo.InvariantCulture)}.jpg";
+      string destinationFileName = Path.Combine(NamingHelper.RootFolder, "Screenshots");
+      string path = Path.Combine(destinationFileName, path2);
+      if (!Directory.Exists(destinationFileName))
+        Directory.CreateDirectory(destinationFileName);
+      // The name changes only once a second, so a second capture within the same second is dropped
+      // instead of overwriting the file.
+      if (File.Exists(path))
+        return;
+      // The capture covers only the monitor at ActualMonitorIndex. Its top-left corner is copied
+      // to 0,0 of a bitmap that size.
+      using (Bitmap bitmap = new Bitmap(Screen.AllScreens[App.MainView.ActualMonitorIndex].Bounds.Width, Screen.AllScreens[App.MainView.ActualMonitorIndex].Bounds.Height, PixelFormat.Format32bppArgb))
+      {
+        using (Graphics graphics = Graphics.FromImage((Image) bitmap))
+          graphics.CopyFromScreen(Screen.AllScreens[App.MainView.ActualMonitorIndex].Bounds.X, Screen.AllScreens[App.MainView.ActualMonitorIndex].Bounds.Y, 0, 0, Screen.AllScreens[App.MainView.ActualMonitorIndex].Bounds.Size, CopyPixelOperation.SourceCopy);
+        bitmap.Save(path, ImageFormat.Jpeg);
+      }
+    }
+
+    private static void VisitSchema(object reference, object b)
+    {
+      Threading.Invoke(new Action(MainViewModel.SetAuthentication), DispatcherPriority.Input);
+    }
+
+    private static void DeleteSchema(object instance, object state)
+    {
+      // At most one vertical and one horizontal move is made per call, and a held input wins over
+      // a fresh press. The remaining buttons are checked on their own. The state must be a
+      // GameControllerStatus and the instance a MainPauseView, or the casts throw.
+      GameControllerStatus result = (GameControllerStatus) state;
+      if (result.GetIsBindingHeldForAction(InputAction.LeftAnalogUp))
+        ((MainPauseView) instance).ControllerUp(true);
+      else if (result.GetIsBindingHeldForAction(InputAction.LeftAnalogDown))
+        ((MainPauseView) instance).ControllerDown(true);
+      else if (result.GetWasBindingJustPressedForAction(InputAction.LeftAnalogUp))
+        ((MainPauseView) instance).ControllerUp(false);
+      else if (result.GetWasBindingJustPressedForAction(InputAction.LeftAnalogDown))
+        ((MainPauseView) instance).ControllerDown(false);
+      if (result.GetIsBindingHeldForAction(InputAction.LeftAnalogLeft))
+        ((MainPauseView) instance).ControllerLeft(true);
+      else if (result.GetIsBindingHeldForAction(InputAction.LeftAnalogRight))
+        ((MainPauseView) instance).ControllerRight(true);
+      else if (result.GetWasBindingJustPressedForAction(InputAction.LeftAnalogLeft))
+        ((MainPauseView) instance).ControllerLeft(false);
+      else if (result.GetWasBindingJustPressedForAction(InputAction.LeftAnalogRight))
+        ((MainPauseView) instance).ControllerRight(false);
+      if (result.GetWasBindingJustPressedForAction(InputAction.Back))
+        ((MainPauseView) instance).ControllerBack();
+      if (result.GetWasBindingJustPressedForAction(InputAction.Select))
+        ((MainPauseView) instance).ControllerSelect();
+      if (result.GetWasBindingJustPressedForAction(InputAction.PageUp))
+        ((MainPauseView) instance).ControllerPageUp();
+      if (result.GetWasBindingJustPressedForAction(InputAction.PageDown))
+        ((MainPauseView) instance).ControllerPageDown();
+      if (result.GetWasBindingJustPressedForAction(InputAction.ZoomIn))
+        ((MainPauseView) instance).ControllerZoomIn();
+      if (!result.GetWasBindingJustPressedForAction(InputAction.ZoomOut))
+        return;
+      ((MainPauseView) instance).ControllerZoomOut();
+    }
+  }
+}

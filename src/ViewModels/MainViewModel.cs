@@ -1,0 +1,684 @@
+using System;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using Caliburn.Micro;
+using Unbroken.ValtaLor;
+using Unbroken.ValtaLor.Plugins;
+using Unbroken.ValtaLor.Plugins.Data;
+using Unbroken.ValtaLor.Windows;
+using Unbroken.ValtaLor.Windows.Audio;
+using Unbroken.ValtaLor.Windows.Badges;
+using Unbroken.ValtaLor.Windows.BigBox.Data;
+using Unbroken.ValtaLor.Windows.Data;
+using Unbroken.ValtaLor.Windows.Forms;
+using Unbroken.ValtaLor.Windows.Transitions;
+using Unbroken.ValtaLor.Windows.Views;
+using Timer = System.Timers.Timer;
+
+namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
+{
+	public partial class MainViewModel : PropertyChangedBase, IBigBoxMainViewModel
+	{
+		private readonly Timer mapperService;
+
+		private readonly Timer m_SystemService;
+
+		private readonly Timer m_WorkerService;
+
+		private Point mousePosition;
+
+		private string lastStatus;
+
+		private string currentTheme;
+
+		private TransitionSelector transitionSelector;
+
+		private bool isGameLaunching;
+
+		private bool isExiting;
+
+		private bool isPaused;
+
+		private bool isMuted;
+
+		private bool isRefreshing;
+
+		private bool isNavigating;
+
+		private bool forceStandardAspectRatio;
+
+		private bool forceWideScreenAspectRatio;
+
+		private bool isMouseCaptured;
+
+		private Thread workerThread;
+
+		private DateTime lastInputTime;
+
+		private Guid selectedGameId;
+
+		private readonly DateTime launchTime;
+
+		private Guid lastGameId;
+
+		private DateTime lastActivityTime;
+
+		private ThemeDemoNotificationViewModel themeDemoNotificationViewModel;
+
+		private long memoryUsed;
+
+		private int nondisposedFiltersViewsCount;
+
+		private int nondisposedGamesViewsCount;
+
+		private int nondisposedChildViewsCount;
+
+		private int nondisposedVideoViewsCount_ChangedName;
+
+		private DateTime? gameStartTime;
+
+		private DateTime? gameEndTime;
+
+		private bool isStartupCompleted;
+
+		private bool isMemoryTesting;
+
+		private MusicNotificationViewModel musicNotificationViewModel;
+
+		private ChildViewModelBase popupViewModel;
+
+		private ChildViewModelBase secondaryPopupViewModel;
+
+		private bool typingEnabled;
+
+		private readonly NavigationManager strategyService = new NavigationManager();
+
+		internal NavigationManager Navigation => strategyService;
+
+		public Visibility MemoryTestingVisibility { get; set; }
+
+		public int NondisposedVideoViewsCount
+		{
+			get
+			{
+				return nondisposedVideoViewsCount_ChangedName;
+			}
+			set
+			{
+				// Equal values raise no change notification. The same rule applies to the counters
+				// and MemoryUsed below.
+				if (nondisposedVideoViewsCount_ChangedName == value)
+				{
+					return;
+				}
+				nondisposedVideoViewsCount_ChangedName = value;
+				NotifyOfPropertyChange(() => NondisposedVideoViewsCount);
+			}
+		}
+
+		public int NondisposedChildViewsCount
+		{
+			get
+			{
+				return nondisposedChildViewsCount;
+			}
+			set
+			{
+				if (nondisposedChildViewsCount == value)
+				{
+					return;
+				}
+				nondisposedChildViewsCount = value;
+				NotifyOfPropertyChange(() => NondisposedChildViewsCount);
+			}
+		}
+
+		public int NondisposedFiltersViewsCount
+		{
+			get
+			{
+				return nondisposedFiltersViewsCount;
+			}
+			set
+			{
+				if (nondisposedFiltersViewsCount == value)
+				{
+					return;
+				}
+				nondisposedFiltersViewsCount = value;
+				NotifyOfPropertyChange(() => NondisposedFiltersViewsCount);
+			}
+		}
+
+		public int NondisposedGamesViewsCount
+		{
+			get
+			{
+				return nondisposedGamesViewsCount;
+			}
+			set
+			{
+				if (nondisposedGamesViewsCount == value)
+				{
+					return;
+				}
+				nondisposedGamesViewsCount = value;
+				NotifyOfPropertyChange(() => NondisposedGamesViewsCount);
+			}
+		}
+
+		public long MemoryUsed
+		{
+			get
+			{
+				return memoryUsed;
+			}
+			set
+			{
+				if (memoryUsed == value)
+				{
+					return;
+				}
+				memoryUsed = value;
+				NotifyOfPropertyChange(() => MemoryUsed);
+			}
+		}
+
+		private void _themeSettingsChanged_CultureChanged(string instance)
+		{
+			// Re-selecting the current theme is a no-op.
+			if (currentTheme == instance)
+			{
+				return;
+			}
+			// The global theme is updated before settings are looked up. If the theme has no
+			// settings, the aspect flags keep the previous theme's values.
+			Root.CurrentBigBoxTheme = (currentTheme = instance);
+			ThemeSettings themeSettings = Root.DataManager?.GetThemeSettings(instance);
+			if (themeSettings == null)
+			{
+				return;
+			}
+			forceWideScreenAspectRatio = themeSettings.Force16X9AspectRatio;
+			forceStandardAspectRatio = themeSettings.Force4X3AspectRatio;
+		}
+
+		public void OnLoaded()
+		{
+			Threading.Queue(SelectInitialView);
+			global::System.Windows.Input.InputManager.Current.PreProcessInput += InputManager_PreProcessInput;
+			if (App.Splash != null)
+			{
+				App.Splash.Close(new TimeSpan(1000L));
+			}
+			ResolveSplashOrCleanup();
+			Threading.Queue(RunStartupTasks);
+			// Plugins hear about startup after the input hook is attached and the startup work is
+			// queued.
+			foreach (ISystemEventsPlugin plugin in Root.SystemEventsPlugins.Values)
+			{
+				// Each plugin is isolated, so one that throws is logged and does not block the
+				// others or the rest of loading.
+				try
+				{
+					plugin.OnEventRaised("BigBoxStartupCompleted");
+				}
+				catch (Exception ex)
+				{
+					Root.Logging.PublishIgnoredException(ex, null);
+				}
+			}
+		}
+
+		public Game GameBeingPlayed { get; private set; }
+
+		public Emulator EmulatorBeingRun { get; private set; }
+
+		public bool SteamBeingRun { get; private set; }
+
+		public string ExeBeingRun { get; private set; }
+
+		public double ActiveViewWidth { get; set; }
+
+		public double ActiveViewHeight { get; set; }
+
+		public Playlist ActivePlaylist { get; private set; }
+
+		public BatteryLevel Battery { get; } = new BatteryLevel(60000);
+
+		public ChildViewModelBase PreviousViewModel { get; private set; }
+
+		public SoundManager Sound { get; }
+
+		public global::System.Action RefreshAction { get; set; }
+
+		/// <summary>
+		/// Each read rebuilds the selector from the current theme's settings and stores it in the
+		/// field.
+		/// </summary>
+		public TransitionSelector TransitionSelector => transitionSelector = Transitions.Transitions.GetTransitionSelector(Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().ScreenTransition);
+
+		public TransitionSelector ThemeDemoNotificationTransitionSelector => Transitions.Transitions.GetTransitionSelector("Fade");
+
+		public TransitionSelector MusicNotificationTransitionSelector => Transitions.Transitions.GetTransitionSelector("Fade");
+
+		public UIElement MusicNotificationView
+		{
+			get
+			{
+				// With no model, this returns an empty element instead of null.
+				// ThemeDemoNotificationView returns null in the same case.
+				global::System.Windows.UIElement result = null;
+				global::System.Windows.UIElement view;
+				if (MusicNotificationViewModel != null)
+				{
+					global::System.Windows.UIElement uIElement = ViewLocator.LocateForModel(MusicNotificationViewModel, null, null);
+					ViewModelBinder.Bind(MusicNotificationViewModel, uIElement, null);
+					view = uIElement;
+				}
+				else
+				{
+					view = new global::System.Windows.UIElement();
+				}
+				result = view;
+				return result;
+			}
+		}
+
+		public UIElement PopupView
+		{
+			get
+			{
+				global::System.Windows.UIElement result = null;
+				global::System.Windows.UIElement view;
+				if (PopupViewModel != null)
+				{
+					view = ViewLocator.LocateForModel(PopupViewModel, null, null);
+					ViewModelBinder.Bind(PopupViewModel, view, null);
+				}
+				else
+				{
+					view = new global::System.Windows.UIElement();
+				}
+				result = view;
+				return result;
+			}
+		}
+
+		public UIElement SecondaryPopupView
+		{
+			get
+			{
+				global::System.Windows.UIElement result = null;
+				global::System.Windows.UIElement view;
+				if (SecondaryPopupViewModel != null)
+				{
+					view = ViewLocator.LocateForModel(SecondaryPopupViewModel, null, null);
+					ViewModelBinder.Bind(SecondaryPopupViewModel, view, null);
+				}
+				else
+				{
+					view = new global::System.Windows.UIElement();
+				}
+				result = view;
+				return result;
+			}
+		}
+
+		public MusicNotificationViewModel MusicNotificationViewModel
+		{
+			get
+			{
+				return musicNotificationViewModel;
+			}
+			set
+			{
+				musicNotificationViewModel = value;
+			}
+		}
+
+		public ChildViewModelBase PopupViewModel
+		{
+			get
+			{
+				return popupViewModel;
+			}
+			set
+			{
+				popupViewModel = value;
+			}
+		}
+
+		public ChildViewModelBase SecondaryPopupViewModel
+		{
+			get
+			{
+				return secondaryPopupViewModel;
+			}
+			set
+			{
+				secondaryPopupViewModel = value;
+			}
+		}
+
+		public bool TypingEnabled
+		{
+			get
+			{
+				return typingEnabled;
+			}
+			set
+			{
+				typingEnabled = value;
+			}
+		}
+
+		public bool MouseEnabled
+		{
+			get
+			{
+				// The mouse counts as enabled only when it is allowed and the system cursor is not
+				// disabled.
+				if (!Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().EnableMouse)
+				{
+					return false;
+				}
+				return !Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().DisableSystemMouseCursor;
+			}
+		}
+
+		public UIElement ThemeDemoNotificationView
+		{
+			get
+			{
+				UIElement view = null;
+				if (ThemeDemoNotificationViewModel != null)
+				{
+					view = ViewLocator.LocateForModel(ThemeDemoNotificationViewModel, null, null);
+					ViewModelBinder.Bind(ThemeDemoNotificationViewModel, view, null);
+				}
+				return view;
+			}
+		}
+
+		public UIElement ActiveView
+		{
+			get
+			{
+				if (NonPopupActiveViewModel == null)
+				{
+					return null;
+				}
+				// Every read of this property locates and binds a view for the current model.
+				UIElement uIElement2 = ViewLocator.LocateForModel(NonPopupActiveViewModel, null, null);
+				ViewModelBinder.Bind(NonPopupActiveViewModel, uIElement2, null);
+				UserControl userControl = uIElement2 as UserControl;
+				// Only a UserControl gets sized and clipped; any other element is returned at its
+				// natural size.
+				if (userControl == null)
+				{
+					return uIElement2;
+				}
+				// The 16:9 check comes first, so it wins when a theme sets both flags.
+				if (forceWideScreenAspectRatio)
+				{
+					ActiveViewWidth = App.MainView.ActualWidth;
+					// Fit 16:9 inside the window by width first. Example: a 1920x1200 window gives
+					// 1920x1080. A 2560x1080 window would need height 1440, so the block below
+					// caps height at 1080 and width becomes 1920.
+					ActiveViewHeight = App.MainView.ActualWidth * 9.0 / 16.0;
+					if (ActiveViewHeight > App.MainView.ActualHeight)
+					{
+						ActiveViewHeight = App.MainView.ActualHeight;
+						ActiveViewWidth = App.MainView.ActualHeight * 16.0 / 9.0;
+					}
+				}
+				else if (forceStandardAspectRatio)
+				{
+					ActiveViewWidth = App.MainView.ActualWidth;
+					// Fit 4:3 the same way. Example: a 1920x1080 window would need height 1440,
+					// which is over 1080, so the view becomes 1440x1080.
+					ActiveViewHeight = App.MainView.ActualWidth * 3.0 / 4.0;
+					if (ActiveViewHeight > App.MainView.ActualHeight)
+					{
+						ActiveViewHeight = App.MainView.ActualHeight;
+						ActiveViewWidth = App.MainView.ActualHeight * 4.0 / 3.0;
+					}
+				}
+				else
+				{
+					// NaN is WPF's Auto size, so with neither ratio forced the view stretches to
+					// fill the window.
+					ActiveViewWidth = double.NaN;
+					ActiveViewHeight = double.NaN;
+				}
+				userControl.Width = ActiveViewWidth;
+				userControl.Height = ActiveViewHeight;
+				// Keeps content that overflows a forced-ratio box from drawing into the letterbox
+				// area.
+				userControl.ClipToBounds = true;
+				return uIElement2;
+			}
+		}
+
+		/// <summary>
+		/// Ignores popups, so the screen under an open popup can still be reached.
+		/// </summary>
+		public ChildViewModelBase NonPopupActiveViewModel => strategyService.ActiveViewModel;
+
+		public ThemeDemoNotificationViewModel ThemeDemoNotificationViewModel
+		{
+			get
+			{
+				return themeDemoNotificationViewModel;
+			}
+			set
+			{
+				if (themeDemoNotificationViewModel == value)
+				{
+					return;
+				}
+				// Both notifications are needed: the view property is computed from the model and
+				// has no change event of its own.
+				themeDemoNotificationViewModel = value;
+				NotifyOfPropertyChange(() => ThemeDemoNotificationViewModel);
+				NotifyOfPropertyChange(() => ThemeDemoNotificationView);
+			}
+		}
+
+		public ChildViewModelBase ActiveViewModel
+		{
+			get
+			{
+				// The secondary popup takes precedence over the primary popup, which takes
+				// precedence over the navigated screen.
+				return SecondaryPopupViewModel ?? PopupViewModel ?? strategyService.ActiveViewModel;
+			}
+			set
+			{
+				MoveTo(value, false, null);
+			}
+		}
+
+		public string PreviousViewModelTitle => strategyService.PreviousModelString;
+
+		public string TrialModeLabel => Unbroken.ValtaLor.Properties.Strings.LabelTrialModeAllCaps;
+
+		public Visibility TrialModeVisibility
+		{
+			get
+			{
+				if (!Root.StateManager.IsPremium)
+				{
+					return Visibility.Visible;
+				}
+				return Visibility.Collapsed;
+			}
+		}
+
+		public MainViewModel()
+		{
+			Culture.ApplySavedCulture();
+			State.MainWindowActive = true;
+			// ShowDialog blocks construction until the reorganize form closes.
+			if (!Root.DataManager.Settings.ImagesReorganizedFor5)
+			{
+				new ReorganizeImagesForm().ShowDialog();
+			}
+			Root.RenameImageFoldersFor63();
+			BigBoxSettings currentThemeSpecificBigBoxSettings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings();
+			if (currentThemeSpecificBigBoxSettings.VideoPlaybackEngine == "VLC")
+			{
+				new ImageVideoView();
+			}
+			ActiveViewWidth = double.NaN;
+			ActiveViewHeight = double.NaN;
+			Sound = new SoundManager();
+			Root.CurrentBigBoxTheme = Root.DataManager.GetGlobalBigBoxSettings().Theme;
+			InitializeController();
+			// This is a one-shot 2 s timer. It fires once per Start, not repeatedly.
+			mapperService = new Timer(2000.0)
+			{
+				AutoReset = false
+			};
+			// No SynchronizingObject is set on these System.Timers timers, so Elapsed runs on a
+			// thread-pool thread rather than the UI thread.
+			mapperService.Elapsed += MapperService_Elapsed;
+			InitializeMouse();
+			// This is a one-shot 4 s timer. Its Elapsed handler is attached further down.
+			m_SystemService = new Timer(4000.0)
+			{
+				AutoReset = false
+			};
+			if (!Root.StateManager.IsPremium)
+			{
+				// 30 * 1000 * 60 = 1,800,000 ms, which is 30 minutes. AutoReset keeps its default
+				// here, so the timer repeats. It exists only for non-premium users; otherwise the
+				// field stays null.
+				m_WorkerService = new Timer(30 * 1000 * 60);
+				m_WorkerService.Elapsed += M_WorkerService_Elapsed;
+				m_WorkerService.Start();
+			}
+			Game.GameExited += _game_GameExited;
+			m_SystemService.Elapsed += m_SystemService_Elapsed;
+			// AttractMode is created before App.MainViewModel is set to this instance below.
+			App.AttractMode = new AttractMode();
+			KeyboardAutomation.Initialize(currentThemeSpecificBigBoxSettings.EnableKeyboardAutomation, currentThemeSpecificBigBoxSettings.KeyboardAutomationHoldKey, currentThemeSpecificBigBoxSettings.KeyboardAutomationCloseKey, currentThemeSpecificBigBoxSettings.KeyboardAutomationStartKey, currentThemeSpecificBigBoxSettings.KeyboardAutomationVolumeUpKey, currentThemeSpecificBigBoxSettings.KeyboardAutomationVolumeDownKey, currentThemeSpecificBigBoxSettings.KeyboardGamePause, currentThemeSpecificBigBoxSettings.KeyboardAutomationGamePauseKey, GamePause, GamePauseValid, 0, currentThemeSpecificBigBoxSettings.KeyboardAutomationScreenshot);
+			// From here on, App and plugins can reach this instance through these globals.
+			App.MainViewModel = this;
+			PluginHelper.BigBoxMainViewModel = this;
+			launchTime = DateTime.Now;
+			BadgeManager.AddBadge(new AmazonGamesBadge());
+			BadgeManager.AddBadge(new BrokenBadge());
+			BadgeManager.AddBadge(new CompletedBadge());
+			BadgeManager.AddBadge(new EpicGamesBadge());
+			BadgeManager.AddBadge(new FavoriteBadge());
+			BadgeManager.AddBadge(new GamepadSupportBadge());
+			BadgeManager.AddBadge(new GogBadge());
+			BadgeManager.AddBadge(new DocumentsBadge());
+			BadgeManager.AddBadge(new HasSavedGameBadge());
+			BadgeManager.AddBadge(new HasSaveStatesBadge());
+			BadgeManager.AddBadge(new HiddenBadge());
+			BadgeManager.AddBadge(new InstalledBadge());
+			BadgeManager.AddBadge(new JoystickSupportBadge());
+			BadgeManager.AddBadge(new KeyboardSupportBadge());
+			BadgeManager.AddBadge(new LightGunSupportBadge());
+			BadgeManager.AddBadge(new MameHighScoresBadge());
+			BadgeManager.AddBadge(new MotionSupportBadge());
+			BadgeManager.AddBadge(new MouseSupportBadge());
+			BadgeManager.AddBadge(new MultipleDiscsBadge());
+			BadgeManager.AddBadge(new MultipleVersionsBadge());
+			BadgeManager.AddBadge(new NotInstalledBadge());
+			BadgeManager.AddBadge(new EaBadge());
+			BadgeManager.AddBadge(new PaddleSupportBadge());
+			BadgeManager.AddBadge(new PortableBadge());
+			BadgeManager.AddBadge(new AchievementsBadge());
+			BadgeManager.AddBadge(new RhythmSupportBadge());
+			BadgeManager.AddBadge(new SteamBadge());
+			BadgeManager.AddBadge(new TrackballSupportBadge());
+			BadgeManager.AddBadge(new UnplayedBadge());
+			BadgeManager.AddBadge(new UplayBadge());
+			BadgeManager.AddBadge(new VrSupportBadge());
+			BadgeManager.AddBadge(new WheelYokeSupportBadge());
+			BadgeManager.AddBadge(new XboxBadge());
+			// Plugin badges are added after all built-in badges.
+			foreach (IGameBadge value in Root.GameBadgePlugins.Values)
+			{
+				BadgeManager.AddBadge(value);
+			}
+			Threading.PriorityQueue(OnPriorityStartup);
+			if (currentThemeSpecificBigBoxSettings.ThemesDemoSecondsBetweenThemeViewSwitching == 10)
+			{
+				MemoryTestingVisibility = Visibility.Visible;
+				new Thread(delegate
+				{
+					BackupView();
+				}).Start();
+			}
+			else
+			{
+				MemoryTestingVisibility = Visibility.Collapsed;
+			}
+		}
+
+		public FiltersViewModelBase GetPlatformsView()
+		{
+			// A blank or whitespace-only override counts as unset and falls back to the global
+			// theme.
+			Root.CurrentBigBoxTheme = (string.IsNullOrWhiteSpace(Root.BigBoxThemeOverride) ? Root.DataManager.GetGlobalBigBoxSettings().Theme : Root.BigBoxThemeOverride);
+			FiltersViewModelBase filtersViewModelBase;
+			// Any list view name other than the four wheel styles, including null, falls back to
+			// the text list.
+			switch (Root.DataManager.GetThemeSettings(Root.CurrentBigBoxTheme).PlatformsListView)
+			{
+			case "PlatformWheel1":
+				filtersViewModelBase = new PlatformWheel1FiltersViewModel();
+				break;
+			case "PlatformWheel2":
+				filtersViewModelBase = new PlatformWheel2FiltersViewModel();
+				break;
+			case "PlatformWheel3":
+				filtersViewModelBase = new PlatformWheel3FiltersViewModel();
+				break;
+			case "PlatformWheel4":
+				filtersViewModelBase = new PlatformWheel4FiltersViewModel();
+				break;
+			default:
+				filtersViewModelBase = new TextFiltersViewModel(FilterType.Platform);
+				break;
+			}
+			filtersViewModelBase.Populate(true);
+			return filtersViewModelBase;
+		}
+
+		public FiltersViewModelBase GetPlatformCategoriesView()
+		{
+			Root.CurrentBigBoxTheme = (string.IsNullOrWhiteSpace(Root.BigBoxThemeOverride) ? Root.DataManager.GetGlobalBigBoxSettings().Theme : Root.BigBoxThemeOverride);
+			FiltersViewModelBase filtersViewModelBase;
+			switch (Root.DataManager.GetThemeSettings(Root.CurrentBigBoxTheme).PlatformsListView)
+			{
+			case "PlatformWheel1":
+				filtersViewModelBase = new PlatformWheel1FiltersViewModel();
+				break;
+			case "PlatformWheel2":
+				filtersViewModelBase = new PlatformWheel2FiltersViewModel();
+				break;
+			case "PlatformWheel3":
+				filtersViewModelBase = new PlatformWheel3FiltersViewModel();
+				break;
+			case "PlatformWheel4":
+				filtersViewModelBase = new PlatformWheel4FiltersViewModel();
+				break;
+			default:
+				filtersViewModelBase = new TextFiltersViewModel(FilterType.Platform);
+				break;
+			}
+			// This must be set before Populate so the list is filled with platform categories
+			// instead of platforms.
+			filtersViewModelBase.UsePlatformCategories = true;
+			filtersViewModelBase.Populate(true);
+			return filtersViewModelBase;
+		}
+	}
+}

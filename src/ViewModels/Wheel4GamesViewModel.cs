@@ -1,0 +1,17 @@
+using Unbroken.ValtaLor.Plugins.Data;
+using Unbroken.ValtaLor.Windows.BigBox.Events;
+using Unbroken.ValtaLor.Windows.Data;
+
+namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
+{
+    /// <summary>
+    /// Adds no members; all wheel list behavior comes from WheelGamesViewModel.
+    /// </summary>
+    public class Wheel4GamesViewModel : WheelGamesViewModel
+    {
+        public Wheel4GamesViewModel(FilterType filterType, Platform platform) : base(filterType, platform)
+        {
+
+        }
+    }
+}

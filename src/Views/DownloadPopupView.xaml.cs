@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+using Unbroken.ValtaLor.Windows.BigBox.ViewModels;
+
+namespace Unbroken.ValtaLor.Windows.BigBox.Views
+{
+  public partial class DownloadPopupView : UserControl
+  {
+    /// <summary>
+    /// The constructor does no setup of its own; the control starts exactly as its base builds it.
+    /// </summary>
+    public DownloadPopupView()
+    {
+    }
+  }
+}

@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using Unbroken.ValtaLor.Windows.BigBox.Controls;
+using Unbroken.ValtaLor.Windows.BigBox.ViewModels;
+
+namespace Unbroken.ValtaLor.Windows.BigBox.Views
+{
+  /// <summary>
+  /// Interaction logic for ThemeDemoNotificationView.xaml
+  /// </summary>
+  public partial class ThemeDemoNotificationView : UserControl
+  {
+    /// <summary>
+    /// The constructor is empty; nothing here sets content, events or a data context.
+    /// </summary>
+    public ThemeDemoNotificationView()
+    {
+    }
+  }
+}
