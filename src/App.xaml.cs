@@ -229,7 +229,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
 
                     // Both answers to the expiry prompt end the process; Yes opens the renewal
                     // page first.
-                    if (!ProxyTagSchema.SelectStatus() && Root.Graphing.Completed)
+                    if (!TestTagSchema.RateStatus().InvokeStatus() && Root.Graphing.Completed)
                     {
                         var diag = MessageBox.Show(Unbroken.ValtaLor.Properties.Strings.MessageLicenseExpired, @"ValtaLor", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes);
                         if (diag == MessageBoxResult.Yes)
@@ -463,7 +463,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
                     UpgradeThemes();
 
                     // Load the state
-                    Root.StateManager = new StateManager(true, ProxyTagSchema.SelectStatus());
+                    Root.StateManager = new StateManager(true, TestTagSchema.RateStatus().InvokeStatus());
                     var dataManager = new DataManager(false, false);
                     Root.DataManager = dataManager;
                     DataManagerBase.Instance = dataManager;
@@ -486,7 +486,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
                         State.Version, //app version
                         State.MachineId, //machine id
                         State.Id, // user id
-                        ProxyTagSchema.SelectStatus() ? Root.Graphing?.Id : null, //premium id
+                        TestTagSchema.RateStatus().InvokeStatus() ? Root.Graphing?.Id : null, //premium id
                         Root.DataManager.Settings.CloudAuthenticationToken,
                         Root.DataManager.GetGlobalBigBoxSettings().Theme,
                         Root.DataManager.GetGlobalBigBoxSettings().DefaultView,

@@ -1,0 +1,43 @@
+// Stand-in for CefSharp (the Chromium browser engine): the process-wide engine start and stop, and the
+// settings the program passes to it. No browser runs; the engine only records its state.
+using System.Collections.Generic;
+
+namespace CefSharp
+{
+    public enum LogSeverity { Default, Verbose, Info, Warning, Error, Disable }
+
+    public interface IBrowserProcessHandler
+    {
+    }
+
+    public class CefSettingsBase
+    {
+        public string CachePath { get; set; }
+        public string BrowserSubprocessPath { get; set; }
+        public LogSeverity LogSeverity { get; set; }
+        public IDictionary<string, string> CefCommandLineArgs { get; } = new Dictionary<string, string>();
+    }
+
+    public static class Cef
+    {
+        internal static bool IsInitialized { get; private set; }
+
+        public static bool Initialize(CefSettingsBase settings, bool performDependencyCheck, IBrowserProcessHandler browserProcessHandler)
+        {
+            IsInitialized = true;
+            return true;
+        }
+
+        public static void ShutdownWithoutChecks()
+        {
+            IsInitialized = false;
+        }
+    }
+}
+
+namespace CefSharp.Wpf
+{
+    public class CefSettings : CefSettingsBase
+    {
+    }
+}
