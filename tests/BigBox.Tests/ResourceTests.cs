@@ -49,5 +49,45 @@ namespace BigBox.Tests
             }
             Assert.All(formats.Keys, k => Assert.Contains(k, keys));
         }
+
+        // Manifest names of the byte[] resource sets App() enumerates, with the keys each must hold.
+        private static readonly string[][] ByteSets =
+        {
+            new[] { "Unbroken.ValtaLor.Windows.BigBox.Properties.ThemedViews", "WheelGamesView", "SystemView", "KeyboardView" },
+            new[] { "Unbroken.ValtaLor.Windows.BigBox.Properties.Fonts" },
+            new[] { "Unbroken.ValtaLor.Windows.BigBox.Properties.WallGamesView", "Nintendo_64", "Sony_PlayStation" },
+            new[] { "Unbroken.ValtaLor.Windows.BigBox.Properties.Wall2GamesView", "Nintendo_64" },
+            new[] { "Unbroken.ValtaLor.Windows.BigBox.Properties.Wall4GamesView", "Nintendo_64" },
+            new[] { "Unbroken.ValtaLor.Windows.BigBox.Properties.BadThemeFiles", "ErrorPopupView2", "KeyboardView1", "MusicNotificationView1" },
+            new[] { "Unbroken.ValtaLor.Windows.Properties.StartupViews", "Default", "Default_Shutdown" },
+            new[] { "Unbroken.ValtaLor.Windows.Properties.PauseViews", "Default" },
+        };
+
+        private static Dictionary<string, byte[]> ByteSet(string name)
+        {
+            var manager = new System.Resources.ResourceManager(name, typeof(Unbroken.ValtaLor.Properties.Strings).Assembly);
+            return manager.GetResourceSet(CultureInfo.CurrentCulture, true, true).Cast<DictionaryEntry>()
+                .ToDictionary(e => (string)e.Key, e => (byte[])e.Value);
+        }
+
+        [Fact]
+        public void ResourceSetsEnumerateAsAppReadsThemAndViewsAreUserControls()
+        {
+            foreach (var set in ByteSets)
+            {
+                var entries = ByteSet(set[0]);
+                Assert.All(set.Skip(1), key => Assert.True(entries.TryGetValue(key, out var bytes) && bytes.Length > 0, set[0] + " " + key));
+                if (!set[0].EndsWith("Views") && !set[0].EndsWith("GamesView"))
+                    continue;
+                foreach (var entry in entries)
+                {
+                    using var stream = new System.IO.MemoryStream(entry.Value);
+                    var root = System.Xml.Linq.XDocument.Load(stream).Root;
+                    Assert.True(root.Name == System.Xml.Linq.XName.Get("UserControl", "http://schemas.microsoft.com/winfx/2006/xaml/presentation"), entry.Key);
+                }
+            }
+            using var images = new System.IO.Compression.ZipArchive(new System.IO.MemoryStream(Unbroken.ValtaLor.Windows.BigBox.Properties.Resources.Images));
+            Assert.StartsWith("%PDF-", System.Text.Encoding.ASCII.GetString(Unbroken.ValtaLor.Windows.Properties.Resources.Documentation));
+        }
     }
 }
