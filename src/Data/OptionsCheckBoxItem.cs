@@ -27,7 +27,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
       string name,
       Action<OptionsCheckBoxItem> saveAction,
       Action<OptionsCheckBoxItem> loadAction,
-      Func<bool> getOriginalValueFunction,
+      Func<bool> getOriginalValueFunction = null,
       bool playDefaultSound = true,
       bool requiresPremium = false)
     {

@@ -34,7 +34,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
       Action<OptionsListItem> saveAction,
       Action<OptionsListItem> loadAction,
       Func<Dictionary<string, string>> getValues,
-      Func<string> getOriginalValueFunction,
+      Func<string> getOriginalValueFunction = null,
       bool playDefaultSound = true,
       bool requiresPremium = false)
     {

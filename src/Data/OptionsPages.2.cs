@@ -19,200 +19,201 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // The flag is raised before any sound item is built and lowered just before the
             // return, so it is true only while this page's items are being constructed. Items
             // added after the reset below fall outside that window.
-            _ConnectionParams = true;
+            ConnectionParams = true;
 
             var page = new OptionsPage(Strings.LabelSoundMenu);
             // View-specific settings take precedence. Without them the page works on the global
             // settings.
             var settings = specific ?? global;
+            var h = new SoundOptionHandlers { _ProcessOrder = settings, specificationOrder = global };
 
             // Theme names serve as both the stored key and the shown label. Two themes with the
             // same name would make ToDictionary throw.
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelSoundPack,
-                o => RestartAttr(),
-                o => SetupAttr(),
+                o => h.RestartAttr(o),
+                o => h.SetupAttr(o),
                 () => SoundEffectsManager.GetThemes().ToDictionary(s => s, s => s),
-                () => DisableAttr(),
+                () => h.DisableAttr(),
                 false));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPlayStartupSounds,
-                o => ExcludeAttr(),
-                o => QueryAttr(),
-                () => ListAttr(),
+                o => h.ExcludeAttr(o),
+                o => h.QueryAttr(o),
+                () => h.ListAttr(),
                 false));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPlaySelectSounds,
-                o => AddAttr(),
-                o => CancelAttr(),
-                () => ConnectAttr(),
+                o => h.AddAttr(o),
+                o => h.CancelAttr(o),
+                () => h.ConnectAttr(),
                 false));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPlayBackSounds,
-                o => RegisterAttr(),
-                o => IncludeAttr(),
-                () => VerifyAttr(),
+                o => h.RegisterAttr(o),
+                o => h.IncludeAttr(o),
+                () => h.VerifyAttr(),
                 false));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPlayNavigationSounds,
-                o => NewAttr(),
-                o => LogoutAttr(),
-                () => GetAttr(),
+                o => h.NewAttr(o),
+                o => h.LogoutAttr(o),
+                () => h.GetAttr(),
                 false));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPlayMoveWhileHoldingNavigation,
-                o => SetAttr(),
-                o => RevertAttr(),
-                () => CheckModel()));
+                o => h.SetAttr(o),
+                o => h.RevertAttr(o),
+                () => h.CheckModel()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelRepeatGameMusic,
-                o => CollectModel(),
-                o => FindModel(),
-                () => EnableModel()));
+                o => h.CollectModel(o),
+                o => h.FindModel(o),
+                () => h.EnableModel()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelAutoPlayMusicInGamesList,
-                o => WriteModel(),
-                o => PatchModel(),
-                () => InterruptModel()));
+                o => h.WriteModel(o),
+                o => h.PatchModel(o),
+                () => h.InterruptModel()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelAutoPlayMusicInGameDetails,
-                o => TestModel(),
-                o => DefineModel(),
-                () => PostModel()));
+                o => h.TestModel(o),
+                o => h.DefineModel(o),
+                () => h.PostModel()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelAutoPlayMusicForRecentAndFavoriteGames,
-                o => CustomizeModel(),
-                o => ForgotModel(),
-                () => CreateModel()));
+                o => h.CustomizeModel(o),
+                o => h.ForgotModel(o),
+                () => h.CreateModel()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelEnableBackgroundMusic,
-                o => OrderModel(),
-                o => StartModel(),
-                () => FlushModel()));
+                o => h.OrderModel(o),
+                o => h.StartModel(o),
+                () => h.FlushModel()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelShuffleBackgroundMusic,
-                o => ValidateModel(),
-                o => PublishModel(),
-                () => ReflectModel()));
+                o => h.ValidateModel(o),
+                o => h.PublishModel(o),
+                () => h.ReflectModel()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUsePlatformPlaylistCategorySpecificBackgroundMusic,
-                o => ReadModel(),
-                o => CallModel(),
-                () => UpdateModel()));
+                o => h.ReadModel(o),
+                o => h.CallModel(o),
+                () => h.UpdateModel()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelShuffleSoundtrackMusic,
-                o => PushModel(),
-                o => InstantiateModel(),
-                () => ChangeModel()));
+                o => h.PushModel(o),
+                o => h.InstantiateModel(o),
+                () => h.ChangeModel()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPrioritizeMusic,
-                o => InsertModel(),
-                o => PopModel(),
-                () => MapModel()));
+                o => h.InsertModel(o),
+                o => h.PopModel(o),
+                () => h.MapModel()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelEnableMusicOnScreenDisplay,
-                o => CountModel(),
-                o => InitModel(),
-                () => DestroyModel()));
+                o => h.CountModel(o),
+                o => h.InitModel(o),
+                () => h.DestroyModel()));
 
             // Each volume becomes a key holding the plain number and a label with a percent sign,
             // so 75 gives "75" and "75%". The same shape is repeated for every volume item below.
             // ToDictionary throws if GetVolumes yields the same value twice.
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelMasterVolume,
-                o => PrepareModel(),
-                o => CompareModel(),
+                o => h.PrepareModel(o),
+                o => h.CompareModel(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => AwakeModel(),
+                () => h.AwakeModel(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelVideoVolume,
-                o => RateModel(),
-                o => ResetModel(),
+                o => h.RateModel(o),
+                o => h.ResetModel(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => PrintModel()));
+                () => h.PrintModel()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelMusicVolume,
-                o => ConcatModel(),
-                o => InvokeModel(),
+                o => h.ConcatModel(o),
+                o => h.InvokeModel(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => AssetModel()));
+                () => h.AssetModel()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelStartupSoundVolume,
-                o => FillModel(),
-                o => CloneModel(),
+                o => h.FillModel(o),
+                o => h.CloneModel(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => ComputeModel(),
+                () => h.ComputeModel(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelNavigationSoundVolume,
-                o => ManageModel(),
-                o => VisitModel(),
+                o => h.ManageModel(o),
+                o => h.VisitModel(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => DeleteModel(),
+                () => h.DeleteModel(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelSelectSoundVolume,
-                o => StopModel(),
-                o => ResolveModel(),
+                o => h.StopModel(o),
+                o => h.ResolveModel(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => CalcModel(),
+                () => h.CalcModel(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelBackSoundVolume,
-                o => SearchModel(),
-                o => MoveModel(),
+                o => h.SearchModel(o),
+                o => h.MoveModel(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => CalculateModel(),
+                () => h.CalculateModel(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelAttractModeMasterVolume,
-                o => LoginModel(),
-                o => SortModel(),
+                o => h.LoginModel(o),
+                o => h.SortModel(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => RemoveModel(),
+                () => h.RemoveModel(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelAttractModeNavigationSoundVolume,
-                o => SelectModel(),
-                o => RunModel(),
+                o => h.SelectModel(o),
+                o => h.RunModel(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => RestartModel(),
+                () => h.RestartModel(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelBackgroundMusicVolume,
-                o => SetupModel(),
-                o => DisableModel(),
+                o => h.SetupModel(o),
+                o => h.DisableModel(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => ExcludeModel()));
+                () => h.ExcludeModel()));
 
             // Lowered here, after the last sound item, to close the window opened at the top of
             // the method.
-            _ConnectionParams = false;
+            ConnectionParams = false;
 
             return page;
         }
@@ -227,99 +228,100 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // View-specific settings take precedence. Without them the page works on the global
             // settings.
             var settings = specific ?? global;
+            var h = new TransitionOptionHandlers { comparatorOrder = settings, _MerchantOrder = global };
 
             // The choices are passed as a delegate, so the dictionary is produced by the item and
             // not here.
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelScreenTransition,
-                o => QueryModel(),
-                o => ListModel(),
+                o => h.QueryModel(o),
+                o => h.ListModel(o),
                 () => TransitionType.GetDictionary(),
-                () => AddModel()));
+                () => h.AddModel()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelBackgroundTransition,
-                o => CancelModel(),
-                o => ConnectModel(),
+                o => h.CancelModel(o),
+                o => h.ConnectModel(o),
                 () => TransitionType.GetDictionary(),
-                () => RegisterModel()));
+                () => h.RegisterModel()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelGameBackgroundTransition,
-                o => IncludeModel(),
-                o => VerifyModel(),
+                o => h.IncludeModel(o),
+                o => h.VerifyModel(o),
                 () => TransitionType.GetDictionary(),
-                () => NewModel()));
+                () => h.NewModel()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelGameMainImageTransition,
-                o => LogoutModel(),
-                o => GetModel(),
+                o => h.LogoutModel(o),
+                o => h.GetModel(o),
                 () => TransitionType.GetDictionary(),
-                () => SetModel()));
+                () => h.SetModel()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelGameImageVideoTransition,
-                o => RevertModel(),
-                o => CheckValue(),
+                o => h.RevertModel(o),
+                o => h.CheckValue(o),
                 () => TransitionType.GetDictionary(),
-                () => CollectValue()));
+                () => h.CollectValue()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelGamesListTransition,
-                o => FindValue(),
-                o => EnableValue(),
+                o => h.FindValue(o),
+                o => h.EnableValue(o),
                 () => TransitionType.GetDictionary(),
-                () => WriteValue()));
+                () => h.WriteValue()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelGameDetailsTransition,
-                o => PatchValue(),
-                o => InterruptValue(),
+                o => h.PatchValue(o),
+                o => h.InterruptValue(o),
                 () => TransitionType.GetDictionary(),
-                () => TestValue()));
+                () => h.TestValue()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelGameCoverFlowDetailsTransition,
-                o => DefineValue(),
-                o => PostValue(),
+                o => h.DefineValue(o),
+                o => h.PostValue(o),
                 () => TransitionType.GetDictionary(),
-                () => CustomizeValue()));
+                () => h.CustomizeValue()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelFiltersMainImageTransition,
-                o => ForgotValue(),
-                o => CreateValue(),
+                o => h.ForgotValue(o),
+                o => h.CreateValue(o),
                 () => TransitionType.GetDictionary(),
-                () => OrderValue()));
+                () => h.OrderValue()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelFiltersGameBoxesTransition,
-                o => StartValue(),
-                o => FlushValue(),
+                o => h.StartValue(o),
+                o => h.FlushValue(o),
                 () => TransitionType.GetDictionary(),
-                () => ValidateValue()));
+                () => h.ValidateValue()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelPlatformsVideoTransition,
-                o => PublishValue(),
-                o => ReflectValue(),
+                o => h.PublishValue(o),
+                o => h.ReflectValue(o),
                 () => TransitionType.GetDictionary(),
-                () => ReadValue()));
+                () => h.ReadValue()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelPlatformDetailsTransition,
-                o => CallValue(),
-                o => UpdateValue(),
+                o => h.CallValue(o),
+                o => h.UpdateValue(o),
                 () => TransitionType.GetDictionary(),
-                () => PushValue()));
+                () => h.PushValue()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelPlatformsListTransition,
-                o => InstantiateValue(),
-                o => ChangeValue(),
+                o => h.InstantiateValue(o),
+                o => h.ChangeValue(o),
                 () => TransitionType.GetDictionary(),
-                () => InsertValue()));
+                () => h.InsertValue()));
 
             return page;
         }
@@ -334,6 +336,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // View-specific settings take precedence. Without them the page works on the global
             // settings.
             var settings = specific ?? global;
+            var h = new ImageOptionHandlers { m_PropertyOrder = settings, repositoryOrder = global };
 
             // The game image type is offered only on the global page. When view-specific settings
             // are passed, this item is left out entirely.
@@ -343,68 +346,68 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 // would make ToDictionary throw.
                 page.MenuItems.Add(new OptionsListItem(
                     Strings.LabelGameImageType,
-                    o => PopValue(),
-                    o => MapValue(),
+                    o => h.PopValue(o),
+                    o => h.MapValue(o),
                     () => PlatformFolder.ImageTypes.ConvertAll(t => t.Type).ToDictionary(s => s, s => s),
                     null));
             }
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelShowClearLogoInGameDetails,
-                o => CountValue(),
-                o => InitValue(),
-                () => DestroyValue()));
+                o => h.CountValue(o),
+                o => h.InitValue(o),
+                () => h.DestroyValue()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelShowPlatformClearLogoInGamesList,
-                o => PrepareValue(),
-                o => CompareValue(),
-                () => AwakeValue()));
+                o => h.PrepareValue(o),
+                o => h.CompareValue(o),
+                () => h.AwakeValue()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelShowBannerImages,
-                o => RateValue(),
-                o => ResetValue(),
-                () => PrintValue()));
+                o => h.RateValue(o),
+                o => h.ResetValue(o),
+                () => h.PrintValue()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUsePlatformFanartBackgrounds,
-                o => ConcatValue(),
-                o => InvokeValue(),
-                () => AssetValue()));
+                o => h.ConcatValue(o),
+                o => h.InvokeValue(o),
+                () => h.AssetValue()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUsePlatformDeviceImageBackgrounds,
-                o => FillValue(),
-                o => CloneValue(),
-                () => ComputeValue()));
+                o => h.FillValue(o),
+                o => h.CloneValue(o),
+                () => h.ComputeValue()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUsePlatformClearLogoBackgrounds,
-                o => ManageValue(),
-                o => VisitValue(),
-                () => DeleteValue()));
+                o => h.ManageValue(o),
+                o => h.VisitValue(o),
+                () => h.DeleteValue()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUseRandomGameImageBackgroundsForFilters,
-                o => StopValue(),
-                o => ResolveValue(),
-                () => CalcValue()));
+                o => h.StopValue(o),
+                o => h.ResolveValue(o),
+                () => h.CalcValue()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPreferClearLogoForMainPlatformImage,
-                o => SearchValue(),
-                o => MoveValue(),
-                () => CalculateValue()));
+                o => h.SearchValue(o),
+                o => h.MoveValue(o),
+                () => h.CalculateValue()));
 
             // The key is the quality value in PascalCase string form and the label is its display
             // text. The stored setting therefore matches the key, not the text.
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelCoverFlowImageQuality,
-                o => LoginValue(),
-                o => SortValue(),
+                o => h.LoginValue(o),
+                o => h.SortValue(o),
                 () => CoverFlowItemsControl.QualityOptions.ToDictionary(i => i.Quality.ToStandardPascalCaseString(), i => i.Text),
-                () => RemoveValue()));
+                () => h.RemoveValue()));
 
             // Reflection opacity values are 0–255 alpha levels. The key is the raw value and the
             // label is that value as a whole-number percentage. For example, 128 gives the key
@@ -412,10 +415,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // 255 gives "100%".
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelCoverFlowReflectionOpacity,
-                o => ViewValue(),
-                o => SelectValue(),
+                o => h.ViewValue(o),
+                o => h.SelectValue(o),
                 () => CoverFlowItemsControl.ReflectionOpacityOptions.ConvertAll(i => i.Visibility).ToDictionary(i => i.ToString(), i => (i / 255.0 * 100.0).ToString("0") + "%"),
-                () => RunValue()));
+                () => h.RunValue()));
 
             return page;
         }
@@ -430,40 +433,43 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // View-specific settings take precedence. Without them the page works on the global
             // settings.
             var settings = specific ?? global;
+            var h = new VideoOptionHandlers { advisorOrder = settings, _ResolverOrder = global };
 
             // The playback engine is offered only on the global page. View-specific pages start
             // directly with the background-video switches.
             if (specific == null)
             {
-                // The stored key is the engine code and the shown text is the engine name. Two
-                // engines sharing a code would make ToDictionary throw.
+                // The stored key is the player name ("VLC", ...) and the shown text its label.
                 page.MenuItems.Add(new OptionsListItem(
                     Strings.LabelVideoPlaybackEngine,
-                    o => RestartValue(),
-                    o => SetupValue(),
-                    () => VideoPlaybackEngine.Engines.ToDictionary(s => s.EngineCode, s => s.Name),
+                    o => h.RestartValue(o),
+                    o => h.SetupValue(o),
+                    CollectStruct,
                     null));
             }
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUseGameBackgroundVideos,
-                o => DisableValue(),
-                o => ExcludeValue(),
-                () => QueryValue()));
+                o => h.DisableValue(o),
+                o => h.ExcludeValue(o),
+                () => h.QueryValue()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUsePlatformBackgroundVideos,
-                o => ListValue(),
-                o => AddValue(),
-                () => CancelValue()));
+                o => h.ListValue(o),
+                o => h.AddValue(o),
+                () => h.CancelValue()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUseRandomGameVideosForPlatformVideos,
-                o => ConnectValue(),
-                o => RegisterValue(),
-                () => IncludeValue()));
+                o => h.ConnectValue(o),
+                o => h.RegisterValue(o),
+                () => h.IncludeValue()));
 
             return page;
         }
+
+        // The volume choices of the sound page: 0 to 100 percent in steps of 5.
+        private static System.Collections.Generic.IEnumerable<int> GetVolumes() => Enumerable.Range(0, 21).Select(v => v * 5);
     }
 }

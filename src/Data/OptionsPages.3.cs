@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Unbroken.ValtaLor.Properties;
 using Unbroken.ValtaLor.Windows.Data;
-using static Unbroken.ValtaLor.Windows.BigBox.Data.UserSettingsExtensions;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.Data;
 
@@ -25,74 +24,71 @@ public static partial class OptionsPages
         // From here on, specific always points at a real settings object, so the getters below
         // read global values on the global page and per-platform values otherwise.
         specific ??= global;
+        var h = new ViewOptionHandlers { _ParameterOrder = specific, invocationOrder = global };
 
         // Theme and default view apply everywhere, so they are listed only on the global page.
         if (isGlobalPage)
         {
-            ret.MenuItems.Add(new OptionsListItem(Strings.LabelTheme, _ => { }, _ => { },
+            ret.MenuItems.Add(new OptionsListItem(Strings.LabelTheme, h.VerifyValue, h.NewValue,
                 BigBoxThemeListImporter.GetDictionary, null, true, true));
 
-            ret.MenuItems.Add(new OptionsListItem(Strings.LabelDefaultView, _ => { }, _ => { },
-                BigBoxViewListImporter.GetDictionary, null, true));
+            ret.MenuItems.Add(new OptionsListItem(Strings.LabelDefaultView, h.LogoutValue, h.GetValue,
+                PublishStruct, null, true));
         }
 
-        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberViewForEachPlatform, _ => { }, _ => { },
-            () => true));
+        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberViewForEachPlatform, h.SetValue, h.RevertValue,
+            h.CheckRules));
 
-        // The setter copies the value from specific into global. On the global page both refer to
-        // the same object, so this assignment changes nothing there.
         ret.MenuItems.Add(new OptionsListItem(Strings.LabelPlatformsListView,
-            _ => global.PlatformsListView = specific.PlatformsListView,
-            _ => { },
+            h.CollectRules,
+            h.FindRules,
             BigBoxPlatformsListViews.GetDictionary,
-            () => ((BigBoxPlatformsListView)specific.PlatformsListView!).AggregateSortDescriptions().ToString(),
+            h.EnableRules,
             true));
 
         ret.MenuItems.Add(new OptionsListItem(Strings.LabelGamesListView
-            , _ => global.GamesListView = specific.GamesListView, _ => { }, BigBoxGamesListViews.GetDictionary
-            , () => ((BigBoxGamesListView)specific.GamesListView!).AggregateSortDescriptions().ToString()
+            , h.WriteRules, h.PatchRules, BigBoxGamesListViews.GetDictionary
+            , h.InterruptRules
             , true));
 
-        // The current speed is shown as the numeric value of the mapping, so a mapping whose
-        // underlying value is 2 gives "2".
         ret.MenuItems.Add(new OptionsListItem(Strings.LabelWheelMinimumSpeed
-            , _ => { }, _ => { }, BigBoxWheelSpeedMappingList.GetDictionary
-            , () => ((int)specific.WheelRotationSpeedMapping).ToString()
+            , h.TestRules, h.DefineRules, ReadStruct
+            , h.PostRules
             , true));
 
         ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelWheelEasing
-            , _ => { }, _ => { }, () => specific.WheelEase
+            , h.CustomizeRules, i => i.Value = specific.WheelEasing, () => global.WheelEasing
             , true));
 
         ret.MenuItems.Add(
-            new OptionsCheckBoxItem(Strings.Label3dModelsInCoverFlowViews, new Action<OptionsCheckBoxItem>(_ => { }),
-                new Action<OptionsCheckBoxItem>(_ => { }), () => true, true, false));
+            new OptionsCheckBoxItem(Strings.Label3dModelsInCoverFlowViews, new Action<OptionsCheckBoxItem>(i => specific.Use3dModelCoverFlow = i.Value),
+                new Action<OptionsCheckBoxItem>(i => i.Value = specific.Use3dModelCoverFlow), () => global.Use3dModelCoverFlow, true, false));
 
         ret.MenuItems.Add(new OptionsListItem(Strings.Label3dModelWheelMinimumSpeed,
             new Action<OptionsListItem>(_ => { }), new Action<OptionsListItem>(_ => { }),
-            BigBoxWheel3DSpeedMappingList.GetDictionary,
+            UpdateStruct,
             () => 0.ToString(), true));
 
-        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGamesListTitle, _ => { }, _ => { },
-            () => specific.GamesListTitleDisplay, true));
+        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGamesListTitle, i => specific.ShowGamesListTitle = i.Value, i => i.Value = specific.ShowGamesListTitle,
+            () => global.ShowGamesListTitle, true));
 
-        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowStarNextToFavoritedGames, _ => { }, _ => { },
-            () => specific.StarFavorite, true));
+        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowStarNextToFavoritedGames, i => specific.ShowStarNextToFavoritedGames = i.Value, i => i.Value = specific.ShowStarNextToFavoritedGames,
+            () => global.ShowStarNextToFavoritedGames, true));
 
-        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFavoritedGamesFirst, _ => { }, _ => { },
-            () => specific.FavoritesFirst, true));
+        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFavoritedGamesFirst, i => specific.ShowFavoritedGamesFirst = i.Value, i => i.Value = specific.ShowFavoritedGamesFirst,
+            () => global.ShowFavoritedGamesFirst, true));
 
-        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFiltersListTitle, _ => { }, _ => { },
-            () => specific.FilterDisplay, true));
+        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFiltersListTitle, i => specific.ShowFiltersListTitle = i.Value, i => i.Value = specific.ShowFiltersListTitle,
+            () => global.ShowFiltersListTitle, true));
 
-        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFiltersRecentGames, _ => { }, _ => { },
-            () => specific.RecentGameFilter, true));
+        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFiltersRecentGames, i => specific.ShowRecentGames = i.Value, i => i.Value = specific.ShowRecentGames,
+            () => global.ShowRecentGames, true));
 
-        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFiltersFavoriteGames, _ => { }, _ => { },
-            () => specific.FavoriteGameFilter, true));
+        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFiltersFavoriteGames, i => specific.ShowFavoriteGames = i.Value, i => i.Value = specific.ShowFavoriteGames,
+            () => global.ShowFavoriteGames, true));
 
         ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideAutoGeneratedPlaylistsFromPlaylistsView,
-            _ => { }, _ => { }, () => specific.ShowAutoGeneratedPlaylists,
+            i => specific.HideAutoGeneratedPlaylistsFromPlaylistsView = i.Value, i => i.Value = specific.HideAutoGeneratedPlaylistsFromPlaylistsView, () => global.HideAutoGeneratedPlaylistsFromPlaylistsView,
             true));
 
         // Dictionary keys equal the display labels, so each entry must be unique or ToDictionary
@@ -110,8 +106,8 @@ public static partial class OptionsPages
     }
 
     /// <summary>
-    /// Builds the image cache page. Each button sends its own OptionsButtonMenuAction through the
-    /// view model's ButtonCommand, and the page itself does no image work. The MenuItems = { ... }
+    /// Builds the image cache page. Each button runs one of the refresh or force-populate helpers
+    /// of this class (the game wheel images are the thumbnail cache). The MenuItems = { ... }
     /// form calls Add on the collection the page already holds and does not replace it.
     /// </summary>
     public static OptionsPage GetImageCachePage() => new(Strings.LabelImageCache)
@@ -119,27 +115,27 @@ public static partial class OptionsPages
         MenuItems =
         {
             new OptionsButtonItem(Strings.LabelRefreshPlatformWheelImages,
-                (_, viewModel) => viewModel.ButtonCommand.Execute(OptionsButtonMenuAction.RefreshPlatformWheelImages), false),
+                (_, _) => RefreshPlatformWheelImages(), false),
             new OptionsButtonItem(Strings.LabelRefreshGameWheelImages,
-                (_, viewModel) => viewModel.ButtonCommand.Execute(OptionsButtonMenuAction.RefreshGameWheelImages), false),
+                (_, _) => RefreshThumbnailImages(), false),
             new OptionsButtonItem(Strings.LabelRefreshCoverFlowImages,
-                (_, viewModel) => viewModel.ButtonCommand.Execute(OptionsButtonMenuAction.RefreshCoverFlowImages), false),
+                (_, _) => RefreshCoverFlowImages(), false),
             new OptionsButtonItem(Strings.LabelRefreshThumbnailImages,
-                (_, viewModel) => viewModel.ButtonCommand.Execute(OptionsButtonMenuAction.RefreshThumbnailImages), false),
+                (_, _) => RefreshThumbnailImages(), false),
             new OptionsButtonItem(Strings.LabelRefreshAllImages,
-                (_, viewModel) => viewModel.ButtonCommand.Execute(OptionsButtonMenuAction.RefreshAllImages), false),
+                (_, _) => RefreshAllImages(), false),
             new OptionsButtonItem(Strings.LabelForcePopulateAllGameWheelImages,
-                (_, viewModel) => viewModel.ButtonCommand.Execute(OptionsButtonMenuAction.ForcePopulateAllGameWheelImages),
+                (_, _) => RemoveTemplate(),
                 false),
             new OptionsButtonItem(Strings.LabelForcePopulateAllCoverFlowImages,
-                (_, viewModel) => viewModel.ButtonCommand.Execute(OptionsButtonMenuAction.ForcePopulateAllCoverFlowImages),
+                (_, _) => SelectTemplate(),
                 false),
         }
     };
 
     /// <summary>
     /// Builds the lock-permission page. Each check box has a pair of lambdas: the first writes
-    /// IsChecked into s and the second loads the current value from s into the item. Changes
+    /// Value into s and the second loads the current value from s into the item. Changes
     /// therefore go straight into the instance passed in, and nothing is copied. The items appear
     /// in the menu in the order listed.
     /// </summary>
@@ -148,107 +144,105 @@ public static partial class OptionsPages
         MenuItems =
         {
             new OptionsButtonItem(Strings.LabelSetPin,
-                (_, viewModel) => viewModel.ButtonCommand.Execute(OptionsButtonMenuAction.SetPin), false),
+                (_, _) => App.MainViewModel.SetPin(), false),
             new OptionsButtonItem(Strings.LabelClearPin,
-                (_, viewModel) => viewModel.ButtonCommand.Execute(OptionsButtonMenuAction.ClearPin), false),
+                (_, _) => App.MainViewModel.ClearPin(), false),
             new OptionsCheckBoxItem(Strings.LabelAllowExitWhileLocked,
-                item => s.AllowExitWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowExitWhileLocked)),
+                item => s.AllowExitWhileLocked = item.Value,
+                item => item.Value = s.AllowExitWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowSleepWhileLocked,
-                item => s.AllowSleepWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowSleepWhileLocked)),
+                item => s.AllowSleepWhileLocked = item.Value,
+                item => item.Value = s.AllowSleepWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowRebootWhileLocked,
-                item => s.AllowRebootWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowRebootWhileLocked)),
+                item => s.AllowRebootWhileLocked = item.Value,
+                item => item.Value = s.AllowRebootWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowShutDownWhileLocked,
-                item => s.AllowShuttingDownWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowShuttingDownWhileLocked)),
+                item => s.AllowShutDownWhileLocked = item.Value,
+                item => item.Value = s.AllowShutDownWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowNavigatingToGameDiscoveryCenterWhileLocked,
-                item => s.AllowNavigatingToGameDiscoveryCenterWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(
-                    s.AllowNavigatingToGameDiscoveryCenterWhileLocked)),
+                item => s.AllowNavigateToGameDiscoveryCenterWhileLocked = item.Value,
+                item => item.Value = s.AllowNavigateToGameDiscoveryCenterWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterAllGamesWhileLocked,
-                item => s.AllowChangingFilterAllGamesWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingFilterAllGamesWhileLocked)),
+                item => s.AllowChangeFilterAllGamesWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterAllGamesWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterPlatformsWhileLocked,
-                item => s.AllowChangingFilterPlatformsWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingFilterPlatformsWhileLocked)),
+                item => s.AllowChangeFilterPlatformsWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterPlatformsWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterPlatformCategoriesWhileLocked,
-                item => s.AllowChangingFilterPlatformCategoriesWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(
-                    s.AllowChangingFilterPlatformCategoriesWhileLocked)),
+                item => s.AllowChangeFilterPlatformCategoriesWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterPlatformCategoriesWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterPlaylistsWhileLocked,
-                item => s.AllowChangingFilterPlaylistsWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingFilterPlaylistsWhileLocked)),
+                item => s.AllowChangeFilterPlaylistsWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterPlaylistsWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterGenresWhileLocked,
-                item => s.AllowChangingFilterGenresWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingFilterGenresWhileLocked)),
+                item => s.AllowChangeFilterGenresWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterGenresWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterDevelopersWhileLocked,
-                item => s.AllowChangingFilterDevelopersWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingFilterDevelopersWhileLocked)),
+                item => s.AllowChangeFilterDevelopersWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterDevelopersWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterPublishersWhileLocked,
-                item => s.AllowChangingFilterPublishersWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingFilterPublishersWhileLocked)),
+                item => s.AllowChangeFilterPublishersWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterPublishersWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterSeriesWhileLocked,
-                item => s.AllowChangingFilterSeriesWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingFilterSeriesWhileLocked)),
+                item => s.AllowChangeFilterSeriesWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterSeriesWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterStatusesWhileLocked,
-                item => s.AllowChangingFilterStatusesWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingFilterStatusesWhileLocked)),
+                item => s.AllowChangeFilterStatusesWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterStatusesWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterSourcesWhileLocked,
-                item => s.AllowChangingFilterSourcesWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingFilterSourcesWhileLocked)),
+                item => s.AllowChangeFilterSourcesWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterSourcesWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterRatingsWhileLocked,
-                item => s.AllowChangingFilterRatingsWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingFilterRatingsWhileLocked)),
+                item => s.AllowChangeFilterRatingsWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterRatingsWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterPlayModesWhileLocked,
-                item => s.AllowChangingFilterPlayModesWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingFilterPlayModesWhileLocked)),
+                item => s.AllowChangeFilterPlayModesWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterPlayModesWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeFilterRegionsWhileLocked,
-                item => s.AllowChangingFilterRegionsWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingFilterRegionsWhileLocked)),
+                item => s.AllowChangeFilterRegionsWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeFilterRegionsWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeViewWhileLocked,
-                item => s.AllowChangingViewWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingViewWhileLocked)),
+                item => s.AllowChangeViewWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeViewWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowChangeImageGroupWhileLocked,
-                item => s.AllowChangingImageGroupWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowChangingImageGroupWhileLocked)),
+                item => s.AllowChangeImageTypeWhileLocked = item.Value,
+                item => item.Value = s.AllowChangeImageTypeWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowSettingStarRatingsWhileLocked,
-                item => s.AllowSettingStarRatingsWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowSettingStarRatingsWhileLocked)),
+                item => s.AllowSettingStarRatingsWhileLocked = item.Value,
+                item => item.Value = s.AllowSettingStarRatingsWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowOpeningGameFoldersWhileLocked,
-                item => s.AllowOpeningGameFoldersWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowOpeningGameFoldersWhileLocked)),
+                item => s.AllowOpeningGameFoldersWhileLocked = item.Value,
+                item => item.Value = s.AllowOpeningGameFoldersWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowOpeningGameImageFoldersWhileLocked,
-                item => s.AllowOpeningGameImageFoldersWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowOpeningGameImageFoldersWhileLocked)),
+                item => s.AllowOpeningGameImageFoldersWhileLocked = item.Value,
+                item => item.Value = s.AllowOpeningGameImageFoldersWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowOpeningEmulatorsWhileLocked,
-                item => s.AllowOpeningEmulatorsWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowOpeningEmulatorsWhileLocked)),
+                item => s.AllowOpeningEmulatorsWhileLocked = item.Value,
+                item => item.Value = s.AllowOpeningEmulatorsWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowFavoritingGamesWhileLocked,
-                item => s.AllowAddingGamesToFavoritesWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowAddingGamesToFavoritesWhileLocked)),
+                item => s.AllowFavoritingGamesWhileLocked = item.Value,
+                item => item.Value = s.AllowFavoritingGamesWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowHidingGamesWhileLocked,
-                item => s.AllowHidingGamesWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowHidingGamesWhileLocked)),
+                item => s.AllowHidingGamesWhileLocked = item.Value,
+                item => item.Value = s.AllowHidingGamesWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowMarkingGamesAsBrokenWhileLocked,
-                item => s.AllowMarkingGamesAsBrokenWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowMarkingGamesAsBrokenWhileLocked)),
+                item => s.AllowMarkingGamesAsBrokenWhileLocked = item.Value,
+                item => item.Value = s.AllowMarkingGamesAsBrokenWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowMarkingGamesAsCompletedWhileLocked,
-                item => s.AllowMarkingGamesAsCompletedWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowMarkingGamesAsCompletedWhileLocked)),
+                item => s.AllowMarkingGamesAsCompletedWhileLocked = item.Value,
+                item => item.Value = s.AllowMarkingGamesAsCompletedWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowViewAchievementProfileWhileLocked,
-                item => s.AllowViewingAchievementProfileWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowViewingAchievementProfileWhileLocked)),
+                item => s.AllowViewAchievementProfileWhileLocked = item.Value,
+                item => item.Value = s.AllowViewAchievementProfileWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowThemesDemoWhileLocked,
-                item => s.AllowViewingThemesDemoWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowViewingThemesDemoWhileLocked)),
+                item => s.AllowThemesDemoWhileLocked = item.Value,
+                item => item.Value = s.AllowThemesDemoWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowRetroArchLobbyBrowserWhileLocked,
-                item => s.AllowViewingRetroArchLobbyBrowserWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowViewingRetroArchLobbyBrowserWhileLocked)),
+                item => s.AllowViewRetroArchNetplayBrowserWhileLocked = item.Value,
+                item => item.Value = s.AllowViewRetroArchNetplayBrowserWhileLocked),
             new OptionsCheckBoxItem(Strings.LabelAllowGlobalSeachWhileLocked,
-                item => s.AllowGlobalSearchWhileLocked = item.IsChecked,
-                item => item.SetIsChecked(s.AllowGlobalSearchWhileLocked)),
+                item => s.AllowSearchWhileLocked = item.Value,
+                item => item.Value = s.AllowSearchWhileLocked),
         }
     };
 }

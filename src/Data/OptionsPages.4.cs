@@ -9,7 +9,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 	/// those objects but none of their items, so changes made through one page show up in the other
 	/// only through the settings.
 	/// </summary>
-	public static class OptionsPages
+	public static partial class OptionsPages
 	{
 		public static OptionsPage GetGameDetailsPage(BigBoxSettings @global, BigBoxSettings? specific = null)
 		{
@@ -19,224 +19,224 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			OptionsPage detailsMenu = new OptionsPage(Strings.LabelGameDetails);
 			// Both the load and the save delegate act on this object. The fallback delegate passed
 			// third reads globalSettings instead. Example: specific is passed,
-			// specific.ShowDetailsTitle is false and global's is true. The box loads unticked, a
+			// specific.ShowGameTitle is false and global's is true. The box loads unticked, a
 			// tick writes true to specific only, and the fallback still returns true from global.
 			// With specific null, all three point at the same object, so every edit on this page
 			// changes the global values directly.
 			BigBoxSettings settings = specific ?? globalSettings;
 			// The lambdas capture the settings and globalSettings variables, not their values at
 			// build time. They act on whatever those variables hold when the item runs them. The
-			// label speaks of the image view but the property is Instantiate3DModels; when
+			// label speaks of the image view and the property is Use3dModelImageView; when
 			// changing what an item controls, search by property, not by label.
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.Label3dModelsInImageView, delegate(OptionsCheckBoxItem item)
 			{
-				settings.Instantiate3DModels = item.IsChecked;
+				settings.Use3dModelImageView = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
 				// Loads from settings, the same object the save delegate above writes. The
 				// fallback that follows always reads globalSettings, even on a page built for one
 				// specific view.
-				item.IsChecked = settings.Instantiate3DModels;
-			}, () => globalSettings.Instantiate3DModels));
-			// ShowNotesScroll is its own value, separate from ShowDetailsScroll on the next item.
+				item.Value = settings.Use3dModelImageView;
+			}, () => globalSettings.Use3dModelImageView));
+			// ScrollGameNotes is its own value, separate from ScrollGameDetails on the next item.
 			// Notes scrolling is therefore switched apart from scrolling of the other details.
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelScrollNotes, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowNotesScroll = item.IsChecked;
+				settings.ScrollGameNotes = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowNotesScroll;
-			}, () => globalSettings.ShowNotesScroll));
+				item.Value = settings.ScrollGameNotes;
+			}, () => globalSettings.ScrollGameNotes));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelScrollDetails, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsScroll = item.IsChecked;
+				settings.ScrollGameDetails = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsScroll;
-			}, () => globalSettings.ShowDetailsScroll));
+				item.Value = settings.ScrollGameDetails;
+			}, () => globalSettings.ScrollGameDetails));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTitle, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsTitle = item.IsChecked;
+				settings.ShowGameTitle = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsTitle;
-			}, () => globalSettings.ShowDetailsTitle));
+				item.Value = settings.ShowGameTitle;
+			}, () => globalSettings.ShowGameTitle));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlatform, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsPlatform = item.IsChecked;
+				settings.ShowGamePlatform = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsPlatform;
-			}, () => globalSettings.ShowDetailsPlatform));
+				item.Value = settings.ShowGamePlatform;
+			}, () => globalSettings.ShowGamePlatform));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDeveloper, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsDeveloper = item.IsChecked;
+				settings.ShowGameDeveloper = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsDeveloper;
-			}, () => globalSettings.ShowDetailsDeveloper));
+				item.Value = settings.ShowGameDeveloper;
+			}, () => globalSettings.ShowGameDeveloper));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPublisher, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsPublisher = item.IsChecked;
+				settings.ShowGamePublisher = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsPublisher;
-			}, () => globalSettings.ShowDetailsPublisher));
+				item.Value = settings.ShowGamePublisher;
+			}, () => globalSettings.ShowGamePublisher));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFileName, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsFileName = item.IsChecked;
+				settings.ShowGameFileName = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsFileName;
-			}, () => globalSettings.ShowDetailsFileName));
+				item.Value = settings.ShowGameFileName;
+			}, () => globalSettings.ShowGameFileName));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGameVersion, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsVersion = item.IsChecked;
+				settings.ShowGameVersion = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsVersion;
-			}, () => globalSettings.ShowDetailsVersion));
+				item.Value = settings.ShowGameVersion;
+			}, () => globalSettings.ShowGameVersion));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowReleaseDate, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsReleaseDate = item.IsChecked;
+				settings.ShowGameReleaseDate = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsReleaseDate;
-			}, () => globalSettings.ShowDetailsReleaseDate));
+				item.Value = settings.ShowGameReleaseDate;
+			}, () => globalSettings.ShowGameReleaseDate));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowStarRating, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsStarRating = item.IsChecked;
+				settings.ShowGameStarRating = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsStarRating;
-			}, () => globalSettings.ShowDetailsStarRating));
+				item.Value = settings.ShowGameStarRating;
+			}, () => globalSettings.ShowGameStarRating));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGenres, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsGenre = item.IsChecked;
+				settings.ShowGameGenres = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsGenre;
-			}, () => globalSettings.ShowDetailsGenre));
+				item.Value = settings.ShowGameGenres;
+			}, () => globalSettings.ShowGameGenres));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowSeries, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsSeries = item.IsChecked;
+				settings.ShowGameSeries = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsSeries;
-			}, () => globalSettings.ShowDetailsSeries));
+				item.Value = settings.ShowGameSeries;
+			}, () => globalSettings.ShowGameSeries));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayMode, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsPlayMode = item.IsChecked;
+				settings.ShowGamePlayMode = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsPlayMode;
-			}, () => globalSettings.ShowDetailsPlayMode));
+				item.Value = settings.ShowGamePlayMode;
+			}, () => globalSettings.ShowGamePlayMode));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowRegion, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsRegion = item.IsChecked;
+				settings.ShowGameRegion = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsRegion;
-			}, () => globalSettings.ShowDetailsRegion));
+				item.Value = settings.ShowGameRegion;
+			}, () => globalSettings.ShowGameRegion));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowStatus, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsStatus = item.IsChecked;
+				settings.ShowGameStatus = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsStatus;
-			}, () => globalSettings.ShowDetailsStatus));
+				item.Value = settings.ShowGameStatus;
+			}, () => globalSettings.ShowGameStatus));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowSource, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsSource = item.IsChecked;
+				settings.ShowGameSource = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsSource;
-			}, () => globalSettings.ShowDetailsSource));
+				item.Value = settings.ShowGameSource;
+			}, () => globalSettings.ShowGameSource));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowInstalled, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsInstalled = item.IsChecked;
+				settings.ShowGameInstalled = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsInstalled;
-			}, () => globalSettings.ShowDetailsInstalled));
+				item.Value = settings.ShowGameInstalled;
+			}, () => globalSettings.ShowGameInstalled));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowCustomFields, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsCustomFields = item.IsChecked;
+				settings.ShowDetailsCustomFields = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsCustomFields;
+				item.Value = settings.ShowDetailsCustomFields;
 			}, () => globalSettings.ShowDetailsCustomFields));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayed, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsLastPlayed = item.IsChecked;
+				settings.ShowGameLastPlayed = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsLastPlayed;
-			}, () => globalSettings.ShowDetailsLastPlayed));
+				item.Value = settings.ShowGameLastPlayed;
+			}, () => globalSettings.ShowGameLastPlayed));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayCount, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsPlayCount = item.IsChecked;
+				settings.ShowGamePlayCount = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsPlayCount;
-			}, () => globalSettings.ShowDetailsPlayCount));
+				item.Value = settings.ShowGamePlayCount;
+			}, () => globalSettings.ShowGamePlayCount));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayTime, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsPlayTime = item.IsChecked;
+				settings.ShowDetailsPlayTime = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsPlayTime;
+				item.Value = settings.ShowDetailsPlayTime;
 			}, () => globalSettings.ShowDetailsPlayTime));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowNotes, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsNotes = item.IsChecked;
+				settings.ShowGameNotes = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsNotes;
-			}, () => globalSettings.ShowDetailsNotes));
+				item.Value = settings.ShowGameNotes;
+			}, () => globalSettings.ShowGameNotes));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFavoriteIcon, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsIconFavorite = item.IsChecked;
+				settings.ShowGameFavorite = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsIconFavorite;
-			}, () => globalSettings.ShowDetailsIconFavorite));
+				item.Value = settings.ShowGameFavorite;
+			}, () => globalSettings.ShowGameFavorite));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowCompletedIcon, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsIconCompleted = item.IsChecked;
+				settings.ShowGameCompleted = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsIconCompleted;
-			}, () => globalSettings.ShowDetailsIconCompleted));
+				item.Value = settings.ShowGameCompleted;
+			}, () => globalSettings.ShowGameCompleted));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPortableIcon, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsIconPortable = item.IsChecked;
+				settings.ShowGamePortable = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsIconPortable;
-			}, () => globalSettings.ShowDetailsIconPortable));
-			// ShowDetailsIconStarRating is separate from ShowDetailsStarRating earlier on this
+				item.Value = settings.ShowGamePortable;
+			}, () => globalSettings.ShowGamePortable));
+			// ShowGameRating (the icon) is separate from ShowGameStarRating earlier on this
 			// page; each keeps its own value.
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowRatingIcon, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsIconStarRating = item.IsChecked;
+				settings.ShowGameRating = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsIconStarRating;
-			}, () => globalSettings.ShowDetailsIconStarRating));
+				item.Value = settings.ShowGameRating;
+			}, () => globalSettings.ShowGameRating));
 			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowBrokenIcon, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowDetailsIconBroken = item.IsChecked;
+				settings.ShowGameBroken = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowDetailsIconBroken;
-			}, () => globalSettings.ShowDetailsIconBroken));
+				item.Value = settings.ShowGameBroken;
+			}, () => globalSettings.ShowGameBroken));
 			return detailsMenu;
 		}
 
 		/// <summary>
 		/// Builds the game menu page. The page title and every property here come from the
-		/// ShowContextMenu* set, so no item on this page touches the game details values despite
+		/// ShowGameMenu* set, so no item on this page touches the game details values despite
 		/// the method name.
 		/// </summary>
 		public static OptionsPage GetGameDetailsMenuPage(BigBoxSettings @global, BigBoxSettings? specific = null)
@@ -246,218 +246,165 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			// As on the details page, a null specific makes this menu edit the global settings in
 			// place.
 			BigBoxSettings settings = specific ?? globalSettings;
+			var h = new kz { m_ThreadOrder = settings, publisherOrder = globalSettings };
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGameMenuTitle, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuTitle = item.IsChecked;
+				settings.ShowGameMenuTitle = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuTitle;
-			}, () => globalSettings.ShowContextMenuTitle));
+				item.Value = settings.ShowGameMenuTitle;
+			}, () => globalSettings.ShowGameMenuTitle));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlay, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuPlay = item.IsChecked;
+				settings.ShowGameMenuPlay = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuPlay;
-			}, () => globalSettings.ShowContextMenuPlay));
+				item.Value = settings.ShowGameMenuPlay;
+			}, () => globalSettings.ShowGameMenuPlay));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowConfigure, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuConfigure = item.IsChecked;
+				settings.ShowGameMenuConfigure = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuConfigure;
-			}, () => globalSettings.ShowContextMenuConfigure));
+				item.Value = settings.ShowGameMenuConfigure;
+			}, () => globalSettings.ShowGameMenuConfigure));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLaunchWith, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuLaunchWith = item.IsChecked;
+				settings.ShowGameMenuLaunchWith = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuLaunchWith;
-			}, () => globalSettings.ShowContextMenuLaunchWith));
+				item.Value = settings.ShowGameMenuLaunchWith;
+			}, () => globalSettings.ShowGameMenuLaunchWith));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowAdditionalApplications, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuAdditionalApplications = item.IsChecked;
+				settings.ShowGameMenuAdditionalApplications = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuAdditionalApplications;
-			}, () => globalSettings.ShowContextMenuAdditionalApplications));
+				item.Value = settings.ShowGameMenuAdditionalApplications;
+			}, () => globalSettings.ShowGameMenuAdditionalApplications));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowAdditionalDocuments, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuAdditionalDocuments = item.IsChecked;
+				settings.ShowGameMenuAdditionalDocuments = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuAdditionalDocuments;
-			}, () => globalSettings.ShowContextMenuAdditionalDocuments));
+				item.Value = settings.ShowGameMenuAdditionalDocuments;
+			}, () => globalSettings.ShowGameMenuAdditionalDocuments));
 			// LabelShowStarRating is shared with the game details page, but here it binds
-			// ShowContextMenuStarRatings. Ticking one page's item leaves the other page's value as
+			// ShowGameMenuStarRating. Ticking one page's item leaves the other page's value as
 			// it was.
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowStarRating, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuStarRatings = item.IsChecked;
+				settings.ShowGameMenuStarRating = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuStarRatings;
-			}, () => globalSettings.ShowContextMenuStarRatings));
+				item.Value = settings.ShowGameMenuStarRating;
+			}, () => globalSettings.ShowGameMenuStarRating));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayMusic, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuPlayMusic = item.IsChecked;
+				settings.ShowGameMenuPlayMusic = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuPlayMusic;
-			}, () => globalSettings.ShowContextMenuPlayMusic));
+				item.Value = settings.ShowGameMenuPlayMusic;
+			}, () => globalSettings.ShowGameMenuPlayMusic));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayVideo, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuPlayVideo = item.IsChecked;
+				settings.ShowGameMenuPlayVideo = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuPlayVideo;
-			}, () => globalSettings.ShowContextMenuPlayVideo));
+				item.Value = settings.ShowGameMenuPlayVideo;
+			}, () => globalSettings.ShowGameMenuPlayVideo));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewCommunityHighScores, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuViewCommunityHighScores = item.IsChecked;
+				settings.ShowGameMenuMameHighScores = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuViewCommunityHighScores;
-			}, () => globalSettings.ShowContextMenuViewCommunityHighScores));
+				item.Value = settings.ShowGameMenuMameHighScores;
+			}, () => globalSettings.ShowGameMenuMameHighScores));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewAchievements, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuViewAchievements = item.IsChecked;
+				settings.ShowGameMenuAchievements = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuViewAchievements;
-			}, () => globalSettings.ShowContextMenuViewAchievements));
+				item.Value = settings.ShowGameMenuAchievements;
+			}, () => globalSettings.ShowGameMenuAchievements));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewManual, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuViewManual = item.IsChecked;
+				settings.ShowGameMenuViewManual = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuViewManual;
-			}, () => globalSettings.ShowContextMenuViewManual));
+				item.Value = settings.ShowGameMenuViewManual;
+			}, () => globalSettings.ShowGameMenuViewManual));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowOpenFolder, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuOpenFolder = item.IsChecked;
+				settings.ShowGameMenuOpenFolder = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuOpenFolder;
-			}, () => globalSettings.ShowContextMenuOpenFolder));
+				item.Value = settings.ShowGameMenuOpenFolder;
+			}, () => globalSettings.ShowGameMenuOpenFolder));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowOpenImagesFolder, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuOpenImagesFolder = item.IsChecked;
+				settings.ShowGameMenuOpenImagesFolder = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuOpenImagesFolder;
-			}, () => globalSettings.ShowContextMenuOpenImagesFolder));
+				item.Value = settings.ShowGameMenuOpenImagesFolder;
+			}, () => globalSettings.ShowGameMenuOpenImagesFolder));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowOpenDosBox, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuOpenDosBox = item.IsChecked;
+				settings.ShowGameMenuOpenDosBox = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuOpenDosBox;
-			}, () => globalSettings.ShowContextMenuOpenDosBox));
+				item.Value = settings.ShowGameMenuOpenDosBox;
+			}, () => globalSettings.ShowGameMenuOpenDosBox));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowOpenScummVm, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuOpenScummVm = item.IsChecked;
+				settings.ShowGameMenuOpenScummVm = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuOpenScummVm;
-			}, () => globalSettings.ShowContextMenuOpenScummVm));
+				item.Value = settings.ShowGameMenuOpenScummVm;
+			}, () => globalSettings.ShowGameMenuOpenScummVm));
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowOpenEmulator, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuOpenEmulator = item.IsChecked;
+				settings.ShowGameMenuOpenEmulator = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuOpenEmulator;
-			}, () => globalSettings.ShowContextMenuOpenEmulator));
+				item.Value = settings.ShowGameMenuOpenEmulator;
+			}, () => globalSettings.ShowGameMenuOpenEmulator));
 			// The label mentions netplay options while the property is
 			// ShowContextMenuRetroArchOptions.
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowRetroArchNetplayOptions, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuRetroArchOptions = item.IsChecked;
+				settings.ShowContextMenuRetroArchOptions = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuRetroArchOptions;
+				item.Value = settings.ShowContextMenuRetroArchOptions;
 			}, () => globalSettings.ShowContextMenuRetroArchOptions));
-			// The three fullscreen items bind ShowContextMenuImages, ShowContextMenuVideo and
-			// ShowContextMenuModel. ShowContextMenuVideo and ShowContextMenuPlayVideo above are
+			// The three fullscreen items bind ShowGameMenuViewImagesFullscreen,
+			// ShowGameMenuViewVideoFullscreen and ShowGameMenuViewModelFullscreen (the last two
+			// through kz). ShowGameMenuViewVideoFullscreen and ShowGameMenuPlayVideo above are
 			// different values with different labels.
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewImagesFullscreen, delegate(OptionsCheckBoxItem item)
 			{
-				settings.ShowContextMenuImages = item.IsChecked;
+				settings.ShowGameMenuViewImagesFullscreen = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.IsChecked = settings.ShowContextMenuImages;
-			}, () => globalSettings.ShowContextMenuImages));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewVideoFullscreen, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowContextMenuVideo = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowContextMenuVideo;
-			}, () => globalSettings.ShowContextMenuVideo));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewModelFullscreen, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowContextMenuModel = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowContextMenuModel;
-			}, () => globalSettings.ShowContextMenuModel));
-			// The label says flip box; the property is ShowContextMenuFlipCard.
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFlipBox, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowContextMenuFlipCard = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowContextMenuFlipCard;
-			}, () => globalSettings.ShowContextMenuFlipCard));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFavorite, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowContextMenuFavorite = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowContextMenuFavorite;
-			}, () => globalSettings.ShowContextMenuFavorite));
+				item.Value = settings.ShowGameMenuViewImagesFullscreen;
+			}, () => globalSettings.ShowGameMenuViewImagesFullscreen));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewVideoFullscreen, h.InstantiateUtils, h.ChangeUtils, h.InsertUtils));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewModelFullscreen, h.PopUtils, h.MapUtils, h.CountUtils));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFlipBox, h.InitUtils, h.DestroyUtils, h.PrepareUtils));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFavorite, h.CompareUtils, h.AwakeUtils, h.RateUtils));
 			// Each of the paired labels from here down binds one bool for both states, not one per
 			// state. These are hide/unhide, broken/working, completed/incomplete and lock/unlock.
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowHideUnhide, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowContextMenuHide = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowContextMenuHide;
-			}, () => globalSettings.ShowContextMenuHide));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMarkAsBrokenWorking, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowContextMenuBroken = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowContextMenuBroken;
-			}, () => globalSettings.ShowContextMenuBroken));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMarkAsCompletedIncomplete, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowContextMenuComplete = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowContextMenuComplete;
-			}, () => globalSettings.ShowContextMenuComplete));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGameLockUnlock, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowContextMenuLock = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowContextMenuLock;
-			}, () => globalSettings.ShowContextMenuLock));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewRelatedGames, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowContextMenuRelatedGames = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowContextMenuRelatedGames;
-			}, () => globalSettings.ShowContextMenuRelatedGames));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowHideUnhide, h.ResetUtils, h.PrintUtils, h.ConcatUtils));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMarkAsBrokenWorking, h.InvokeUtils, h.AssetUtils, h.FillUtils));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMarkAsCompletedIncomplete, h.CloneUtils, h.ComputeUtils, h.ManageUtils));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGameLockUnlock, h.VisitUtils, h.DeleteUtils, h.StopUtils));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewRelatedGames, h.ResolveUtils, h.CalcUtils, h.SearchUtils));
 			return menu;
 		}
 		/// <summary>
-		/// Builds the filter details page with the same three-part items. Its properties are the
-		/// ShowFilterDetails* set. The labels it shares with other pages (scroll, title, last
+		/// Builds the filter details page with the same three-part items, from la. Its properties
+		/// are the ShowFilters* set. The labels it shares with other pages (scroll, title, last
 		/// played, play count, total games, games completed, most played) control values that
 		/// belong to this page only.
 		/// </summary>
@@ -467,69 +414,22 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			OptionsPage detailsMenu = new OptionsPage(Strings.LabelFiltersDetails);
 			// Null specific again routes every write to the global settings.
 			BigBoxSettings settings = specific ?? globalSettings;
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelScrollDetails, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowFilterDetailsScroll = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowFilterDetailsScroll;
-			}, () => globalSettings.ShowFilterDetailsScroll));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTitle, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowFilterDetailsTitle = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowFilterDetailsTitle;
-			}, () => globalSettings.ShowFilterDetailsTitle));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTotalGames, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowFilterDetailsTotalGames = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowFilterDetailsTotalGames;
-			}, () => globalSettings.ShowFilterDetailsTotalGames));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGamesCompleted, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowFilterDetailsGamesCompleted = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowFilterDetailsGamesCompleted;
-			}, () => globalSettings.ShowFilterDetailsGamesCompleted));
-			// ShowFilterDetailsLastPlayed and ShowFilterDetailsLastPlayedGame on the next item are
+			var h = new la { m_RequestOrder = settings, printerOrder = globalSettings };
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelScrollDetails, h.MoveUtils, h.CalculateUtils, h.LoginUtils));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTitle, h.SortUtils, h.RemoveUtils, h.ViewUtils));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTotalGames, h.SelectUtils, h.RunUtils, h.RestartUtils));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGamesCompleted, h.SetupUtils, h.DisableUtils, h.ExcludeUtils));
+			// ShowFiltersLastPlayed and ShowFiltersLastPlayedGame on the next item are
 			// separate values, each with its own item.
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayed, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowFilterDetailsLastPlayed = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowFilterDetailsLastPlayed;
-			}, () => globalSettings.ShowFilterDetailsLastPlayed));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayedGame, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowFilterDetailsLastPlayedGame = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowFilterDetailsLastPlayedGame;
-			}, () => globalSettings.ShowFilterDetailsLastPlayedGame));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayCount, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowFilterDetailsPlayCount = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowFilterDetailsPlayCount;
-			}, () => globalSettings.ShowFilterDetailsPlayCount));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMostPlayed, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowFilterDetailsMostPlayed = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowFilterDetailsMostPlayed;
-			}, () => globalSettings.ShowFilterDetailsMostPlayed));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayed, h.QueryUtils, h.ListUtils, h.AddUtils));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayedGame, h.CancelUtils, h.ConnectUtils, h.RegisterUtils));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayCount, h.IncludeUtils, h.VerifyUtils, h.NewUtils));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMostPlayed, h.LogoutUtils, h.GetUtils, h.SetUtils));
 			return detailsMenu;
 		}
 
 		/// <summary>
-		/// Builds the platform details page, bound to the ShowPlatformDetails* set. No item here
+		/// Builds the platform details page, bound to the ShowPlatform* set through lb. No item here
 		/// writes filter or game values even where labels repeat from those pages.
 		/// </summary>
 		public static OptionsPage GetPlatformDetailsPage(BigBoxSettings @global, BigBoxSettings? specific = null)
@@ -538,143 +438,26 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			OptionsPage detailsMenu = new OptionsPage(Strings.LabelPlatformDetails);
 			// Null specific routes every write to the global settings, as on the other pages.
 			BigBoxSettings settings = specific ?? globalSettings;
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelScrollDetails, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsScroll = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsScroll;
-			}, () => globalSettings.ShowPlatformDetailsScroll));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTitle, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsTitle = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsTitle;
-			}, () => globalSettings.ShowPlatformDetailsTitle));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDefaultEmulator, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsDefaultEmulator = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsDefaultEmulator;
-			}, () => globalSettings.ShowPlatformDetailsDefaultEmulator));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTotalGames, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsTotalGames = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsTotalGames;
-			}, () => globalSettings.ShowPlatformDetailsTotalGames));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGamesCompleted, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsGamesCompleted = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsGamesCompleted;
-			}, () => globalSettings.ShowPlatformDetailsGamesCompleted));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayed, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsLastPlayed = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsLastPlayed;
-			}, () => globalSettings.ShowPlatformDetailsLastPlayed));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayCount, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsPlayCount = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsPlayCount;
-			}, () => globalSettings.ShowPlatformDetailsPlayCount));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMostPlayed, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsMostPlayed = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsMostPlayed;
-			}, () => globalSettings.ShowPlatformDetailsMostPlayed));
-			// LabelShowReleaseDate binds ShowPlatformDetailsReleased here, not a property named
-			// for the release date as on the game details page.
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowReleaseDate, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsReleased = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsReleased;
-			}, () => globalSettings.ShowPlatformDetailsReleased));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDeveloper, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsDeveloper = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsDeveloper;
-			}, () => globalSettings.ShowPlatformDetailsDeveloper));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowManufacturer, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsManufacturer = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsManufacturer;
-			}, () => globalSettings.ShowPlatformDetailsManufacturer));
-			// The property spells CPU in capitals while the label uses Cpu; search by the exact
-			// property name.
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowCpu, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsCPU = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsCPU;
-			}, () => globalSettings.ShowPlatformDetailsCPU));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMemory, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsMemory = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsMemory;
-			}, () => globalSettings.ShowPlatformDetailsMemory));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGraphics, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsGraphics = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsGraphics;
-			}, () => globalSettings.ShowPlatformDetailsGraphics));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowSound, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsSound = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsSound;
-			}, () => globalSettings.ShowPlatformDetailsSound));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDisplay, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsDisplay = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsDisplay;
-			}, () => globalSettings.ShowPlatformDetailsDisplay));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMedia, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsMedia = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsMedia;
-			}, () => globalSettings.ShowPlatformDetailsMedia));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMaxControllers, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsMaxControllers = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsMaxControllers;
-			}, () => globalSettings.ShowPlatformDetailsMaxControllers));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowNotes, delegate(OptionsCheckBoxItem item)
-			{
-				settings.ShowPlatformDetailsNotes = item.IsChecked;
-			}, delegate(OptionsCheckBoxItem item)
-			{
-				item.IsChecked = settings.ShowPlatformDetailsNotes;
-			}, () => globalSettings.ShowPlatformDetailsNotes));
+			var h = new lb { _StubOrder = settings, managerOrder = globalSettings };
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelScrollDetails, h.RevertUtils, h.CheckMap, h.CollectMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTitle, h.FindMap, h.EnableMap, h.WriteMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDefaultEmulator, h.PatchMap, h.InterruptMap, h.TestMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTotalGames, h.DefineMap, h.PostMap, h.CustomizeMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGamesCompleted, h.ForgotMap, h.CreateMap, h.OrderMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayed, h.StartMap, h.FlushMap, h.ValidateMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayCount, h.PublishMap, h.ReflectMap, h.ReadMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMostPlayed, h.CallMap, h.UpdateMap, h.PushMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowReleaseDate, h.InstantiateMap, h.ChangeMap, h.InsertMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDeveloper, h.PopMap, h.MapMap, h.CountMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowManufacturer, h.InitMap, h.DestroyMap, h.PrepareMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowCpu, h.CompareMap, h.AwakeMap, h.RateMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMemory, h.ResetMap, h.PrintMap, h.ConcatMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGraphics, h.InvokeMap, h.AssetMap, h.FillMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowSound, h.CloneMap, h.ComputeMap, h.ManageMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDisplay, h.VisitMap, h.DeleteMap, h.StopMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMedia, h.ResolveMap, h.CalcMap, h.SearchMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMaxControllers, h.MoveMap, h.CalculateMap, h.LoginMap));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowNotes, h.SortMap, h.RemoveMap, h.ViewMap));
 			return detailsMenu;
 		}
 	}

@@ -24,74 +24,61 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 		{
 			OptionsPage optionsPage = new OptionsPage(Strings.LabelGameStartup);
 			// Without a specific settings object, both references point at global, so each setter
-			// writes the same object twice and the Set flags are read from global.
+			// writes the same object twice.
 			specific = (specific ?? global);
 			// Each item takes a setter (writes both objects), a loader (reads only from specific),
-			// and a visibility test. Hidden mirrors the Set flag, and Tag keeps a copy of that
-			// flag.
+			// and the global value as the original.
 			optionsPage.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLoadingGameMessage, delegate(OptionsCheckBoxItem item)
 			{
-				global.ShowLoading = item.Checked;
-				specific.ShowLoading = item.Checked;
+				global.ShowLoadingGameMessage = item.Value;
+				specific.ShowLoadingGameMessage = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.Hidden = specific.ShowLoadingSet;
-				item.Checked = specific.ShowLoading;
-				item.Tag = specific.ShowLoadingSet;
-			}, () => !((OptionsCheckBoxItem)optionsPage.MenuItems[0]).Hidden, true, false));
+				item.Value = specific.ShowLoadingGameMessage;
+			}, () => global.ShowLoadingGameMessage, true, false));
 			optionsPage.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelEnableStartupScreen, delegate(OptionsCheckBoxItem item)
 			{
-				global.EnableStartupScreen = item.Checked;
-				specific.EnableStartupScreen = item.Checked;
+				global.UseStartupScreen = item.Value;
+				specific.UseStartupScreen = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.Hidden = specific.EnableStartupScreenSet;
-				item.Checked = specific.EnableStartupScreen;
-				item.Tag = specific.EnableStartupScreenSet;
-			}, () => !((OptionsCheckBoxItem)optionsPage.MenuItems[1]).Hidden, true, false));
+				item.Value = specific.UseStartupScreen;
+			}, () => global.UseStartupScreen, true, false));
 			optionsPage.MenuItems.Add(new OptionsListItem(Strings.LabelStartupTheme, delegate(OptionsListItem item)
 			{
-				global.StartupTheme = (string)item.Current;
-				specific.StartupTheme = (string)item.Current;
+				global.StartupTheme = item.Value;
+				specific.StartupTheme = item.Value;
 			}, delegate(OptionsListItem item)
 			{
-				item.Hidden = specific.StartupThemeSet;
-				item.SetCurrentItem(specific.StartupTheme, false);
-				item.Tag = specific.StartupThemeSet;
-			}, () => StartupThemes, () => string.Empty, true, false));
+				item.Value = specific.StartupTheme;
+			}, () => StartupThemes, () => global.StartupTheme, true, false));
 			optionsPage.MenuItems.Add(new OptionsListItem(Strings.LabelMinimumStartupScreenDisplayTime, delegate(OptionsListItem item)
 			{
-				// item.Current is the list key, not the label. With PatchStruct the key is in
+				// item.Value is the list key, not the label. With PatchStruct the key is in
 				// milliseconds, so "3000" parses to 3000. Keys come from int.ToString and contain
 				// only digits, so int.Parse reads them back.
-				global.MinimumStartupScreenDisplayTime = int.Parse((string)item.Current);
-				specific.MinimumStartupScreenDisplayTime = int.Parse((string)item.Current);
+				global.MinimumStartupScreenDisplayTime = int.Parse(item.Value);
+				specific.MinimumStartupScreenDisplayTime = int.Parse(item.Value);
 			}, delegate(OptionsListItem item)
 			{
-				item.Hidden = specific.MinimumStartupScreenDisplayTimeSet;
-				item.SetCurrentItem(specific.MinimumStartupScreenDisplayTime, false);
-				item.Tag = specific.MinimumStartupScreenDisplayTimeSet;
-			}, () => PatchStruct(), () => string.Empty, true, false));
+				item.Value = specific.MinimumStartupScreenDisplayTime.ToString();
+			}, () => PatchStruct(), () => global.MinimumStartupScreenDisplayTime.ToString(), true, false));
 			optionsPage.MenuItems.Add(new OptionsListItem(Strings.LabelMinimumShutdownScreenDisplayTime, delegate(OptionsListItem item)
 			{
-				global.MinimumShutdownScreenDisplayTime = int.Parse((string)item.Current);
-				specific.MinimumShutdownScreenDisplayTime = int.Parse((string)item.Current);
+				global.MinimumShutdownScreenDisplayTime = int.Parse(item.Value);
+				specific.MinimumShutdownScreenDisplayTime = int.Parse(item.Value);
 			}, delegate(OptionsListItem item)
 			{
-				item.Hidden = specific.MinimumShutdownScreenDisplayTimeSet;
-				item.SetCurrentItem(specific.MinimumShutdownScreenDisplayTime, false);
-				item.Tag = specific.MinimumShutdownScreenDisplayTimeSet;
-			}, () => PatchStruct(), () => string.Empty, true, false));
+				item.Value = specific.MinimumShutdownScreenDisplayTime.ToString();
+			}, () => PatchStruct(), () => global.MinimumShutdownScreenDisplayTime.ToString(), true, false));
 			optionsPage.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideMouseCursorOnStartupScreens, delegate(OptionsCheckBoxItem item)
 			{
-				global.HideMouseCursorOnStartupScreens = item.Checked;
-				specific.HideMouseCursorOnStartupScreens = item.Checked;
+				global.HideMouseCursorOnStartupScreens = item.Value;
+				specific.HideMouseCursorOnStartupScreens = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.Hidden = specific.HideMouseCursorOnStartupScreensSet;
-				item.Checked = specific.HideMouseCursorOnStartupScreens;
-				item.Tag = specific.HideMouseCursorOnStartupScreensSet;
-			}, () => !((OptionsCheckBoxItem)optionsPage.MenuItems[5]).Hidden, true, false));
+				item.Value = specific.HideMouseCursorOnStartupScreens;
+			}, () => global.HideMouseCursorOnStartupScreens, true, false));
 			return optionsPage;
 		}
 
@@ -103,44 +90,36 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			specific = (specific ?? global);
 			optionsPage.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelEnablePauseScreen, delegate(OptionsCheckBoxItem item)
 			{
-				global.EnablePauseScreen = item.Checked;
-				specific.EnablePauseScreen = item.Checked;
+				global.UsePauseScreen = item.Value;
+				specific.UsePauseScreen = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.Hidden = specific.EnablePauseScreenSet;
-				item.Checked = specific.EnablePauseScreen;
-				item.Tag = specific.EnablePauseScreenSet;
-			}, () => !((OptionsCheckBoxItem)optionsPage.MenuItems[0]).Hidden, true, false));
+				item.Value = specific.UsePauseScreen;
+			}, () => global.UsePauseScreen, true, false));
 			optionsPage.MenuItems.Add(new OptionsListItem(Strings.LabelPauseTheme, delegate(OptionsListItem item)
 			{
-				global.PauseTheme = (string)item.Current;
-				specific.PauseTheme = (string)item.Current;
+				global.PauseTheme = item.Value;
+				specific.PauseTheme = item.Value;
 			}, delegate(OptionsListItem item)
 			{
-				item.Hidden = specific.PauseThemeSet;
-				item.SetCurrentItem(specific.PauseTheme, false);
-				item.Tag = specific.PauseThemeSet;
-			}, () => PauseThemes, () => string.Empty, true, false));
+				item.Value = specific.PauseTheme;
+			}, () => PauseThemes, () => global.PauseTheme, true, false));
 			optionsPage.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelEnableFadingBigBox, delegate(OptionsCheckBoxItem item)
 			{
-				global.EnableFadingBigBox = item.Checked;
-				specific.EnableFadingBigBox = item.Checked;
+				global.EnableFadingBigBox = item.Value;
+				specific.EnableFadingBigBox = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.Hidden = specific.EnableFadingBigBoxSet;
-				item.Checked = specific.EnableFadingBigBox;
-				item.Tag = specific.EnableFadingBigBoxSet;
-			}, () => !((OptionsCheckBoxItem)optionsPage.MenuItems[2]).Hidden, true, false));
+				item.Value = specific.EnableFadingBigBox;
+			}, () => global.EnableFadingBigBox, true, false));
 			optionsPage.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelEnableMutingBigBox, delegate(OptionsCheckBoxItem item)
 			{
-				global.EnableMutingBigBox = item.Checked;
-				specific.EnableMutingBigBox = item.Checked;
+				global.PauseScreenMuting = item.Value;
+				specific.PauseScreenMuting = item.Value;
 			}, delegate(OptionsCheckBoxItem item)
 			{
-				item.Hidden = specific.EnableMutingBigBoxSet;
-				item.Checked = specific.EnableMutingBigBox;
-				item.Tag = specific.EnableMutingBigBoxSet;
-			}, () => !((OptionsCheckBoxItem)optionsPage.MenuItems[3]).Hidden, true, false));
+				item.Value = specific.PauseScreenMuting;
+			}, () => global.PauseScreenMuting, true, false));
 			return optionsPage;
 		}
 
@@ -208,7 +187,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 		private static Dictionary<string, string> AddTemplate()
 		{
 			// Keys are enum member names. Renaming a MarqueeScreenCompatibilityMode member changes
-			// the key that item.Current carries.
+			// the key that item.Value carries.
 			return new Dictionary<string, string>
 			{
 				{
@@ -728,7 +707,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
 		private static Dictionary<string, string> PublishStruct()
 		{
-			// Keys are fixed English view names and are what item.Current carries. Only the labels
+			// Keys are fixed English view names and are what item.Value carries. Only the labels
 			// are localized.
 			return new Dictionary<string, string>
 			{
@@ -871,7 +850,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 		{
 			// The wait message is shown first, and the reset itself runs later through
 			// Threading.Queue.
-			App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, hudMode: false, 0.5f, 0.34f, null, null);
+			App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, allowClose: false, 0.5f, 0.34f, null, null);
 			Threading.Queue(delegate
 			{
 				// A null platform map means the queued work does nothing.
@@ -889,7 +868,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
 		private static void SearchTemplate()
 		{
-			App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, hudMode: false, 0.5f, 0.34f, null, null);
+			App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, allowClose: false, 0.5f, 0.34f, null, null);
 			Threading.Queue(delegate
 			{
 				// Only the global settings have their LastPlatform cleared.
@@ -905,7 +884,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 		{
 			if (showWait)
 			{
-				App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, hudMode: false, 0.5f, 0.34f, null, null);
+				App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, allowClose: false, 0.5f, 0.34f, null, null);
 			}
 			Threading.Queue(delegate
 			{
@@ -916,7 +895,37 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
 		public static void RefreshThumbnailImages()
 		{
-			App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, hudMode: false, 0.5f, 0.34f, null, null);
+			App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, allowClose: false, 0.5f, 0.34f, null, null);
+			Threading.Queue(delegate
+			{
+				ThumbnailManager.Clear();
+			});
+		}
+
+		// Deletes the cached platform wheel images (.bbflow-Platform-*), as saving the options does.
+		private static void RefreshPlatformWheelImages()
+		{
+			App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, allowClose: false, 0.5f, 0.34f, null, null);
+			Threading.Queue(delegate
+			{
+				foreach (string file in Paths.GetFolderFiles(Paths.GetBigBoxImagesCacheFolderPath(), ".bbflow-Platform-*", SearchOption.TopDirectoryOnly))
+				{
+					try
+					{
+						File.Delete(file);
+					}
+					catch (Exception ex)
+					{
+						Root.Logging.PublishIgnoredException(ex, null);
+					}
+				}
+			});
+		}
+
+		private static void RefreshAllImages()
+		{
+			RefreshPlatformWheelImages();
+			RefreshCoverFlowImages(false);
 			Threading.Queue(delegate
 			{
 				ThumbnailManager.Clear();
@@ -925,7 +934,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
 		private static void MoveTemplate()
 		{
-			App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, hudMode: false, 0.5f, 0.34f, null, null);
+			App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, allowClose: false, 0.5f, 0.34f, null, null);
 			Threading.Queue(delegate
 			{
 				ConcurrentDictionary<string, PlatformBase> platforms = Root.DataManager.Platforms;
@@ -995,7 +1004,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			{
 				return;
 			}
-			App.MainViewModel.ShowMessage(Strings.MessageProcessingMissingMedia, null, hudMode: false, 0.5f, 0.34f, null, null);
+			App.MainViewModel.ShowMessage(Strings.MessageProcessingMissingMedia, null, allowClose: false, 0.5f, 0.34f, null, null);
 			// The worker gets a progress callback taking (done, total) and a cancel test. With 250
 			// games it reports (0,250) first, then (1,250) and so on up to (250,250).
 			App.MainViewModel.ShowPopup(new ForcePopulateViewModel(Strings.MessageProcessingMissingMedia, delegate(Action<int, int> key, Func<bool> pred)

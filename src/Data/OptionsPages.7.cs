@@ -6,6 +6,18 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     {
         private sealed partial class GeneralOptionHandlers
         {
+            public BigBoxSettings policyOrder;
+
+            public BigBoxSettings m_SingletonOrder;
+
+            // Stores the chosen primary monitor and moves the screens, like CustomizeAttr.
+            internal void TestAttr(OptionsListItem item)
+            {
+                policyOrder.PrimaryMonitorIndex = int.Parse(item.Value);
+
+                App.MainView?.UpdateScreenPositions();
+            }
+
             /// <summary>
             /// Each setting has up to three handlers. A setter copies the item into policyOrder. A
             /// loader copies policyOrder into the item. A parameterless method reports the default

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Unbroken.ValtaLor.Windows.Converters;
 using Unbroken.ValtaLor.Windows.Data;
-using Unbroken.ValtaLor.Windows.Options;
 using Clipboard = System.Windows.Clipboard;
 using DataFormats = System.Windows.DataFormats;
 
@@ -12,6 +10,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     {
         private sealed partial class kz
         {
+            public BigBoxSettings m_ThreadOrder;
+            public BigBoxSettings publisherOrder;
+
             /// <summary>
             /// Each check-box option here is handled by three members, in this order. The first
             /// copies the item into m_ThreadOrder, the second copies m_ThreadOrder back into the

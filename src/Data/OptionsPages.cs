@@ -9,7 +9,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     public static partial class OptionsPages
     {
         private static readonly MissingMediaProcessor FacadeParams;
-        private static bool AccountParams;
+        private static bool m_AccountParams;
         /// <summary>
         /// When true, the four sound helpers at the end of this class skip playback. It is the
         /// single switch that mutes menu sounds from these pages.
@@ -28,9 +28,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 MenuItems =
                 {
-                    new OptionsCheckBoxItem (Strings.LabelIgnoreThemeMarqueeViews, i => RestartWatcher(i), i => SetupWatcher(i)),
-                    new OptionsCheckBoxItem (Strings.LabelStretchMarqueeImages, i => DisableWatcher(i), i => ExcludeWatcher(i)),
-                    new OptionsListItem (Strings.LabelWonkyMarqueeScreenHardwareCompatibilityMode, i => QueryWatcher(i), i => ListWatcher(i), StopImporter)
+                    new OptionsCheckBoxItem (Strings.LabelIgnoreThemeMarqueeViews, i => s.MarqueeIgnoreThemeViews = i.Value, i => i.Value = s.MarqueeIgnoreThemeViews),
+                    new OptionsCheckBoxItem (Strings.LabelStretchMarqueeImages, i => s.MarqueeStretchImages = i.Value, i => i.Value = s.MarqueeStretchImages),
+                    new OptionsListItem (Strings.LabelWonkyMarqueeScreenHardwareCompatibilityMode, i => s.MarqueeScreenCompatibilityMode = System.Enum.Parse<MarqueeScreenCompatibilityMode>(i.Value), i => i.Value = s.MarqueeScreenCompatibilityMode.ToString(), AddTemplate)
                 }
             };
 
@@ -39,14 +39,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 MenuItems =
                 {
-                    new OptionsCheckBoxItem(Strings.LabelUseKeyboardAutomation, i => RegisterWatcher(i), i => IncludeWatcher(i)),
-                    new OptionsKeyboardMappingItem (Strings.LabelHoldKey, i => VerifyWatcher(i), i => NewWatcher(i)),
-                    new OptionsKeyboardMappingItem (Strings.LabelCloseTheActiveWindow, i => LogoutWatcher(i), i => GetWatcher(i)),
-                    new OptionsKeyboardMappingItem (Strings.LabelShowValtaLor, i => SetWatcher(i), i => RevertWatcher(i)),
-                    new OptionsKeyboardMappingItem (Strings.LabelIncreaseVolume, i => CheckToken(i), i => CollectToken(i)),
-                    new OptionsKeyboardMappingItem (Strings.LabelDecreaseVolume, i => FindToken(i), i => EnableToken(i)),
-                    new OptionsKeyboardMappingItem (Strings.LabelShowPauseScreen, i => WriteToken(i), i => PatchToken(i)),
-                    new OptionsKeyboardMappingItem (Strings.LabelScreenCapture, i => InterruptToken(i), i => TestToken(i))
+                    new OptionsCheckBoxItem(Strings.LabelUseKeyboardAutomation, i => s.EnableKeyboardAutomation = i.Value, i => i.Value = s.EnableKeyboardAutomation),
+                    new OptionsKeyboardMappingItem (Strings.LabelHoldKey, i => s.KeyboardAutomationHoldKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationHoldKey, 0, 0, 0), false),
+                    new OptionsKeyboardMappingItem (Strings.LabelCloseTheActiveWindow, i => s.KeyboardAutomationCloseKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationCloseKey, 0, 0, 0), false),
+                    new OptionsKeyboardMappingItem (Strings.LabelShowValtaLor, i => s.KeyboardAutomationStartKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationStartKey, 0, 0, 0), false),
+                    new OptionsKeyboardMappingItem (Strings.LabelIncreaseVolume, i => s.KeyboardAutomationVolumeUpKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationVolumeUpKey, 0, 0, 0), false),
+                    new OptionsKeyboardMappingItem (Strings.LabelDecreaseVolume, i => s.KeyboardAutomationVolumeDownKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationVolumeDownKey, 0, 0, 0), false),
+                    new OptionsKeyboardMappingItem (Strings.LabelShowPauseScreen, i => s.KeyboardAutomationGamePauseKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationGamePauseKey, 0, 0, 0), false),
+                    new OptionsKeyboardMappingItem (Strings.LabelScreenCapture, i => s.KeyboardAutomationScreenshot = i.Value1, i => i.SetAllValues(s.KeyboardAutomationScreenshot, 0, 0, 0), false)
                 }
             };
 
@@ -59,13 +59,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 MenuItems =
                 {
-                    new OptionsCheckBoxItem (Strings.LabelEnableAttractMode, i => DefineToken(i), i => PostToken(i)),
-                    new OptionsCheckBoxItem (Strings.LabelSwitchBetweenPlatformsFilters, i => CustomizeToken(i), i => ForgotToken(i)),
-                    new OptionsListItem (Strings.LabelWaitTime, i => CreateToken(i), i => OrderToken(i), ResolveImporter),
-                    new OptionsListItem (Strings.LabelTimePerMovement, i => StartToken(i), i => FlushToken(i), CalcImporter),
-                    new OptionsListItem (Strings.LabelMaximumSpeed, i => ValidateToken(i), i => PublishToken(i), SearchImporter),
-                    new OptionsListItem (Strings.LabelMinimumSpeed, i => ReflectToken(i), i => ReadToken(i), MoveImporter),
-                    new OptionsCheckBoxItem (Strings.LabelPlayMoveWhileInAttractMode, i => CallToken(i), i => UpdateToken(i))
+                    new OptionsCheckBoxItem (Strings.LabelEnableAttractMode, i => s.EnableAttractMode = i.Value, i => i.Value = s.EnableAttractMode),
+                    new OptionsCheckBoxItem (Strings.LabelSwitchBetweenPlatformsFilters, i => s.AttractModeSwitchFilters = i.Value, i => i.Value = s.AttractModeSwitchFilters),
+                    new OptionsListItem (Strings.LabelWaitTime, i => s.AttractModeDelay = int.Parse(i.Value), i => i.Value = s.AttractModeDelay.ToString(), ConnectTemplate),
+                    new OptionsListItem (Strings.LabelTimePerMovement, i => s.AttractModeTimePerMovement = int.Parse(i.Value), i => i.Value = s.AttractModeTimePerMovement.ToString(), TestStruct),
+                    new OptionsListItem (Strings.LabelMaximumSpeed, i => s.AttractModeMaximumSpeed = int.Parse(i.Value), i => i.Value = s.AttractModeMaximumSpeed.ToString(), PostStruct),
+                    new OptionsListItem (Strings.LabelMinimumSpeed, i => s.AttractModeMinimumSpeed = int.Parse(i.Value), i => i.Value = s.AttractModeMinimumSpeed.ToString(), ForgotStruct),
+                    new OptionsCheckBoxItem (Strings.LabelPlayMoveWhileInAttractMode, i => s.PlayMoveInAttractMode = i.Value, i => i.Value = s.PlayMoveInAttractMode)
                 }
             };
 
@@ -74,31 +74,31 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 MenuItems =
                 {
-                    new OptionsListItem (Strings.LabelTimeBetweenThemeViewSwitching, i => PrepareConfiguration(i), i => CompareConfiguration(i), CalculateImporter, valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelShowDetailsNotification, i => AwakeConfiguration(i), i => RateConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelFadeDetailsNotification, i => ResetConfiguration(i), i => PrintConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeDefaultTheme, i => ConcatConfiguration(i), i => InvokeConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeCriticalZoneTheme, i => AssetConfiguration(i), i => FillConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeTextListWithDetailsGamesView, i => CloneConfiguration(i), i => ComputeConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeFullscreenCoverflowGamesView, i => ManageConfiguration(i), i => VisitConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeCoverflowWithDetailsGamesView, i => DeleteConfiguration(i), i => StopConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeVerticalWheel1GamesView, i => ResolveConfiguration(i), i => CalcConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeVerticalWheel2GamesView, i => SearchConfiguration(i), i => MoveConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeVerticalWheel3GamesView, i => CalculateConfiguration(i), i => LoginConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeVerticalWheel4GamesView, i => SortConfiguration(i), i => RemoveConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeHorizontalWheel1GamesView, i => ViewConfiguration(i), i => SelectConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeHorizontalWheel2GamesView, i => RunConfiguration(i), i => RestartConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeHorizontalWheel3GamesView, i => SetupConfiguration(i), i => DisableConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeHorizontalBoxesWithDetailsGamesView, i => ExcludeConfiguration(i), i => QueryConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeWall1GamesView, i => ListConfiguration(i), i => AddConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeWall2GamesView, i => CancelConfiguration(i), i => ConnectConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeWall3GamesView, i => RegisterConfiguration(i), i => IncludeConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeWall4GamesView, i => VerifyConfiguration(i), i => NewConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludeTextListWithDetailsPlatformsView, i => LogoutConfiguration(i), i => GetConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludePlatformWheel1, i => SetConfiguration(i), i => RevertConfiguration(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludePlatformWheel2, i => CheckAttr(i), i => CollectAttr(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludePlatformWheel3, i => FindAttr(i), i => EnableAttr(i), valueProperty: true),
-                    new OptionsCheckBoxItem (Strings.LabelExcludePlatformWheel4, i => WriteAttr(i), i => PatchAttr(i), valueProperty: true),
+                    new OptionsListItem (Strings.LabelTimeBetweenThemeViewSwitching, i => s.ThemesDemoSecondsBetweenThemeViewSwitching = int.Parse(i.Value), i => i.Value = s.ThemesDemoSecondsBetweenThemeViewSwitching.ToString(), EnableStruct, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelShowDetailsNotification, i => s.ThemesDemoShowDetailsNotification = i.Value, i => i.Value = s.ThemesDemoShowDetailsNotification, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelFadeDetailsNotification, i => s.ThemesDemoFadeDetailsNotification = i.Value, i => i.Value = s.ThemesDemoFadeDetailsNotification, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeDefaultTheme, i => s.ThemesDemoExcludeDefaultTheme = i.Value, i => i.Value = s.ThemesDemoExcludeDefaultTheme, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeCriticalZoneTheme, i => s.ThemesDemoExcludeCriticalZoneTheme = i.Value, i => i.Value = s.ThemesDemoExcludeCriticalZoneTheme, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeTextListWithDetailsGamesView, i => s.ThemesDemoExcludeTextListWithDetailsGamesView = i.Value, i => i.Value = s.ThemesDemoExcludeTextListWithDetailsGamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeFullscreenCoverflowGamesView, i => s.ThemesDemoExcludeFullscreenCoverflowGamesView = i.Value, i => i.Value = s.ThemesDemoExcludeFullscreenCoverflowGamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeCoverflowWithDetailsGamesView, i => s.ThemesDemoExcludeCoverflowWithDetailsGamesView = i.Value, i => i.Value = s.ThemesDemoExcludeCoverflowWithDetailsGamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeVerticalWheel1GamesView, i => s.ThemesDemoExcludeVerticalWheel1GamesView = i.Value, i => i.Value = s.ThemesDemoExcludeVerticalWheel1GamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeVerticalWheel2GamesView, i => s.ThemesDemoExcludeVerticalWheel2GamesView = i.Value, i => i.Value = s.ThemesDemoExcludeVerticalWheel2GamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeVerticalWheel3GamesView, i => s.ThemesDemoExcludeVerticalWheel3GamesView = i.Value, i => i.Value = s.ThemesDemoExcludeVerticalWheel3GamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeVerticalWheel4GamesView, i => s.ThemesDemoExcludeVerticalWheel4GamesView = i.Value, i => i.Value = s.ThemesDemoExcludeVerticalWheel4GamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeHorizontalWheel1GamesView, i => s.ThemesDemoExcludeHorizontalWheel1GamesView = i.Value, i => i.Value = s.ThemesDemoExcludeHorizontalWheel1GamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeHorizontalWheel2GamesView, i => s.ThemesDemoExcludeHorizontalWheel2GamesView = i.Value, i => i.Value = s.ThemesDemoExcludeHorizontalWheel2GamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeHorizontalWheel3GamesView, i => s.ThemesDemoExcludeHorizontalWheel3GamesView = i.Value, i => i.Value = s.ThemesDemoExcludeHorizontalWheel3GamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeHorizontalBoxesWithDetailsGamesView, i => s.ThemesDemoExcludeHorizontalBoxesWithDetailsGamesView = i.Value, i => i.Value = s.ThemesDemoExcludeHorizontalBoxesWithDetailsGamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeWall1GamesView, i => s.ThemesDemoExcludeWallGamesView = i.Value, i => i.Value = s.ThemesDemoExcludeWallGamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeWall2GamesView, i => s.ThemesDemoExcludeWall2GamesView = i.Value, i => i.Value = s.ThemesDemoExcludeWall2GamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeWall3GamesView, i => s.ThemesDemoExcludeWall3GamesView = i.Value, i => i.Value = s.ThemesDemoExcludeWall3GamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeWall4GamesView, i => s.ThemesDemoExcludeWall4GamesView = i.Value, i => i.Value = s.ThemesDemoExcludeWall4GamesView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludeTextListWithDetailsPlatformsView, i => s.ThemesDemoExcludeTextListWithDetailsPlatformsView = i.Value, i => i.Value = s.ThemesDemoExcludeTextListWithDetailsPlatformsView, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludePlatformWheel1, i => s.ThemesDemoExcludePlatformWheel1 = i.Value, i => i.Value = s.ThemesDemoExcludePlatformWheel1, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludePlatformWheel2, i => s.ThemesDemoExcludePlatformWheel2 = i.Value, i => i.Value = s.ThemesDemoExcludePlatformWheel2, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludePlatformWheel3, i => s.ThemesDemoExcludePlatformWheel3 = i.Value, i => i.Value = s.ThemesDemoExcludePlatformWheel3, requiresPremium: true),
+                    new OptionsCheckBoxItem (Strings.LabelExcludePlatformWheel4, i => s.ThemesDemoExcludePlatformWheel4 = i.Value, i => i.Value = s.ThemesDemoExcludePlatformWheel4, requiresPremium: true),
                 }
             };
 
@@ -114,9 +114,25 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 {
                     new OptionsButtonItem(
                         string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.LabelResetThemeSpecificSettings,
-                            theme), (i, vm) => InterruptAttr(i, vm))
+                            theme), (i, vm) => InterruptAttr(theme))
                 }
             };
+
+        /// <summary>
+        /// Copies every global setting into the theme's own settings object (the one the open theme
+        /// options screen edits and saves), then reloads that screen's pages.
+        /// </summary>
+        private static void InterruptAttr(string theme)
+        {
+            BigBoxSettings global = Root.DataManager.GetGlobalBigBoxSettings();
+            BigBoxSettings specific = Root.DataManager.GetThemeSpecificBigBoxSettings(theme);
+            foreach (System.Reflection.PropertyInfo property in typeof(BigBoxSettings).GetProperties())
+            {
+                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
+                    property.SetValue(specific, property.GetValue(global));
+            }
+            (App.MainViewModel.PopupViewModel as OptionsViewModel)?.Reload();
+        }
 
         /// <summary>
         /// With no per-theme settings, this builds the full global page. When specific is given,
@@ -126,6 +142,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         {
             OptionsPage page = new OptionsPage(Strings.LabelGeneral);
             BigBoxSettings settings = specific ?? global;
+            var h = new GeneralOptionHandlers { policyOrder = settings, m_SingletonOrder = global };
             // These entries exist only on the global page. A per-theme General page leaves them
             // out, so they can never be set per theme.
             if (specific == null)
@@ -134,46 +151,46 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 // parameterless delegate, in that order.
                 page.MenuItems.Add(new OptionsListItem(
                     Strings.LabelPrimaryScreen,
-                    i => TestAttr(i),
-                    i => DefineAttr(i),
-                    LoginImporter,
-                    () => PostAttr()));
+                    i => h.TestAttr(i),
+                    i => h.DefineAttr(i),
+                    DisableTemplate,
+                    () => h.PostAttr()));
                 page.MenuItems.Add(new OptionsListItem(
                     Strings.LabelMarqueeScreen,
-                    i => CustomizeAttr(i),
-                    i => ForgotAttr(i),
-                    SortImporter,
-                    () => CreateAttr()));
+                    i => h.CustomizeAttr(i),
+                    i => h.ForgotAttr(i),
+                    QueryTemplate,
+                    () => h.CreateAttr()));
                 // The label is picked once, when the page is built, from whether Explorer is the
                 // current shell. Toggling the shell does not relabel an open page; it changes only
                 // when the page is rebuilt.
-                page.MenuItems.Add(new OptionsButtonItem(Native.NativeMethods.ExplorerIsShell ? Strings.LabelEnableShell : Strings.LabelDisableShell, App.ToggleWindowsShell, enableCase: true));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelMirrorDisplays, i => OrderAttr(i), i => StartAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowStartupSplashScreen, i => FlushAttr(i), i => ValidateAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideTaskbar, i => PublishAttr(i), i => ReflectAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberLastGameForEachPlatform, i => ReadAttr(i), i => CallAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberLastPlatform, i => UpdateAttr(i), i => PushAttr(i)));
+                page.MenuItems.Add(new OptionsButtonItem(Native.NativeMethods.ExplorerIsShell ? Strings.LabelEnableShell : Strings.LabelDisableShell, App.ToggleWindowsShell, requiresPremium: true));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelMirrorDisplays, i => h.OrderAttr(i), i => h.StartAttr(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowStartupSplashScreen, i => h.FlushAttr(i), i => h.ValidateAttr(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideTaskbar, i => h.PublishAttr(i), i => h.ReflectAttr(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberLastGameForEachPlatform, i => h.ReadAttr(i), i => h.CallAttr(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberLastPlatform, i => h.UpdateAttr(i), i => h.PushAttr(i)));
             }
             // These entries appear on both the global and the per-theme page. Each one also takes
             // a parameterless delegate, like the list entries above.
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelSkipGameDetailsScreen, i => InstantiateAttr(i), i => ChangeAttr(i), () => InsertAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowHiddenGames, i => PopAttr(i), i => MapAttr(i), () => CountAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowBrokenGames, i => InitAttr(i), i => DestroyAttr(i), () => PrepareAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingVideos, i => CompareAttr(i), i => AwakeAttr(i), () => RateAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingBoxFrontImage, i => ResetAttr(i), i => PrintAttr(i), () => ConcatAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingScreenshotImage, i => InvokeAttr(i), i => AssetAttr(i), () => FillAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingClearLogoImage, i => CloneAttr(i), i => ComputeAttr(i), () => ManageAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingBackgroundImage, i => VisitAttr(i), i => DeleteAttr(i), () => StopAttr()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelSkipGameDetailsScreen, i => h.InstantiateAttr(i), i => h.ChangeAttr(i), () => h.InsertAttr()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowHiddenGames, i => h.PopAttr(i), i => h.MapAttr(i), () => h.CountAttr()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowBrokenGames, i => h.InitAttr(i), i => h.DestroyAttr(i), () => h.PrepareAttr()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingVideos, i => h.CompareAttr(i), i => h.AwakeAttr(i), () => h.RateAttr()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingBoxFrontImage, i => h.ResetAttr(i), i => h.PrintAttr(i), () => h.ConcatAttr()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingScreenshotImage, i => h.InvokeAttr(i), i => h.AssetAttr(i), () => h.FillAttr()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingClearLogoImage, i => h.CloneAttr(i), i => h.ComputeAttr(i), () => h.ManageAttr()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingBackgroundImage, i => h.VisitAttr(i), i => h.DeleteAttr(i), () => h.StopAttr()));
             // This is the second global-only block. Entries are appended, so on the global page
             // these follow the shared entries; on a per-theme page the shared entries are the
             // whole list.
             if (specific == null)
             {
-                page.MenuItems.Add(new OptionsListItem(Strings.LabelFrameRate, i => ResolveAttr(i), i => CalcAttr(i), RemoveImporter, () => SearchAttr()));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelUseBuiltInPdfReaderForManuals, i => MoveAttr(i), i => CalculateAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelUseBuiltInPdfReaderForAdditionalAppPdfs, i => LoginAttr(i), i => SortAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelAllowSleep, i => RemoveAttr(i), i => ViewAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRequireHoldBackToSystemMenu, i => SelectAttr(i), i => RunAttr(i)));
+                page.MenuItems.Add(new OptionsListItem(Strings.LabelFrameRate, i => h.ResolveAttr(i), i => h.CalcAttr(i), GetTemplate, () => h.SearchAttr()));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelUseBuiltInPdfReaderForManuals, i => h.MoveAttr(i), i => h.CalculateAttr(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelUseBuiltInPdfReaderForAdditionalAppPdfs, i => h.LoginAttr(i), i => h.SortAttr(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelAllowSleep, i => h.RemoveAttr(i), i => h.ViewAttr(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRequireHoldBackToSystemMenu, i => h.SelectAttr(i), i => h.RunAttr(i)));
                 return page;
             }
             return page;

@@ -9,22 +9,22 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         /// <summary>
         /// Builds three checkboxes and a device list. Like the keyboard page, each row copies one
         /// BigBoxSettings value in and out through a getter and setter lambda. Nothing here ties
-        /// UseAllGameControllers to the chosen device, so both are stored independently as the user
+        /// UseAllControllers to the chosen device, so both are stored independently as the user
         /// sets them.
         /// </summary>
         public static OptionsPage GetGameControllersPage( BigBoxSettings s )
         {
             // GetCurrentDevices is handed to the list item without being called here, so the
             // device list is fetched whenever OptionsListItem invokes it, not once when the page
-            // is built. The selected key is written back to GameControllerPlayerIndex unchanged.
+            // is built. The selected key is written back to GamepadId unchanged.
             return new OptionsPage( Strings.LabelController )
             {
                 MenuItems =
                 {
-                    new OptionsCheckBoxItem( Strings.LabelEnableGameControllers, item => item.IsChecked = s.EnableGameControllers, item => s.EnableGameControllers = item.IsChecked ),
-                    new OptionsCheckBoxItem( Strings.LabelUseAllControllers, item => item.IsChecked = s.UseAllGameControllers, item => s.UseAllGameControllers = item.IsChecked ),
-                    new OptionsListItem( Strings.LabelDevice, item => item.SelectedKey = s.GameControllerPlayerIndex, item => s.GameControllerPlayerIndex = item.SelectedKey, GameControllerHandler.GetCurrentDevices ),
-                    new OptionsCheckBoxItem( Strings.LabelProblematicControllerCompatibility, item => item.IsChecked = s.AlwaysLookupControllers, item => s.AlwaysLookupControllers = item.IsChecked ),
+                    new OptionsCheckBoxItem( Strings.LabelEnableGameControllers, item => s.EnableGameControllers = item.Value, item => item.Value = s.EnableGameControllers ),
+                    new OptionsCheckBoxItem( Strings.LabelUseAllControllers, item => s.UseAllControllers = item.Value, item => item.Value = s.UseAllControllers ),
+                    new OptionsListItem( Strings.LabelDevice, item => s.GamepadId = item.Value, item => item.Value = s.GamepadId, GameControllerHandler.GetCurrentDevices ),
+                    new OptionsCheckBoxItem( Strings.LabelProblematicControllerCompatibility, item => s.ProblematicControllerCompatibility = item.Value, item => item.Value = s.ProblematicControllerCompatibility ),
                 },
             };
         }

@@ -7,11 +7,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     {
         /// <summary>
         /// Builds a new page on each call. Its rows read from and write to the given settings
-        /// object. Each row gets a getter lambda that copies a BigBoxSettings key into item.Key and
-        /// a setter lambda that copies item.Key back. The closures capture s, so edits land on that
-        /// same instance. Both lambdas of a row must name the same property, or the value shown and
-        /// the value saved drift apart. To add an action, add a Key property to BigBoxSettings and
-        /// a row here. The action list differs from the controller bindings page, so a new action
+        /// object. Each row gets a save action that copies the item's four keys (Value1..Value4) into
+        /// the four BigBoxSettings keys of its action and a load action that copies them back, from
+        /// lc where it has the pair, else inline. Both actions capture s, so edits land on that same
+        /// instance. Both actions of a row must name the same properties, or the value shown and
+        /// the value saved drift apart. To add an action, add its Keyboard* properties and a row. The action list differs from the controller bindings page, so a new action
         /// has to be added to each page separately. Only the pause-screen row passes a fourth
         /// argument, false. Every other row leaves it at the constructor default, and
         /// OptionsKeyboardMappingItem decides its effect, so keep it with that row when reordering.
@@ -23,64 +23,65 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // OptionsPage already holds instead of assigning a new one, so OptionsPage must have a
             // non-null MenuItems by this point. Rows are added in the order listed, so moving a
             // line moves its row.
+            var h = new lc { itemOrder = s };
             return new OptionsPage( Strings.LabelKeyboardMappings )
             {
                 MenuItems =
                 {
-                    new OptionsKeyboardMappingItem( Strings.LabelUp, item => item.Key = s.KeyUp, item => s.KeyUp = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelDown, item => item.Key = s.KeyDown, item => s.KeyDown = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelLeft, item => item.Key = s.KeyLeft, item => s.KeyLeft = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelRight, item => item.Key = s.KeyRight, item => s.KeyRight = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSelect, item => item.Key = s.KeySelect, item => s.KeySelect = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelBack, item => item.Key = s.KeyBack, item => s.KeyBack = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelPlay, item => item.Key = s.KeyPlay, item => s.KeyPlay = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelPageUp, item => item.Key = s.KeyPageUp, item => s.KeyPageUp = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelPageDown, item => item.Key = s.KeyPageDown, item => s.KeyPageDown = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelFlipBox, item => item.Key = s.KeyFlipBox, item => s.KeyFlipBox = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelPlayMusic, item => item.Key = s.KeyPlayMusic, item => s.KeyPlayMusic = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelViewImages, item => item.Key = s.KeyViewImages, item => s.KeyViewImages = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelView3dModel, item => item.Key = s.KeyView3dModel, item => s.KeyView3dModel = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelViewGameAchievements, item => item.Key = s.KeyViewGameAchievements, item => s.KeyViewGameAchievements = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelViewAchievementsProfile, item => item.Key = s.KeyViewAchievementsProfile, item => s.KeyViewAchievementsProfile = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelViewCommunityHighScores, item => item.Key = s.KeyViewCommunityHighScores, item => s.KeyViewCommunityHighScores = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSetStarRating, item => item.Key = s.KeySetStarRating, item => s.KeySetStarRating = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelExit, item => item.Key = s.KeyExit, item => s.KeyExit = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelIncreaseVolume, item => item.Key = s.KeyIncreaseVolume, item => s.KeyIncreaseVolume = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelDecreaseVolume, item => item.Key = s.KeyDecreaseVolume, item => s.KeyDecreaseVolume = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSwitchView, item => item.Key = s.KeySwitchView, item => s.KeySwitchView = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSwitchTheme, item => item.Key = s.KeySwitchTheme, item => s.KeySwitchTheme = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSwitchImageType, item => item.Key = s.KeySwitchImageType, item => s.KeySwitchImageType = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowGameDetailsScreen, item => item.Key = s.KeyShowGameDetailsScreen, item => s.KeyShowGameDetailsScreen = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSearch, item => item.Key = s.KeySearch, item => s.KeySearch = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelFilter, item => item.Key = s.KeyFilter, item => s.KeyFilter = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelNextMusicTrack, item => item.Key = s.KeyNextMusicTrack, item => s.KeyNextMusicTrack = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelPreviousMusicTrack, item => item.Key = s.KeyPreviousMusicTrack, item => s.KeyPreviousMusicTrack = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelStartAttractMode, item => item.Key = s.KeyStartAttractMode, item => s.KeyStartAttractMode = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSpinWheelWhilePressed, item => item.Key = s.KeySpinWheelWhilePressed, item => s.KeySpinWheelWhilePressed = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowDiscoveryCenter, item => item.Key = s.KeyShowDiscoveryCenter, item => s.KeyShowDiscoveryCenter = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowAllGames, item => item.Key = s.KeyShowAllGames, item => s.KeyShowAllGames = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowPlatforms, item => item.Key = s.KeyShowPlatforms, item => s.KeyShowPlatforms = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowPlatformCategories, item => item.Key = s.KeyShowPlatformCategories, item => s.KeyShowPlatformCategories = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowPlaylists, item => item.Key = s.KeyShowPlaylists, item => s.KeyShowPlaylists = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowGenres, item => item.Key = s.KeyShowGenres, item => s.KeyShowGenres = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowDevelopers, item => item.Key = s.KeyShowDevelopers, item => s.KeyShowDevelopers = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowPublishers, item => item.Key = s.KeyShowPublishers, item => s.KeyShowPublishers = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowRatings, item => item.Key = s.KeyShowRatings, item => s.KeyShowRatings = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowPlayModes, item => item.Key = s.KeyShowPlayModes, item => s.KeyShowPlayModes = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowRegions, item => item.Key = s.KeyShowRegions, item => s.KeyShowRegions = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowSeries, item => item.Key = s.KeyShowSeries, item => s.KeyShowSeries = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowStatuses, item => item.Key = s.KeyShowStatuses, item => s.KeyShowStatuses = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowSources, item => item.Key = s.KeyShowSources, item => s.KeyShowSources = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelZoomIn, item => item.Key = s.KeyZoomIn, item => s.KeyZoomIn = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelZoomOut, item => item.Key = s.KeyZoomOut, item => s.KeyZoomOut = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelLockUnlock, item => item.Key = s.KeyLockUnlock, item => s.KeyLockUnlock = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowPauseScreen, item => item.Key = s.KeyShowPauseScreen, item => s.KeyShowPauseScreen = item.Key, false ),
-                    new OptionsKeyboardMappingItem( Strings.LabelViewSystemMenu, item => item.Key = s.KeyViewSystemMenu, item => s.KeyViewSystemMenu = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelOpenIndex, item => item.Key = s.KeyOpenIndex, item => s.KeyOpenIndex = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelRotateModelUp, item => item.Key = s.KeyRotateModelUp, item => s.KeyRotateModelUp = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelRotateModelDown, item => item.Key = s.KeyRotateModelDown, item => s.KeyRotateModelDown = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelRotateModelLeft, item => item.Key = s.KeyRotateModelLeft, item => s.KeyRotateModelLeft = item.Key ),
-                    new OptionsKeyboardMappingItem( Strings.LabelRotateModelRight, item => item.Key = s.KeyRotateModelRight, item => s.KeyRotateModelRight = item.Key ),
+                    new OptionsKeyboardMappingItem( Strings.LabelUp, h.SelectMap, h.RunMap ),
+                    new OptionsKeyboardMappingItem( Strings.LabelDown, h.RestartMap, h.SetupMap ),
+                    new OptionsKeyboardMappingItem( Strings.LabelLeft, h.DisableMap, h.ExcludeMap ),
+                    new OptionsKeyboardMappingItem( Strings.LabelRight, h.QueryMap, h.ListMap ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSelect, h.AddMap, h.CancelMap ),
+                    new OptionsKeyboardMappingItem( Strings.LabelBack, h.ConnectMap, h.RegisterMap ),
+                    new OptionsKeyboardMappingItem( Strings.LabelPlay, h.IncludeMap, h.VerifyMap ),
+                    new OptionsKeyboardMappingItem( Strings.LabelPageUp, h.NewMap, h.LogoutMap ),
+                    new OptionsKeyboardMappingItem( Strings.LabelPageDown, h.GetMap, h.SetMap ),
+                    new OptionsKeyboardMappingItem( Strings.LabelFlipBox, h.RevertMap, h.CheckAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelPlayMusic, h.CollectAdapter, h.FindAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelViewImages, h.EnableAdapter, h.WriteAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelView3dModel, h.PatchAdapter, h.InterruptAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelViewGameAchievements, h.TestAdapter, h.DefineAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelViewAchievementsProfile, h.PostAdapter, h.CustomizeAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelViewCommunityHighScores, h.ForgotAdapter, h.CreateAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSetStarRating, h.OrderAdapter, h.StartAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelExit, h.FlushAdapter, h.ValidateAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelIncreaseVolume, h.PublishAdapter, h.ReflectAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelDecreaseVolume, h.ReadAdapter, h.CallAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSwitchView, h.UpdateAdapter, h.PushAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSwitchTheme, h.InstantiateAdapter, h.ChangeAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSwitchImageType, h.InsertAdapter, h.PopAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowGameDetailsScreen, h.MapAdapter, h.CountAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSearch, h.InitAdapter, h.DestroyAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelFilter, h.PrepareAdapter, h.CompareAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelNextMusicTrack, h.AwakeAdapter, h.RateAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelPreviousMusicTrack, h.ResetAdapter, h.PrintAdapter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelStartAttractMode, h.ConcatAdapter, item => item.SetAllValues( s.KeyboardStartAttractMode, s.KeyboardStartAttractMode2, s.KeyboardStartAttractMode3, s.KeyboardStartAttractMode4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSpinWheelWhilePressed, item => { s.KeyboardWheelSpin = item.Value1; s.KeyboardWheelSpin2 = item.Value2; s.KeyboardWheelSpin3 = item.Value3; s.KeyboardWheelSpin4 = item.Value4; }, item => item.SetAllValues( s.KeyboardWheelSpin, s.KeyboardWheelSpin2, s.KeyboardWheelSpin3, s.KeyboardWheelSpin4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowDiscoveryCenter, item => { s.KeyboardShowDiscoveryCenter = item.Value1; s.KeyboardShowDiscoveryCenter2 = item.Value2; s.KeyboardShowDiscoveryCenter3 = item.Value3; s.KeyboardShowDiscoveryCenter4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowDiscoveryCenter, s.KeyboardShowDiscoveryCenter2, s.KeyboardShowDiscoveryCenter3, s.KeyboardShowDiscoveryCenter4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowAllGames, item => { s.KeyboardShowAllGames = item.Value1; s.KeyboardShowAllGames2 = item.Value2; s.KeyboardShowAllGames3 = item.Value3; s.KeyboardShowAllGames4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowAllGames, s.KeyboardShowAllGames2, s.KeyboardShowAllGames3, s.KeyboardShowAllGames4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowPlatforms, item => { s.KeyboardShowPlatforms = item.Value1; s.KeyboardShowPlatforms2 = item.Value2; s.KeyboardShowPlatforms3 = item.Value3; s.KeyboardShowPlatforms4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowPlatforms, s.KeyboardShowPlatforms2, s.KeyboardShowPlatforms3, s.KeyboardShowPlatforms4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowPlatformCategories, item => { s.KeyboardShowPlatformCategories = item.Value1; s.KeyboardShowPlatformCategories2 = item.Value2; s.KeyboardShowPlatformCategories3 = item.Value3; s.KeyboardShowPlatformCategories4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowPlatformCategories, s.KeyboardShowPlatformCategories2, s.KeyboardShowPlatformCategories3, s.KeyboardShowPlatformCategories4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowPlaylists, item => { s.KeyboardShowPlaylists = item.Value1; s.KeyboardShowPlaylists2 = item.Value2; s.KeyboardShowPlaylists3 = item.Value3; s.KeyboardShowPlaylists4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowPlaylists, s.KeyboardShowPlaylists2, s.KeyboardShowPlaylists3, s.KeyboardShowPlaylists4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowGenres, item => { s.KeyboardShowGenres = item.Value1; s.KeyboardShowGenres2 = item.Value2; s.KeyboardShowGenres3 = item.Value3; s.KeyboardShowGenres4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowGenres, s.KeyboardShowGenres2, s.KeyboardShowGenres3, s.KeyboardShowGenres4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowDevelopers, item => { s.KeyboardShowDevelopers = item.Value1; s.KeyboardShowDevelopers2 = item.Value2; s.KeyboardShowDevelopers3 = item.Value3; s.KeyboardShowDevelopers4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowDevelopers, s.KeyboardShowDevelopers2, s.KeyboardShowDevelopers3, s.KeyboardShowDevelopers4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowPublishers, item => { s.KeyboardShowPublishers = item.Value1; s.KeyboardShowPublishers2 = item.Value2; s.KeyboardShowPublishers3 = item.Value3; s.KeyboardShowPublishers4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowPublishers, s.KeyboardShowPublishers2, s.KeyboardShowPublishers3, s.KeyboardShowPublishers4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowRatings, item => { s.KeyboardShowRatings = item.Value1; s.KeyboardShowRatings2 = item.Value2; s.KeyboardShowRatings3 = item.Value3; s.KeyboardShowRatings4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowRatings, s.KeyboardShowRatings2, s.KeyboardShowRatings3, s.KeyboardShowRatings4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowPlayModes, item => { s.KeyboardShowPlayModes = item.Value1; s.KeyboardShowPlayModes2 = item.Value2; s.KeyboardShowPlayModes3 = item.Value3; s.KeyboardShowPlayModes4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowPlayModes, s.KeyboardShowPlayModes2, s.KeyboardShowPlayModes3, s.KeyboardShowPlayModes4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowRegions, item => { s.KeyboardShowRegions = item.Value1; s.KeyboardShowRegions2 = item.Value2; s.KeyboardShowRegions3 = item.Value3; s.KeyboardShowRegions4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowRegions, s.KeyboardShowRegions2, s.KeyboardShowRegions3, s.KeyboardShowRegions4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowSeries, item => { s.KeyboardShowSeries = item.Value1; s.KeyboardShowSeries2 = item.Value2; s.KeyboardShowSeries3 = item.Value3; s.KeyboardShowSeries4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowSeries, s.KeyboardShowSeries2, s.KeyboardShowSeries3, s.KeyboardShowSeries4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowStatuses, item => { s.KeyboardShowStatuses = item.Value1; s.KeyboardShowStatuses2 = item.Value2; s.KeyboardShowStatuses3 = item.Value3; s.KeyboardShowStatuses4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowStatuses, s.KeyboardShowStatuses2, s.KeyboardShowStatuses3, s.KeyboardShowStatuses4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowSources, item => { s.KeyboardShowSources = item.Value1; s.KeyboardShowSources2 = item.Value2; s.KeyboardShowSources3 = item.Value3; s.KeyboardShowSources4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowSources, s.KeyboardShowSources2, s.KeyboardShowSources3, s.KeyboardShowSources4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelZoomIn, item => { s.KeyboardPdfReaderZoomIn = item.Value1; s.KeyboardPdfReaderZoomIn2 = item.Value2; s.KeyboardPdfReaderZoomIn3 = item.Value3; s.KeyboardPdfReaderZoomIn4 = item.Value4; }, item => item.SetAllValues( s.KeyboardPdfReaderZoomIn, s.KeyboardPdfReaderZoomIn2, s.KeyboardPdfReaderZoomIn3, s.KeyboardPdfReaderZoomIn4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelZoomOut, item => { s.KeyboardPdfReaderZoomOut = item.Value1; s.KeyboardPdfReaderZoomOut2 = item.Value2; s.KeyboardPdfReaderZoomOut3 = item.Value3; s.KeyboardPdfReaderZoomOut4 = item.Value4; }, item => item.SetAllValues( s.KeyboardPdfReaderZoomOut, s.KeyboardPdfReaderZoomOut2, s.KeyboardPdfReaderZoomOut3, s.KeyboardPdfReaderZoomOut4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelLockUnlock, item => { s.KeyboardLockUnlock = item.Value1; s.KeyboardLockUnlock2 = item.Value2; s.KeyboardLockUnlock3 = item.Value3; s.KeyboardLockUnlock4 = item.Value4; }, item => item.SetAllValues( s.KeyboardLockUnlock, s.KeyboardLockUnlock2, s.KeyboardLockUnlock3, s.KeyboardLockUnlock4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowPauseScreen, item => s.KeyboardGamePause = item.Value1, item => item.SetAllValues( s.KeyboardGamePause, 0, 0, 0 ), false ),
+                    new OptionsKeyboardMappingItem( Strings.LabelViewSystemMenu, item => { s.KeyboardViewSystemMenu1 = item.Value1; s.KeyboardViewSystemMenu2 = item.Value2; s.KeyboardViewSystemMenu3 = item.Value3; s.KeyboardViewSystemMenu4 = item.Value4; }, item => item.SetAllValues( s.KeyboardViewSystemMenu1, s.KeyboardViewSystemMenu2, s.KeyboardViewSystemMenu3, s.KeyboardViewSystemMenu4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelOpenIndex, item => { s.KeyboardOpenIndex1 = item.Value1; s.KeyboardOpenIndex2 = item.Value2; s.KeyboardOpenIndex3 = item.Value3; s.KeyboardOpenIndex4 = item.Value4; }, item => item.SetAllValues( s.KeyboardOpenIndex1, s.KeyboardOpenIndex2, s.KeyboardOpenIndex3, s.KeyboardOpenIndex4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelRotateModelUp, item => { s.KeyboardRotateModelUp1 = item.Value1; s.KeyboardRotateModelUp2 = item.Value2; s.KeyboardRotateModelUp3 = item.Value3; s.KeyboardRotateModelUp4 = item.Value4; }, item => item.SetAllValues( s.KeyboardRotateModelUp1, s.KeyboardRotateModelUp2, s.KeyboardRotateModelUp3, s.KeyboardRotateModelUp4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelRotateModelDown, item => { s.KeyboardRotateModelDown1 = item.Value1; s.KeyboardRotateModelDown2 = item.Value2; s.KeyboardRotateModelDown3 = item.Value3; s.KeyboardRotateModelDown4 = item.Value4; }, item => item.SetAllValues( s.KeyboardRotateModelDown1, s.KeyboardRotateModelDown2, s.KeyboardRotateModelDown3, s.KeyboardRotateModelDown4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelRotateModelLeft, item => { s.KeyboardRotateModelLeft1 = item.Value1; s.KeyboardRotateModelLeft2 = item.Value2; s.KeyboardRotateModelLeft3 = item.Value3; s.KeyboardRotateModelLeft4 = item.Value4; }, item => item.SetAllValues( s.KeyboardRotateModelLeft1, s.KeyboardRotateModelLeft2, s.KeyboardRotateModelLeft3, s.KeyboardRotateModelLeft4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelRotateModelRight, item => { s.KeyboardRotateModelRight1 = item.Value1; s.KeyboardRotateModelRight2 = item.Value2; s.KeyboardRotateModelRight3 = item.Value3; s.KeyboardRotateModelRight4 = item.Value4; }, item => item.SetAllValues( s.KeyboardRotateModelRight1, s.KeyboardRotateModelRight2, s.KeyboardRotateModelRight3, s.KeyboardRotateModelRight4 ) ),
                 },
             };
         }

@@ -6,8 +6,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     public static partial class OptionsPages
     {
         /// <summary>
-        /// Three independent checkboxes. The third row is labelled as disabling the system cursor
-        /// but stores HideSystemMouseCursor, which is separate from HideMouseCursor.
+        /// Three independent checkboxes. The third row stores DisableSystemMouseCursor, which is
+        /// separate from HideMouseCursor.
         /// </summary>
         public static OptionsPage GetMousePage( BigBoxSettings s )
         {
@@ -15,9 +15,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 MenuItems =
                 {
-                    new OptionsCheckBoxItem( Strings.LabelEnableMouse, item => item.IsChecked = s.EnableMouse, item => s.EnableMouse = item.IsChecked ),
-                    new OptionsCheckBoxItem( Strings.LabelHideMouseCursor, item => item.IsChecked = s.HideMouseCursor, item => s.HideMouseCursor = item.IsChecked ),
-                    new OptionsCheckBoxItem( Strings.LabelDisableSystemMouseCursor, item => item.IsChecked = s.HideSystemMouseCursor, item => s.HideSystemMouseCursor = item.IsChecked ),
+                    new OptionsCheckBoxItem( Strings.LabelEnableMouse, item => s.EnableMouse = item.Value, item => item.Value = s.EnableMouse ),
+                    new OptionsCheckBoxItem( Strings.LabelHideMouseCursor, item => s.HideMouseCursor = item.Value, item => item.Value = s.HideMouseCursor ),
+                    new OptionsCheckBoxItem( Strings.LabelDisableSystemMouseCursor, item => s.DisableSystemMouseCursor = item.Value, item => item.Value = s.DisableSystemMouseCursor ),
                 },
             };
         }

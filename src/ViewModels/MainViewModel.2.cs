@@ -10,6 +10,7 @@ using Unbroken.ValtaLor.Windows.Audio;
 using Unbroken.ValtaLor.Windows.Controls;
 using Unbroken.ValtaLor.Windows.Data;
 using DataManager = Unbroken.ValtaLor.Windows.Data.DataManager;
+using ViewModelBase = Unbroken.ValtaLor.Windows.BigBox.ViewModels.ChildViewModelBase;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 {
@@ -46,7 +47,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       return (FiltersViewModelBase) playlistsView;
     }
 
-    internal GamesViewModelBase PrepareSchema(FilterType filterType, Platform platform)
+    internal GamesViewModelBase PrepareSchema(FilterType filterType, Platform platform = null)
     {
       string theme;
       // Theme precedence is the override, then the platform's own BigBoxTheme, then the global
@@ -224,6 +225,28 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     public void LockUnlock() => Threading.Invoke(new Action(this.DisableSchema), DispatcherPriority.Input);
 
+    /// <summary>
+    /// Locking takes no PIN. Unlocking asks for the global LockPin, and with none set an empty
+    /// entry unlocks. The system menus are rebuilt for the new state.
+    /// </summary>
+    private void DisableSchema()
+    {
+      if (!Root.StateManager.IsBigBoxLocked)
+      {
+        Root.StateManager.IsBigBoxLocked = true;
+        this.strategyService.UpdateLockState();
+        return;
+      }
+      string pin = Root.DataManager.GetGlobalBigBoxSettings().LockPin ?? string.Empty;
+      this.ShowPopup((ChildViewModelBase) new PinPopupViewModel(Strings.LabelUnlock, (Action<string>) (entered =>
+      {
+        if (entered != pin)
+          return;
+        Root.StateManager.IsBigBoxLocked = false;
+        this.strategyService.UpdateLockState();
+      })));
+    }
+
     public void Confirm(
       string message,
       string title,
@@ -246,6 +269,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     public void ClearPin() => Threading.Invoke(new Action(this.QuerySchema), DispatcherPriority.Input);
 
+    /// <summary>
+    /// Both are reached from the options screen, which saves the settings when it closes. The PIN
+    /// popup opens over the options popup.
+    /// </summary>
+    private void ExcludeSchema() => this.ShowSecondaryPopup((ChildViewModelBase) new PinPopupViewModel(Strings.LabelSetPin, (Action<string>) (pin => Root.DataManager.GetGlobalBigBoxSettings().LockPin = pin)));
+
+    private void QuerySchema() => Root.DataManager.GetGlobalBigBoxSettings().LockPin = (string) null;
+
     private void AwakeSchema(string def) => Threading.Invoke((Action) (() =>
     {
       // The settings form is shown modally with no owner window.
@@ -257,6 +288,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       new EditSettingsForm(info, this.SetDefaultTheme()).ShowDialog((System.Windows.Forms.IWin32Window) null);
     }), DispatcherPriority.Input);
 
+    /// <summary>
+    /// Makes Default the global theme again and returns its name.
+    /// </summary>
+    private string SetDefaultTheme() => Root.DataManager.GetGlobalBigBoxSettings().Theme = "Default";
+
     public void ShowWeb(string url, ChildViewModelBase fromViewModel) => this.ActiveViewModel = (ChildViewModelBase) new WebViewModel((string) null, url, fromViewModel);
 
     public void ShowImages(Game game, ChildViewModelBase fromViewModel)
@@ -265,7 +301,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // The view model is made active first and its content is loaded on queued work afterwards,
       // so the screen switches before the load runs.
       this.ActiveViewModel = (ChildViewModelBase) imagesViewModel;
-      Threading.Queue((Action) (() => imagesViewModel.ShowForGame(game, fromViewModel)));
+      Threading.Queue((Action) (() => imagesViewModel.Init(game, fromViewModel)));
     }
 
     public void ShowFlowModelFullscreen(Game game) => this.ActiveViewModel = (ChildViewModelBase) new ModelPreviewViewModel(game);
@@ -517,8 +553,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         // The theme's settings file must exist before OptionsViewModel reads it for that theme.
         App.MainViewModel.GenerateThemeSpecificSettingsFileIfNotExists(theme);
         Root.TempVariableWatcher.Update(true);
-        OptionsViewModel optionsViewModel = new OptionsViewModel(theme);
-        optionsViewModel.ActivateItem(optionsViewModel.Pages.GetPage(1));
+        OptionsViewModel optionsViewModel = new OptionsViewModel(this, theme);
+        optionsViewModel.Reload();
+        optionsViewModel.SelectedMenuItem = optionsViewModel.MenuItems[1];
         App.MainViewModel.ShowPopup((ChildViewModelBase) optionsViewModel);
       }));
     }
@@ -528,6 +565,21 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, allowClose: false);
       Threading.Queue(new Action(this.ListSchema));
     }
+
+    /// <summary>
+    /// Builds the global options screen and shows it in place of the please-wait message.
+    /// </summary>
+    private void ListSchema()
+    {
+      OptionsViewModel optionsViewModel = new OptionsViewModel(this);
+      optionsViewModel.Reload();
+      this.ShowPopup((ChildViewModelBase) optionsViewModel);
+    }
+
+    /// <summary>
+    /// Saving the theme's settings writes its settings file, so the file exists afterwards.
+    /// </summary>
+    private void GenerateThemeSpecificSettingsFileIfNotExists(string theme) => Root.DataManager.SaveThemeSpecificBigBoxSettings(theme, Root.DataManager.GetThemeSpecificBigBoxSettings(theme));
 
     public void ShowSystem(bool rebuild)
     {
@@ -546,7 +598,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       VideoViewModel videoViewModel = new VideoViewModel(this);
       this.ActiveViewModel = (ChildViewModelBase) videoViewModel;
       // The player is made active before the game is loaded into it on queued work.
-      Threading.Queue((Action) (() => videoViewModel.Instantiate(game)));
+      Threading.Queue((Action) (() => videoViewModel.Init(game)));
     }
 
     public void ShowGames()
@@ -604,7 +656,6 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       DiscoveryPageViewModel detailsPageViewModel = new DiscoveryPageViewModel();
       this.MoveSchema((ViewModelBase) detailsPageViewModel, true, (string) null);
       ((ViewModelBase) detailsPageViewModel).OnActivated();
-      Threading.Queue(new Action(this.CancelSchema));
     }
 
     public void ShowDiscoverPage(bool swap)
@@ -620,7 +671,6 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       else
         this.MoveSchema((ViewModelBase) detailsPageViewModel, false, (string) null);
       ((ViewModelBase) detailsPageViewModel).OnActivated();
-      Threading.Queue(new Action(this.ConnectSchema));
     }
 
     public void ShowAllGames()
@@ -629,7 +679,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       this.CalcSchema();
       GamesViewModelBase activeViewModel = this.PrepareSchema(FilterType.Games, (Platform) null);
       // All games is shown by setting ActiveViewModel directly rather than through MoveSchema. Its
-      // filters are applied afterwards on queued work.
+      // games are loaded afterwards on queued work.
       this.ActiveViewModel = (ChildViewModelBase) activeViewModel;
       string str;
       if (Root.DataManager.Settings.LedBlinkyUseAdvanced)
@@ -647,7 +697,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       else
         str = (string) null;
       LedBlinky.ListChange(str);
-      Threading.Queue((Action) (() => Root.DataManager.CurrentFiltersViewModel.ChangeFilters()));
+      Threading.Queue((Action) (() => activeViewModel.Init(FilterType.Games, string.Empty, (string) null, (Playlist) null)));
     }
 
     public void ShowGames(FilterType filterType, string filterValue) => this.ShowGames(filterType, filterValue, (string) null, (Playlist) null);
@@ -700,16 +750,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         this.CalculateSchema((ViewModelBase) gamesViewModelBase, string.Format("{0} - {1}", (object) filterType, (object) name));
       else
         this.MoveSchema((ViewModelBase) gamesViewModelBase, false, string.Format("{0} - {1}", (object) filterType, (object) name));
-      // Filters are applied after the switch, on queued work, so the new view is already on
-      // screen. Selecting the game in a playlist is marshalled back to the dispatcher at Input
-      // priority.
-      Threading.Queue((Action) (() =>
-      {
-        Root.DataManager.GetUnusedFilters(filterType, name, query, filters).ApplyToViewModel((ViewModelBase) gamesViewModelBase, filterType, name);
-        if (filterType != FilterType.Playlist)
-          return;
-        Threading.Invoke((Action) (() => gamesViewModelBase.SelectGameInPlaylist(name)), DispatcherPriority.Input);
-      }));
+      // The games are loaded after the switch, on queued work, so the new view is already on
+      // screen.
+      Threading.Queue((Action) (() => gamesViewModelBase.Init(filterType, name, query, filters)));
     }
   }
 }

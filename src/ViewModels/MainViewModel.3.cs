@@ -44,7 +44,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			ActiveViewModel = viewModel;
 
 			// queue re-scanning games which require scan to be complete
-			Threading.Queue(() => viewModel.CountOrder());
+			Threading.Queue(() => viewModel.Init(FilterType.Search, query, query, filters));
 		}
 
 		public void ShowGames(IPlatform platform)
@@ -90,7 +90,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				CalculateSchema(viewModel, type);
 
 			// queue re-scanning games which require scan to be complete
-			Threading.Queue(() => viewModel.InitOrder());
+			Threading.Queue(() => viewModel.Init(platform, query, filters));
 		}
 
 		internal void ResetSchema(Game game, ChildViewModelBase returnViewModel)
@@ -106,9 +106,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			);
 
 			viewModel.DirectToGame = true;
+			PreviousViewModel = returnViewModel;
+			ActiveViewModel = viewModel;
 
 			// queue re-scanning games which require scan to be complete
-			Threading.Queue(() => viewModel.DestroyOrder());
+			Threading.Queue(() => viewModel.Init(game, other as Platform));
 		}
 
 		public void ShowGame(
@@ -137,9 +139,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			);
 
 			viewModel.DirectToGame = true;
+			PreviousViewModel = NonPopupActiveViewModel;
+			ActiveViewModel = viewModel;
 
 			// queue re-scanning games which require scan to be complete
-			Threading.Queue(() => viewModel.PrepareOrder());
+			Threading.Queue(() => viewModel.Init(game as Game, platform as Platform));
 		}
 
 		public void ShowFilterPopup(Playlist filters)
@@ -158,7 +162,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			// this allows screen animations that change the currently active
 			//	view model to finish and for the popup manager to manage the
 			//	correct popup type
-			Threading.Invoke(() => ShowPopup(filters), DispatcherPriority.Input);
+			Threading.Invoke(() => ShowPopup(new FilterPopupViewModel(filters, ApplyFilters)), DispatcherPriority.Input);
 		}
 
 		public void ShowOnScreenKeyboard(string text, Action<string> onFinished)
@@ -173,7 +177,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			// this allows screen animations that change the currently active
 			//	view model to finish and for the popup manager to manage the
 			//	correct popup type
-			Threading.Invoke(() => ShowOnScreenKeyboard(text, onFinished), DispatcherPriority.Input);
+			Threading.Invoke(() => RegisterSchema(text, onFinished), DispatcherPriority.Input);
 		}
 
 		public void ShowSearchPopup()
@@ -188,7 +192,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			// this allows screen animations that change the currently active
 			//	view model to finish and for the popup manager to manage the
 			//	correct popup type
-			Threading.Invoke(RegisterSchema, DispatcherPriority.Input);
+			Threading.Invoke(() => RegisterSchema(string.Empty, Search), DispatcherPriority.Input);
+		}
+
+		/// <summary>
+		/// Opens the on-screen keyboard; its Done key hands the typed text to onFinished.
+		/// </summary>
+		private void RegisterSchema(string text, Action<string> onFinished)
+		{
+			var keyboard = new KeyboardViewModel(text);
+			keyboard.Done += (sender, e) => onFinished(keyboard.Text);
+			ShowPopup(keyboard);
 		}
 
 		public void ShowSecondaryTextPopup(string text, Action<string> doneAction)
@@ -224,6 +238,21 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				},
 				DispatcherPriority.Input
 			);
+		}
+
+		/// <summary>
+		/// The filter popup's result replaces the filters of the games list on screen, keeping its
+		/// search, in the same way Search keeps the filters.
+		/// </summary>
+		private void ApplyFilters(Playlist filters)
+		{
+			var games = ActiveViewModel as GamesViewModelBase;
+			if (games == null)
+				ShowGames(null, filters);
+			else if (games.FilterType == FilterType.Platform)
+				ShowGames(games.Platform, games.SearchQuery, filters, true);
+			else
+				ShowGames(games.FilterType, games.Name, games.SearchQuery, filters, true);
 		}
 
 		public void Search(string query)
@@ -644,7 +673,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				else
 				{
 					Root.BigBoxThemeOverride = null;
-					Root.DataManager.BackgroundReloadSave(() => SwitchTheme(0));
+					Root.DataManager.BackgroundReloadSave(() => Root.DataManager.GetGlobalBigBoxSettings().Theme = theme);
 				}
 
 
@@ -780,7 +809,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				Music.StopAndResumeBackground();
 
 				Root.BigBoxThemeOverride = null;
-				Root.DataManager.BackgroundReloadSave(() => SwitchTheme(1));
+				Root.DataManager.BackgroundReloadSave(() => Root.DataManager.GetGlobalBigBoxSettings().Theme = theme);
 
 				// PlaylistsOnly is checked before UsePlatformCategories, so a view with both set
 				// reopens as playlists.
@@ -800,7 +829,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				Music.StopAndResumeBackground();
 
 				Root.BigBoxThemeOverride = null;
-				Root.DataManager.BackgroundReloadSave(() => SwitchTheme(2));
+				Root.DataManager.BackgroundReloadSave(() => Root.DataManager.GetGlobalBigBoxSettings().Theme = theme);
 
 				// The discover page is reopened as a swap after the reload is queued.
 				ShowDiscoverPage(true);

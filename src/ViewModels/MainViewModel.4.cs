@@ -612,11 +612,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         public void StartThemeDemo(Guid instance)
         {
             // The id and start time are set before the thread starts, so AssetSchema sees the demo
-            // as active from its first key. A thread created this way is a foreground thread and
-            // keeps the process alive until DrawSchema returns.
+            // as active from its first key. ThemeDemo makes its thread a background thread, so it
+            // does not keep the process alive.
             _ConfigurationSchema = instance;
             _AttrSchema = DateTime.Now;
-            new Thread(DrawSchema).Start();
+            new Thread(() => ThemeDemo(instance)).Start();
         }
 
         public void ShowStarRatingPopup(Game game, Action<float> updateAction)
@@ -636,7 +636,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         public void ShowMameHighScoresPopup(IGame game)
         {
             // HidePopup is passed so the leaderboards popup can close itself.
-            ShowPopup(new MameGameLeaderboardsPopupViewModel(game, new Action(HidePopup), NewSchema, 0));
+            ShowPopup(new MameGameLeaderboardsPopupViewModel(game, new Action(HidePopup), CompareSchema, 0));
+        }
+
+        /// <summary>
+        /// The high scores open for the selected game of a games view; anywhere else nothing opens.
+        /// </summary>
+        private void VerifySchema()
+        {
+            GamesViewModelBase gamesViewModel = ActiveViewModel as GamesViewModelBase;
+            if (gamesViewModel != null && gamesViewModel.SelectedGame != null)
+            {
+                ShowMameHighScoresPopup(gamesViewModel.SelectedGame);
+            }
         }
 
         public void ShowAchievementsPopup(IGame game)

@@ -45,7 +45,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         if (nonPopupActiveViewModel.FilterType == FilterType.Platform)
           label = string.Format((IFormatProvider) CultureInfo.CurrentCulture, Strings.LabelSelectNewThemeFor, (object) (string.IsNullOrEmpty(nonPopupActiveViewModel.PlatformTitle) ? nonPopupActiveViewModel.Name : nonPopupActiveViewModel.PlatformTitle));
       }
-      this.ShowPopup((ChildViewModelBase) new SelectOptionPopupViewModel<string>(label, new Action<string>(MainViewModel.LogoutAuthentication), (IEnumerable<string>) OptionsPages.Themes.Keys, selectedTemplate));
+      this.ShowPopup((ChildViewModelBase) new SelectOptionPopupViewModel<string>(label, new Action<string>(this.OnSwitchTheme), (IEnumerable<string>) OptionsPages.Themes.Keys, selectedTemplate));
     }
 
     public void InitializeController()
@@ -58,6 +58,18 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       Threading.Invoke(new Action(this.GetSchema), DispatcherPriority.Input);
     }
 
+    /// <summary>
+    /// A disabled mouse hides the cursor. Otherwise the cursor shows, and when the theme hides an
+    /// idle cursor, mapperService hides it after 2 seconds without movement.
+    /// </summary>
+    private void GetSchema()
+    {
+      this.mapperService.Stop();
+      System.Windows.Input.Mouse.OverrideCursor = this.MouseEnabled ? (System.Windows.Input.Cursor) null : System.Windows.Input.Cursors.None;
+      if (this.MouseEnabled && Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().HideMouseCursor)
+        this.mapperService.Start();
+    }
+
     private void CloneSchema()
     {
       Threading.Invoke(new Action(this.SetSchema), DispatcherPriority.Input);
@@ -66,6 +78,24 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     private void ComputeSchema()
     {
       Threading.Invoke(new Action(this.RevertSchema), DispatcherPriority.Input);
+    }
+
+    /// <summary>
+    /// Resume (SetSchema) or pause (RevertSchema) the videos of the screen under any popup, per
+    /// view type as NavigationManager does for the view it leaves.
+    /// </summary>
+    private void SetSchema()
+    {
+      (this.NonPopupActiveViewModel as GamesViewModelBase)?.ResumeVideo();
+      (this.NonPopupActiveViewModel as FiltersViewModelBase)?.ResumeVideo();
+      (this.NonPopupActiveViewModel as DiscoveryPageViewModel)?.ResumeVideo();
+    }
+
+    private void RevertSchema()
+    {
+      (this.NonPopupActiveViewModel as GamesViewModelBase)?.PauseVideo();
+      (this.NonPopupActiveViewModel as FiltersViewModelBase)?.PauseVideo();
+      (this.NonPopupActiveViewModel as DiscoveryPageViewModel)?.PauseVideo();
     }
 
     public void OnDeactivated()
@@ -100,13 +130,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       if (this.PopupViewModel == null || this.PopupViewModel is StartupViewModel)
         App.MainViewModel.HidePopup();
       this.ActiveViewModel?.Remeasure();
+      // Keeping the screenshots only forgets them: setting LastGameLaunched again starts a new, empty set.
       if (ScreenCapture.HasScreenshots)
-        this.Confirm(string.Format(Strings.MessageWouldYouLikeToKeepScreenshots, (object) ScreenCapture.ScreenshotCount, (object) ScreenCapture.LastGameLaunched.Title), Strings.LabelKeepScreenshotsQuestion, new Action(MainViewModel.GetAuthentication), true, new Action(ScreenCapture.ClearScreenshots));
-      // regSchema makes sure CheckVisitor is queued only on the first activation.
+        this.Confirm(string.Format(Strings.MessageWouldYouLikeToKeepScreenshots, (object) ScreenCapture.ScreenshotCount, (object) ScreenCapture.LastGameLaunched.Title), Strings.LabelKeepScreenshotsQuestion, (Action) (() => ScreenCapture.LastGameLaunched = ScreenCapture.LastGameLaunched), true, new Action(ScreenCapture.ClearScreenshots));
+      // regSchema makes sure the update check is queued only on the first activation.
       if (!this.regSchema)
       {
         this.regSchema = true;
-        Threading.PriorityQueue(new Action(this.CheckVisitor));
+        Threading.PriorityQueue(new Action(this.ResolveSchema));
       }
       // This is the same 10-second test as above, written as a negation, so resuming text and
       // calling OnActivated follow the same Wine rule.
@@ -140,7 +171,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         str1 = nonPopupActiveViewModel.GetType().Name.Replace("Model", string.Empty);
       }
       string str2 = str1;
-      string path2 = $"Big Box Screenshot - {this.processorSchema} - {str2} - {DateTime.Now.ToString("yyyy-MM-dd HH.mm.ss", (IFormatProvider) CultureInfo.InvariantCulture)}.jpg";
+      string path2 = $"Big Box Screenshot - {this.currentTheme} - {str2} - {DateTime.Now.ToString("yyyy-MM-dd HH.mm.ss", (IFormatProvider) CultureInfo.InvariantCulture)}.jpg";
       string destinationFileName = Path.Combine(NamingHelper.RootFolder, "Screenshots");
       string path = Path.Combine(destinationFileName, path2);
       if (!Directory.Exists(destinationFileName))
@@ -159,10 +190,15 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       }
     }
 
-    private static void VisitSchema(object reference, object b)
+    private static void MapperService_Elapsed(object reference, object b)
     {
       Threading.Invoke(new Action(MainViewModel.SetAuthentication), DispatcherPriority.Input);
     }
+
+    /// <summary>
+    /// The idle cursor is hidden until the mouse moves again (HandleMouseMove).
+    /// </summary>
+    private static void SetAuthentication() => System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.None;
 
     private static void DeleteSchema(object instance, object state)
     {

@@ -133,13 +133,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 {
                                     TimeSpan timeSpan1 = DateTime.Now.Subtract(watcherSchema.Value);
                                     // Holding for 3 seconds, about 120 passes at 25 ms, fires
-                                    // FindVisitor once. It does not fire again until MoveOut has
+                                    // OnEscape(true) once. It does not fire again until MoveOut has
                                     // been released and held again.
                                     if (timeSpan1.TotalSeconds >= 3.0)
                                     {
                                         m_InterpreterSchema = true;
                                         AssetSchema();
-                                        Threading.Invoke(DispatcherPriority.Send, (Action)(() => FindVisitor()));
+                                        Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnEscape(true)));
                                     }
                                 }
                             }
@@ -211,17 +211,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.AchievementProfile))
                             {
                                 AssetSchema();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => EnableVisitor()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowFilterPopup((ActiveViewModel as GamesViewModelBase)?.Filters)));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.OrderByView))
                             {
                                 AssetSchema();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ViewOrder()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => NextMusicTrack(bigBoxSettings)));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.OrderBySelect))
                             {
                                 AssetSchema();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => SelectOrder()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => PreviousMusicTrack(bigBoxSettings)));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.TouchControllerLeft))
                             {
@@ -337,7 +337,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.TestMobileVideo) && App.MainViewModel.PopupViewModel == null)
                             {
                                 AssetSchema();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => TestVisitor()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => VerifySchema()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DefineVoiceProfile))
                             {
@@ -360,7 +360,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.TogglePicture))
                             {
                                 AssetSchema();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ForgotVisitor()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => { Sound?.PlaySelect(); LockUnlock(); }));
                             }
                             // This runs on release in every view, including the discovery page
                             // where the press above is ignored.
@@ -511,6 +511,88 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 else
                     walkerSchema = DateTime.Now;
             }
+        }
+
+        /// <summary>
+        /// (Re)starts controller polling. The new id ends the running loop at its next pass, and
+        /// the new thread waits for that loop to end before it polls; with the gamepad disabled
+        /// no new loop starts.
+        /// </summary>
+        private void LogoutSchema()
+        {
+            Guid id = m_RoleSchema = Guid.NewGuid();
+            BigBoxSettings settings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings();
+            if (!settings.EnableGamepad)
+                return;
+            GameControllerHandler.Initialize(settings.UseAllControllers, settings.ProblematicControllerCompatibility, settings.GamepadId, settings.GamepadName);
+            Thread? previous = m_ProducerSchema;
+            m_ProducerSchema = new Thread(() => WaitForThreadAndStop(ref previous, id)) { IsBackground = true };
+            m_ProducerSchema.Start();
+        }
+
+        // Controller bindings whose keyboard counterparts HandleKeyDown handles inline.
+
+        /// <summary>
+        /// Start attract mode at once (the keyboard's Start Attract Mode).
+        /// </summary>
+        private void WriteVisitor()
+        {
+            App.AttractMode.Initialize();
+            App.AttractMode.TimerElapsed(this, null);
+        }
+
+        /// <summary>
+        /// Wheel spin: starts on the press and stops with the release (RevertAuthentication).
+        /// </summary>
+        private void PatchVisitor()
+        {
+            App.AttractMode.WheelSpinEnabled = true;
+            App.AttractMode.WheelSpinPressed = true;
+            App.AttractMode.Initialize();
+            App.AttractMode.TimerElapsed(this, null);
+        }
+
+        private void RevertAuthentication() => App.AttractMode.WheelSpinPressed = false;
+
+        /// <summary>
+        /// Achievements and star rating act on the selected game of a games view.
+        /// </summary>
+        private void InterruptVisitor()
+        {
+            Game? game = (ActiveViewModel as GamesViewModelBase)?.SelectedGame;
+            if (game != null)
+                ShowAchievementsPopup(game);
+        }
+
+        private void DefineVisitor()
+        {
+            GamesViewModelBase? gamesViewModel = ActiveViewModel as GamesViewModelBase;
+            if (gamesViewModel?.SelectedGame != null)
+                ShowStarRatingPopup(gamesViewModel.SelectedGame, value => RefreshGameOnValueChanged(gamesViewModel, value));
+        }
+
+        /// <summary>
+        /// Zoom goes to a web view or an achievements popup.
+        /// </summary>
+        private void PostVisitor()
+        {
+            (ActiveViewModel as WebViewModel)?.ZoomIn();
+            (ActiveViewModel as AchievementsPopupViewModel)?.ZoomIn();
+        }
+
+        private void CustomizeVisitor()
+        {
+            (ActiveViewModel as WebViewModel)?.ZoomOut();
+            (ActiveViewModel as AchievementsPopupViewModel)?.ZoomOut();
+        }
+
+        /// <summary>
+        /// The updater checks for a newer release and calls back, on the UI thread, the popup that
+        /// fits it.
+        /// </summary>
+        private void CreateVisitor()
+        {
+            BackgroundUpdater.CheckForUpdates(ShowOfficialUpdatePopup, ShowBetaUpdatePopup, ShowOfficialUpdateExpiredPopup, ShowBetaUpdateExpiredPopup, ShowOfficialUpdateDownloadedPopup, ShowBetaUpdateDownloadedPopup);
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
             bool usePauseScreen = true;
 
-            Data.Game gameBeingPlayed = GameBeingPlayed;
+            Unbroken.ValtaLor.Windows.Data.Game gameBeingPlayed = GameBeingPlayed;
 
             // A game that overrides the defaults decides alone, even when its emulator disables
             // the pause screen. The emulator is consulted only when the game does not override.
@@ -100,6 +100,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 if (_StructSchema)
                 {
                     Threading.Invoke(PauseScreenViewModel.UnloadAssets, System.Windows.Threading.DispatcherPriority.Input);
+                    GetScummVmPauseScreenScripts(out pauseScriptContents, out resumeScriptContents, out resetScriptContents, out saveScriptContents, out loadScriptContents, out swapDiscsScriptContents);
 
                     suspendProcess = true;
                     forceScreenOpen = false;
@@ -107,7 +108,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
             else
             {
-                Threading.Invoke(ReloadPauseScreenAssets, System.Windows.Threading.DispatcherPriority.Input);
+                Threading.Invoke(PauseScreenViewModel.ReloadAssets, System.Windows.Threading.DispatcherPriority.Input);
+                GetDosBoxPauseScreenScripts(out pauseScriptContents, out resumeScriptContents, out resetScriptContents, out saveScriptContents, out loadScriptContents, out swapDiscsScriptContents);
             }
 
             // Some games define their own version even if the emulator also defines theirs
@@ -125,16 +127,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 forceScreenOpen = gameBeingPlayed.ForcefulPauseScreenActivation;
             }
 
-            // The view work is marshalled to the dispatcher at Input priority. Media is stopped
-            // only when the active view displays media.
+            // The view work is marshalled to the dispatcher at Input priority: the active view's
+            // videos are paused, then the pause screen opens, or closes when it is already open.
             Threading.Invoke(() =>
             {
-                GameBeingPlayed = GameBeingPlayed;
+                RevertSchema();
 
-                if (strategyService.ActiveViewModel is DisplaysMedia)
-                {
-                    strategyService.StopPlaying();
-                }
+                TogglePauseScreen(gameBeingPlayed, pauseScriptContents, resumeScriptContents, resetScriptContents, saveScriptContents, loadScriptContents, swapDiscsScriptContents, exitScriptContents, suspendProcess, forceScreenOpen);
             }, System.Windows.Threading.DispatcherPriority.Input);
         }
 
@@ -143,10 +142,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // Explicit casts throw InvalidCastException when a plugin passes implementations other
             // than the Data types. No stop or refresh actions are used, and the dependency check
             // is not skipped.
-            this.PlayGame((Data.Game)game, (Data.AdditionalApplication)app, null, null, (Data.Emulator)emulator, overrideCommandLine, false);
+            this.PlayGame((Unbroken.ValtaLor.Windows.Data.Game)game, (Unbroken.ValtaLor.Windows.Data.AdditionalApplication)app, null, null, (Unbroken.ValtaLor.Windows.Data.Emulator)emulator, overrideCommandLine, false);
         }
 
-        public void PlayGame(Data.Game game, Data.AdditionalApplication app, Action stopAction, Action refreshAction, Data.Emulator emulator = null, string commandLine = null, bool skipDependencyCheck = false)
+        public void PlayGame(Unbroken.ValtaLor.Windows.Data.Game game, Unbroken.ValtaLor.Windows.Data.AdditionalApplication app, Action stopAction, Action refreshAction, Unbroken.ValtaLor.Windows.Data.Emulator emulator = null, string commandLine = null, bool skipDependencyCheck = false)
         {
             // Without premium, only the trial popup is shown and nothing is launched.
             if (!Root.StateManager.IsPremium)
@@ -165,7 +164,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                 if (app != null)
                 {
-                    Data.AdditionalApplication additionalApplication = app;
+                    Unbroken.ValtaLor.Windows.Data.AdditionalApplication additionalApplication = app;
                     // A null EmulatorId yields a null flag, and GetValueOrDefault turns that into
                     // false. Only an id equal to Guid.Empty's string form shows the not-configured
                     // message.
@@ -195,7 +194,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     // lets a later call go past this check.
                     if (!skipDependencyCheck && !EmulatorDependencies.HasAllRequiredDependencies(game, app, commandLine))
                     {
-                        Threading.PriorityQueue(() => QueueInvoke(game, app, stopAction, refreshAction, emulator, commandLine));
+                        Threading.PriorityQueue(() => PlayGameWhenDependenciesMet(game, app, stopAction, refreshAction, emulator, commandLine));
                         return;
                     }
                 }
@@ -203,7 +202,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 {
                     // This applies the same empty-id rule as the additional application branch,
                     // using the game's EmulatorId.
-                    Data.Game game2 = game;
+                    Unbroken.ValtaLor.Windows.Data.Game game2 = game;
 
                     bool valueOrDefault;
                     if (game2 == null)
@@ -236,7 +235,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                     if (!skipDependencyCheck && !EmulatorDependencies.HasAllRequiredDependencies(game, null, commandLine))
                     {
-                        Threading.PriorityQueue(() => QueueInvoke(game, app, stopAction, refreshAction, emulator, commandLine));
+                        Threading.PriorityQueue(() => PlayGameWhenGameDependenciesMet(game, app, stopAction, refreshAction, emulator, commandLine));
                         return;
                     }
                 }
@@ -258,7 +257,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     // Only the file name is kept, for example "C:\Emu\emu.exe" becomes "emu.exe".
                     ExeBeingRun = Path.GetFileName(emulator.ApplicationPath);
                 }
-                else if (app != null && app.UseEmulator && !string.IsNullOrEmpty(app.EmulatorId) && Root.DataManager.Emulators.TryGetValue(app.EmulatorId, out Data.Emulator emulator2))
+                else if (app != null && app.UseEmulator && !string.IsNullOrEmpty(app.EmulatorId) && Root.DataManager.Emulators.TryGetValue(app.EmulatorId, out Unbroken.ValtaLor.Windows.Data.Emulator emulator2))
                 {
                     EmulatorBeingRun = emulator2;
                     AutoHotkey.CurrentExitGameScript = emulator2.ExitAutoHotkeyScript?.Replace("{{{StartupEXE}}}", Path.GetFileName(emulator2.ApplicationPath));
@@ -357,7 +356,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         }
                         else if (flag3)
                         {
-                            Data.Emulator emulator3 = EmulatorBeingRun;
+                            Unbroken.ValtaLor.Windows.Data.Emulator emulator3 = EmulatorBeingRun;
 
                             bool flag4;
 
@@ -431,7 +430,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 aggressiveWindowHiding = EmulatorBeingRun.AggressiveWindowHiding;
                                 startupLoadDelay = EmulatorBeingRun.StartupLoadDelay;
                             }
-                            Data.BigBoxSettings globalBigBoxSettings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings();
+                            Unbroken.ValtaLor.Windows.Data.BigBoxSettings globalBigBoxSettings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings();
                             // The startup screen hides the mouse only when the system cursor is
                             // not already disabled theme-wide.
                             new WindowManager().ShowWindow(new MainStartupViewModel(new StartupViewModel(game, app, emulator, commandLine, globalBigBoxSettings.MinimumStartupScreenDisplayTime, aggressiveWindowHiding, startupLoadDelay, true), disableMinimizeAnim, startupLoadDelay, !globalBigBoxSettings.DisableSystemMouseCursor && globalBigBoxSettings.HideMouseCursorOnStartupScreens, hideMouse, globalBigBoxSettings.MinimumShutdownScreenDisplayTime, hideShutdownScreen, aggressiveWindowHiding, this.SteamBeingRun), null, null);
@@ -457,7 +456,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
             Root.DataManager.BackgroundReloadSave(() =>
             {
-                Data.AdditionalApplication _;
+                Unbroken.ValtaLor.Windows.Data.AdditionalApplication _;
 
                 if (Root.DataManager.AdditionalApplications.TryGetValue(id, out _))
                 {
@@ -474,7 +473,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
 
             // The list is materialised once, so the count in the prompt and the list passed to
-            // ShowRecordings are the same snapshot.
+            // SafelyMoveVideoFiles are the same snapshot.
             List<string> list = ObsStudio.GetNewVideos().ToList();
 
             if (list.Count <= 0)
@@ -485,7 +484,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // The count and the game title are passed as format arguments 0 and 1.
             this.Confirm(string.Format(Unbroken.ValtaLor.Properties.Strings.MessageWouldYouLiketoSaveGameRecordings, list.Count, GameBeingPlayed.Title), Unbroken.ValtaLor.Properties.Strings.LabelSaveRecordingsQuestion, delegate
             {
-                this.ShowRecordings(list);
+                this.SafelyMoveVideoFiles(list);
             }, true, null);
         }
 
@@ -507,7 +506,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                 if (vm != null)
                 {
-                    Data.Platform platform = vm.Platform;
+                    Unbroken.ValtaLor.Windows.Data.Platform platform = vm.Platform;
                     
                     if (vm.FilterType == Plugins.Data.FilterType.Platform)
                     {
@@ -532,7 +531,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                 Telemetry.ThemeChanged(theme);
             }
-            this.App.MarqueeViewModel?.ShowBlank();
+            App.MarqueeViewModel?.ShowBlank();
             this.strategyService.LoadViewModel(setup, ispol, control);
             // Notifications are raised after the load so that bindings read the new view.
             base.NotifyOfPropertyChange<ChildViewModelBase>(() => ActiveViewModel);
@@ -560,7 +559,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                 if (vm != null)
                 {
-                    Data.Platform platform = vm.Platform;
+                    Unbroken.ValtaLor.Windows.Data.Platform platform = vm.Platform;
 
                     if (vm.FilterType == Plugins.Data.FilterType.Platform)
                     {
@@ -584,7 +583,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 this.DestroySchema(theme);
             }
 
-            this.App.MarqueeViewModel?.ShowBlank();
+            App.MarqueeViewModel?.ShowBlank();
             this.strategyService.SwapViewModel(i, pol);
 
             base.NotifyOfPropertyChange<ChildViewModelBase>(() => ActiveViewModel);
@@ -597,12 +596,22 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// The signature matches a System.Timers.Timer Elapsed handler. The upgrade prompt opens
         /// only through the message's callback.
         /// </summary>
-        private void LoginSchema(object v, System.Timers.ElapsedEventArgs second)
+        private void M_WorkerService_Elapsed(object v, System.Timers.ElapsedEventArgs second)
         {
             this.ShowMessage(Unbroken.ValtaLor.Properties.Strings.MessageBigBoxTrialPeriodExpired, Unbroken.ValtaLor.Properties.Strings.LabelUpgradeToValtaLorPremium, true, 0.75f, 0.45f, null, delegate
             {
                 this.ShowUpsell(null);
             });
+        }
+
+        /// <summary>
+        /// The upgrade offer that premium-only features show; source goes to the trial popup
+        /// telemetry.
+        /// </summary>
+        private void ShowUpsell(string source)
+        {
+            Telemetry.TrialPopupShown(source, null);
+            this.ShowTrialRestrictionPopup();
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 	{
 		private void ApplyFilterValue(FiltersViewModelBase filtersViewModel, ThemeSettings themeSettings, string value)
 		{
-			ConcatSchema(filtersViewModel, themeSettings, value);
+			SwitchPlatformsViewFinished(filtersViewModel, themeSettings, value);
 		}
 
 		private void RefreshGameOnValueChanged(GamesViewModelBase gamesViewModel, float value)

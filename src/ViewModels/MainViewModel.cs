@@ -26,13 +26,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		private readonly Timer m_WorkerService;
 
-		private Point mousePosition;
+		private Point m_ProcService;
 
 		private string lastStatus;
 
 		private string currentTheme;
 
-		private TransitionSelector transitionSelector;
+		private TransitionSelector m_WrapperSchema;
 
 		private bool isGameLaunching;
 
@@ -52,13 +52,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		private bool isMouseCaptured;
 
-		private Thread workerThread;
+		private Thread m_ProducerSchema;
 
 		private DateTime lastInputTime;
 
 		private Guid selectedGameId;
 
-		private readonly DateTime launchTime;
+		private readonly DateTime importerSchema;
 
 		private Guid lastGameId;
 
@@ -92,9 +92,46 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		private bool typingEnabled;
 
+		// Theme demo: its id (Guid.Empty when none runs) and start time.
+		private Guid _ConfigurationSchema;
+
+		private DateTime _AttrSchema;
+
+		// The controller poll loop runs while m_RoleSchema holds the id it was started with.
+		private Guid m_RoleSchema;
+
+		// When the last game pause was accepted.
+		private DateTime _AuthenticationSchema;
+
+		// Keyboard directions held down: up, down, left, right.
+		private bool _VisitorSchema;
+
+		private bool _ParamsSchema;
+
+		private bool serviceSchema;
+
+		private bool schemaSchema;
+
+		// Back held down (keyboard, then controller): when the hold began and the once-per-hold latch.
+		private DateTime? m_AdapterSchema;
+
+		private bool tokenSchema;
+
+		private DateTime? watcherSchema;
+
+		private bool m_InterpreterSchema;
+
+		// The game being played runs in DOSBox (templateSchema) or ScummVM (_StructSchema).
+		private bool templateSchema;
+
+		private bool _StructSchema;
+
+		// Set once the first activation has queued the update check.
+		private bool regSchema;
+
 		private readonly NavigationManager strategyService = new NavigationManager();
 
-		internal NavigationManager Navigation => strategyService;
+		internal NavigationManager FlushVisitor() => strategyService;
 
 		public Visibility MemoryTestingVisibility { get; set; }
 
@@ -185,7 +222,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			}
 		}
 
-		private void _themeSettingsChanged_CultureChanged(string instance)
+		private void DestroySchema(string instance)
 		{
 			// Re-selecting the current theme is a no-op.
 			if (currentTheme == instance)
@@ -213,7 +250,6 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				App.Splash.Close(new TimeSpan(1000L));
 			}
 			ResolveSplashOrCleanup();
-			Threading.Queue(RunStartupTasks);
 			// Plugins hear about startup after the input hook is attached and the startup work is
 			// queued.
 			foreach (ISystemEventsPlugin plugin in Root.SystemEventsPlugins.Values)
@@ -228,6 +264,60 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				{
 					Root.Logging.PublishIgnoredException(ex, null);
 				}
+			}
+		}
+
+		/// <summary>
+		/// Going back from a lone system menu opens the theme's default view (see
+		/// NavigationManager.Back), so the program starts there with the system menu one step back.
+		/// </summary>
+		private void SelectInitialView()
+		{
+			ShowSystem(true);
+			Back();
+		}
+
+		/// <summary>
+		/// The closed splash is dropped so it is neither closed again nor kept alive.
+		/// </summary>
+		private static void ResolveSplashOrCleanup()
+		{
+			App.Splash = null;
+		}
+
+		/// <summary>
+		/// Loads the sounds with no platform, so they are ready for the startup sound.
+		/// </summary>
+		private void OnPriorityStartup()
+		{
+			Sound.InitializeSounds((Unbroken.ValtaLor.Data.PlatformBase)null);
+		}
+
+		/// <summary>
+		/// Memory testing: refreshes the figures of the memory overlay every second until exit.
+		/// </summary>
+		private void BackupView()
+		{
+			while (!App.Exiting)
+			{
+				using (global::System.Diagnostics.Process process = global::System.Diagnostics.Process.GetCurrentProcess())
+				{
+					MemoryUsed = process.PrivateMemorySize64;
+				}
+				NondisposedFiltersViewsCount = FiltersViewModelBase.NondisposedCount;
+				NondisposedGamesViewsCount = GamesViewModelBase.NondisposedCount;
+				Thread.Sleep(1000);
+			}
+		}
+
+		/// <summary>
+		/// While the mouse is disabled, its input is dropped before any element sees it.
+		/// </summary>
+		private void InputManager_PreProcessInput(object sender, global::System.Windows.Input.PreProcessInputEventArgs e)
+		{
+			if (e.StagingItem.Input is global::System.Windows.Input.MouseEventArgs && !MouseEnabled)
+			{
+				e.Cancel();
 			}
 		}
 
@@ -257,7 +347,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		/// Each read rebuilds the selector from the current theme's settings and stores it in the
 		/// field.
 		/// </summary>
-		public TransitionSelector TransitionSelector => transitionSelector = Transitions.Transitions.GetTransitionSelector(Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().ScreenTransition);
+		public TransitionSelector TransitionSelector => m_WrapperSchema = Transitions.Transitions.GetTransitionSelector(Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().ScreenTransition);
 
 		public TransitionSelector ThemeDemoNotificationTransitionSelector => Transitions.Transitions.GetTransitionSelector("Fade");
 
@@ -497,7 +587,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			}
 			set
 			{
-				MoveTo(value, false, null);
+				MoveSchema(value, false, null);
 			}
 		}
 
@@ -560,15 +650,15 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				m_WorkerService.Elapsed += M_WorkerService_Elapsed;
 				m_WorkerService.Start();
 			}
-			Game.GameExited += _game_GameExited;
-			m_SystemService.Elapsed += m_SystemService_Elapsed;
+			Game.GameExited += GamePlayingFinished;
+			m_SystemService.Elapsed += (sender, e) => HideMusicNotification();
 			// AttractMode is created before App.MainViewModel is set to this instance below.
 			App.AttractMode = new AttractMode();
 			KeyboardAutomation.Initialize(currentThemeSpecificBigBoxSettings.EnableKeyboardAutomation, currentThemeSpecificBigBoxSettings.KeyboardAutomationHoldKey, currentThemeSpecificBigBoxSettings.KeyboardAutomationCloseKey, currentThemeSpecificBigBoxSettings.KeyboardAutomationStartKey, currentThemeSpecificBigBoxSettings.KeyboardAutomationVolumeUpKey, currentThemeSpecificBigBoxSettings.KeyboardAutomationVolumeDownKey, currentThemeSpecificBigBoxSettings.KeyboardGamePause, currentThemeSpecificBigBoxSettings.KeyboardAutomationGamePauseKey, GamePause, GamePauseValid, 0, currentThemeSpecificBigBoxSettings.KeyboardAutomationScreenshot);
 			// From here on, App and plugins can reach this instance through these globals.
 			App.MainViewModel = this;
 			PluginHelper.BigBoxMainViewModel = this;
-			launchTime = DateTime.Now;
+			importerSchema = DateTime.Now;
 			BadgeManager.AddBadge(new AmazonGamesBadge());
 			BadgeManager.AddBadge(new BrokenBadge());
 			BadgeManager.AddBadge(new CompletedBadge());
@@ -679,6 +769,28 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			filtersViewModelBase.UsePlatformCategories = true;
 			filtersViewModelBase.Populate(true);
 			return filtersViewModelBase;
+		}
+
+		/// <summary>
+		/// Builds a list's quick-jump index: "#" and A to Z, led for games lists by the search,
+		/// filter and favourites entries. The index starts hidden.
+		/// </summary>
+		internal static BindableCollection<PropertyChangedBase> CreateIndex(Func<string, Unbroken.ValtaLor.Windows.MenuActions.MenuActionBase, PropertyChangedBase> createItem, out Visibility visibility, bool gamesList)
+		{
+			BindableCollection<PropertyChangedBase> index = new BindableCollection<PropertyChangedBase>();
+			if (gamesList)
+			{
+				index.Add(createItem("🔎", null));
+				index.Add(createItem("☷", null));
+				index.Add(createItem("★", null));
+			}
+			index.Add(createItem("#", null));
+			for (char letter = 'A'; letter <= 'Z'; letter++)
+			{
+				index.Add(createItem(letter.ToString(), null));
+			}
+			visibility = Visibility.Collapsed;
+			return index;
 		}
 	}
 }
