@@ -1,5 +1,4 @@
 using BigBox.Schemes;
-using BigBoxBackgroundUpdater;
 using CefSharp;
 using Microsoft.Win32;
 using System;
@@ -18,7 +17,6 @@ using Unbroken.ValtaLor.Windows.BigBox.Data;
 using System.Windows.Threading;
 using Unbroken.ValtaLor.Data;
 using Unbroken.ValtaLor.Plugins;
-using Unbroken.ValtaLor.Search;
 using Unbroken.ValtaLor.Windows;
 using Unbroken.ValtaLor.Windows.Audio;
 using Unbroken.ValtaLor.Windows.BigBox;

@@ -6,13 +6,9 @@ using System.IO;
 using System.Linq;
 using System.Windows.Threading;
 using Unbroken.ValtaLor.Properties;
-using Unbroken.ValtaLor.Windows.BigBox.Extensions;
 using Unbroken.ValtaLor.Windows.BigBox.ViewModels;
 using Unbroken.ValtaLor.Windows.Controls.CoverFlow;
 using Unbroken.ValtaLor.Windows.Data;
-using Unbroken.ValtaLor.Windows.EmuLib;
-using Unbroken.ValtaLor.Windows.IO;
-using Unbroken.ValtaLor.Windows.Platforms;
 using Unbroken.ValtaLor.Data;
 using Screen = System.Windows.Forms.Screen;
 

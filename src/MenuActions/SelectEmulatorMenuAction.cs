@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Unbroken.ValtaLor.Properties;
-using Unbroken.ValtaLor.Search;
 using Unbroken.ValtaLor.Windows.BigBox.ViewModels;
 using Unbroken.ValtaLor.Windows.Data;
 using Unbroken.ValtaLor.Windows.MenuActions;

@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using Unbroken.ValtaLor.Windows.BigBox.ViewModels;
 using Unbroken.ValtaLor.Windows.Data;
 using Unbroken.ValtaLor.Windows.MenuActions;
-using Unbroken.ValtaLor.Windows.Tasks.Launching;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
 {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Caliburn.Micro;
 using Unbroken.ValtaLor.Properties;
 using Unbroken.ValtaLor.Windows.BigBox.Controls;
-using Unbroken.ValtaLor.Windows.Extensions;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 {

@@ -13,7 +13,6 @@ using Unbroken.ValtaLor.Windows.Controls;
 using Unbroken.ValtaLor.Windows.Controls.CoverFlow;
 using Unbroken.ValtaLor.Windows.Data;
 using Unbroken.ValtaLor.Windows.MenuActions;
-using Unbroken.ValtaLor.Windows.PlaylistActions;
 using Unbroken.ValtaLor.Windows.ViewModels;
 using Platform = Unbroken.ValtaLor.Windows.Data.Platform;
 

@@ -15,11 +15,9 @@ using Unbroken.ValtaLor.Windows.Controls;
 using Unbroken.ValtaLor.Windows.Controls.CoverFlow;
 using Unbroken.ValtaLor.Windows.Data;
 using Unbroken.ValtaLor.Windows.MenuActions;
-using Unbroken.ValtaLor.Windows.Utils;
 using VideoControl = Unbroken.ValtaLor.Windows.Controls.VideoControl;
 using Unbroken.ValtaLor.Data;
 using Unbroken.ValtaLor.Plugins.Data;
-using Unbroken.ValtaLor.Windows.AppModel;
 using Unbroken.ValtaLor.Properties;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels

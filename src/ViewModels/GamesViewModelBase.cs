@@ -17,7 +17,6 @@ using Unbroken.ValtaLor.Windows.Data.CloudSync;
 using Unbroken.ValtaLor.Plugins;
 using Unbroken.ValtaLor.Plugins.Data;
 using Unbroken.ValtaLor.Windows.MenuActions;
-using Unbroken.ValtaLor.Windows.Search;
 using Unbroken.ValtaLor.Windows.Transitions;
 using Unbroken.ValtaLor.Windows.Views;
 using Unbroken.ValtaLor.Windows.ViewModels;

@@ -16,7 +16,6 @@ using Unbroken.ValtaLor.Windows.BigBox.Data;
 using Unbroken.ValtaLor.Windows.BigBox.ViewModels;
 using Unbroken.ValtaLor.Windows.Data;
 using Unbroken.ValtaLor.Windows.GameControllers;
-using Unbroken.ValtaLor.Windows.MediaPlayback;
 using Unbroken.ValtaLor.Windows.Views;
 using Action = System.Action;
 using Screen = System.Windows.Forms.Screen;

@@ -11,7 +11,6 @@ using Unbroken.ValtaLor.Windows.Data;
 using Unbroken.ValtaLor.Windows.Views;
 using Unbroken;
 using Unbroken.ValtaLor.Data;
-using Unbroken.ValtaLor.Windows.Search;
 using Unbroken.ValtaLor.Windows.ViewModels;
 using Unbroken.ValtaLor.Properties;
 

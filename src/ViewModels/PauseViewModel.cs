@@ -1,5 +1,4 @@
 using System.Windows;
-using Unbroken.ValtaLor.Windows.Shared.ViewModels;
 using Unbroken.ValtaLor.Windows.ViewModels;
 using Unbroken.ValtaLor.Properties;
 using Unbroken.ValtaLor.Windows.Data;

@@ -6,12 +6,9 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Caliburn.Micro;
 using Unbroken.ValtaLor.Windows.BigBox.Controls;
-using Unbroken.ValtaLor.Windows.BigBox.Helpers;
 using Unbroken.ValtaLor.Windows.Controls.CoverFlow;
 using Unbroken.ValtaLor.Windows.Data;
-using Unbroken.ValtaLor.Windows.LedBlinky;
 using Unbroken.ValtaLor.Windows.Transitions;
-using Unbroken.ValtaLor.Windows.Utilities;
 using Unbroken.ValtaLor.Windows.Audio;
 using Unbroken.ValtaLor.Plugins;
 

@@ -1,4 +1,3 @@
-using Unbroken.ValtaLor.Windows.Windows;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels;
 

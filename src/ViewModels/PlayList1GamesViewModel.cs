@@ -7,7 +7,6 @@ using Caliburn.Micro;
 using Unbroken.ValtaLor.Plugins.Data;
 using Unbroken.ValtaLor.Windows.Data;
 using Unbroken;
-using Unbroken.ValtaLor.Windows.BigBox.Events;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 {

@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Caliburn.Micro;
-using Unbroken.ValtaLor.BigBox.Main;
-using Unbroken.ValtaLor.BigBox.ViewModels;
 using Unbroken.ValtaLor.Properties;
 using Unbroken.ValtaLor.Windows;
 using Unbroken.ValtaLor.Windows.BigBox.MenuActions;

@@ -5,10 +5,7 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Caliburn.Micro;
 using Unbroken.ValtaLor.Plugins;
-using Unbroken.ValtaLor.Windows.BigBox.Models;
 using Unbroken.ValtaLor.Windows.MenuActions;
-using Unbroken.ValtaLor.Windows.VideoPlaylist;
-using Unbroken.ValtaLor.Windows.VLCPlaylist;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 {

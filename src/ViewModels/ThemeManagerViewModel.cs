@@ -10,8 +10,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using Caliburn.Micro;
 using CefSharp;
-using Unbroken.ValtaLor.Conditions;
-using Unbroken.ValtaLor.Purchasing;
 using Unbroken.ValtaLor.Windows.Transitions;
 using Unbroken.ValtaLor.Themes;
 using Unbroken.ValtaLor.Properties;

@@ -7,7 +7,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Windows;
 using Unbroken.ValtaLor.Themes;
-using Unbroken.ValtaLor.Windows.Themes;
 using Unbroken.ValtaLor.Properties;
 using Unbroken.ValtaLor.Windows.Data;
 using Unbroken.ValtaLor.Windows;

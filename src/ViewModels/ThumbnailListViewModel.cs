@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Caliburn.Micro;
 using Unbroken.ValtaLor.Plugins;
-using Unbroken.ValtaLor.Windows.BigBox.Models;
 using Unbroken.ValtaLor.Windows.MenuActions;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels

@@ -14,7 +14,6 @@ using Unbroken.ValtaLor.Windows.ViewModels;
 using Unbroken.ValtaLor.Windows.BigBox.Controls;
 using Unbroken.ValtaLor.Windows.Controls.CoverFlow;
 using System.Windows.Controls;
-using Unbroken.ValtaLor.Plugins.PluginManagement;
 using Unbroken.ValtaLor.Plugins;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels;

@@ -1,5 +1,4 @@
 using Unbroken.ValtaLor.Plugins.Data;
-using Unbroken.ValtaLor.Windows.BigBox.Events;
 using Unbroken.ValtaLor.Windows.Data;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels

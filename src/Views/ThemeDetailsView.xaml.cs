@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Caliburn.Micro;
 using Unbroken.ValtaLor.Windows.BigBox.Controls;
 using Unbroken.ValtaLor.Windows.BigBox.ViewModels;
-using Unbroken.ValtaLor.Windows.Extensions;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.Views
 {

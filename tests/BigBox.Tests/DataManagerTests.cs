@@ -111,7 +111,7 @@ namespace BigBox.Tests
         public void BackgroundSaveFirstReloadsFilesChangedByAnotherProgram()
         {
             WriteLibrary();
-            var data = Load();
+            Load();
             var path = Write("Platforms/Famicom.xml", "<PlatformGames><Games><Game><Id>n1</Id><Title>Renamed</Title><Platform>Famicom</Platform></Game></Games></PlatformGames>");
             File.SetLastWriteTimeUtc(path, DateTime.UtcNow.AddMinutes(1));
 
