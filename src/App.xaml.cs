@@ -371,7 +371,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
                         Directory.CreateDirectory(Path.Combine(views, "WallGamesView"));
                     }
                     // Write wall views
-                    foreach (DictionaryEntry entry in Properties.WallGamesView.ResourceManager.GetResourceSet(CultureInfo.CurrentCulture, true, true)!)
+                    foreach (DictionaryEntry entry in Unbroken.ValtaLor.Windows.BigBox.Properties.WallGamesView.ResourceManager.GetResourceSet(CultureInfo.CurrentCulture, true, true)!)
                     {
                         // Underscores in a key become spaces: key Some_View is written as Some
                         // View.xaml. The Wall2 and Wall4 folders below use the same rule.
@@ -384,7 +384,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
                         Directory.CreateDirectory(Path.Combine(views, "Wall2GamesView"));
                     }
                     // Write wall views
-                    foreach (DictionaryEntry entry in Properties.Wall2GamesView.ResourceManager.GetResourceSet(CultureInfo.CurrentCulture, true, true)!)
+                    foreach (DictionaryEntry entry in Unbroken.ValtaLor.Windows.BigBox.Properties.Wall2GamesView.ResourceManager.GetResourceSet(CultureInfo.CurrentCulture, true, true)!)
                     {
                         File.WriteAllBytes(Path.Combine(views, "Wall2GamesView", entry.Key.ToString()!.Replace('_',' ') + ".xaml"), (byte[])entry.Value!);
                     }
@@ -395,7 +395,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
                         Directory.CreateDirectory(Path.Combine(views, "Wall4GamesView"));
                     }
                     // Write wall views
-                    foreach (DictionaryEntry entry in Properties.Wall4GamesView.ResourceManager.GetResourceSet(CultureInfo.CurrentCulture, true, true)!)
+                    foreach (DictionaryEntry entry in Unbroken.ValtaLor.Windows.BigBox.Properties.Wall4GamesView.ResourceManager.GetResourceSet(CultureInfo.CurrentCulture, true, true)!)
                     {
                         File.WriteAllBytes(Path.Combine(views, "Wall4GamesView", entry.Key.ToString()!.Replace('_',' ') + ".xaml"), (byte[])entry.Value!);
                     }

@@ -588,7 +588,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             OnMusicStopped();
             PauseVideo();
 
-            _ = App.MainViewModel.ShowGame(SelectedGame, filterType, platform);
+            App.MainViewModel.ShowGame(SelectedGame, filterType, platform);
             return true;
         }
 
@@ -606,11 +606,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     {
                         case "🔎":
                             IndexActive = false;
-                            _ = App.MainViewModel.ShowSearchPopup();
+                            App.MainViewModel.ShowSearchPopup();
                             return true;
                         case "☷":
                             IndexActive = false;
-                            _ = App.MainViewModel.ShowFilterPopup(Filters);
+                            App.MainViewModel.ShowFilterPopup(Filters);
                             return true;
                     }
                 }
@@ -640,7 +640,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
             else
             {
-                _ = App.MainViewModel.ShowGame(SelectedGame, filterType, platform);
+                App.MainViewModel.ShowGame(SelectedGame, filterType, platform);
             }
 
             return true;
@@ -683,11 +683,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
             if (prevIsSystemMenu && requireHoldToBackToSystem)
             {
-                _ = App.MainViewModel.ShowSystem(false);
+                App.MainViewModel.ShowSystem(false);
             }
             else
             {
-                _ = App.MainViewModel.Back();
+                App.MainViewModel.Back();
             }
 
             return true;
@@ -998,7 +998,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
 
             PauseVideo();
-            _ = App.MainViewModel.ShowImages(SelectedGame, this);
+            App.MainViewModel.ShowImages(SelectedGame, this);
         }
 
         public override void Play()
@@ -1009,7 +1009,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
 
 
-            _ = App.MainViewModel.PlayGame(
+            App.MainViewModel.PlayGame(
                 SelectedGame,
                 null,
                 PauseVideo,
@@ -1304,7 +1304,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // A click acts like Enter. The select sound plays only when Enter was handled.
             if (OnEnter())
             {
-                _ = App.MainViewModel?.Sound?.PlaySelect();
+                App.MainViewModel?.Sound?.PlaySelect();
             }
         }
 

@@ -63,7 +63,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     this.Comparisons.Add(newFilterComparison);
                     this.Values.Add(newFilterValue);
 
-                    newFilterField.SelectedFieldName = Data.Fields.GetField(filter.FieldKey).Label;
+                    newFilterField.SelectedFieldName = Unbroken.ValtaLor.Windows.Data.Fields.GetField(filter.FieldKey).Label;
 
                     // If the saved field's label doesn't resolve to a field, the comparison is
                     // left unset and its combo collapsed.

@@ -9,6 +9,7 @@ using Unbroken.ValtaLor.Properties;
 using Unbroken.ValtaLor.Windows.Audio;
 using Unbroken.ValtaLor.Windows.Controls;
 using Unbroken.ValtaLor.Windows.Data;
+using Unbroken.ValtaLor.Windows.Forms;
 using DataManager = Unbroken.ValtaLor.Windows.Data.DataManager;
 using ViewModelBase = Unbroken.ValtaLor.Windows.BigBox.ViewModels.ChildViewModelBase;
 
@@ -581,7 +582,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     /// </summary>
     private void GenerateThemeSpecificSettingsFileIfNotExists(string theme) => Root.DataManager.SaveThemeSpecificBigBoxSettings(theme, Root.DataManager.GetThemeSpecificBigBoxSettings(theme));
 
-    public void ShowSystem(bool rebuild)
+    public void ShowSystem(bool rebuild = false)
     {
       // Sounds are reset to those with no platform before the system menu is shown.
       this.Sound?.InitializeSounds((Unbroken.ValtaLor.Data.PlatformBase) null);

@@ -515,7 +515,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             BigBoxSettings settings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings();
             if (!settings.EnableGamepad)
                 return;
-            GameControllerHandler.Initialize(settings.UseAllControllers, settings.ProblematicControllerCompatibility, settings.GamepadId, settings.GamepadName);
+            GameControllerHandler.Initialize(true, settings.UseAllControllers, settings.GamepadId, settings.GamepadName);
             Thread? previous = m_ProducerSchema;
             m_ProducerSchema = new Thread(() => WaitForThreadAndStop(ref previous, id)) { IsBackground = true };
             m_ProducerSchema.Start();

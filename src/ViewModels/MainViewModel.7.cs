@@ -488,7 +488,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }, true, null);
         }
 
-        internal void MoveSchema(ChildViewModelBase setup, bool ispol, string control)
+        internal void MoveSchema(ChildViewModelBase setup, bool ispol, string control = null)
         {
             // Selecting the view that is already active does nothing, including no theme reload.
             if (this.strategyService.ActiveViewModel == setup)

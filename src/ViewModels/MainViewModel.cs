@@ -701,7 +701,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			if (currentThemeSpecificBigBoxSettings.ThemesDemoSecondsBetweenThemeViewSwitching == 10)
 			{
 				MemoryTestingVisibility = Visibility.Visible;
-				new Thread(delegate
+				new Thread(delegate ()
 				{
 					BackupView();
 				}).Start();

@@ -183,7 +183,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             if (detailsInstance != instance)
                 return;
 
-            this.App.MarqueeViewModel?.SelectPlatform(platform);
+            App.MarqueeViewModel?.SelectPlatform(platform);
 
             if (detailsInstance != instance)
                 return;
@@ -542,11 +542,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
         public override void OnActivated()
         {
-            this.PreviousPage = this.App.MainViewModel.PreviousViewModelTitle;
+            this.PreviousPage = App.MainViewModel.PreviousViewModelTitle;
 
-            this.App.MainViewModel?.Sound?.InitializeSounds(null);
+            App.MainViewModel?.Sound?.InitializeSounds(null);
 
-            this.App.MarqueeViewModel?.SelectPlatform(SelectedPlatform);
+            App.MarqueeViewModel?.SelectPlatform(SelectedPlatform);
 
             // Resumes whichever video view model exists, preferring ImageVideoViewModel.
             if ((this.ImageVideoViewModel ??
@@ -578,7 +578,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     // Reset before repopulating, so the new level starts unloaded.
                     this.IsLoaded = false;
 
-                    this.App.MainViewModel.Sound.PlaySelect();
+                    App.MainViewModel.Sound.PlaySelect();
 
                     // Saved before SelectedParent changes below.
                     SaveLastSelectedChild();
@@ -607,7 +607,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                 this.PauseVideo();
 
-                this.App.MainViewModel.ShowGames(this.selectedItem.Platform, null, null, false);
+                App.MainViewModel.ShowGames(this.selectedItem.Platform, null, null, false);
 
                 return true;
             }
@@ -628,7 +628,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                 this.PauseVideo();
 
-                this.App.MainViewModel.ShowGame(selectedBox.Game, this.filterType);
+                App.MainViewModel.ShowGame(selectedBox.Game, this.filterType);
             }
 
             return true;
@@ -679,7 +679,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                 this.PauseVideo();
 
-                this.App.MainViewModel.ShowSystem(false);
+                App.MainViewModel.ShowSystem(false);
             }
 
             return true;

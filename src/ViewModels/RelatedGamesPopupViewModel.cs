@@ -425,7 +425,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                   ChildViewModelBase previousViewModel = App.MainViewModel.PreviousViewModel;
                   this.Dispose(true);
                   App.MainViewModel.HidePopup();
-                  App.MainViewModel.ResetSchema((object) gameSuggestion.LocalGame as Data.Game, previousViewModel);
+                  App.MainViewModel.ResetSchema((object) gameSuggestion.LocalGame as Unbroken.ValtaLor.Windows.Data.Game, previousViewModel);
                   return true;
                 }
                 // A suggestion with no local game opens its database page in a secondary popup,

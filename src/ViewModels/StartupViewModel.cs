@@ -41,7 +41,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             {
                 activity?.CloseAndDispose();
                 // Music resumes only once the error message is closed.
-                App.MainViewModel.ShowMessage(msg, timeout: 0.5f, width: 0.34f, callbackOnClose: Music.Resume);
+                App.MainViewModel.ShowMessage(msg, percentageWidth: 0.5f, percentageHeight: 0.34f, closeAction: Music.Resume);
             }
             else
             {
@@ -88,7 +88,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             {
 
                 activity?.CloseAndDispose();
-                App.MainViewModel.ShowMessage(msg, timeout: 0.5f, width: 0.34f, callbackOnClose: Music.Resume);
+                App.MainViewModel.ShowMessage(msg, percentageWidth: 0.5f, percentageHeight: 0.34f, closeAction: Music.Resume);
             }
             else
             {
@@ -191,7 +191,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             else
             {
                 activity?.CloseAndDispose();
-                App.MainViewModel.ShowMessage(msg, timeout: 0.5f, width: 0.34f, callbackOnClose: Music.Resume);
+                App.MainViewModel.ShowMessage(msg, percentageWidth: 0.5f, percentageHeight: 0.34f, closeAction: Music.Resume);
             }
         }
 

@@ -110,7 +110,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
 
         public override void OnMoveNext(bool held) {
 
-            if (this.OnDown(held)) {
+            if (this.OnDown(held, true)) {
 
                 // Theme-specific settings win; the global settings apply only when the theme has
                 // none.
@@ -139,7 +139,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
 
         public override void OnMovePrevious(bool held) {
 
-            if (this.OnUp(held)) {
+            if (this.OnUp(held, true)) {
 
                 var settings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings() ??
                                Root.DataManager.GetGlobalBigBoxSettings();

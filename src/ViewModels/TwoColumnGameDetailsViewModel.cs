@@ -16,6 +16,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 	/// </summary>
 	public class TwoColumnGameDetailsViewModel : GameDetailsViewModelBase
 	{
+		private double ScreenHeight;
+		private double ScreenWidth;
+
 		public TwoColumnGameDetailsViewModel(Game game, FilterType filterType) : base(game, filterType)
 		{
 			// A clear logo hides the text title. The ShowGameTitle setting then decides whether

@@ -162,7 +162,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         this.m_TempFilePath = Paths.GetTempFilePath();
         RushDownloader downloader = new RushDownloader(this.DownloadUrl, this.m_TempFilePath, 8, 1048576L, "Auto-Updates");
         downloader.Completed += new EventHandler(this.OnDownloadCompleted);
-        downloader.Failed += (EventHandler) ((sender, args) => App.MainViewModel.ShowMessage(string.Format((IFormatProvider) CultureInfo.CurrentCulture, Unbroken.ValtaLor.Properties.Strings.ErrorUnableToDownloadUpdate, (object) "Connection error"), (ImageSource) null, true, 0.5f, 0.34f, (string) null, (string) null));
+        downloader.Failed += (EventHandler) ((sender, args) => App.MainViewModel.ShowMessage(string.Format((IFormatProvider) CultureInfo.CurrentCulture, Unbroken.ValtaLor.Properties.Strings.ErrorUnableToDownloadUpdate, (object) "Connection error"), null, true, 0.5f, 0.34f, null, null));
         downloader.Progress += (EventHandler) ((sender, args) =>
         {
           this.ProgressBarMaximum = downloader.FileLength;

@@ -707,7 +707,7 @@ public class WallGamesViewModel : GamesViewModelBase
 
         Music.StopAndResumeBackground();
         OnMusicStopped();
-        DisposeVideo();
+        DisposeVideo(true);
 
         // if the preceding model is the system menu, don't dispose this one so it can be returned to
         if (shouldBackToSystem)

@@ -1290,8 +1290,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         }
         private void SetVlcBackgroundImage(System.Windows.Media.ImageSource asset)
         {
-            this.DelayDispose((this.BackgroundViewModel as BackgroundViewModel));
-            this.DelayDispose((this.BackgroundViewModel as ImageVideoViewModel));
+            DelayDispose((this.BackgroundViewModel as BackgroundViewModel));
+            DelayDispose((this.BackgroundViewModel as ImageVideoViewModel));
             // The VLC path assigns an empty view model first and then initialises it with the
             // image, plus videoPath for video.
             ImageVideoViewModel viewModel = new ImageVideoViewModel(false);
@@ -1304,8 +1304,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         }
         private void SetVlcBackgroundVideo(System.Windows.Media.ImageSource asset)
         {
-            this.DelayDispose((this.BackgroundViewModel as BackgroundViewModel));
-            this.DelayDispose((this.BackgroundViewModel as ImageVideoViewModel));
+            DelayDispose((this.BackgroundViewModel as BackgroundViewModel));
+            DelayDispose((this.BackgroundViewModel as ImageVideoViewModel));
             ImageVideoViewModel viewModel = new ImageVideoViewModel(false);
             this.BackgroundViewModel = viewModel;
             viewModel.Init(asset, this.videoPath);
@@ -1316,7 +1316,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         }
         private void SetVlcImage(System.Windows.Media.ImageSource ident)
         {
-            this.DelayDispose((IDisposable)this.ImageVideoViewModel);
+            DelayDispose((IDisposable)this.ImageVideoViewModel);
             this.ImageVideoViewModel = new ImageVideoViewModel(false);
             this.ImageVideoViewModel.Init(ident, null);
         }
@@ -1326,7 +1326,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         }
         private void SetVlcVideo(System.Windows.Media.ImageSource last)
         {
-            this.DelayDispose((IDisposable)this.ImageVideoViewModel);
+            DelayDispose((IDisposable)this.ImageVideoViewModel);
             this.ImageVideoViewModel = new ImageVideoViewModel(false);
             this.ImageVideoViewModel.Init(last, this.videoPath);
         }
@@ -1338,8 +1338,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         private void SetBackground(System.Windows.Media.ImageSource i)
         {
             // Either kind of background view model is disposed before being replaced.
-            this.DelayDispose((this.BackgroundViewModel as BackgroundViewModel));
-            this.DelayDispose((this.BackgroundViewModel as ImageVideoViewModel));
+            DelayDispose((this.BackgroundViewModel as BackgroundViewModel));
+            DelayDispose((this.BackgroundViewModel as ImageVideoViewModel));
             this.BackgroundViewModel = new BackgroundViewModel(i);
         }
         private void OnMusicStoppedHandler(object send, EventArgs map)
