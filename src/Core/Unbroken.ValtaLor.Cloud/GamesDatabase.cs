@@ -1,15 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
+using System.Xml;
+using System.Xml.Linq;
 using Unbroken.ValtaLor.Windows;
 
 namespace Unbroken.ValtaLor.Cloud
 {
-    /// <summary>The online games database's write side: the user's star ratings.</summary>
+    /// <summary>The online games database: the user's star ratings and the community high scores.</summary>
     public static class GamesDatabase
     {
         /// <summary>
@@ -38,6 +42,31 @@ namespace Unbroken.ValtaLor.Cloud
             catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
             {
                 Root.Logging.PublishIgnoredException(ex, "Uploading the star rating of game " + databaseId);
+            }
+        }
+
+        /// <summary>
+        /// The game's community high scores, best first: games/&lt;id&gt;/highscores answers
+        /// &lt;HighScores&gt;&lt;HighScore&gt;&lt;Player/&gt;&lt;Score/&gt;&lt;/HighScore&gt;...&lt;/HighScores&gt;. Empty when no address is set
+        /// or the request fails.
+        /// </summary>
+        public static List<(string Player, long Score)> GetHighScores(int databaseId)
+        {
+            var address = ServiceAddresses.GamesDatabase;
+            if (string.IsNullOrEmpty(address))
+            {
+                return new List<(string, long)>();
+            }
+            try
+            {
+                var xml = ServiceAddresses.Http.GetStringAsync(ServiceAddresses.Combine(address, "games/" + databaseId.ToString(CultureInfo.InvariantCulture) + "/highscores")).GetAwaiter().GetResult();
+                return XDocument.Parse(xml).Root.Elements("HighScore").Select(e => ((string)e.Element("Player") ?? string.Empty, (long?)e.Element("Score") ?? 0))
+                    .OrderByDescending(s => s.Item2).ToList();
+            }
+            catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException || ex is XmlException || ex is FormatException)
+            {
+                Root.Logging.PublishIgnoredException(ex, "Reading the high scores of game " + databaseId);
+                return new List<(string, long)>();
             }
         }
     }
