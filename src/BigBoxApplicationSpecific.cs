@@ -41,7 +41,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox
 
         public override void RunRomImport(RomImportTask task)
         {
-            throw new NotImplementedException();
+            // ROMs are imported in the desktop app; the full-screen program has no import screens.
+            Root.Logging.PublishWarning("A ROM import was requested, but the full-screen program cannot run imports.");
         }
 
         /// <summary>
@@ -74,9 +75,24 @@ namespace Unbroken.ValtaLor.Windows.BigBox
             return false;
         }
 
+        /// <summary>
+        /// Asks in a popup and waits for the answer: true for yes, false for no, null when the popup
+        /// is closed without an answer. Like ShouldStopForMissingDependencies, it must not be called
+        /// on the UI thread.
+        /// </summary>
         public override bool? PromptYesNo(string prompt)
         {
-            throw new NotImplementedException();
+            bool? answer = null;
+            var popupClosed = false;
+            Threading.Invoke(() => App.MainViewModel.ShowPopup(
+                new ConfirmPopupViewModel(null, prompt, () => answer = true, true, () => answer = false,
+                    null, null, 0.5, 0.34, () => popupClosed = true)), DispatcherPriority.Input);
+            while (!popupClosed)
+            {
+                Thread.Sleep(100);
+            }
+
+            return answer;
         }
 
         public override void ShowEmulatorNotConfiguredMessage(Game game, AdditionalApplication app = null)
@@ -95,9 +111,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox
             App.MainViewModel.ShowMessage(message, null, true, 0.5f, 0.34f);
         }
 
+        /// <summary>Redraws the game in the games view on screen, when that view shows it.</summary>
         public override void UpdateGameUi(Game game)
         {
-            throw new NotImplementedException();
+            Threading.Invoke(() =>
+            {
+                if (App.MainViewModel.NonPopupActiveViewModel is GamesViewModelBase view && view.SelectedGame == game)
+                {
+                    view.RefreshGame();
+                }
+            });
         }
     }
 }

@@ -17,12 +17,16 @@ namespace Caliburn.Micro
             this.useApplication = useApplication;
         }
 
-        // Hands the view assemblies to ViewLocator and runs OnStartup when the application starts.
+        // Hands the view assemblies to ViewLocator, sets up IoC and runs OnStartup when the application starts.
         protected void Initialize()
         {
             if (initialized)
                 return;
             initialized = true;
+            // Without a container, services are created on request.
+            IoC.GetInstance = (service, key) => Activator.CreateInstance(service);
+            IoC.GetAllInstances = service => new[] { Activator.CreateInstance(service) };
+            IoC.BuildUp = instance => { };
             ViewLocator.SetAssemblies(SelectAssemblies());
             if (useApplication && Application.Current != null)
                 Application.Current.Startup += (sender, e) => OnStartup(sender, e);
