@@ -81,7 +81,7 @@ public sealed class Bootstrapper : BootstrapperBase
 
          switch ( par )
          {
-            case MarqueeScreenCompatibilityMode.FiveThird:
+            case MarqueeScreenCompatibilityMode.HalfSizeStretched:
                stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""1*"" />
@@ -98,7 +98,7 @@ public sealed class Bootstrapper : BootstrapperBase
                         </Grid>
                         ";
                break;
-            case MarqueeScreenCompatibilityMode.FiveHalf:
+            case MarqueeScreenCompatibilityMode.ThirdSizeStretched:
                stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""1*"" />
@@ -115,7 +115,7 @@ public sealed class Bootstrapper : BootstrapperBase
                         </Grid>
                         ";
                break;
-            case MarqueeScreenCompatibilityMode.FourHalf:
+            case MarqueeScreenCompatibilityMode.BottomHalfCutOff:
                stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""*"" />
@@ -128,7 +128,7 @@ public sealed class Bootstrapper : BootstrapperBase
                         </Grid>
                         ";
                break;
-            case MarqueeScreenCompatibilityMode.FourThird:
+            case MarqueeScreenCompatibilityMode.TopHalfCutOff:
                stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""*"" />
@@ -141,7 +141,7 @@ public sealed class Bootstrapper : BootstrapperBase
                         </Grid>
                         ";
                break;
-            case MarqueeScreenCompatibilityMode.ThreeHalf:
+            case MarqueeScreenCompatibilityMode.BottomTwoThirdsCutOff:
                stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""*"" />
@@ -155,7 +155,7 @@ public sealed class Bootstrapper : BootstrapperBase
                         </Grid>
                         ";
                break;
-            case MarqueeScreenCompatibilityMode.ThreeFifth:
+            case MarqueeScreenCompatibilityMode.TopTwoThirdsCutOff:
                stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""*"" />
@@ -169,7 +169,7 @@ public sealed class Bootstrapper : BootstrapperBase
                         </Grid>
                         ";
                break;
-            case MarqueeScreenCompatibilityMode.ThreeFourth:
+            case MarqueeScreenCompatibilityMode.TopAndBottomOneThirdCutOff:
                stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""*"" />

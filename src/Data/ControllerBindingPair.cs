@@ -17,5 +17,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         public ControllerBinding Binding { get; set; }
 
         public ControllerBinding HoldBinding { get; set; }
+
+        // Shown in the controller mappings page, e.g. "Button5 + Button1".
+        public override string ToString() => HoldBinding == ControllerBinding.None ? Binding.ToString() : HoldBinding + " + " + Binding;
     }
 }

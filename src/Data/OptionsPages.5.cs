@@ -120,25 +120,24 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 		}
 
 		/// <summary>
-		/// The single-argument ToDictionary makes the label the key and the folder name the value,
-		/// which is the reverse of the fixed lists below. When m_AccountParams is false, the label
-		/// gets a suffix appended. The folder is rescanned on every access, and a missing Themes
-		/// folder throws from Directory.GetDirectories.
+		/// The folder name is the key (the stored value, as in the fixed lists below) and the label
+		/// the value. When m_AccountParams is false, the label gets a suffix appended. The folder is
+		/// rescanned on every access, and a missing Themes folder throws from Directory.GetDirectories.
 		/// </summary>
-		public static Dictionary<string, string> Themes => Directory.GetDirectories(Path.Combine(NamingHelper.RootFolder, "Themes")).Select(Path.GetFileName).ToDictionary((string name) => (!m_AccountParams) ? $"{name} {Strings.LabelExpandBranches}" : name);
+		public static Dictionary<string, string> Themes => Directory.GetDirectories(Path.Combine(NamingHelper.RootFolder, "Themes")).Select(Path.GetFileName).ToDictionary((string name) => name, (string name) => (!m_AccountParams) ? $"{name} {Strings.LabelExpandBranches}" : name);
 
 		/// <summary>
-		/// Same layout as Themes: label as key, folder name as value, read from StartupThemes on
+		/// Same layout as Themes: folder name as key, label as value, read from StartupThemes on
 		/// each access.
 		/// </summary>
 		public static Dictionary<string, string> StartupThemes => (from path in Directory.GetDirectories(Path.Combine(NamingHelper.RootFolder, "StartupThemes"))
-			select Path.GetFileName(path)).ToDictionary((string name) => (!m_AccountParams) ? $"{name} {Strings.LabelCopyBranches}" : name);
+			select Path.GetFileName(path)).ToDictionary((string name) => name, (string name) => (!m_AccountParams) ? $"{name} {Strings.LabelCopyBranches}" : name);
 
 		/// <summary>
 		/// Same layout, read from PauseThemes, with its own suffix string.
 		/// </summary>
 		public static Dictionary<string, string> PauseThemes => (from path in Directory.GetDirectories(Path.Combine(NamingHelper.RootFolder, "PauseThemes"))
-			select Path.GetFileName(path)).ToDictionary((string name) => (!m_AccountParams) ? $"{name} {Strings.LabelImportBranches}" : name);
+			select Path.GetFileName(path)).ToDictionary((string name) => name, (string name) => (!m_AccountParams) ? $"{name} {Strings.LabelImportBranches}" : name);
 
 		private static Dictionary<string, string> RestartTemplate()
 		{
@@ -886,6 +885,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			{
 				// Clears the cached cover flow images, so they have to be built again.
 				CoverFlowImageCache.ClearAll();
+				if (showWait)
+					Threading.Invoke(() => App.MainViewModel.HidePopup(), DispatcherPriority.Input);
 			});
 		}
 
@@ -895,6 +896,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			Threading.Queue(delegate
 			{
 				ThumbnailManager.Clear();
+				// The wait message closes when the work is done.
+				Threading.Invoke(() => App.MainViewModel.HidePopup(), DispatcherPriority.Input);
 			});
 		}
 
@@ -915,6 +918,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 						Root.Logging.PublishIgnoredException(ex, null);
 					}
 				}
+				// The wait message closes when the work is done.
+				Threading.Invoke(() => App.MainViewModel.HidePopup(), DispatcherPriority.Input);
 			});
 		}
 

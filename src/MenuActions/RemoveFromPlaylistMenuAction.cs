@@ -49,6 +49,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
 		{
 			// Remove the game from the playlist and call the callback so the list is updated
 			Playlist.RemoveGame(Game);
+			Root.DataManager.Save(false);
 			OnRemoved?.Invoke();
 		}
 	}

@@ -272,7 +272,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     /// <summary>
     /// Both are reached from the options screen, which saves the settings when it closes. The PIN
-    /// popup opens over the options popup.
+    /// popup opens over the options screen.
     /// </summary>
     private void ExcludeSchema() => this.ShowSecondaryPopup((ChildViewModelBase) new PinPopupViewModel(Strings.LabelSetPin, (Action<string>) (pin => Root.DataManager.GetGlobalBigBoxSettings().LockPin = pin)));
 
@@ -498,7 +498,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         string startupTheme = Root.DataManager.GetGlobalBigBoxSettings().StartupTheme;
         FilterItem filterItem = new FilterItem(new ManageThemesFilter(showInstalled, showAvailable, showInstalledWithUpdates, showAvailablePopular, showAvailableNewUpdated)
         {
-          SelectedFilterValue = string.IsNullOrEmpty(themeNameToSelect) ? startupTheme : themeNameToSelect
+          SelectedFilterValue = string.IsNullOrEmpty(themeNameToSelect) ? startupTheme : themeNameToSelect,
+          Startup = true
         });
         if (!string.IsNullOrEmpty(themeNameToSelect))
           filterItem.ExecuteInBackground();
@@ -524,7 +525,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         string pauseTheme = Root.DataManager.GetGlobalBigBoxSettings().PauseTheme;
         FilterItem filterItem = new FilterItem(new ManageThemesFilter(showInstalled, showAvailable, showInstalledWithUpdates, showAvailablePopular, showAvailableNewUpdated)
         {
-          SelectedFilterValue = string.IsNullOrEmpty(themeNameToSelect) ? pauseTheme : themeNameToSelect
+          SelectedFilterValue = string.IsNullOrEmpty(themeNameToSelect) ? pauseTheme : themeNameToSelect,
+          Pause = true
         });
         if (!string.IsNullOrEmpty(themeNameToSelect))
           filterItem.ExecuteInBackground();
@@ -557,7 +559,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         OptionsViewModel optionsViewModel = new OptionsViewModel(this, theme);
         optionsViewModel.Reload();
         optionsViewModel.SelectedMenuItem = optionsViewModel.MenuItems[1];
-        App.MainViewModel.ShowPopup((ChildViewModelBase) optionsViewModel);
+        // Options is a navigated screen (its items open popups over it), shown in place of the message.
+        Threading.Invoke((Action) (() => { this.HidePopup(); this.MoveSchema((ChildViewModelBase) optionsViewModel, false); }));
       }));
     }
 
@@ -574,7 +577,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     {
       OptionsViewModel optionsViewModel = new OptionsViewModel(this);
       optionsViewModel.Reload();
-      this.ShowPopup((ChildViewModelBase) optionsViewModel);
+      Threading.Invoke((Action) (() => { this.HidePopup(); this.MoveSchema((ChildViewModelBase) optionsViewModel, false); }));
     }
 
     /// <summary>

@@ -41,7 +41,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			ActiveViewModel = viewModel;
 
 			// queue re-scanning games which require scan to be complete
-			Threading.Queue(() => viewModel.Init(FilterType.Search, query, query, filters));
+			Threading.Queue(() => viewModel.Init(FilterType.Search, query ?? string.Empty, query, filters));
 		}
 
 		public void ShowGames(IPlatform platform)
@@ -657,19 +657,15 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				// reload settings/platforms/playlists and set new theme
 				if (filterType == FilterType.Platform && platform != null)
 				{
-					if (platform is Playlist)
-						Root.DataManager.BackgroundReloadSave(() =>
-						{
-							// open full details page directly because closing it would start a video
-							new FullDetailsMenuAction((platform as Playlist).PlaylistGames.FirstOrDefault(g => g.Game.GetIsValid() &&
-								g.Game.GetAllAvailableImagePaths().Count > 1)?.Game).OnEnter();
-						});
-					else
-						Root.DataManager.BackgroundReloadSave(() => ShowPlaylists());
+					// The platform or playlist keeps its own theme, which ShowGames below reads.
+					platform.BigBoxTheme = theme;
+					Root.DataManager.BackgroundReloadSave(() => platform.PatchOrder());
 				}
 				else
 				{
 					Root.BigBoxThemeOverride = null;
+					// Set at once too, so the view reopened below already uses the new theme.
+					Root.DataManager.GetGlobalBigBoxSettings().Theme = theme;
 					Root.DataManager.BackgroundReloadSave(() => Root.DataManager.GetGlobalBigBoxSettings().Theme = theme);
 				}
 
@@ -759,22 +755,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			// list.
 			if (Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().RememberViewForEachPlatform && filterType == FilterType.Platform && platform != null)
 			{
-				if (platform is Playlist)
-					Root.DataManager.BackgroundReloadSave(() =>
-					{
-						// open full details page directly because closing it would start a video
-						new FullDetailsMenuAction((platform as Playlist).PlaylistGames.FirstOrDefault(g => g.Game.GetIsValid() &&
-							g.Game.GetAllAvailableImagePaths().Count > 1)?.Game).OnEnter();
-					});
-				else
-					Root.DataManager.BackgroundReloadSave(() =>
-					{
-						// These three steps run inside the background reload. The override is set
-						// from the value just saved.
-						platform.BigBoxView = nextViewId;
-						Root.DataManager.SavePlatform(platform);
-						Root.BigBoxThemeOverride = platform.BigBoxView;
-					});
+				// Set at once, so the ShowGames below already opens the chosen view.
+				platform.BigBoxView = nextViewId;
+				Root.DataManager.BackgroundReloadSave(() => platform.PatchOrder());
 			}
 			else
 			{
@@ -806,6 +789,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				Music.StopAndResumeBackground();
 
 				Root.BigBoxThemeOverride = null;
+				// Set at once too, so the view reopened below already uses the new theme.
+				Root.DataManager.GetGlobalBigBoxSettings().Theme = theme;
 				Root.DataManager.BackgroundReloadSave(() => Root.DataManager.GetGlobalBigBoxSettings().Theme = theme);
 
 				// PlaylistsOnly is checked before UsePlatformCategories, so a view with both set
@@ -826,6 +811,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				Music.StopAndResumeBackground();
 
 				Root.BigBoxThemeOverride = null;
+				// Set at once too, so the view reopened below already uses the new theme.
+				Root.DataManager.GetGlobalBigBoxSettings().Theme = theme;
 				Root.DataManager.BackgroundReloadSave(() => Root.DataManager.GetGlobalBigBoxSettings().Theme = theme);
 
 				// The discover page is reopened as a swap after the reload is queued.

@@ -101,7 +101,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             FiltersViewModelBase filtersViewModel = ActiveViewModel as FiltersViewModelBase;
             if (filtersViewModel != null)
             {
-                if (filtersViewModel.FilterType != FilterType.PlatformOrCategoryOrPlaylist)
+                if (filtersViewModel.FilterType != FilterType.Platform)
                 {
                     return;
                 }

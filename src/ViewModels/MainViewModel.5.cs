@@ -205,29 +205,29 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // a fresh press. The remaining buttons are checked on their own. The state must be a
       // GameControllerStatus and the instance a MainPauseView, or the casts throw.
       GameControllerStatus result = (GameControllerStatus) state;
-      if (result.GetIsBindingHeldForAction(InputAction.LeftAnalogUp))
+      if (result.GetIsBindingHeldForAction(InputAction.MenuUp))
         ((MainPauseView) instance).ControllerUp(true);
-      else if (result.GetIsBindingHeldForAction(InputAction.LeftAnalogDown))
+      else if (result.GetIsBindingHeldForAction(InputAction.MenuDown))
         ((MainPauseView) instance).ControllerDown(true);
-      else if (result.GetWasBindingJustPressedForAction(InputAction.LeftAnalogUp))
+      else if (result.GetWasBindingJustPressedForAction(InputAction.MenuUp))
         ((MainPauseView) instance).ControllerUp(false);
-      else if (result.GetWasBindingJustPressedForAction(InputAction.LeftAnalogDown))
+      else if (result.GetWasBindingJustPressedForAction(InputAction.MenuDown))
         ((MainPauseView) instance).ControllerDown(false);
-      if (result.GetIsBindingHeldForAction(InputAction.LeftAnalogLeft))
+      if (result.GetIsBindingHeldForAction(InputAction.MenuLeft))
         ((MainPauseView) instance).ControllerLeft(true);
-      else if (result.GetIsBindingHeldForAction(InputAction.LeftAnalogRight))
+      else if (result.GetIsBindingHeldForAction(InputAction.MenuRight))
         ((MainPauseView) instance).ControllerRight(true);
-      else if (result.GetWasBindingJustPressedForAction(InputAction.LeftAnalogLeft))
+      else if (result.GetWasBindingJustPressedForAction(InputAction.MenuLeft))
         ((MainPauseView) instance).ControllerLeft(false);
-      else if (result.GetWasBindingJustPressedForAction(InputAction.LeftAnalogRight))
+      else if (result.GetWasBindingJustPressedForAction(InputAction.MenuRight))
         ((MainPauseView) instance).ControllerRight(false);
-      if (result.GetWasBindingJustPressedForAction(InputAction.Back))
+      if (result.GetWasBindingJustPressedForAction(InputAction.Return))
         ((MainPauseView) instance).ControllerBack();
-      if (result.GetWasBindingJustPressedForAction(InputAction.Select))
+      if (result.GetWasBindingJustPressedForAction(InputAction.Accept))
         ((MainPauseView) instance).ControllerSelect();
-      if (result.GetWasBindingJustPressedForAction(InputAction.PageUp))
+      if (result.GetWasBindingJustPressedForAction(InputAction.Previous))
         ((MainPauseView) instance).ControllerPageUp();
-      if (result.GetWasBindingJustPressedForAction(InputAction.PageDown))
+      if (result.GetWasBindingJustPressedForAction(InputAction.Next))
         ((MainPauseView) instance).ControllerPageDown();
       if (result.GetWasBindingJustPressedForAction(InputAction.ZoomIn))
         ((MainPauseView) instance).ControllerZoomIn();

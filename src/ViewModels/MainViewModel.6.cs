@@ -58,7 +58,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     // A false result means normal handling goes ahead below. A true result sends
                     // the pass to the final else, which only calls AssetSchema, so no other
                     // binding is acted on in that pass.
-                    if (!GameControllerHandler.ProcessControllerAutomation(gameControllerStatus, InputAction.TouchControllerUp, InputAction.TouchControllerDown, InputAction.TouchControllerRight, InputAction.TouchControllerLeft, InputAction.Back, new Action(GamePause), InputAction.GamePause))
+                    if (!GameControllerHandler.ProcessControllerAutomation(gameControllerStatus, InputAction.IncreaseVolume, InputAction.DecreaseVolume, InputAction.ShowValtaLor, InputAction.DismissOverlay, InputAction.Return, new Action(GamePause), InputAction.ShowSystemPauseScreen))
                     {
                         // While the pause view exists, every binding goes to DeleteSchema and none
                         // of the main-screen handling below runs.
@@ -69,13 +69,15 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             walkerSchema = DateTime.Now;
                             continue;
                         }
-                        // When the main window is not active, the only thing checked is MoveOut,
-                        // which aborts the startup view. It is ignored once FocusGameStarted is
-                        // set.
+                        // When the main window is not active, the only things checked are the
+                        // screen capture of the game and Return, which aborts the startup view.
+                        // Return is ignored once FocusGameStarted is set.
                         if (!State.MainWindowActive)
                         {
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ScreenCapture) && ScreenCapture.CanCapture)
+                                ScreenCapture.CaptureActiveWindow();
                             MainStartupView instance2 = MainStartupView.Instance;
-                            if (instance2 != null && !instance2.FocusGameStarted && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MoveOut))
+                            if (instance2 != null && !instance2.FocusGameStarted && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Return))
                                 instance2.IsAborted = true;
                             walkerSchema = DateTime.Now;
                             continue;
@@ -88,21 +90,21 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             // DispatcherPriority.Send, the highest dispatcher priority, so it
                             // reaches the UI thread from this loop. AssetSchema is always called
                             // before the dispatch.
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MoveIn))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Accept))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnEnter()));
                             }
-                            // MoveOut works as a short press or a long hold. watcherSchema stores
+                            // Return works as a short press or a long hold. watcherSchema stores
                             // when the hold began and m_InterpreterSchema makes the long-hold
                             // action fire once per hold. Releasing the binding clears both.
                             // OnEscape is only checked in a pass where the binding is not reported
                             // as held.
-                            if (!gameControllerStatus.GetIsBindingHeldForAction(InputAction.MoveOut))
+                            if (!gameControllerStatus.GetIsBindingHeldForAction(InputAction.Return))
                             {
                                 watcherSchema = new DateTime?();
                                 m_InterpreterSchema = false;
-                                if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MoveOut))
+                                if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Return))
                                 {
                                     AssetSchema();
                                     Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnEscape()));
@@ -124,7 +126,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 {
                                     TimeSpan timeSpan1 = DateTime.Now.Subtract(watcherSchema.Value);
                                     // Holding for 3 seconds, about 120 passes at 25 ms, fires
-                                    // OnEscape(true) once. It does not fire again until MoveOut has
+                                    // OnEscape(true) once. It does not fire again until Return has
                                     // been released and held again.
                                     if (timeSpan1.TotalSeconds >= 3.0)
                                     {
@@ -134,12 +136,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                     }
                                 }
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ExitValtaLor))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Exit))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnExit()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.FlipBox))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.FlipBoxArt))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnFlipBox()));
@@ -147,172 +149,172 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             // Paging fires on the press and again on every pass while held, so a
                             // held binding repeats at the poll rate, at most about 40 pages a
                             // second.
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.PageDown) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.PageDown))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Next) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.Next))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnPageDown()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.PageUp) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.PageUp))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Previous) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.Previous))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnPageUp()));
                             }
-                            // Play is skipped when MoveIn was also just pressed in the same pass,
+                            // Play is skipped when Accept was also just pressed in the same pass,
                             // so a shared or simultaneous press runs only OnEnter.
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Play) && !gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MoveIn))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.PlaySelectedGame) && !gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Accept))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnPlay()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.PlayRandom))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.PlaySelectedGameVideo))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnPlayMusic()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewGameImages))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowImages))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnViewImages()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.SwitchModelView))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewModel))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnViewModel()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.SwitchViews))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ChangeView))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnSwitchView()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.SwitchImageTypes))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ChangeVideoImageMode))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnSwitchImageType()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.GameDetails))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayContextMenu))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnShowGameDetailsScreen()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowSearchScreen))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Search))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSearchPopup()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.AchievementProfile))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Filter))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowFilterPopup((ActiveViewModel as GamesViewModelBase)?.Filters)));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.OrderByView))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.NextVideo))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => NextMusicTrack(bigBoxSettings)));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.OrderBySelect))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.PreviousVideo))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => PreviousMusicTrack(bigBoxSettings)));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.TouchControllerLeft))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.IncreaseVolume))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => NativeMethods.VolumeUp()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.JoystickVolumeDown))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DecreaseVolume))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => NativeMethods.VolumeDown()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowDiscoverPage))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlatformHome))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowDiscoverPage()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowPlatforms))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlatforms))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPlatforms()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowPlatformCategories))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlatformCategories))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPlatformCategories()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowPlaylists))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlaylists))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPlaylists()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowAllGames))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayAllGames))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowAllGames()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowGenres))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayGenres))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowGenres()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowDevelopers))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayDevelopers))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowDevelopers()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowPublishers))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPublishers))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPublishers()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowRatings))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayRatings))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowRatings()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowPlayModes))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlayModes))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPlayModes()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowRegions))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayRegions))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowRegions()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowSeries))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplaySeries))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSeries()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowStatuses))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayStatuses))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowStatuses()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowSources))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplaySources))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSources()));
                             }
-                            // TranslateOn and RunChatroomEngine presses are ignored while the
+                            // StartAttractMode and RandomGame (wheel spin) presses are ignored while the
                             // discovery page is active.
-                            if (!(ActiveViewModel is DiscoveryPageViewModel) && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.TranslateOn))
+                            if (!(ActiveViewModel is DiscoveryPageViewModel) && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.StartAttractMode))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => WriteVisitor()));
                             }
-                            if (!(ActiveViewModel is DiscoveryPageViewModel) && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RunChatroomEngine))
+                            if (!(ActiveViewModel is DiscoveryPageViewModel) && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RandomGame))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => PatchVisitor()));
                             }
-                            // RomDeletion is ignored while Big Box is locked.
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RomDeletion) && !Root.StateManager.IsBigBoxLocked)
+                            // ChangeTheme is ignored while Big Box is locked.
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ChangeTheme) && !Root.StateManager.IsBigBoxLocked)
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => FillSchema()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.OpenKodi))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewGameAchievements))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => InterruptVisitor()));
@@ -320,17 +322,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             // These two only run when no popup is open.
                             // OpenAchievementProfileMenuAction.Go is called directly on this
                             // thread, without Threading.Invoke.
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.OpenAchievementProfileMenu) && App.MainViewModel.PopupViewModel == null)
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewAchievementsProfile) && App.MainViewModel.PopupViewModel == null)
                             {
                                 AssetSchema();
                                 OpenAchievementProfileMenuAction.Go();
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.TestMobileVideo) && App.MainViewModel.PopupViewModel == null)
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewCommunityHighScores) && App.MainViewModel.PopupViewModel == null)
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => VerifySchema()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DefineVoiceProfile))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.SetStarRating))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => DefineVisitor()));
@@ -348,20 +350,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => CustomizeVisitor()));
                             }
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.TogglePicture))
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Lock))
                             {
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => { Sound?.PlaySelect(); LockUnlock(); }));
                             }
                             // This runs on release in every view, including the discovery page
                             // where the press above is ignored.
-                            if (gameControllerStatus.GetWasBindingJustReleasedForAction(InputAction.RunChatroomEngine))
+                            if (gameControllerStatus.GetWasBindingJustReleasedForAction(InputAction.RandomGame))
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => RevertAuthentication()));
                             // From here on, calls are made directly on this polling thread, not
                             // through Threading.Invoke. While a model preview is active, its
                             // translate, rotate and zoom replace the whole navigation chain below.
-                            // That also skips the GamePause capture, CoverFlowVisitTwitch,
-                            // CoverFlowVisitYouTube and FlowModel rotation.
+                            // That also skips ShowSystemMenu, OpenIndex and FlowModel rotation.
                             ModelPreviewViewModel previewViewModel = ActiveViewModel as ModelPreviewViewModel;
                             if (previewViewModel != null)
                             {
@@ -369,33 +370,33 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 // button, or when all four axis values are exactly 0.0. A centred
                                 // stick therefore sends four false flags, not four zeros. Any
                                 // non-zero axis value on all-axis bindings takes the analog path.
-                                if (gameControllerStatus.GetIsBindingSet(InputAction.MoveLeft) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.MoveLeft) || gameControllerStatus.GetIsBindingSet(InputAction.MoveRight) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.MoveRight) || gameControllerStatus.GetIsBindingSet(InputAction.MoveUp) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.MoveUp) || gameControllerStatus.GetIsBindingSet(InputAction.MoveDown) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.MoveDown) || (gameControllerStatus.GetAxisValueForAction(InputAction.MoveLeft) == 0.0 && gameControllerStatus.GetAxisValueForAction(InputAction.MoveRight) == 0.0 && gameControllerStatus.GetAxisValueForAction(InputAction.MoveUp) == 0.0 && gameControllerStatus.GetAxisValueForAction(InputAction.MoveDown) == 0.0))
+                                if (gameControllerStatus.GetIsBindingSet(InputAction.MenuLeft) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.MenuLeft) || gameControllerStatus.GetIsBindingSet(InputAction.MenuRight) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.MenuRight) || gameControllerStatus.GetIsBindingSet(InputAction.MenuUp) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.MenuUp) || gameControllerStatus.GetIsBindingSet(InputAction.MenuDown) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.MenuDown) || (gameControllerStatus.GetAxisValueForAction(InputAction.MenuLeft) == 0.0 && gameControllerStatus.GetAxisValueForAction(InputAction.MenuRight) == 0.0 && gameControllerStatus.GetAxisValueForAction(InputAction.MenuUp) == 0.0 && gameControllerStatus.GetAxisValueForAction(InputAction.MenuDown) == 0.0))
                                 {
                                     // Each flag is true on the press pass and on every pass while
                                     // held, so movement continues for as long as the binding is
                                     // held.
-                                    previewViewModel.TranslateModel(gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MoveLeft) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.MoveLeft), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MoveRight) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.MoveRight), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MoveUp) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.MoveUp), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MoveDown) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.MoveDown));
+                                    previewViewModel.TranslateModel(gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MenuLeft) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.MenuLeft), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MenuRight) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.MenuRight), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MenuUp) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.MenuUp), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MenuDown) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.MenuDown));
                                 }
                                 else
                                 {
-                                    double axisValueForAction1 = gameControllerStatus.GetAxisValueForAction(InputAction.MoveLeft);
-                                    double axisValueForAction2 = gameControllerStatus.GetAxisValueForAction(InputAction.MoveRight);
-                                    double axisValueForAction3 = gameControllerStatus.GetAxisValueForAction(InputAction.MoveUp);
-                                    double axisValueForAction4 = gameControllerStatus.GetAxisValueForAction(InputAction.MoveDown);
+                                    double axisValueForAction1 = gameControllerStatus.GetAxisValueForAction(InputAction.MenuLeft);
+                                    double axisValueForAction2 = gameControllerStatus.GetAxisValueForAction(InputAction.MenuRight);
+                                    double axisValueForAction3 = gameControllerStatus.GetAxisValueForAction(InputAction.MenuUp);
+                                    double axisValueForAction4 = gameControllerStatus.GetAxisValueForAction(InputAction.MenuDown);
                                     previewViewModel.TranslateModel(axisValueForAction1, axisValueForAction2, axisValueForAction3, axisValueForAction4);
                                 }
                                 // This is the same digital-or-analog choice as for movement,
                                 // applied to the rotate bindings.
-                                if (gameControllerStatus.GetIsBindingSet(InputAction.RotateLeft) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateLeft) || gameControllerStatus.GetIsBindingSet(InputAction.RotateRight) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateRight) || gameControllerStatus.GetIsBindingSet(InputAction.RotateUp) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateUp) || gameControllerStatus.GetIsBindingSet(InputAction.RotateDown) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateDown) || (gameControllerStatus.GetAxisValueForAction(InputAction.RotateLeft) == 0.0 && gameControllerStatus.GetAxisValueForAction(InputAction.RotateRight) == 0.0 && gameControllerStatus.GetAxisValueForAction(InputAction.RotateUp) == 0.0 && gameControllerStatus.GetAxisValueForAction(InputAction.RotateDown) == 0.0))
+                                if (gameControllerStatus.GetIsBindingSet(InputAction.RotateModelLeft) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateModelLeft) || gameControllerStatus.GetIsBindingSet(InputAction.RotateModelRight) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateModelRight) || gameControllerStatus.GetIsBindingSet(InputAction.RotateModelUp) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateModelUp) || gameControllerStatus.GetIsBindingSet(InputAction.RotateModelDown) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateModelDown) || (gameControllerStatus.GetAxisValueForAction(InputAction.RotateModelLeft) == 0.0 && gameControllerStatus.GetAxisValueForAction(InputAction.RotateModelRight) == 0.0 && gameControllerStatus.GetAxisValueForAction(InputAction.RotateModelUp) == 0.0 && gameControllerStatus.GetAxisValueForAction(InputAction.RotateModelDown) == 0.0))
                                 {
-                                    previewViewModel.RotateModel(gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateLeft) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateLeft), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateRight) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateRight), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateUp) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateUp), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateDown) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateDown));
+                                    previewViewModel.RotateModel(gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateModelLeft) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateModelLeft), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateModelRight) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateModelRight), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateModelUp) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateModelUp), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateModelDown) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateModelDown));
                                 }
                                 else
                                 {
-                                    double axisValueForAction1 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateLeft);
-                                    double axisValueForAction2 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateRight);
-                                    double axisValueForAction3 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateUp);
-                                    double axisValueForAction4 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateDown);
+                                    double axisValueForAction1 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateModelLeft);
+                                    double axisValueForAction2 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateModelRight);
+                                    double axisValueForAction3 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateModelUp);
+                                    double axisValueForAction4 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateModelDown);
                                     previewViewModel.RotateModel(axisValueForAction1, axisValueForAction2, axisValueForAction3, axisValueForAction4);
                                 }
                                 // Zoom steps once per pass while held, so its speed follows the
@@ -405,55 +406,51 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ZoomOut) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.ZoomOut))
                                     previewViewModel.ZoomOut();
                             }
-                            else if (gameControllerStatus.GetIsBindingHeldForAction(InputAction.MoveUp))
+                            else if (gameControllerStatus.GetIsBindingHeldForAction(InputAction.MenuUp))
                             {
                                 AssetSchema();
-                                OnUpHeld(gameControllerStatus.GetAreBindingsInactive(InputAction.MoveLeft, InputAction.MoveRight));
+                                OnUpHeld(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuLeft, InputAction.MenuRight));
                             }
-                            else if (gameControllerStatus.GetIsBindingHeldForAction(InputAction.MoveDown))
+                            else if (gameControllerStatus.GetIsBindingHeldForAction(InputAction.MenuDown))
                             {
                                 AssetSchema();
-                                OnDownHeld(gameControllerStatus.GetAreBindingsInactive(InputAction.MoveLeft, InputAction.MoveRight));
+                                OnDownHeld(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuLeft, InputAction.MenuRight));
                             }
-                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MoveUp))
+                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MenuUp))
                             {
                                 AssetSchema();
-                                OnUp(gameControllerStatus.GetAreBindingsInactive(InputAction.MoveLeft, InputAction.MoveRight));
+                                OnUp(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuLeft, InputAction.MenuRight));
                             }
-                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MoveDown))
+                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MenuDown))
                             {
                                 AssetSchema();
-                                OnDown(gameControllerStatus.GetAreBindingsInactive(InputAction.MoveLeft, InputAction.MoveRight));
+                                OnDown(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuLeft, InputAction.MenuRight));
                             }
-                            else if (gameControllerStatus.GetIsBindingHeldForAction(InputAction.MoveLeft))
+                            else if (gameControllerStatus.GetIsBindingHeldForAction(InputAction.MenuLeft))
                             {
                                 AssetSchema();
-                                OnLeftHeld(gameControllerStatus.GetAreBindingsInactive(InputAction.MoveUp, InputAction.MoveDown));
+                                OnLeftHeld(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuUp, InputAction.MenuDown));
                             }
-                            else if (gameControllerStatus.GetIsBindingHeldForAction(InputAction.MoveRight))
+                            else if (gameControllerStatus.GetIsBindingHeldForAction(InputAction.MenuRight))
                             {
                                 AssetSchema();
-                                OnRightHeld(gameControllerStatus.GetAreBindingsInactive(InputAction.MoveUp, InputAction.MoveDown));
+                                OnRightHeld(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuUp, InputAction.MenuDown));
                             }
-                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MoveLeft))
+                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MenuLeft))
                             {
                                 AssetSchema();
-                                OnLeft(gameControllerStatus.GetAreBindingsInactive(InputAction.MoveUp, InputAction.MoveDown));
+                                OnLeft(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuUp, InputAction.MenuDown));
                             }
-                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MoveRight))
+                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MenuRight))
                             {
                                 AssetSchema();
-                                OnRight(gameControllerStatus.GetAreBindingsInactive(InputAction.MoveUp, InputAction.MoveDown));
+                                OnRight(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuUp, InputAction.MenuDown));
                             }
-                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.GamePause) && ScreenCapture.CanCapture)
-                            {
-                                ScreenCapture.CaptureActiveWindow();
-                            }
-                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.CoverFlowVisitTwitch))
+                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowSystemMenu))
                             {
                                 ShowSystem(false);
                             }
-                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.CoverFlowVisitYouTube))
+                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.OpenIndex))
                             {
                                 // The first type that matches wins, so the order of these checks
                                 // decides which branch sets IndexActive when a view model matches
@@ -470,16 +467,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 else if (ActiveViewModel is GamesViewModelBase gamesViewModelBase)
                                     gamesViewModelBase.IndexActive = true;
                             }
-                            else if (gameControllerStatus.GetIsBindingSet(InputAction.RotateLeft) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateLeft) || gameControllerStatus.GetIsBindingSet(InputAction.RotateRight) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateRight) || gameControllerStatus.GetIsBindingSet(InputAction.RotateUp) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateUp) || gameControllerStatus.GetIsBindingSet(InputAction.RotateDown) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateDown))
+                            else if (gameControllerStatus.GetIsBindingSet(InputAction.RotateModelLeft) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateModelLeft) || gameControllerStatus.GetIsBindingSet(InputAction.RotateModelRight) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateModelRight) || gameControllerStatus.GetIsBindingSet(InputAction.RotateModelUp) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateModelUp) || gameControllerStatus.GetIsBindingSet(InputAction.RotateModelDown) && !gameControllerStatus.GetIsBindingAnAxis(InputAction.RotateModelDown))
                             {
-                                FlowModel.RotateModels(gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateLeft) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateLeft), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateRight) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateRight), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateUp) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateUp), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateDown) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateDown));
+                                FlowModel.RotateModels(gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateModelLeft) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateModelLeft), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateModelRight) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateModelRight), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateModelUp) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateModelUp), gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RotateModelDown) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.RotateModelDown));
                             }
                             else
                             {
-                                double axisValueForAction1 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateLeft);
-                                double axisValueForAction2 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateRight);
-                                double axisValueForAction3 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateUp);
-                                double axisValueForAction4 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateDown);
+                                double axisValueForAction1 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateModelLeft);
+                                double axisValueForAction2 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateModelRight);
+                                double axisValueForAction3 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateModelUp);
+                                double axisValueForAction4 = gameControllerStatus.GetAxisValueForAction(InputAction.RotateModelDown);
                                 FlowModel.RotateModels(axisValueForAction1, axisValueForAction2, axisValueForAction3, axisValueForAction4);
                             }
                             // Every path resets the timestamp after its work, so a slow pass never

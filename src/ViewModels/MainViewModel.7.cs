@@ -451,8 +451,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             App.MainViewModel.ShowWeb("file:///" + FileHelper.GetFullPath(app.ApplicationPath, null), this.NonPopupActiveViewModel);
             App.MainViewModel.HidePopup();
 
-            // The id is copied so that the background callback does not hold the game object.
-            string id = game.Id;
+            // The id is copied so that the background callback does not hold the application object.
+            string id = app.Id;
 
             Root.DataManager.BackgroundReloadSave(() =>
             {

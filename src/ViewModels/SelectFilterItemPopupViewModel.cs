@@ -1,36 +1,33 @@
-using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Threading;
+using Unbroken.ValtaLor.Properties;
 using Unbroken.ValtaLor.Windows.Data;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 {
     /// <summary>
-    /// Lists the themes a filter item lets through, once its filter has run in the background, with the filter's
-    /// selected value preselected. Moving and closing are the list popup's; Enter switches to the chosen theme.
+    /// Says "please wait" while the filter item gathers the themes in the background, then closes and opens the theme
+    /// manager on them, as the filter sets it up.
     /// </summary>
-    public class SelectFilterItemPopupViewModel : ListPopupViewModel
+    public class SelectFilterItemPopupViewModel : ErrorPopupViewModel
     {
         public SelectFilterItemPopupViewModel(string title, FilterItem filterItem)
-            : base(title, new Dictionary<object, string>(), value => SwitchTheme(filterItem, (string)value))
+            : base(title, Strings.MessagePleaseWait, false)
         {
-            filterItem.Values.ContinueWith(task => Threading.Invoke(() =>
+            var filter = filterItem.Filter;
+            filterItem.Themes.ContinueWith(task => Threading.Invoke(() =>
             {
+                if (App.MainViewModel.PopupViewModel == this)
+                    HidePopup();
                 if (task.Status != TaskStatus.RanToCompletion)
                 {
-                    Root.Logging.PublishIgnoredException(task.Exception);
+                    Root.Logging.PublishIgnoredException(task.Exception, "Gathering the themes");
+                    App.MainViewModel.ShowMessage(task.Exception?.GetBaseException().Message);
                     return;
                 }
-                Items.AddRange(task.Result.Select(name => new KeyValuePair<object, string>(name, name)));
-                SelectedItem = Items.FirstOrDefault(i => (string)i.Key == filterItem.Filter.SelectedFilterValue);
-                NotifyOfPropertyChange(nameof(SelectedItem));
-            }));
-        }
-
-        private static void SwitchTheme(FilterItem filterItem, string theme)
-        {
-            filterItem.Filter.SelectedFilterValue = theme;
-            MainScreen?.OnSwitchTheme(theme);
+                App.MainViewModel.MoveSchema(new ThemeManagerViewModel(task.Result, title, filter.ShowInstalled, filter.ShowAvailable, filter.ShowInstalledWithUpdates,
+                    filter.ShowAvailableNewUpdated, filter.ShowAvailablePopular, filter.Startup, filter.Pause, filter.SelectedFilterValue), false, title);
+            }, DispatcherPriority.Input));
         }
     }
 }

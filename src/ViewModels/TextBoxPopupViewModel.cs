@@ -22,6 +22,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             ButtonText = buttonText;
             initialText = text;
             this.text = text;
+            // Keys other than Select, Back and the directions reach the text box only while typing is on.
+            App.MainViewModel.TypingEnabled = true;
         }
 
         public string Title { get; }
@@ -68,6 +70,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             if (closed)
                 return;
             closed = true;
+            App.MainViewModel.TypingEnabled = false;
             Closed?.Invoke(this);
         }
     }

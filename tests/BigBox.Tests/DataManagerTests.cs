@@ -12,6 +12,7 @@ namespace BigBox.Tests
 {
     // The data manager works on static state (root folder, Root.DataManager), so every data test is
     // in this one class, whose tests run one at a time.
+    [Collection("Shared static state")]
     public class DataManagerTests : IDisposable
     {
         private readonly string _root = Directory.CreateTempSubdirectory("bigbox-data").FullName;

@@ -19,6 +19,7 @@ using Xunit;
 namespace BigBox.Tests
 {
     // Every answer is made here; requests go only to a listener on 127.0.0.1.
+    [Collection("Shared static state")]
     public class OnlineServiceTests
     {
         [Fact]
@@ -39,7 +40,7 @@ namespace BigBox.Tests
         public void LobbyAnswerListsTheSessionsAndJoiningBuildsTheCommandLine()
         {
             var lobbies = RetroArchNetplay.ParseLobbyGames("[{\"fields\":{\"username\":\"ann\",\"game_name\":\"Star Quest\",\"core_name\":\"Nestopia\"," +
-                "\"ip\":\"10.0.0.5\",\"port\":55435,\"host_method\":1,\"has_password\":false}},{\"fields\":{\"username\":\"bob\",\"ip\":\"10.0.0.6\"," +
+                "\"ip\":\"127.0.0.5\",\"port\":55435,\"host_method\":1,\"has_password\":false}},{\"fields\":{\"username\":\"bob\",\"ip\":\"127.0.0.6\"," +
                 "\"port\":\"55436\",\"host_method\":3,\"mitm_ip\":\"relay.test\",\"mitm_port\":55437,\"mitm_session\":\"abc\",\"has_password\":true}},{}]");
 
             Assert.Equal(new[] { "ann", "bob" }, lobbies.Select(l => l.fields.username));
@@ -53,8 +54,8 @@ namespace BigBox.Tests
             var core = RetroArchNetplay.GetCoreCommandLine(game, emulator, "Nestopia");
 
             Assert.Equal("-L \"cores\\fceumm_libretro.dll\"", RetroArchNetplay.GetCoreCommandLine(game, emulator, null));
-            Assert.Equal("-L \"cores\\nestopia_libretro.dll\" --connect=\"10.0.0.5\" --port=55435 --nick=\"ann\"",
-                RetroArchNetplay.GetJoinCommandLine(core, "10.0.0.5", 55435, null, " ann ", null));
+            Assert.Equal("-L \"cores\\nestopia_libretro.dll\" --connect=\"127.0.0.5\" --port=55435 --nick=\"ann\"",
+                RetroArchNetplay.GetJoinCommandLine(core, "127.0.0.5", 55435, null, " ann ", null));
             string played = null;
             RetroArchNetplay.JoinManual("ann", "host.test:7000", game, emulator, (g, e, c) => played = c, error => played = error);
             Assert.Equal("-L \"cores\\fceumm_libretro.dll\" --connect=\"host.test\" --port=7000 --nick=\"ann\"", played);

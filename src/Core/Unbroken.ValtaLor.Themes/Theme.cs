@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Unbroken.ValtaLor.Themes
 {
     /// <summary>A theme of the theme manager's list: installed here, offered online, or both.</summary>
@@ -19,5 +21,7 @@ namespace Unbroken.ValtaLor.Themes
 
         /// <summary>How often the theme was downloaded; the list of popular themes sorts by it.</summary>
         public int Popularity { get; set; }
+
+        public List<ThemeScreenshot> Screenshots { get; } = new List<ThemeScreenshot>();
     }
 }

@@ -6,5 +6,8 @@ namespace Unbroken.ValtaLor.Themes
     public class ThemeVersion
     {
         public DateTime DateApproved { get; set; }
+
+        /// <summary>The address of the version's ZIP file, which holds the theme folder's contents.</summary>
+        public string DownloadUrl { get; set; }
     }
 }

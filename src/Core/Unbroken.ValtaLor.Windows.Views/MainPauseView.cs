@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Media;
 using Caliburn.Micro;
 using Unbroken.ValtaLor.Windows.ViewModels;
@@ -7,7 +9,7 @@ namespace Unbroken.ValtaLor.Windows.Views
 {
     /// <summary>
     /// The full-screen window over a paused game. It shows the pause theme's view and takes the
-    /// controller's moves for the pause menu; the zoom buttons scale the view.
+    /// controller's and the keyboard's moves for the pause menu; the zoom buttons scale the view.
     /// </summary>
     public class MainPauseView : Window
     {
@@ -24,6 +26,7 @@ namespace Unbroken.ValtaLor.Windows.Views
             Background = Brushes.Black;
             WindowState = WindowState.Maximized;
             Loaded += (sender, e) => Open();
+            KeyDown += (sender, e) => OnKey((int)(e.Key == Key.System ? e.SystemKey : e.Key), e.IsRepeat);
             Closed += (sender, e) =>
             {
                 if (Instance == this)
@@ -61,6 +64,25 @@ namespace Unbroken.ValtaLor.Windows.Views
                 if (Model?.PauseViewModel is PauseViewModelBase pause)
                     action(pause);
             });
+        }
+
+        // The keyboard works the pause menu with the keys bound for the main screen.
+        private void OnKey(int key, bool held)
+        {
+            var s = Root.DataManager.GetGlobalBigBoxSettings();
+            bool Is(params int[] keys) => keys.Contains(key);
+            if (Is(s.KeyboardUp, s.KeyboardUp2, s.KeyboardUp3, s.KeyboardUp4, s.KeyboardLeft, s.KeyboardLeft2, s.KeyboardLeft3, s.KeyboardLeft4))
+                ControllerUp(held);
+            else if (Is(s.KeyboardDown, s.KeyboardDown2, s.KeyboardDown3, s.KeyboardDown4, s.KeyboardRight, s.KeyboardRight2, s.KeyboardRight3, s.KeyboardRight4))
+                ControllerDown(held);
+            else if (!held && Is(s.KeyboardSelect, s.KeyboardSelect2, s.KeyboardSelect3, s.KeyboardSelect4))
+                ControllerSelect();
+            else if (!held && Is(s.KeyboardBack, s.KeyboardBack2, s.KeyboardBack3, s.KeyboardBack4))
+                ControllerBack();
+            else if (Is(s.KeyboardPageUp, s.KeyboardPageUp2, s.KeyboardPageUp3, s.KeyboardPageUp4))
+                ControllerPageUp();
+            else if (Is(s.KeyboardPageDown, s.KeyboardPageDown2, s.KeyboardPageDown3, s.KeyboardPageDown4))
+                ControllerPageDown();
         }
 
         public void ControllerUp(bool held) => Do(p => p.MoveSelection(-1, held));

@@ -64,7 +64,7 @@ namespace Unbroken.ValtaLor.Windows.Views
             Content = ViewFor(ViewLocator.LocateForModel(model.StartupViewModel, null, null), model.StartupViewModel);
             if (model.HideMouseCursorOnStartupScreens)
                 Mouse.OverrideCursor = Cursors.None;
-            model.StartupViewModel.OnProcessLaunched = OnProcessLaunched;
+            model.StartupViewModel.OnProcessLaunched = () => OnProcessLaunched(model);
             model.StartupViewModel.Start();
         }
 
@@ -74,11 +74,11 @@ namespace Unbroken.ValtaLor.Windows.Views
             return view;
         }
 
-        // Called on the launch thread once the game's process is running.
-        private void OnProcessLaunched()
+        // Called on the launch thread once the game's process is running (the model is taken on the UI thread).
+        private void OnProcessLaunched(MainStartupViewModel model)
         {
-            var model = Model;
-            Threading.Queue(() =>
+            var process = Unbroken.ValtaLor.Data.GameBase.LaunchingProcess;
+            Threading.QueueLongRunning(() =>
             {
                 if (!model.AggressiveWindowHiding)
                     Thread.Sleep(Math.Max(0, model.StartupLoadDelay));
@@ -104,6 +104,12 @@ namespace Unbroken.ValtaLor.Windows.Views
                     Mouse.OverrideCursor = model.HideMouseCursorInGame ? Cursors.None : null;
                     Hide();
                 });
+                // The shutdown screen follows the game's end; a launch with no process of its own ends at once.
+                if (Instance == this)
+                {
+                    process?.WaitForExit();
+                    ShutDown();
+                }
             });
         }
 
