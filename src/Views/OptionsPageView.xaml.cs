@@ -8,9 +8,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Views
     /// <summary>
     /// Holds no logic; the constructor adds nothing to UserControl setup.
     /// </summary>
-    public class OptionsPage : UserControl
+    public class OptionsPageView : UserControl
     {
-        public OptionsPage()
+        public OptionsPageView()
         {
         }
     }

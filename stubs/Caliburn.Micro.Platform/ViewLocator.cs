@@ -87,7 +87,8 @@ namespace Caliburn.Micro
         // its namespace and "ViewModel" -> "View" at the end of its name, then each sub-namespace mapping.
         static IEnumerable<string> ViewNames(Type modelType)
         {
-            var name = modelType.Name;
+            // A generic model is named without its arity: Popup`1 looks for PopupView.
+            var name = modelType.Name.Split('`')[0];
             if (!name.EndsWith(ModelSuffix, StringComparison.Ordinal))
                 yield break;
             var baseName = name.Substring(0, name.Length - ModelSuffix.Length);
