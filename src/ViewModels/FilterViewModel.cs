@@ -19,7 +19,6 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
         public FilterViewModel(FilterType filterType, string name)
         {
-            FilterType = filterType;
             Name = name;
         }
 
@@ -28,8 +27,6 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         {
             Platform = platform;
         }
-
-        public FilterType FilterType { get; }
 
         public string Name { get; }
 

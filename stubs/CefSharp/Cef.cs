@@ -1,10 +1,10 @@
 // Stand-in for CefSharp (the Chromium browser engine): the process-wide engine start and stop, and the
-// settings the program passes to it. No browser runs; the engine only records its state.
+// settings the program passes to it. No browser runs.
 using System.Collections.Generic;
 
 namespace CefSharp
 {
-    public enum LogSeverity { Default, Verbose, Info, Warning, Error, Disable }
+    public enum LogSeverity { Disable }
 
     public interface IBrowserProcessHandler
     {
@@ -20,17 +20,13 @@ namespace CefSharp
 
     public static class Cef
     {
-        internal static bool IsInitialized { get; private set; }
-
         public static bool Initialize(CefSettingsBase settings, bool performDependencyCheck, IBrowserProcessHandler browserProcessHandler)
         {
-            IsInitialized = true;
             return true;
         }
 
         public static void ShutdownWithoutChecks()
         {
-            IsInitialized = false;
         }
     }
 }

@@ -107,7 +107,7 @@ namespace BigBox.Tests
 
             Assert.Equal(manual, game.GetManualPath());
             Assert.Equal(music, game.GetMusicPath());
-            Assert.Equal(new[] { front, shot }, game.GetAllAvailableImagePaths());
+            Assert.Equal(new[] { front, shot }, ImageTypes.GetList().SelectMany(t => game.GetImageFilePaths(t, false, false)));
             Assert.Null(game.GetActualRandomBackImage());
 
             File.Delete(manual);
