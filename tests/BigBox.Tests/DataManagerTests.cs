@@ -10,60 +10,28 @@ using Xunit;
 
 namespace BigBox.Tests
 {
-    // The data manager works on static state (root folder, Root.DataManager), so every data test is
-    // in this one class, whose tests run one at a time.
-    [Collection("Shared static state")]
-    public class DataManagerTests : IDisposable
+    public class DataManagerTests : TempRootTests
     {
-        private readonly string _root = Directory.CreateTempSubdirectory("bigbox-data").FullName;
-
-        public DataManagerTests()
+        public DataManagerTests() : base("bigbox-data")
         {
-            NamingHelper.RootFolder = _root;
-            DataManagerBase.Instance = null;
-            Root.CurrentBigBoxTheme = null;
-            Root.BigBoxThemeOverride = null;
         }
 
-        public void Dispose()
-        {
-            WaitForSaves();
-            Root.DataManager = null;
-            Directory.Delete(_root, true);
-        }
-
-        private static void WaitForSaves()
-        {
-            while (DataManager.SavingThreadStillAlive)
-            {
-                Thread.Sleep(10);
-            }
-        }
-
-        private static DataManager Load() => Root.DataManager = new DataManager(false, false);
-
-        private string Write(string path, string xml)
-        {
-            var full = Path.Combine(_root, "Data", path);
-            Directory.CreateDirectory(Path.GetDirectoryName(full));
-            File.WriteAllText(full, xml);
-            return full;
-        }
+        private string WriteData(string path, string xml) => Write(Path.Combine("Data", path), xml);
 
         private void WriteLibrary()
         {
-            Write("Platforms.xml", "<PlatformsFile><Platforms>" +
+            WriteData("Platforms.xml", "<PlatformsFile><Platforms>" +
                 "<Platform><Name>Arcade</Name><Category>Classics</Category></Platform>" +
                 "<Platform><Name>Famicom</Name><Category>Classics</Category></Platform></Platforms>" +
                 "<PlatformCategories><PlatformCategory><Name>Classics</Name></PlatformCategory></PlatformCategories></PlatformsFile>");
-            Write("Platforms/Arcade.xml", "<PlatformGames><Games>" +
+            WriteData("Platforms/Arcade.xml", "<PlatformGames><Games>" +
                 "<Game><Id>a1</Id><Title>Alpha</Title><Platform>Arcade</Platform><Genre>Shooter; Action</Genre><Favorite>true</Favorite></Game>" +
                 "<Game><Id>a2</Id><Title>Beta</Title><Platform>Arcade</Platform><Genre>Puzzle</Genre><Hide>true</Hide></Game></Games>" +
                 "<AdditionalApplications><AdditionalApplication><Id>x1</Id><GameId>a1</GameId><Name>Manual</Name></AdditionalApplication>" +
                 "</AdditionalApplications></PlatformGames>");
-            Write("Platforms/Famicom.xml", "<PlatformGames><Games><Game><Id>n1</Id><Title>Gamma</Title><Platform>Famicom</Platform>" +
+            WriteData("Platforms/Famicom.xml", "<PlatformGames><Games><Game><Id>n1</Id><Title>Gamma</Title><Platform>Famicom</Platform>" +
                 "<Genre>Platformer</Genre><Region>Japan</Region></Game></Games></PlatformGames>");
-            Write("Playlists/Picks.xml", "<Playlist><PlaylistId>p1</PlaylistId><Name>Picks</Name><AutoPopulate>true</AutoPopulate>" +
+            WriteData("Playlists/Picks.xml", "<Playlist><PlaylistId>p1</PlaylistId><Name>Picks</Name><AutoPopulate>true</AutoPopulate>" +
                 $"<Filters><PlaylistFilter><FieldKey>{Fields.Favorite.Key}</FieldKey><ComparisonTypeKey>{FieldComparisonTypes.IsTrue.Key}</ComparisonTypeKey>" +
                 "</PlaylistFilter></Filters><PlaylistGames><PlaylistGame><GameId>n1</GameId></PlaylistGame></PlaylistGames></Playlist>");
         }
@@ -113,7 +81,7 @@ namespace BigBox.Tests
         {
             WriteLibrary();
             Load();
-            var path = Write("Platforms/Famicom.xml", "<PlatformGames><Games><Game><Id>n1</Id><Title>Renamed</Title><Platform>Famicom</Platform></Game></Games></PlatformGames>");
+            var path = WriteData("Platforms/Famicom.xml", "<PlatformGames><Games><Game><Id>n1</Id><Title>Renamed</Title><Platform>Famicom</Platform></Game></Games></PlatformGames>");
             File.SetLastWriteTimeUtc(path, DateTime.UtcNow.AddMinutes(1));
 
             Root.DataManager.BackgroundReloadSave(() => Root.DataManager.Games["n1"].Favorite = true);
@@ -146,9 +114,9 @@ namespace BigBox.Tests
         [Fact]
         public void ThemeSpecificSettingsFallBackToTheGlobalOnes()
         {
-            Write("BigBoxSettings.xml", "<BigBoxSettings><Theme>Neon</Theme><VolumeMaster>40</VolumeMaster><ShowHiddenGames>true</ShowHiddenGames>" +
+            WriteData("BigBoxSettings.xml", "<BigBoxSettings><Theme>Neon</Theme><VolumeMaster>40</VolumeMaster><ShowHiddenGames>true</ShowHiddenGames>" +
                 "<PrimaryMonitorIndex>1</PrimaryMonitorIndex></BigBoxSettings>");
-            Write("BigBoxSettings/Neon.xml", "<BigBoxSettings><VolumeMaster>70</VolumeMaster></BigBoxSettings>");
+            WriteData("BigBoxSettings/Neon.xml", "<BigBoxSettings><VolumeMaster>70</VolumeMaster></BigBoxSettings>");
             Assert.Equal(1, DataManager.PrimaryMonitorIndex);
 
             var data = Load();

@@ -18,40 +18,10 @@ namespace BigBox.Tests
 {
     // The game jobs' parts that run without WPF, joined as the game menu's actions join them. The premium gate
     // and the startup, pause and popup screens around them are WPF and are not run here.
-    [Collection("Shared static state")]
-    public class GameJobTests : IDisposable
+    public class GameJobTests : TempRootTests
     {
-        private readonly string _root = Directory.CreateTempSubdirectory("bigbox-games").FullName;
-
-        public GameJobTests()
+        public GameJobTests() : base("bigbox-games")
         {
-            NamingHelper.RootFolder = _root;
-            DataManagerBase.Instance = null;
-        }
-
-        public void Dispose()
-        {
-            WaitForSaves();
-            Root.DataManager = null;
-            Directory.Delete(_root, true);
-        }
-
-        private static void WaitForSaves()
-        {
-            while (DataManager.SavingThreadStillAlive)
-            {
-                Thread.Sleep(10);
-            }
-        }
-
-        private static DataManager Load() => Root.DataManager = new DataManager(false, false);
-
-        private string Write(string path, string content)
-        {
-            var full = Path.Combine(_root, path);
-            Directory.CreateDirectory(Path.GetDirectoryName(full));
-            File.WriteAllText(full, content);
-            return full;
         }
 
         // Play (J19): a missing emulator stops the launch; a present one runs, its end is reported, and the play time

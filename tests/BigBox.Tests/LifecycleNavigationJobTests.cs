@@ -10,27 +10,10 @@ using Xunit;
 namespace BigBox.Tests
 {
     // Lifecycle and navigation jobs: the parts that run without WPF.
-    [Collection("Shared static state")]
-    public class LifecycleNavigationJobTests : IDisposable
+    public class LifecycleNavigationJobTests : TempRootTests
     {
-        private readonly string _root = Directory.CreateTempSubdirectory("bigbox-nav").FullName;
-
-        public LifecycleNavigationJobTests()
+        public LifecycleNavigationJobTests() : base("bigbox-nav")
         {
-            NamingHelper.RootFolder = _root;
-            DataManagerBase.Instance = null;
-            Root.CurrentBigBoxTheme = null;
-            Root.BigBoxThemeOverride = null;
-        }
-
-        public void Dispose()
-        {
-            while (DataManager.SavingThreadStillAlive)
-            {
-                Thread.Sleep(10);
-            }
-            Root.DataManager = null;
-            Directory.Delete(_root, true);
         }
 
         // Software update: an installer the user chose to run later is run by the next start, once.

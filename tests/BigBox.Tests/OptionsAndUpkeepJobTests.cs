@@ -18,27 +18,11 @@ namespace BigBox.Tests
     // The options, recordings and backup jobs' parts that run without WPF. The options screen, the image cache,
     // the attract mode timer, the PIN keypad, the themes demo, the marquee window, the shell toggle, the volume
     // keys and the keyboard hooks are WPF or Win32 and are not run here.
-    [Collection("Shared static state")]
-    public class OptionsAndUpkeepJobTests : IDisposable
+    public class OptionsAndUpkeepJobTests : TempRootTests
     {
-        private readonly string _root = Directory.CreateTempSubdirectory("bigbox-options").FullName;
-
-        public OptionsAndUpkeepJobTests()
+        public OptionsAndUpkeepJobTests() : base("bigbox-options")
         {
-            NamingHelper.RootFolder = _root;
-            DataManagerBase.Instance = null;
-            Root.BigBoxThemeOverride = null;
-            Root.DataManager = new DataManager(false, false);
-        }
-
-        public void Dispose()
-        {
-            while (DataManager.SavingThreadStillAlive)
-            {
-                Thread.Sleep(10);
-            }
-            Root.DataManager = null;
-            Directory.Delete(_root, true);
+            Load();
         }
 
         private static T Item<T>(OptionsPage page, string name) where T : IOptionsItem =>
