@@ -632,11 +632,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox
             var msg = !NativeMethods.ExplorerIsShell ? Unbroken.ValtaLor.Properties.Strings.MessageBigBoxWindowsShellDisable : Unbroken.ValtaLor.Properties.Strings.MessageBigBoxWindowsShellEnable;
             // The popup is 0.6 wide and high when Explorer is not the shell, and 0.9 otherwise.
             var widthPct = !NativeMethods.ExplorerIsShell ? .6 : .9;
-            // The toggle ends by showing its result message in place of this popup, so Yes does not close it.
             App.MainViewModel.ShowPopup(new ConfirmPopupViewModel(null, msg, delegate
             {
                 RunShellToggle(item, model);
-            }, false, null, null, null, widthPct, widthPct, null));
+            }, true, null, null, null, widthPct, widthPct, null));
         }
 
         private static void RunShellToggle(OptionsButtonItem item, OptionsButtonMenuItemViewModel model)

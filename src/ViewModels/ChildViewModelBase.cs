@@ -47,11 +47,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             return View;
         }
 
-        /// <summary>
-        /// The main view model: the main window's data context. It is reached at run time because
-        /// its class joins the build after this one; App.MainViewModel is the same object.
-        /// </summary>
-        internal static dynamic MainScreen => Application.Current?.MainWindow?.DataContext;
+        /// <summary>The main view model, which shows and hides the popups.</summary>
+        internal static MainViewModel MainScreen => App.MainViewModel;
 
         /// <summary>Closes the top popup.</summary>
         protected static void HidePopup()

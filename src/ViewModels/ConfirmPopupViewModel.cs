@@ -80,7 +80,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             if (YesButton)
             {
                 yesAction?.Invoke();
-                if (hidePopupOnYes)
+                // The Yes action may have opened a popup of its own in this one's place.
+                if (hidePopupOnYes && (MainScreen?.PopupViewModel == this || MainScreen?.SecondaryPopupViewModel == this))
                     HidePopup();
             }
             else

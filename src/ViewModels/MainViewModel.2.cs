@@ -683,7 +683,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       this.CalcSchema();
       GamesViewModelBase activeViewModel = this.PrepareSchema(FilterType.Games, (Platform) null);
       // All games is shown by setting ActiveViewModel directly rather than through MoveSchema. Its
-      // games are loaded afterwards on queued work.
+      // filters are applied afterwards on queued work.
       this.ActiveViewModel = (ChildViewModelBase) activeViewModel;
       string str;
       if (Root.DataManager.Settings.LedBlinkyUseAdvanced)

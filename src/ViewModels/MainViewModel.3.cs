@@ -103,7 +103,6 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			);
 
 			viewModel.DirectToGame = true;
-			PreviousViewModel = returnViewModel;
 			ActiveViewModel = viewModel;
 
 			// queue re-scanning games which require scan to be complete
@@ -136,7 +135,6 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			);
 
 			viewModel.DirectToGame = true;
-			PreviousViewModel = NonPopupActiveViewModel;
 			ActiveViewModel = viewModel;
 
 			// queue re-scanning games which require scan to be complete

@@ -132,7 +132,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // Keeping the screenshots only forgets them: setting LastGameLaunched again starts a new, empty set.
       if (ScreenCapture.HasScreenshots)
         this.Confirm(string.Format(Strings.MessageWouldYouLikeToKeepScreenshots, (object) ScreenCapture.ScreenshotCount, (object) ScreenCapture.LastGameLaunched.Title), Strings.LabelKeepScreenshotsQuestion, (Action) (() => ScreenCapture.LastGameLaunched = ScreenCapture.LastGameLaunched), true, new Action(ScreenCapture.ClearScreenshots));
-      // regSchema makes sure the update check is queued only on the first activation.
+      // regSchema makes sure ResolveSchema is queued only on the first activation.
       if (!this.regSchema)
       {
         this.regSchema = true;

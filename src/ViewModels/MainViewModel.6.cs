@@ -69,13 +69,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             walkerSchema = DateTime.Now;
                             continue;
                         }
-                        // When the main window is not active, the only things checked are the
-                        // screen capture of the game and Return, which aborts the startup view.
-                        // Return is ignored once FocusGameStarted is set.
+                        // When the main window is not active, the only thing checked is Return,
+                        // which aborts the startup view. It is ignored once FocusGameStarted is
+                        // set.
                         if (!State.MainWindowActive)
                         {
-                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ScreenCapture) && ScreenCapture.CanCapture)
-                                ScreenCapture.CaptureActiveWindow();
                             MainStartupView instance2 = MainStartupView.Instance;
                             if (instance2 != null && !instance2.FocusGameStarted && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Return))
                                 instance2.IsAborted = true;
@@ -296,7 +294,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 AssetSchema();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSources()));
                             }
-                            // StartAttractMode and RandomGame (wheel spin) presses are ignored while the
+                            // StartAttractMode and RandomGame presses are ignored while the
                             // discovery page is active.
                             if (!(ActiveViewModel is DiscoveryPageViewModel) && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.StartAttractMode))
                             {
@@ -362,7 +360,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             // From here on, calls are made directly on this polling thread, not
                             // through Threading.Invoke. While a model preview is active, its
                             // translate, rotate and zoom replace the whole navigation chain below.
-                            // That also skips ShowSystemMenu, OpenIndex and FlowModel rotation.
+                            // That also skips the ScreenCapture capture, ShowSystemMenu,
+                            // OpenIndex and FlowModel rotation.
                             ModelPreviewViewModel previewViewModel = ActiveViewModel as ModelPreviewViewModel;
                             if (previewViewModel != null)
                             {
@@ -445,6 +444,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             {
                                 AssetSchema();
                                 OnRight(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuUp, InputAction.MenuDown));
+                            }
+                            else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ScreenCapture) && ScreenCapture.CanCapture)
+                            {
+                                ScreenCapture.CaptureActiveWindow();
                             }
                             else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowSystemMenu))
                             {

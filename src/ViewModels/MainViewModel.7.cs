@@ -127,10 +127,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 forceScreenOpen = gameBeingPlayed.ForcefulPauseScreenActivation;
             }
 
-            // The view work is marshalled to the dispatcher at Input priority: the active view's
-            // videos are paused, then the pause screen opens, or closes when it is already open.
+            // The view work is marshalled to the dispatcher at Input priority. The active view's
+            // media is paused, then the pause screen opens, or closes when it is already open.
             Threading.Invoke(() =>
             {
+                GameBeingPlayed = GameBeingPlayed;
+
                 RevertSchema();
 
                 TogglePauseScreen(gameBeingPlayed, pauseScriptContents, resumeScriptContents, resetScriptContents, saveScriptContents, loadScriptContents, swapDiscsScriptContents, exitScriptContents, suspendProcess, forceScreenOpen);
