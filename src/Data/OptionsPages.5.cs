@@ -23,7 +23,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			// writes the same object twice.
 			specific = (specific ?? global);
 			// Each item takes a setter (writes both objects), a loader (reads only from specific),
-			// and the global value as the original.
+			// and an original-value function.
 			optionsPage.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLoadingGameMessage, delegate(OptionsCheckBoxItem item)
 			{
 				global.ShowLoadingGameMessage = item.Value;
@@ -47,7 +47,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}, delegate(OptionsListItem item)
 			{
 				item.Value = specific.StartupTheme;
-			}, () => StartupThemes, () => global.StartupTheme, true, false));
+			}, () => StartupThemes, () => string.Empty, true, false));
 			optionsPage.MenuItems.Add(new OptionsListItem(Strings.LabelMinimumStartupScreenDisplayTime, delegate(OptionsListItem item)
 			{
 				// item.Value is the list key, not the label. With PatchStruct the key is in
@@ -58,7 +58,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}, delegate(OptionsListItem item)
 			{
 				item.Value = specific.MinimumStartupScreenDisplayTime.ToString();
-			}, () => PatchStruct(), () => global.MinimumStartupScreenDisplayTime.ToString(), true, false));
+			}, () => PatchStruct(), () => string.Empty, true, false));
 			optionsPage.MenuItems.Add(new OptionsListItem(Strings.LabelMinimumShutdownScreenDisplayTime, delegate(OptionsListItem item)
 			{
 				global.MinimumShutdownScreenDisplayTime = int.Parse(item.Value);
@@ -66,7 +66,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}, delegate(OptionsListItem item)
 			{
 				item.Value = specific.MinimumShutdownScreenDisplayTime.ToString();
-			}, () => PatchStruct(), () => global.MinimumShutdownScreenDisplayTime.ToString(), true, false));
+			}, () => PatchStruct(), () => string.Empty, true, false));
 			optionsPage.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideMouseCursorOnStartupScreens, delegate(OptionsCheckBoxItem item)
 			{
 				global.HideMouseCursorOnStartupScreens = item.Value;
@@ -99,7 +99,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}, delegate(OptionsListItem item)
 			{
 				item.Value = specific.PauseTheme;
-			}, () => PauseThemes, () => global.PauseTheme, true, false));
+			}, () => PauseThemes, () => string.Empty, true, false));
 			optionsPage.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelEnableFadingBigBox, delegate(OptionsCheckBoxItem item)
 			{
 				global.EnableFadingBigBox = item.Value;

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Unbroken.ValtaLor.Windows.Converters;
 using Unbroken.ValtaLor.Windows.Data;
 using Clipboard = System.Windows.Clipboard;
 using DataFormats = System.Windows.DataFormats;

@@ -40,13 +40,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 MenuItems =
                 {
                     new OptionsCheckBoxItem(Strings.LabelUseKeyboardAutomation, i => s.EnableKeyboardAutomation = i.Value, i => i.Value = s.EnableKeyboardAutomation),
-                    new OptionsKeyboardMappingItem (Strings.LabelHoldKey, i => s.KeyboardAutomationHoldKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationHoldKey, 0, 0, 0), false),
-                    new OptionsKeyboardMappingItem (Strings.LabelCloseTheActiveWindow, i => s.KeyboardAutomationCloseKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationCloseKey, 0, 0, 0), false),
-                    new OptionsKeyboardMappingItem (Strings.LabelShowValtaLor, i => s.KeyboardAutomationStartKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationStartKey, 0, 0, 0), false),
-                    new OptionsKeyboardMappingItem (Strings.LabelIncreaseVolume, i => s.KeyboardAutomationVolumeUpKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationVolumeUpKey, 0, 0, 0), false),
-                    new OptionsKeyboardMappingItem (Strings.LabelDecreaseVolume, i => s.KeyboardAutomationVolumeDownKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationVolumeDownKey, 0, 0, 0), false),
-                    new OptionsKeyboardMappingItem (Strings.LabelShowPauseScreen, i => s.KeyboardAutomationGamePauseKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationGamePauseKey, 0, 0, 0), false),
-                    new OptionsKeyboardMappingItem (Strings.LabelScreenCapture, i => s.KeyboardAutomationScreenshot = i.Value1, i => i.SetAllValues(s.KeyboardAutomationScreenshot, 0, 0, 0), false)
+                    new OptionsKeyboardMappingItem (Strings.LabelHoldKey, i => s.KeyboardAutomationHoldKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationHoldKey, 0, 0, 0)),
+                    new OptionsKeyboardMappingItem (Strings.LabelCloseTheActiveWindow, i => s.KeyboardAutomationCloseKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationCloseKey, 0, 0, 0)),
+                    new OptionsKeyboardMappingItem (Strings.LabelShowValtaLor, i => s.KeyboardAutomationStartKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationStartKey, 0, 0, 0)),
+                    new OptionsKeyboardMappingItem (Strings.LabelIncreaseVolume, i => s.KeyboardAutomationVolumeUpKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationVolumeUpKey, 0, 0, 0)),
+                    new OptionsKeyboardMappingItem (Strings.LabelDecreaseVolume, i => s.KeyboardAutomationVolumeDownKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationVolumeDownKey, 0, 0, 0)),
+                    new OptionsKeyboardMappingItem (Strings.LabelShowPauseScreen, i => s.KeyboardAutomationGamePauseKey = i.Value1, i => i.SetAllValues(s.KeyboardAutomationGamePauseKey, 0, 0, 0)),
+                    new OptionsKeyboardMappingItem (Strings.LabelScreenCapture, i => s.KeyboardAutomationScreenshot = i.Value1, i => i.SetAllValues(s.KeyboardAutomationScreenshot, 0, 0, 0))
                 }
             };
 
