@@ -17,7 +17,8 @@ namespace Caliburn.Micro
             this.useApplication = useApplication;
         }
 
-        // Hands the view assemblies to ViewLocator, sets up IoC and runs OnStartup when the application starts.
+        // Hands the view assemblies to ViewLocator, sets up IoC and the WPF platform provider, and runs
+        // OnStartup when the application starts.
         protected void Initialize()
         {
             if (initialized)
@@ -27,6 +28,7 @@ namespace Caliburn.Micro
             IoC.GetInstance = (service, key) => Activator.CreateInstance(service);
             IoC.GetAllInstances = service => new[] { Activator.CreateInstance(service) };
             IoC.BuildUp = instance => { };
+            PlatformProvider.Current = new XamlPlatformProvider();
             ViewLocator.SetAssemblies(SelectAssemblies());
             if (useApplication && Application.Current != null)
                 Application.Current.Startup += (sender, e) => OnStartup(sender, e);

@@ -1,5 +1,6 @@
 // Stand-in for Caliburn.Micro's WPF part (Caliburn.Micro.Platform): the view locator, which finds a
-// view model's view type by naming rules, creates the view and returns it.
+// view model's view type by naming rules, creates the view and returns it; a model that already has a
+// view (other than a window) gets that view back.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,6 +53,8 @@ namespace Caliburn.Micro
         {
             if (model is UIElement element)
                 return element;
+            if (model is IViewAware viewAware && viewAware.GetView(context) is UIElement attached && !(attached is Window))
+                return attached;
             var modelType = model?.GetType();
             var viewType = modelType == null ? null : FindViewType(modelType);
             if (viewType == null)

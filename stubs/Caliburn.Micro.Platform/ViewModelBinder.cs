@@ -1,6 +1,6 @@
 // Stand-in for Caliburn.Micro's WPF part (Caliburn.Micro.Platform): the view model binder, which sets
 // a view's DataContext, attaches the view to its model and binds named elements to same-named
-// model properties.
+// model properties, and named buttons to same-named parameterless model methods.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,9 +19,10 @@ namespace Caliburn.Micro
         {
             if (view is FrameworkElement root)
             {
-                if (viewModel != null)
+                // A view bound to this model before (a reused view) keeps the bindings it has.
+                if (viewModel != null && root.ReadLocalValue(FrameworkElement.DataContextProperty) != viewModel)
                     foreach (var element in NamedElements(root))
-                        BindElement(element, viewModel.GetType());
+                        BindElement(element, viewModel);
                 root.DataContext = viewModel;
             }
             if (viewModel is IViewAware viewAware)
@@ -51,8 +52,14 @@ namespace Caliburn.Micro
             }
         }
 
-        static void BindElement(FrameworkElement element, Type modelType)
+        static void BindElement(FrameworkElement element, object viewModel)
         {
+            var modelType = viewModel.GetType();
+            if (element is ButtonBase button && modelType.GetMethod(element.Name, Type.EmptyTypes) is MethodInfo method)
+            {
+                button.Click += (sender, e) => method.Invoke(viewModel, null);
+                return;
+            }
             var property = FindProperty(modelType, element.Name, out var path);
             if (property == null)
                 return;
