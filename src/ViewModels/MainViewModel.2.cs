@@ -701,7 +701,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       else
         str = (string) null;
       LedBlinky.ListChange(str);
-      Threading.Queue((Action) (() => activeViewModel.Init(FilterType.Games, string.Empty, (string) null, (Playlist) null)));
+      Threading.Queue((Action) (() =>
+      {
+        activeViewModel.Init(FilterType.Games, string.Empty, (string) null, (Playlist) null);
+        (activeViewModel as TextGamesViewModel)?.LoadDetails();
+      }));
     }
 
     public void ShowGames(FilterType filterType, string filterValue) => this.ShowGames(filterType, filterValue, (string) null, (Playlist) null);
@@ -756,7 +760,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         this.MoveSchema((ViewModelBase) gamesViewModelBase, false, string.Format("{0} - {1}", (object) filterType, (object) name));
       // The games are loaded after the switch, on queued work, so the new view is already on
       // screen.
-      Threading.Queue((Action) (() => gamesViewModelBase.Init(filterType, name, query, filters)));
+      Threading.Queue((Action) (() =>
+      {
+        gamesViewModelBase.Init(filterType, name, query, filters);
+        if (gamesViewModelBase.Platform == null)
+          (gamesViewModelBase as TextGamesViewModel)?.LoadDetails();
+      }));
     }
   }
 }

@@ -41,7 +41,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			ActiveViewModel = viewModel;
 
 			// queue re-scanning games which require scan to be complete
-			Threading.Queue(() => viewModel.Init(FilterType.Search, query ?? string.Empty, query, filters));
+			Threading.Queue(() => { viewModel.Init(FilterType.Search, query ?? string.Empty, query, filters); (viewModel as TextGamesViewModel)?.LoadDetails(); });
 		}
 
 		public void ShowGames(IPlatform platform)
@@ -106,7 +106,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			ActiveViewModel = viewModel;
 
 			// queue re-scanning games which require scan to be complete
-			Threading.Queue(() => viewModel.Init(game, other as Platform));
+			Threading.Queue(() => { viewModel.Init(game, other as Platform); viewModel.LoadDetails(); });
 		}
 
 		public void ShowGame(
@@ -138,7 +138,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			ActiveViewModel = viewModel;
 
 			// queue re-scanning games which require scan to be complete
-			Threading.Queue(() => viewModel.Init(game as Game, platform as Platform));
+			Threading.Queue(() => { viewModel.Init(game as Game, platform as Platform); viewModel.LoadDetails(); });
 		}
 
 		public void ShowFilterPopup(Playlist filters)

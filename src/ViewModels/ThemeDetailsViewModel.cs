@@ -86,8 +86,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 settings.PauseTheme = theme.Name;
             else
             {
-                App.MainViewModel.OnSwitchTheme(theme.Name);
-                return true;
+                settings.Theme = theme.Name;
+                App.LoadThemePlugins(theme.Name);
             }
             Root.DataManager.Save(false);
             return true;
