@@ -59,6 +59,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox
 
 				return Assembly.LoadFile(path);
 			}
+			// Theme XAML names the core controls' assembly; those types are compiled into this one.
+			if (visitor.Name?.Split(',', 2)[0] == "Unbroken.ValtaLor.Windows")
+			{
+				return typeof(BigBoxProgram).Assembly;
+			}
 			return null;
 		}
 	}

@@ -255,7 +255,8 @@ public sealed class Bootstrapper : BootstrapperBase
          {
             ret = ret.Replace( @"BannerImagePath}"" Stretch=""Uniform""", @"BannerImagePath}"" Stretch=""Fill""" )
                   .Replace( @"ImageType=""Marquees"" Stretch=""Uniform""", @"ImageType=""Marquees"" Stretch=""Fill""" )
-                  .Replace( @"ImageType=""Banner"" Stretch=""Uniform""", @"ImageType=""Banner"" Stretch=""Fill""" );
+                  .Replace( @"ImageType=""Banner"" Stretch=""Uniform""", @"ImageType=""Banner"" Stretch=""Fill""" )
+                  .Replace( @"MarqueeImagePath}"" Stretch=""Uniform""", @"MarqueeImagePath}"" Stretch=""Fill""" );
          }
 
          ret = ApplyMarqueeCompatibilityMode( ret );

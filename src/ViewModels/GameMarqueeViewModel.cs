@@ -74,6 +74,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			}
 		}
 
+		/// <summary>The game's marquee image, or null when it has none.</summary>
+		public string? MarqueeImagePath => SelectedGame?.GetActualRandomMarqueeImage();
+
+		/// <summary>The title is shown only when the game has no marquee image.</summary>
+		public Visibility TitleVisibility => MarqueeImagePath == null ? Visibility.Visible : Visibility.Collapsed;
+
 		public void AttachView(object view, object? context = null)
 		{
 			// Unhooks Loaded from a replaced view so it does not mark videos for a view that is no

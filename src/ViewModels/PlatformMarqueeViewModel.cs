@@ -162,6 +162,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         }
 
         /// <summary>
+        /// Gets the platform's banner image, or null when it has none.
+        /// </summary>
+        public string BannerImagePath => this.SelectedPlatform?.GetBigBoxPlatformRandomBannerImagePath();
+
+        /// <summary>
+        /// Gets the visibility of the platform's name, which is shown only when there is no banner.
+        /// </summary>
+        public Visibility TitleVisibility => this.BannerImagePath == null ? Visibility.Visible : Visibility.Collapsed;
+
+        /// <summary>
         /// Associates a view with the view-model.
         /// </summary>
         /// <param name="view">The view to attach.</param>

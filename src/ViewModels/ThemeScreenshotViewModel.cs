@@ -268,12 +268,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                 Threading.QueueLongRunning(() =>
                 {
+                    // The preview comes from the configured theme catalogue; with none set,
+                    // nothing is downloaded.
+                    if (string.IsNullOrEmpty(ServiceAddresses.Themes))
+                        return;
                     // The temp name keeps the download's extension, so the file on disk carries
                     // the same image extension.
                     string filename = Paths.GetTempFilePath() + Path.GetExtension(m_Screenshot.DownloadFileName);
                     try
                     {
-                        RushDownloader.Download("https://www.theme-uploads.example/UserUploads/" + m_Screenshot.DownloadFileName, filename);
+                        RushDownloader.Download(ServiceAddresses.Combine(ServiceAddresses.Themes, "UserUploads/" + m_Screenshot.DownloadFileName), filename);
                         ImageLoader.Enqueue(filename, ic =>
                         {
                             // The image callback is marshalled back to the UI thread. m_Image is
