@@ -96,7 +96,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     }
 
     /// <summary>
-    /// Redirects to the player's retroachievements.org profile page.
+    /// Redirects to the player's profile page at the achievements service.
     /// </summary>
     /// <param name="sender">The element that was clicked.</param>
     public void OnSelect( object sender, EventArgs args )
@@ -104,7 +104,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // Get Website
       App.MainViewModel.ShowPopup( new WebViewModel(
         Strings.LabelRetroAchievements,
-        $"http://retroachievements.org/user/{this.PlayerName}",
+        ServiceAddresses.Combine( ServiceAddresses.RetroAchievements, $"user/{this.PlayerName}" ),
         () => OpenAchievementProfileMenuAction.Go( this.RootViewModel ),
         0.75f,
         0.9f ) );

@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
+using System.Windows.Media.Imaging;
 using Caliburn.Micro;
 using Unbroken.ValtaLor.Plugins.RetroAchievements;
 using Unbroken.ValtaLor.Properties;
@@ -11,8 +13,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 {
     /// <summary>
     /// The achievements service profile of the configured user: the games played lately with the achievements earned
-    /// in them, read in the background. Up and down move through all achievements (a fresh press wraps); Enter opens
-    /// the selected achievement's game page, which returns here when closed; Escape closes.
+    /// in them, and the service's leaderboard, read in the background. Up and down move through all achievements (a
+    /// fresh press wraps); Enter opens the selected achievement's game page, which returns here when closed; Escape
+    /// closes.
     /// </summary>
     public class AchievementProfilePopupViewModel : ChildViewModelBase
     {
@@ -22,12 +25,23 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             Items = new BindableCollection<AchievementProfileRecentActivityViewModel> { Line(Strings.LabelLoadingData) };
             Threading.Queue(() =>
             {
-                var games = new RetroAchievementsApi().GetRecentAchievements();
+                var api = new RetroAchievementsApi();
+                var games = api.GetRecentAchievements();
+                var users = api.GetTopUsers();
                 Threading.Invoke(() =>
                 {
                     Items.Clear();
                     Items.AddRange(games.Count > 0 ? games.Select(g => new AchievementProfileRecentActivityViewModel(this, g.GameTitle, g.GameId, g.Achievements)) : new[] { Line(Strings.LabelNone) });
                     SelectItem(Achievements.FirstOrDefault());
+                    Leaderboard = new AchievementLeaderboardViewModel(users.Select((u, i) => new AchievementLeaderboardEntryViewModel
+                    {
+                        RootViewModel = this,
+                        Rank = (i + 1).ToString(CultureInfo.InvariantCulture),
+                        PlayerName = u.User,
+                        PointsEarned = u.Points.ToString(CultureInfo.CurrentCulture),
+                        PlayerIconSource = new BitmapImage(new Uri(ServiceAddresses.Combine(ServiceAddresses.RetroAchievements, "UserPic/" + Uri.EscapeDataString(u.User ?? string.Empty) + ".png"))),
+                    }).ToList(), 0);
+                    NotifyOfPropertyChange(() => Leaderboard);
                 });
             });
         }
@@ -36,6 +50,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
         /// <summary>The recent games, or a single loading or "None" line.</summary>
         public BindableCollection<AchievementProfileRecentActivityViewModel> Items { get; }
+
+        /// <summary>The service's top users, shown beside the recent activity once read.</summary>
+        public AchievementLeaderboardViewModel Leaderboard { get; private set; }
 
         public AchievementProfileGameAchievementViewModel SelectedAchievement { get; private set; }
 

@@ -42,14 +42,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             NotifyOfPropertyChange(() => SelectedItem);
         }
 
-        // The badge cached by the game achievements popup when there is one, else the service's image.
+        // The badge cached by the game achievements popup when there is one, else the service's image when its address is set.
         private static void LoadIcon(AchievementProfileGameAchievementViewModel item)
         {
             var cached = Path.Combine(Paths.GetValtaLorImagesCacheFolderPath(), "RetroAchievements", item.AchievementID + ".png");
             if (File.Exists(cached))
                 ImageLoader.Enqueue(cached, source => Threading.Invoke(() => item.IconSource = source));
-            else
-                item.IconSource = new BitmapImage(new System.Uri("http://i.retroachievements.org/Badge/" + item.AchievementID + ".png"));
+            else if (!string.IsNullOrEmpty(ServiceAddresses.RetroAchievements))
+                item.IconSource = new BitmapImage(new System.Uri(ServiceAddresses.Combine(ServiceAddresses.RetroAchievements, "Badge/" + item.AchievementID + ".png")));
         }
     }
 }

@@ -417,7 +417,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             System.Windows.Threading.DispatcherPriority.Input);
                     });
                 }
-                else
+                else if (!string.IsNullOrEmpty(ServiceAddresses.RetroAchievements))
                 {
                     // Download from Retro
                     Threading.Queue(() =>
@@ -428,7 +428,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             {
                                 string tempPath = Paths.GetTempFilePath();
 
-                                const string Url = "http://i.retroachievements.org/Badge/";
+                                string Url = ServiceAddresses.Combine(ServiceAddresses.RetroAchievements, "Badge/");
 
                                 // The URL suffix uses the same earned test as the cache file name,
                                 // so the remote badge and the cached file stay in step.
@@ -443,6 +443,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                     File.Delete(destinationImagePath);
                                 }
 
+                                Directory.CreateDirectory(achievementsFolder);
                                 File.Move(tempPath, destinationImagePath);
 
                                 ImageLoader.Enqueue(destinationImagePath,

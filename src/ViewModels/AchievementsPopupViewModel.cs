@@ -10,13 +10,16 @@ using Caliburn.Micro;
 using Unbroken.ValtaLor.Data;
 using Unbroken.ValtaLor.Plugins.Data;
 using Unbroken.ValtaLor.Properties;
+using Unbroken.ValtaLor.Windows.Data;
+using Unbroken.ValtaLor.Windows.Integrations.Steam;
 using Unbroken.ValtaLor.Windows.RetroAchievements;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 {
     /// <summary>
-    /// A game's achievements service achievements with the user's earned dates, read in the background: the game is
-    /// found by the MD5 hash of its file. Up and down move through the list, the zoom keys scale it, Escape closes.
+    /// A game's achievements with the user's earned dates, read in the background: from Steam for a Steam game when a
+    /// Steam account is set, else from the achievements service, which finds the game by the MD5 hash of its file. Up
+    /// and down move through the list, the zoom keys scale it, Escape closes.
     /// </summary>
     public class AchievementsPopupViewModel : ChildViewModelBase
     {
@@ -53,6 +56,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
         private static List<AchievementViewModel> Load(GameBase game)
         {
+            var settings = Root.DataManager.Settings;
+            if (game is Game steamGame && steamGame.HasSteamAppId(out var appId, true) && !string.IsNullOrWhiteSpace(settings.SteamUserName) && !string.IsNullOrWhiteSpace(settings.SteamApiKey))
+            {
+                var steam = new SteamApi().GetGameAchievements(appId, out var steamId);
+                return steam.Select(a => new AchievementViewModel(steamId, a.Achievement, a.EarnedDate)).ToList();
+            }
             var path = FileHelper.GetFullPath(game?.ApplicationPath);
             if (string.IsNullOrEmpty(path) || !File.Exists(path))
                 return new List<AchievementViewModel>();

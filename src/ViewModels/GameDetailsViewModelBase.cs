@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Text;
@@ -6,6 +7,7 @@ using System.Windows;
 using Unbroken.ValtaLor.Plugins;
 using Unbroken.ValtaLor.Plugins.Data;
 using Unbroken.ValtaLor.Windows;
+using Unbroken.ValtaLor.Windows.Badges;
 using Unbroken.ValtaLor.Windows.Data;
 using Unbroken.ValtaLor.Data;
 using Unbroken.ValtaLor.Properties;
@@ -191,6 +193,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
             }
         }
+
+        /// <summary>The names of the registered badges (plugins' included) that the game displays.</summary>
+        public List<string> Badges => BadgeManager.GetBadges(_Game).Select(b => b.Name).ToList();
 
         public string Title
         {

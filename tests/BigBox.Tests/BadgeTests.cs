@@ -38,13 +38,15 @@ namespace BigBox.Tests
                 },
             };
 
-            var shown = badges.Where(b => b.ShouldDisplayBadge(game)).Select(b => b.Name);
+            foreach (var badge in badges)
+                BadgeManager.AddBadge(badge);
+            var shown = BadgeManager.GetBadges(game).Select(b => b.Name);
 
             Assert.Equal(new[] { "Favorite", "Not Installed", "Steam", "Light Gun Support", "Multiple Discs", "Achievements" }, shown);
 
             var plain = new Game { Title = "Other", Installed = true, ApplicationPath = "com.epicgames.launcher://apps/x?action=launch" };
             plain.AdditionalApplications.Add(new AdditionalApplication { Name = "Director's Cut", ApplicationPath = "dc.exe" });
-            Assert.Equal(new[] { "Installed", "Epic Games", "Unplayed", "Multiple Versions" }, badges.Where(b => b.ShouldDisplayBadge(plain)).Select(b => b.Name));
+            Assert.Equal(new[] { "Installed", "Epic Games", "Unplayed", "Multiple Versions" }, BadgeManager.GetBadges(plain).Select(b => b.Name));
         }
     }
 }

@@ -12,6 +12,7 @@ using Unbroken;
 using Unbroken.ValtaLor.Cloud;
 using Unbroken.ValtaLor.Windows;
 using Unbroken.ValtaLor.Windows.Data;
+using Unbroken.ValtaLor.Windows.Integrations.Steam;
 using Unbroken.ValtaLor.Windows.RetroAchievements;
 using Unbroken.ValtaLor.Windows.Services;
 using Xunit;
@@ -20,8 +21,12 @@ namespace BigBox.Tests
 {
     // Every answer is made here; requests go only to a listener on 127.0.0.1.
     [Collection("Shared static state")]
-    public class OnlineServiceTests
+    public class OnlineServiceTests : TempRootTests
     {
+        public OnlineServiceTests() : base("bigbox-online")
+        {
+        }
+
         [Fact]
         public void UpdateAnswerNamesTheRelease()
         {
@@ -71,6 +76,42 @@ namespace BigBox.Tests
                 list.Select(a => (a.Title, a.Points, a.BadgeName, a.DateEarned)));
             Assert.Null(list[0].DateEarnedHardcore);
             Assert.Empty(RetroAchievementsApi.ParseGameAchievements("{\"Achievements\":[]}"));
+        }
+
+        [Fact]
+        public void SteamAnswerGivesTheAchievementsWithTheUsersDates()
+        {
+            using var server = new LocalServer(context => context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(context.Request.Url.AbsolutePath switch
+            {
+                "/ISteamUser/ResolveVanityURL/v1/" => "{\"response\":{\"steamid\":\"76561190000000001\",\"success\":1}}",
+                "/ISteamUserStats/GetSchemaForGame/v2/" => "{\"game\":{\"availableGameStats\":{\"achievements\":[{\"name\":\"WIN\",\"displayName\":\"Winner\"," +
+                    "\"hidden\":0,\"description\":\"Win\",\"icon\":\"http://127.0.0.1/w.jpg\",\"icongray\":\"http://127.0.0.1/g.jpg\"},{\"name\":\"SECRET\",\"hidden\":1}]}}}",
+                _ => "{\"playerstats\":{\"achievements\":[{\"apiname\":\"WIN\",\"achieved\":1,\"unlocktime\":1700000000},{\"apiname\":\"SECRET\",\"achieved\":0,\"unlocktime\":0}]}}",
+            })));
+            var settings = Load().Settings;
+            settings.SteamUserName = "ann";
+            settings.SteamApiKey = "key";
+            Assert.Empty(new SteamApi().GetGameAchievements("440", out _));
+            ServiceAddresses.Steam = server.Address;
+            try
+            {
+                var list = new SteamApi().GetGameAchievements("440", out var steamId);
+
+                Assert.Equal("76561190000000001", steamId);
+                Assert.Equal(new[] { ("WIN", "Winner", "Win", 0, "http://127.0.0.1/w.jpg"), ("SECRET", null, null, 1, null) },
+                    list.Select(a => (a.Achievement.name, a.Achievement.displayName, a.Achievement.description, a.Achievement.hidden, a.Achievement.icon)));
+                Assert.Equal(new DateTime?[] { DateTimeOffset.FromUnixTimeSeconds(1700000000).LocalDateTime, null }, list.Select(a => a.EarnedDate));
+            }
+            finally
+            {
+                ServiceAddresses.Steam = string.Empty;
+            }
+        }
+
+        [Fact]
+        public void LeaderboardAnswerGivesTheUsersAndPoints()
+        {
+            Assert.Equal(new[] { ("ann", 500), ("bob", 40) }, RetroAchievementsApi.ParseTopUsers("[{\"1\":\"ann\",\"2\":500,\"3\":900},{\"1\":\"bob\",\"2\":\"40\"}]"));
         }
 
         [Fact]

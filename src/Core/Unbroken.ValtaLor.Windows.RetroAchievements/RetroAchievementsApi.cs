@@ -134,6 +134,39 @@ namespace Unbroken.ValtaLor.Windows.RetroAchievements
             }).Where(g => g.Achievements.Count > 0).OrderByDescending(g => g.Achievements[0].DateEarned, StringComparer.Ordinal).ToList();
         }
 
+        /// <summary>
+        /// The service's leaderboard, the ten users with the most points, best first, from API/API_GetTopTenUsers.php.
+        /// Empty when no address or account is set, or the request fails.
+        /// </summary>
+        public List<(string User, int Points)> GetTopUsers()
+        {
+            var address = ServiceAddresses.RetroAchievements;
+            var user = Root.DataManager?.Settings?.RetroAchievementsUsername;
+            var key = Root.DataManager?.Settings?.RetroAchievementsApiKey;
+            if (string.IsNullOrEmpty(address) || string.IsNullOrWhiteSpace(user) || string.IsNullOrWhiteSpace(key))
+            {
+                return new List<(string, int)>();
+            }
+            var url = ServiceAddresses.Combine(address, "API/API_GetTopTenUsers.php") + "?z=" + Uri.EscapeDataString(user) + "&y=" + Uri.EscapeDataString(key);
+            try
+            {
+                return ParseTopUsers(ServiceAddresses.Http.GetStringAsync(url).GetAwaiter().GetResult());
+            }
+            catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException || ex is JsonException)
+            {
+                Root.Logging.PublishIgnoredException(ex, "Reading the achievements leaderboard");
+                return new List<(string, int)>();
+            }
+        }
+
+        /// <summary>The answer is an array of users, each an object of "1" (the name) and "2" (the points).</summary>
+        internal static List<(string User, int Points)> ParseTopUsers(string json)
+        {
+            using var document = JsonDocument.Parse(json);
+            return document.RootElement.ValueKind != JsonValueKind.Array ? new List<(string, int)>() : document.RootElement.EnumerateArray().Where(u => u.ValueKind == JsonValueKind.Object)
+                .Select(u => (Text(u, "1"), int.TryParse(Text(u, "2"), NumberStyles.Integer, CultureInfo.InvariantCulture, out var points) ? points : 0)).ToList();
+        }
+
         // The service lists keyed records as an object, or as an array (empty when there are none).
         private static IEnumerable<JsonElement> Values(JsonElement list)
         {
