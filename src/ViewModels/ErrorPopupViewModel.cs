@@ -4,7 +4,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 {
     /// <summary>
     /// A message popup. Enter or Escape closes it unless closing is not allowed (as for "please
-    /// wait"); onPopupClosed runs once when it closes.
+    /// wait"); onPopupClosed runs once after it has closed.
     /// </summary>
     public class ErrorPopupViewModel : ChildViewModelBase
     {
@@ -49,7 +49,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             base.Dispose(disposing);
             var closed = onPopupClosed;
             onPopupClosed = null;
-            closed?.Invoke();
+            // It runs once the popup is gone, so a popup it opens is not closed with this one.
+            if (closed != null)
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(closed);
         }
     }
 }

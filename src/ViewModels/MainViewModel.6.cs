@@ -69,14 +69,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             walkerSchema = DateTime.Now;
                             continue;
                         }
-                        // When the main window is not active, the only thing checked is Return,
-                        // which aborts the startup view. It is ignored once FocusGameStarted is
-                        // set.
+                        // When the main window is not active, only Return, which aborts the
+                        // startup view (ignored once FocusGameStarted is set), and the capture of
+                        // the game's screen are checked.
                         if (!State.MainWindowActive)
                         {
                             MainStartupView instance2 = MainStartupView.Instance;
                             if (instance2 != null && !instance2.FocusGameStarted && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Return))
                                 instance2.IsAborted = true;
+                            if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ScreenCapture) && ScreenCapture.CanCapture)
+                                ScreenCapture.CaptureActiveWindow();
                             walkerSchema = DateTime.Now;
                             continue;
                         }

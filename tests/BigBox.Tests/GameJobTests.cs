@@ -152,5 +152,22 @@ namespace BigBox.Tests
                 ServiceAddresses.GamesDatabase = string.Empty;
             }
         }
+
+        // Pause key: with keyboard automation off (the default), the plain pause key alone installs the keyboard hook.
+        // The hook is Win32's, so off Windows its installation shows as that library missing; the keys it reads are
+        // WPF's and are not run here.
+        [Fact]
+        public void PlainPauseKeyInstallsTheKeyboardHookWithoutAutomation()
+        {
+            var s = new BigBoxSettings();
+            Action initialize = () => KeyboardAutomation.Initialize(s.EnableKeyboardAutomation, s.KeyboardAutomationHoldKey, 0, 0, 0, 0,
+                s.KeyboardGamePause, s.KeyboardAutomationGamePauseKey, null, null, 0, s.KeyboardAutomationScreenshot);
+            initialize();
+
+            s.KeyboardGamePause = 19;
+            var installed = Record.Exception(initialize);
+            KeyboardAutomation.Kill();
+            Assert.True(OperatingSystem.IsWindows() ? installed == null : installed is DllNotFoundException);
+        }
     }
 }

@@ -1,8 +1,13 @@
+using System;
+using System.Diagnostics;
+using Unbroken.ValtaLor.Data;
+using Unbroken.ValtaLor.Properties;
 using Unbroken.ValtaLor.Windows.ViewModels;
 using Xunit;
 
 namespace BigBox.Tests
 {
+    [Collection("Shared static state")]
     public class ViewModelBaseTests
     {
         [Fact]
@@ -26,6 +31,21 @@ namespace BigBox.Tests
             pause.SelectOption();
             Assert.Equal("Save", chosen);
             Assert.Equal(1, pause.Selects);
+        }
+
+        // Exit on the pause screen of a game whose emulator has no exit script ends the game's process.
+        [Fact]
+        public void PauseExitWithoutAnExitScriptEndsTheGame()
+        {
+            using var game = Process.Start(OperatingSystem.IsWindows() ? "powershell.exe" : "sleep", OperatingSystem.IsWindows() ? "-c Start-Sleep 60" : "60");
+            GameBase.LaunchingProcess = game;
+            var pause = new TestPause();
+            new MainPauseViewModel(pause, null, null, null, null, null, null, null, true, true);
+
+            pause.SelectedOption = Strings.LabelExit;
+            pause.SelectOption();
+
+            Assert.True(game.WaitForExit(10000));
         }
 
         private class TestPause : PauseViewModelBase
