@@ -883,8 +883,20 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}
 			Threading.Queue(delegate
 			{
-				// Clears the cached cover flow images, so they have to be built again.
+				// Clears the cached cover flow images, in memory and on disk (the image groups' folders that
+				// force-populate writes and the boxes view reads), so they have to be built again.
 				CoverFlowImageCache.ClearAll();
+				foreach (string file in ImageGroups.GetList().SelectMany(group => Paths.GetFolderFiles(Path.Combine(Paths.GetBigBoxImagesCacheFolderPath(), group), "*", SearchOption.AllDirectories)))
+				{
+					try
+					{
+						File.Delete(file);
+					}
+					catch (Exception ex)
+					{
+						Root.Logging.PublishIgnoredException(ex, null);
+					}
+				}
 				if (showWait)
 					Threading.Invoke(() => App.MainViewModel.HidePopup(), DispatcherPriority.Input);
 			});

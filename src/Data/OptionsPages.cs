@@ -131,7 +131,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
                     property.SetValue(specific, property.GetValue(global));
             }
-            (App.MainViewModel.PopupViewModel as OptionsViewModel)?.Reload();
+            (App.MainViewModel.NonPopupActiveViewModel as OptionsViewModel)?.Reload();
         }
 
         /// <summary>

@@ -70,11 +70,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
                     Game game2 = (Root.DataManager.Games.TryGetValue(first.GameId, out game) ? game as Game : null);
                     // The game is null if GameId is not in the game list. The launch goes ahead
                     // when all dependencies exist, or when the missing-dependency check says not
-                    // to stop.
-                    if (EmulatorDependencies.HasAllRequiredDependencies(game2, first) || !Root.ApplicationSpecific.ShouldStopForMissingDependencies(game2, first))
+                    // to stop. The check waits for the popup's answer, so it runs off the UI thread.
+                    Threading.Queue(delegate
                     {
-                        first.Launch(_game);
-                    }
+                        if (EmulatorDependencies.HasAllRequiredDependencies(game2, first) || !Root.ApplicationSpecific.ShouldStopForMissingDependencies(game2, first))
+                        {
+                            Threading.Invoke(() => first.Launch(_game));
+                        }
+                    });
                 }
                 else
                 {
