@@ -86,6 +86,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       
             Root.DataManager.SaveThemeSpecificBigBoxSettings(m_Theme.Name, settings);
             Root.DataManager.EmptyBigBoxThemeSpecificSettingsCache();
+            Root.DataManager.Save(false);
 
             // Theme plugins are loaded on the dispatcher at Input priority rather than inline.
             Threading.Invoke(() =>
