@@ -232,7 +232,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
                         var diag = MessageBox.Show(Unbroken.ValtaLor.Properties.Strings.MessageLicenseExpired, @"ValtaLor", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes);
                         if (diag == MessageBoxResult.Yes)
                         {
-                            Root.OpenWebLink("https://www.renewal.example/renew");
+                            Root.OpenWebLink(ServiceAddresses.Account);
                         }
                         Root.SafeTerminate(0, true);
                     }

@@ -95,38 +95,43 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         {
         }
 
-        public bool OnPluginUp(bool held) => ElementPlugins().Any(p => p.OnUp(held));
+        public bool OnPluginUp(bool held) => Threading.InvokeFunc(() => ElementPlugins().Any(p => p.OnUp(held)));
 
-        public bool OnPluginDown(bool held) => ElementPlugins().Any(p => p.OnDown(held));
+        public bool OnPluginDown(bool held) => Threading.InvokeFunc(() => ElementPlugins().Any(p => p.OnDown(held)));
 
-        public bool OnPluginLeft(bool held) => ElementPlugins().Any(p => p.OnLeft(held));
+        public bool OnPluginLeft(bool held) => Threading.InvokeFunc(() => ElementPlugins().Any(p => p.OnLeft(held)));
 
-        public bool OnPluginRight(bool held) => ElementPlugins().Any(p => p.OnRight(held));
+        public bool OnPluginRight(bool held) => Threading.InvokeFunc(() => ElementPlugins().Any(p => p.OnRight(held)));
 
-        public bool OnPluginPageUp() => ElementPlugins().Any(p => p.OnPageUp());
+        public bool OnPluginPageUp() => Threading.InvokeFunc(() => ElementPlugins().Any(p => p.OnPageUp()));
 
-        public bool OnPluginPageDown() => ElementPlugins().Any(p => p.OnPageDown());
+        public bool OnPluginPageDown() => Threading.InvokeFunc(() => ElementPlugins().Any(p => p.OnPageDown()));
 
-        public bool OnPluginEnter() => ElementPlugins().Any(p => p.OnEnter());
+        public bool OnPluginEnter() => Threading.InvokeFunc(() => ElementPlugins().Any(p => p.OnEnter()));
 
-        public bool OnPluginEscape() => ElementPlugins().Any(p => p.OnEscape());
+        public bool OnPluginEscape() => Threading.InvokeFunc(() => ElementPlugins().Any(p => p.OnEscape()));
 
         public void OnPluginSelectionChanged(FilterType filterType, string filterValue, object platform, Game game = null)
         {
-            foreach (var plugin in ElementPlugins())
+            Threading.Invoke(() =>
             {
-                try
+                foreach (var plugin in ElementPlugins())
                 {
-                    plugin.OnSelectionChanged(filterType, filterValue, platform as IPlatform, game);
+                    try
+                    {
+                        plugin.OnSelectionChanged(filterType, filterValue, platform as IPlatform, game);
+                    }
+                    catch (Exception ex)
+                    {
+                        Root.Logging.PublishIgnoredException(ex);
+                    }
                 }
-                catch (Exception ex)
-                {
-                    Root.Logging.PublishIgnoredException(ex);
-                }
-            }
+            });
         }
 
-        // The plugin controls placed in this view; listed when asked, as the view can change.
+        // The plugin controls placed in this view; listed when asked, as the view can change. The
+        // view and the plugins are UI elements, so the OnPlugin members walk and call them on the UI
+        // thread: the details loads and the controller loop call them from their own threads.
         private List<IThemeElementPlugin> ElementPlugins()
         {
             return View is DependencyObject view ? GetAllVisualChildren(view).OfType<IThemeElementPlugin>().ToList() : new List<IThemeElementPlugin>();

@@ -430,7 +430,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 }
                 // A suggestion with no local game opens its database page in a secondary popup,
                 // using 0.8 and 0.75 for both the page and the popup.
-                App.MainViewModel.ShowSecondaryPopup(new WebViewModel((string) null, "https://gamesdb.example/games/dbid/" + gameSuggestion.ValtaLorDatabaseId.Value.ToString() + "/", new Action(App.MainViewModel.HidePopup), 0.8f, 0.75f), 0.8f, 0.75f);
+                if (!string.IsNullOrEmpty(ServiceAddresses.GamesDatabase))
+                  App.MainViewModel.ShowSecondaryPopup(new WebViewModel((string) null, ServiceAddresses.Combine(ServiceAddresses.GamesDatabase, "games/dbid/" + gameSuggestion.ValtaLorDatabaseId.Value.ToString() + "/"), new Action(App.MainViewModel.HidePopup), 0.8f, 0.75f), 0.8f, 0.75f);
                 return true;
               }
             }

@@ -150,7 +150,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         if (this.Text == Unbroken.ValtaLor.Properties.Strings.MessageNewBetaUpdateExpired || this.Text == Unbroken.ValtaLor.Properties.Strings.MessageNewOfficialUpdateExpired)
         {
           App.MainViewModel.HidePopup();
-          Root.OpenWebLink("https://www.renewals.example/renew");
+          Root.OpenWebLink(ServiceAddresses.Account);
           return true;
         }
         this.ProgressBarVisibility = Visibility.Visible;
