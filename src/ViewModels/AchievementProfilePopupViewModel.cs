@@ -76,7 +76,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
         public override bool OnDown(bool held, bool onlyDownPressed) => Move(1, held);
 
-        private bool Move(int step, bool held)
+        // Up and Down come from the controller loop; the items, which the load replaces, and their views are used on the UI thread.
+        private bool Move(int step, bool held) => Threading.InvokeFunc(() =>
         {
             var all = Achievements.ToList();
             var index = all.IndexOf(SelectedAchievement) + step;
@@ -88,7 +89,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
             SelectItem(all[index]);
             return true;
-        }
+        });
 
         public override bool OnEnter()
         {
