@@ -175,10 +175,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             GC.SuppressFinalize(this);
         }
 
+        // The view stays set: the screens' overrides call this first, then clean up their view and drop it.
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
-                View = null;
         }
 
         /// <summary>

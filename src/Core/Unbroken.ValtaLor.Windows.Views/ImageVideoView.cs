@@ -66,11 +66,15 @@ namespace Unbroken.ValtaLor.Windows.Views
             video.IsMuted = true;
         }
 
+        // Screens leaving are disposed on the navigation's clean-up thread, so the player is closed on the UI thread.
         public void Dispose()
         {
-            video.Stop();
-            video.Close();
-            video.Source = null;
+            Threading.Invoke(() =>
+            {
+                video.Stop();
+                video.Close();
+                video.Source = null;
+            });
         }
     }
 }
