@@ -922,6 +922,21 @@ namespace Unbroken.ValtaLor.Windows.BigBox
             ShowViewModel(model, resetTree: false, telemetry);
         }
         /// <summary>
+        /// Runs the start's choice of the initial view on the UI thread while holding the stack's
+        /// lock. The lock is re-entrant there, and readers on other threads wait on it without
+        /// holding the UI thread.
+        /// </summary>
+        public void ShowInitialView(Action show)
+        {
+            Threading.Invoke(delegate
+            {
+                lock (m_Stack)
+                {
+                    show();
+                }
+            });
+        }
+        /// <summary>
         /// Every system menu on the stack is updated, not only the active one.
         /// </summary>
         public void UpdateLockState()

@@ -270,11 +270,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		/// <summary>
 		/// Going back from a lone system menu opens the theme's default view (see
 		/// NavigationManager.Back), so the program starts there with the system menu one step back.
+		/// Both run on the UI thread under the navigation stack's lock, so no other thread finds the
+		/// stack empty between the pop of the system menu and the push of the default view.
 		/// </summary>
 		private void SelectInitialView()
 		{
-			ShowSystem(true);
-			Back();
+			strategyService.ShowInitialView(() =>
+			{
+				ShowSystem(true);
+				Back();
+			});
 		}
 
 		/// <summary>

@@ -59,7 +59,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
 				// Clearing the selection means Enter opens the nickname keyboard rather than a
 				// lobby prompt while a message is shown.
 				if (!string.IsNullOrWhiteSpace(errorMessage) && dataGrid != null)
-					dataGrid.SelectedIndex = -1;
+					Threading.Invoke(() => dataGrid.SelectedIndex = -1);
 				NotifyOfPropertyChange(() => ErrorMessage);
 				NotifyOfPropertyChange(() => ErrorVisibility);
 				NotifyOfPropertyChange(() => DataGridVisibility);
