@@ -66,7 +66,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingStartAttractMode"),
-                    ItemWatcher = item => itemOrder.KeyboardStartAttractMode = item.Value1,
+                    ItemWatcher = item =>
+                    {
+                        itemOrder.KeyboardStartAttractMode = item.Value1;
+                        itemOrder.KeyboardStartAttractMode2 = item.Value2;
+                        itemOrder.KeyboardStartAttractMode3 = item.Value3;
+                        itemOrder.KeyboardStartAttractMode4 = item.Value4;
+                    },
                     Value1 = itemOrder.KeyboardStartAttractMode,
                     Value2 = itemOrder.KeyboardStartAttractMode2,
                     Value3 = itemOrder.KeyboardStartAttractMode3,
