@@ -326,8 +326,8 @@ public static class OptionsPages
 						// Lock items use the constructor without a default callback, unlike the
 						// General, Views and Filters items. Only a save and a load callback are
 						// given for each of them, so nothing on this page reads from defaults.
-						settings.AllowExitWhileUnlocked = i.Value;
-					}, (OptionsCheckBoxItem i) => i.Value = settings.AllowExitWhileUnlocked),
+						settings.AllowExitWhileLocked = i.Value;
+					}, (OptionsCheckBoxItem i) => i.Value = settings.AllowExitWhileLocked),
 					new OptionsCheckBoxItem("When locked, allow sleeping with Windows key + Ctrl + S", delegate(OptionsCheckBoxItem i)
 					{
 						settings.AllowSleepWhileLocked = i.Value;
