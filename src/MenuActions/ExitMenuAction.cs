@@ -101,7 +101,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
 
 			Root.Logging.PublishInfo("Big Box Shutdown: Saving Selections...");
 
-			(App.MainViewModel.ActiveViewModel as FiltersViewModelBase)?.SaveLastSelectedChild();
+			(App.MainViewModel?.ActiveViewModel as FiltersViewModelBase)?.SaveLastSelectedChild();
 
 			Root.Logging.PublishInfo("Big Box Shutdown: Shutting Down Audio Engine...");
 
