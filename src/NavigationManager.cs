@@ -571,11 +571,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox
             int num = 0;
             foreach (ChildViewModelBase item in m_Stack)
             {
-                num++;
                 if (item is GamesViewModelBase)
                 {
                     flag = true;
+                    break;
                 }
+                num++;
             }
             if (flag)
             {
@@ -603,7 +604,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox
                     }
                     GarbageCollection.Process();
                 });
-                ShowViewModel(ActiveViewModel, resetTree: false, "Went Back...");
+                m_Stack.TryPop(out ChildViewModelBase gamesView);
+                ShowViewModel(gamesView, resetTree: false, "Went Back...");
             }
             else
             {
@@ -659,7 +661,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox
                 List<IDisposable> disposables = new List<IDisposable>();
                 while (m_Stack.TryPop(out childViewModelBase))
                 {
-                    disposables.Add(childViewModelBase);
+                    if (childViewModelBase != model)
+                    {
+                        disposables.Add(childViewModelBase);
+                    }
                 }
                 Threading.Queue(delegate
                 {
