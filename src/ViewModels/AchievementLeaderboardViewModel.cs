@@ -86,6 +86,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         else
         {
           // Deselect
+          if ( this.SelectedItem != null )
+            this.SelectedItem.IsSelected = false;
           this.SelectedItem = null;
           this.itemIndex = value;
           this.NotifyOfPropertyChange( () => this.SelectedItem );
