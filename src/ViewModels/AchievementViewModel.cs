@@ -186,12 +186,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     // The hardcore date is preferred. A blank or unparseable hardcore string falls
                     // through to the softcore date instead of throwing. TryParse uses the current
                     // culture.
-                    if (!string.IsNullOrWhiteSpace(this.retroAchievement.DateEarnedHardcore) &&
+                    if (!string.IsNullOrWhiteSpace(this.retroAchievement?.DateEarnedHardcore) &&
                         DateTime.TryParse(this.retroAchievement.DateEarnedHardcore, out DateTime dt))
                     {
                         return dt;
                     }
-                    else if (!string.IsNullOrWhiteSpace(this.retroAchievement.DateEarned) &&
+                    else if (!string.IsNullOrWhiteSpace(this.retroAchievement?.DateEarned) &&
                              DateTime.TryParse(this.retroAchievement.DateEarned, out dt))
                     {
                         return dt;
@@ -492,6 +492,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 // otherwise.
                 string imageName = this.steamId + "_" + this.steamAchievement.Achievement.name +
                                    (this.steamAchievement.EarnedDate.HasValue ? ".jpg" : "_gray.jpg");
+                Image targetImage = this.image;
 
                 string destinationImagePath = Path.Combine(imagesFolder, imageName);
 
@@ -500,7 +501,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     ImageLoader.Enqueue(destinationImagePath,
                         source =>
                         {
-                            Threading.Invoke(() => { this.image.Source = source; },
+                            Threading.Invoke(() => { targetImage.Source = source; },
                                 System.Windows.Threading.DispatcherPriority.Input);
                         });
                 }
@@ -531,7 +532,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 ImageLoader.Enqueue(destinationImagePath,
                                     source =>
                                     {
-                                        Threading.Invoke(() => { this.image.Source = source; },
+                                        Threading.Invoke(() => { targetImage.Source = source; },
                                             System.Windows.Threading.DispatcherPriority.Input);
                                     });
                             }
@@ -573,6 +574,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 // The locked and unlocked images get separate files, keyed by achievement Id. For
                 // Id "7", this gives "7.jpg" or "7_locked.jpg".
                 string imageName = this.gogAchievement.Id + (this.gogAchievement.DateUnlocked == null ? "_locked.jpg" : ".jpg");
+                Image targetImage = this.image;
 
                 string destinationImagePath = Path.Combine(imagesFolder, imageName);
 
@@ -581,7 +583,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     ImageLoader.Enqueue(destinationImagePath,
                         source =>
                         {
-                            Threading.Invoke(() => { this.image.Source = source; },
+                            Threading.Invoke(() => { targetImage.Source = source; },
                                 System.Windows.Threading.DispatcherPriority.Input);
                         });
                 }
@@ -611,7 +613,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 ImageLoader.Enqueue(destinationImagePath,
                                     source =>
                                     {
-                                        Threading.Invoke(() => { this.image.Source = source; },
+                                        Threading.Invoke(() => { targetImage.Source = source; },
                                             System.Windows.Threading.DispatcherPriority.Input);
                                     });
                             }
