@@ -33,7 +33,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // Fast path: the view's content is itself the Image. Otherwise the first Image among
             // the visual descendants is used. If there is none, this returns without raising
             // ViewAttached.
-            image = (((UserControl) view)?.Content) as Image;
+            image = ((view as UserControl)?.Content) as Image;
             if (image == null)
             {
                 var test = view as UserControl;
