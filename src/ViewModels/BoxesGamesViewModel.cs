@@ -299,6 +299,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     return true;
                 }
 
+                if (SelectedGameViewModel?.Game == null)
+                    return false;
+
                 Music.StopAndResumeBackground();
                 OnMusicStopped();
                 PauseVideo();

@@ -584,6 +584,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 return true;
             }
 
+            if (SelectedGame == null)
+                return false;
+
             Music.StopAndResumeBackground();
             OnMusicStopped();
             PauseVideo();

@@ -965,6 +965,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     return true;
                 }
 
+                if (_selectedGame == null)
+                    return false;
+
                 Music.StopAndResumeBackground();
                 OnMusicStopped();
 

@@ -1147,6 +1147,9 @@ public class WallGamesViewModel : GamesViewModelBase
                 return true;
             }
 
+            if (_SelectedGame == null)
+                return false;
+
             Music.StopAndResumeBackground();
             OnMusicStopped();
             PauseVideo();

@@ -802,6 +802,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 return false;
             if (this.loaded)
             {
+                if (this.m_SelectedGame == null)
+                    return false;
                 this.PauseVideo();
                 App.MainViewModel.ShowGame((IGame)this.m_SelectedGame, this.filterType, (PlatformBase)this.platform);
                 return true;
