@@ -92,13 +92,13 @@ public class FilterDetailsViewModel : PropertyChangedBase, IDisposable, IViewAwa
         {
             if (this.FilterType == FilterType.Platform)
             {
-                return this.Details.Length > 0
+                return this.Details?.Length > 0
                        && !Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().ScrollPlatformDetails
                            ? Visibility.Visible
                            : Visibility.Collapsed;
             }
 
-            return this.Details.Length > 0
+            return this.Details?.Length > 0
                    && !Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().ScrollFilterDetails
                        ? Visibility.Visible
                        : Visibility.Collapsed;
@@ -111,13 +111,13 @@ public class FilterDetailsViewModel : PropertyChangedBase, IDisposable, IViewAwa
         {
             if (this.FilterType == FilterType.Platform)
             {
-                return this.Details.Length > 0
+                return this.Details?.Length > 0
                        && Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().ScrollPlatformDetails
                            ? Visibility.Visible
                            : Visibility.Collapsed;
             }
 
-            return this.Details.Length > 0
+            return this.Details?.Length > 0
                    && Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().ScrollFilterDetails
                        ? Visibility.Visible
                        : Visibility.Collapsed;
