@@ -51,10 +51,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             {
                 foreach (var filter in filters.Filters)
                 {
-                    // Unlike rows built by AddEmptyFilterChoice, these rows don't set
-                    // SubsequentChange here. For such a row, the first change that reaches
-                    // FiddleLastField or FiddleLastComparison only sets the flag, and the loaded
-                    // comparison and value are left as they are.
+                    // Like rows built by AddEmptyFilterChoice, these rows set SubsequentChange
+                    // once their handlers are attached, so the user's first change fills in
+                    // defaults right away.
                     var newFilterField = new FilterFieldViewModel();
                     var newFilterComparison = new FilterComparisonViewModel();
                     var newFilterValue = new FilterValueViewModel();
@@ -85,6 +84,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     newFilterField.ComboClosed += SetupLastField;
                     newFilterComparison.SelectedComparisonTypeChanged += OnSelectedComparisonTypeChanged;
                     newFilterComparison.ComboClosed += SetupLastComparison;
+                    newFilterField.SubsequentChange = true;
+                    newFilterComparison.SubsequentChange = true;
                 }
             }
 
