@@ -2339,13 +2339,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             {
                 var id = SelectedGameViewModel.Game.Id;
                 var setFav = !SelectedGameViewModel.Game.Favorite;
+                var gameViewModel = SelectedGameViewModel;
                 
                 Root.DataManager.BackgroundReloadSave(() =>
                 {
                     if (Root.DataManager.Games.TryGetValue(id, out var game))
                     {
                         game.Favorite = setFav;
-                        SelectedGameViewModel.Game = (Game)game;
+                        gameViewModel.Game = (Game)game;
 
                         foreach (var p in Root.DataManager.Playlists.Values.Where(p => p.AutoPopulate && (p.Filters?.Any(f => f.FieldKey == Fields.Favorite.Key) ?? false)))
                             p.UpdateGameCache();
@@ -2365,13 +2366,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             {
                 var id = SelectedGameViewModel.Game.Id;
                 var setHide = !SelectedGameViewModel.Game.Hide;
+                var gameViewModel = SelectedGameViewModel;
                 
                 Root.DataManager.BackgroundReloadSave(() =>
                 {
                     if (Root.DataManager.Games.TryGetValue(id, out var game))
                     {
                         game.Hide = setHide;
-                        SelectedGameViewModel.Game = (Game)game;
+                        gameViewModel.Game = (Game)game;
 
                         foreach (var p in Root.DataManager.Playlists.Values.Where(p => p.AutoPopulate && (p.Filters?.Any(f => f.FieldKey == Fields.Hide.Key) ?? false)))
                             p.UpdateGameCache();
@@ -2388,13 +2390,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             {
                 var id = SelectedGameViewModel.Game.Id;
                 var setBroken = !SelectedGameViewModel.Game.Broken;
+                var gameViewModel = SelectedGameViewModel;
                 
                 Root.DataManager.BackgroundReloadSave(() =>
                 {
                     if (Root.DataManager.Games.TryGetValue(id, out var game))
                     {
                         game.Broken = setBroken;
-                        SelectedGameViewModel.Game = (Game)game;
+                        gameViewModel.Game = (Game)game;
 
                         foreach (var p in Root.DataManager.Playlists.Values.Where(p => p.AutoPopulate && (p.Filters?.Any(f => f.FieldKey == Fields.Broken.Key) ?? false)))
                             p.UpdateGameCache();
@@ -2413,13 +2416,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             {
                 var id = SelectedGameViewModel.Game.Id;
                 var setCompleted = !SelectedGameViewModel.Game.Completed;
+                var gameViewModel = SelectedGameViewModel;
                 
                 Root.DataManager.BackgroundReloadSave(() =>
                 {
                     if (Root.DataManager.Games.TryGetValue(id, out var game))
                     {
                         game.Completed = setCompleted;
-                        SelectedGameViewModel.Game = (Game)game;
+                        gameViewModel.Game = (Game)game;
 
                         foreach (var p in Root.DataManager.Playlists.Values.Where(p => p.AutoPopulate && (p.Filters?.Any(f => f.FieldKey == Fields.Complete.Key) ?? false)))
                             p.UpdateGameCache();
