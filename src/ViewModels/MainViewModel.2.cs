@@ -631,7 +631,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       {
         FiltersViewModelBase activeViewModel1 = this.ActiveViewModel as FiltersViewModelBase;
         if (activeViewModel1 != null && !string.IsNullOrWhiteSpace(activeViewModel1.LedBlinkyListName))
+        {
           LedBlinky.ListChange(activeViewModel1.LedBlinkyListName);
+          return;
+        }
         FiltersViewModelBase activeViewModel2 = this.ActiveViewModel as FiltersViewModelBase;
         if (activeViewModel2 != null)
         {
