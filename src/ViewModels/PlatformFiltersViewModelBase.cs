@@ -504,9 +504,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             if (detailsInstance != instance)
                 return;
 
-            // There is no stale check after this wait. The boxes, IsLoaded and the deferred
-            // Enter/Escape below are applied even if the selection changed during these 700 ms.
+            // The boxes, IsLoaded and the deferred Enter/Escape below are applied only if this
+            // run is still current after these 700 ms.
             Thread.Sleep(700); // Give current animation time to show progress
+
+            if (detailsInstance != instance)
+                return;
 
             this.TopBoxesViewModel = this.top;
             this.BottomBoxesViewModel = this.bottom;
