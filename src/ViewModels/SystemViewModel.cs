@@ -240,7 +240,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     });
                 })));
 
-            if (!Root.StateManager.IsBigBoxLocked || bigBoxSettings.AllowExitWhileUnlocked)
+            if (!Root.StateManager.IsBigBoxLocked || bigBoxSettings.AllowExitWhileLocked)
             {
                 _ExitMenuItem = new MenuItemViewModel(Properties.Strings.LabelExit, new ExitMenuAction(null));
                 MenuItems.Add(_ExitMenuItem);
