@@ -204,6 +204,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         {
             Threading.Invoke(() =>
             {
+                if (_logoImage == null)
+                    return;
                 _logoImage.Source = value;
 
                 var control = View as UserControl;
