@@ -209,6 +209,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 playlist.BigBoxView = string.Empty;
                 playlist.BigBoxTheme = Root.DataManager.GetGlobalBigBoxSettings().Theme == m_Theme.Name ? string.Empty : m_Theme.Name;
             }
+            Root.DataManager.Save(false);
             App.MainViewModel.ShowMessage(Strings.MessageSelectedThemeAndViewAppliedToGamesListOverwrite);
         }
 
