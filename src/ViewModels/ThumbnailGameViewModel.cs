@@ -82,24 +82,26 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 							return DependencyProperty.UnsetValue;
 						}
 						s_PendingThumbnails.Add(m_ThumbnailPath);
+						string imageGroup = ImageGroup;
+						Game game = Game;
 						Threading.Queue(new System.Action(() =>
 						{
 							Thread.Sleep(500);
-							ThumbnailManager.CreateThumbnail(ImageGroup, Game, thumbnailPath, int.Parse(Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().CoverFlowImageQuality), -1, 0, null);
+							ThumbnailManager.CreateThumbnail(imageGroup, game, thumbnailPath, int.Parse(Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().CoverFlowImageQuality), -1, 0, null);
 							Threading.Invoke(new System.Action(() =>
 							{
 								// Both rows can hold tiles for the same path, so each row is
 								// searched and its tiles refreshed on the UI thread.
 								if (m_FiltersViewModel?.TopBoxesViewModel != null)
 								{
-									foreach (ThumbnailGameViewModel item in m_FiltersViewModel.TopBoxesViewModel.Items.Cast<ThumbnailGameViewModel>().Where(box => box.m_ThumbnailPath == m_ThumbnailPath))
+									foreach (ThumbnailGameViewModel item in m_FiltersViewModel.TopBoxesViewModel.Items.Cast<ThumbnailGameViewModel>().Where(box => box.m_ThumbnailPath == thumbnailPath))
 									{
 										item.NotifyOfPropertyChange(() => Image);
 									}
 								}
 								if (m_FiltersViewModel?.BottomBoxesViewModel != null)
 								{
-									foreach (ThumbnailGameViewModel item2 in m_FiltersViewModel.BottomBoxesViewModel.Items.Cast<ThumbnailGameViewModel>().Where(box => box.m_ThumbnailPath == m_ThumbnailPath))
+									foreach (ThumbnailGameViewModel item2 in m_FiltersViewModel.BottomBoxesViewModel.Items.Cast<ThumbnailGameViewModel>().Where(box => box.m_ThumbnailPath == thumbnailPath))
 									{
 										item2.NotifyOfPropertyChange(() => Image);
 									}
