@@ -590,9 +590,10 @@ public class WallGamesViewModel : GamesViewModelBase
 
         if (_FlowControl != null)
         {
-            // Animation length is the time since the last press in this direction. For example,
+            // Animation length is the time since the last press in this direction, capped at the
+            // wheel minimum speed. For example,
             // presses 120 ms apart give a 120 ms slide, so fast input scrolls faster.
-            _FlowControl.AnimationDuration = TimeSpan.FromMilliseconds((DateTime.Now - _timeLastDown).TotalMilliseconds);
+            _FlowControl.AnimationDuration = TimeSpan.FromMilliseconds(Math.Min((DateTime.Now - _timeLastDown).TotalMilliseconds, _wheelMinimumSpeed));
             // MoveDown gives null at the edge. Falling back to the current game makes this return
             // false, which callers read as "nothing moved".
             var next = _FlowControl.MoveDown(held) ?? SelectedGame;
@@ -736,7 +737,7 @@ public class WallGamesViewModel : GamesViewModelBase
         SetSelectorDirections(false);
         if (_FlowControl != null)
         {
-            _FlowControl.AnimationDuration = TimeSpan.FromMilliseconds((DateTime.Now - _timeLastLeft).TotalMilliseconds);
+            _FlowControl.AnimationDuration = TimeSpan.FromMilliseconds(Math.Min((DateTime.Now - _timeLastLeft).TotalMilliseconds, _wheelMinimumSpeed));
             var next = _FlowControl.MoveLeft(held) ?? SelectedGame;
             if (next == SelectedGame)
                 return false;
@@ -859,7 +860,7 @@ public class WallGamesViewModel : GamesViewModelBase
 
         if (_FlowControl != null)
         {
-            _FlowControl.AnimationDuration = TimeSpan.FromMilliseconds((DateTime.Now - _timeLastRight).TotalMilliseconds);
+            _FlowControl.AnimationDuration = TimeSpan.FromMilliseconds(Math.Min((DateTime.Now - _timeLastRight).TotalMilliseconds, _wheelMinimumSpeed));
             var next = _FlowControl.MoveRight(held) ?? SelectedGame;
             if (next == SelectedGame)
                 return false;
@@ -952,7 +953,7 @@ public class WallGamesViewModel : GamesViewModelBase
             SetSelectorDirections(false);
             if (_FlowControl != null)
             {
-                _FlowControl.AnimationDuration = TimeSpan.FromMilliseconds((DateTime.Now - _timeLastUp).TotalMilliseconds);
+                _FlowControl.AnimationDuration = TimeSpan.FromMilliseconds(Math.Min((DateTime.Now - _timeLastUp).TotalMilliseconds, _wheelMinimumSpeed));
                 var next = _FlowControl.MoveUp(held) ?? SelectedGame;
                 if (next == SelectedGame)
                     return false;
