@@ -247,7 +247,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Views
             }
 
             var videoActivePath = Path.Combine(Unbroken.ValtaLor.NamingHelper.RootFolder, "Metadata", "videoActive");
-            while (File.Exists(videoActivePath))
+            // A marker left by a startup video process that has closed, or with none started, ends
+            // the wait.
+            while (File.Exists(videoActivePath) && App.StartupVideoProcess?.HasClosed() == false)
             {
                 System.Threading.Thread.Sleep(100);
             }
