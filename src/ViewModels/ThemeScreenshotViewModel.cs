@@ -71,12 +71,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
             // A screenshot that is neither a filters view nor a games view does nothing on enter.
             if(m_Screenshot.FiltersView)
-                SetupParams();
+                ApplyToPlatformLists();
             else if(m_Screenshot.GamesView)
-                DisableParams();
+                ShowGamesViewOptions();
         }
 
-        private void SetupParams()
+        private void ApplyToPlatformLists()
         {
             ThemeDetailsViewModel.PublishUsed(m_Theme.ThemeId);
 
@@ -127,58 +127,58 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             App.MainViewModel.ShowMessage(Strings.LabelSelectedThemeAppliedPlatforms);
         }
 
-        private void DisableParams()
+        private void ShowGamesViewOptions()
         {
             Dictionary<object, string> options = new Dictionary<object, string>();
             // The dictionary keys are the delegates themselves. The popup hands back the chosen
             // key, which is cast to Action and invoked.
-            options[new Action(ExcludeParams)] = Strings.LabelApplyToSpecificPlatform;
-            options[new Action(AddParams)] = Strings.LabelApplyToSpecificPlaylist;
-            options[new Action(ConnectParams)] = Strings.LabelApplyToAllGamesListsOverwrite;
-            options[new Action(RegisterParams)] = Strings.LabelApplyToAllGamesListsExcept;
+            options[new Action(ChoosePlatform)] = Strings.LabelApplyToSpecificPlatform;
+            options[new Action(ChoosePlaylist)] = Strings.LabelApplyToSpecificPlaylist;
+            options[new Action(ApplyToAllGamesListsOverwrite)] = Strings.LabelApplyToAllGamesListsOverwrite;
+            options[new Action(ApplyToAllGamesListsExcept)] = Strings.LabelApplyToAllGamesListsExcept;
             ListPopupViewModel p = new ListPopupViewModel(Strings.LabelApplyGamesView, options, i => ((Action)i)());
             App.MainViewModel.ShowPopup(p);
         }
 
-        private void ExcludeParams()
+        private void ChoosePlatform()
         {            
             // Platforms are listed sorted by name. Each platform object is its own key, so equal
             // names do not collide.
             Dictionary<object, string> options = Root.DataManager.Platforms.Values.Cast<Platform>()
                 .OrderBy(p => p.Name).ToDictionary(p => (object)p, p => p.Name);
-            ListPopupViewModel p = new ListPopupViewModel(Strings.LabelApplyGamesView, options, i => ListParams((Platform)i));
+            ListPopupViewModel p = new ListPopupViewModel(Strings.LabelApplyGamesView, options, i => ApplyToPlatform((Platform)i));
             App.MainViewModel.ShowPopup(p);
         }
 
-        private void QueryParams(IPlatform spec)
+        private void ApplyToPlatformTree(IPlatform platform)
         {
-            spec.BigBoxTheme = m_Theme.Name;
-            spec.BigBoxView = m_Screenshot.BigBoxViewName;
+            platform.BigBoxTheme = m_Theme.Name;
+            platform.BigBoxView = m_Screenshot.BigBoxViewName;
             // Recurses through all children, so the whole subtree under the chosen platform gets
             // this theme and view.
-            foreach(IPlatform child in spec.GetChildren())
+            foreach(IPlatform child in platform.GetChildren())
             {
-                QueryParams(child);
+                ApplyToPlatformTree(child);
             }
         }
 
-        private void ListParams(IPlatform reference)
+        private void ApplyToPlatform(IPlatform platform)
         {
             ThemeDetailsViewModel.PublishUsed(m_Theme.ThemeId);
-            QueryParams(reference);
+            ApplyToPlatformTree(platform);
             Root.DataManager.Save(false);         
             App.MainViewModel.ShowMessage(Strings.MessageSelectedThemeAndViewAppliedToPlatform);
         }
 
-        private void AddParams()
+        private void ChoosePlaylist()
         {
             Dictionary<object, string> options = Root.DataManager.Playlists.Values
                 .OrderBy(p => p.Name).ToDictionary(p => (object)p, p => p.Name);
-            ListPopupViewModel p = new ListPopupViewModel(Strings.LabelApplyGamesView, options, i => CancelParams((Playlist)i));
+            ListPopupViewModel p = new ListPopupViewModel(Strings.LabelApplyGamesView, options, i => ApplyToPlaylist((Playlist)i));
             App.MainViewModel.ShowPopup(p);
         }
 
-        private void CancelParams(Playlist playlist)
+        private void ApplyToPlaylist(Playlist playlist)
         {
             ThemeDetailsViewModel.PublishUsed(m_Theme.ThemeId);
             playlist.BigBoxTheme = m_Theme.Name;
@@ -187,7 +187,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             App.MainViewModel.ShowMessage(Strings.MessageSelectedThemeAndViewAppliedToPlaylist);
         }
 
-        private void ConnectParams()
+        private void ApplyToAllGamesListsOverwrite()
         {
             ThemeDetailsViewModel.PublishUsed(m_Theme.ThemeId);
             var settings = Root.DataManager.GetThemeSpecificBigBoxSettings(m_Theme.Name);
@@ -196,12 +196,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             Root.DataManager.SaveThemeSpecificBigBoxSettings(m_Theme.Name, settings);
             Root.DataManager.EmptyBigBoxThemeSpecificSettingsCache();
 
-            foreach (PlatformBase spec in Root.DataManager.Platforms.Values)
+            foreach (PlatformBase platform in Root.DataManager.Platforms.Values)
             {
-                spec.BigBoxView = string.Empty;
+                platform.BigBoxView = string.Empty;
                 // Each platform's own view is cleared. Its theme is stored empty when the global
                 // theme is already this one, and set to this theme's name otherwise.
-                spec.BigBoxTheme = Root.DataManager.GetGlobalBigBoxSettings().Theme == m_Theme.Name ? string.Empty : m_Theme.Name;
+                platform.BigBoxTheme = Root.DataManager.GetGlobalBigBoxSettings().Theme == m_Theme.Name ? string.Empty : m_Theme.Name;
             }
 
             foreach (PlatformBase playlist in Root.DataManager.Playlists.Values)
@@ -213,7 +213,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             App.MainViewModel.ShowMessage(Strings.MessageSelectedThemeAndViewAppliedToGamesListOverwrite);
         }
 
-        private void RegisterParams()
+        private void ApplyToAllGamesListsExcept()
         {
             ThemeDetailsViewModel.PublishUsed(m_Theme.ThemeId);
             Root.DataManager.GetGlobalBigBoxSettings().GamesListView = m_Screenshot.BigBoxViewName;
@@ -222,9 +222,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // "except" behaviour.
             if (Root.DataManager.GetGlobalBigBoxSettings().Theme != m_Theme.Name)
             {
-                foreach (PlatformBase spec in Root.DataManager.Platforms.Values)
-                    if (string.IsNullOrEmpty(spec.BigBoxTheme))
-                        spec.BigBoxTheme = m_Theme.Name;
+                foreach (PlatformBase platform in Root.DataManager.Platforms.Values)
+                    if (string.IsNullOrEmpty(platform.BigBoxTheme))
+                        platform.BigBoxTheme = m_Theme.Name;
                 foreach (Playlist playlist in Root.DataManager.Playlists.Values)
                     if (string.IsNullOrEmpty(playlist.BigBoxTheme))
                         playlist.BigBoxTheme = m_Theme.Name;
