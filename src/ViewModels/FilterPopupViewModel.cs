@@ -77,13 +77,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     newFilterValue.Value = filter.Value;
 
                     // Handlers are attached only after the saved field, comparison and value are
-                    // assigned. Those assignments therefore don't reach FiddleLastField or
-                    // FiddleLastComparison, so they neither append rows nor overwrite the saved
+                    // assigned. Those assignments therefore don't reach ApplyFieldChoice or
+                    // ApplyComparisonChoice, so they neither append rows nor overwrite the saved
                     // value.
                     newFilterField.SelectedFieldChanged += OnSelectedFieldChanged;
-                    newFilterField.ComboClosed += SetupLastField;
+                    newFilterField.ComboClosed += OnFieldComboClosed;
                     newFilterComparison.SelectedComparisonTypeChanged += OnSelectedComparisonTypeChanged;
-                    newFilterComparison.ComboClosed += SetupLastComparison;
+                    newFilterComparison.ComboClosed += OnComparisonComboClosed;
                     newFilterField.SubsequentChange = true;
                     newFilterComparison.SubsequentChange = true;
                 }
@@ -594,7 +594,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 {
                     // Apply clicks go through OnEnter, which applies the filters only while
                     // _btnApply.IsFocused is true.
-                    this._btnApply.Click += this.ExcludeDamnCommandSinker;
+                    this._btnApply.Click += this.OnApplyClick;
                 }
 
                 // Sizing runs here because the lists and the button are only found once the view
@@ -727,15 +727,15 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         {
             var newFilterField = new FilterFieldViewModel();
             newFilterField.SelectedFieldChanged += OnSelectedFieldChanged;
-            newFilterField.ComboClosed += SetupLastField;
-            // The comparison combo isn't made visible here. FiddleLastField shows it once a field
+            newFilterField.ComboClosed += OnFieldComboClosed;
+            // The comparison combo isn't made visible here. ApplyFieldChoice shows it once a field
             // is picked.
             newFilterField.SubsequentChange = true;
             this.Fields.Add(newFilterField);
 
             var newFilterComparison = new FilterComparisonViewModel();
             newFilterComparison.SelectedComparisonTypeChanged += OnSelectedComparisonTypeChanged;
-            newFilterComparison.ComboClosed += SetupLastComparison;
+            newFilterComparison.ComboClosed += OnComparisonComboClosed;
             newFilterComparison.SubsequentChange = true;
             this.Comparisons.Add(newFilterComparison);
 
@@ -743,16 +743,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             this.Values.Add(newFilterValue);
         }
 
-        private void SetupLastComparison(object sender, FieldComparisonType comparison)
+        private void OnComparisonComboClosed(object sender, FieldComparisonType comparison)
         {
             var newFilterComp = (FilterComparisonViewModel)sender;
 
-            this.FiddleLastComparison(newFilterComp, comparison);
+            this.ApplyComparisonChoice(newFilterComp, comparison);
         }
 
         /// <summary>
         /// Changes while the combo is open come from moving through its options and are ignored.
-        /// The final choice arrives through ComboClosed and SetupLastComparison.
+        /// The final choice arrives through ComboClosed and OnComparisonComboClosed.
         /// </summary>
         private void OnSelectedComparisonTypeChanged(object sender, FieldComparisonType comparison)
         {
@@ -760,7 +760,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
             if (!newFilterComp.ComboOpen)
             {
-                this.FiddleLastComparison(newFilterComp, comparison);
+                this.ApplyComparisonChoice(newFilterComp, comparison);
             }
         }
 
@@ -770,7 +770,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// comparison's default wins over the field's default, then an empty string, and selection
         /// jumps to the value cell. A null comparison just empties the value.
         /// </summary>
-        private void FiddleLastComparison(FilterComparisonViewModel newFilterComp, FieldComparisonType comparison)
+        private void ApplyComparisonChoice(FilterComparisonViewModel newFilterComp, FieldComparisonType comparison)
         {
             if (newFilterComp.SubsequentChange)
             {
@@ -816,16 +816,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
         }
 
-        private void SetupLastField(object sender, Field field)
+        private void OnFieldComboClosed(object sender, Field field)
         {
             var newFilterField = (FilterFieldViewModel)sender;
 
-            this.FiddleLastField(newFilterField, field);
+            this.ApplyFieldChoice(newFilterField, field);
         }
 
         /// <summary>
         /// Same rule as OnSelectedComparisonTypeChanged: only a change made with the combo closed
-        /// is acted on here, and the final pick from an open combo comes through SetupLastField.
+        /// is acted on here, and the final pick from an open combo comes through OnFieldComboClosed.
         /// </summary>
         private void OnSelectedFieldChanged(object sender, Field field)
         {
@@ -833,7 +833,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
             if (!newFilterField.ComboOpen)
             {
-                this.FiddleLastField(newFilterField, field);
+                this.ApplyFieldChoice(newFilterField, field);
             }
         }
 
@@ -843,7 +843,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// field's default, and selection moves to the value cell if that comparison takes a value,
         /// or else to the comparison cell.
         /// </summary>
-        private void FiddleLastField(FilterFieldViewModel newFilterField, Field field)
+        private void ApplyFieldChoice(FilterFieldViewModel newFilterField, Field field)
         {
             if (newFilterField.SubsequentChange)
             {
@@ -888,7 +888,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
         }
 
-        private void ExcludeDamnCommandSinker(object sender, RoutedEventArgs e)
+        private void OnApplyClick(object sender, RoutedEventArgs e)
         {
             this.OnEnter();
         }
