@@ -34,7 +34,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       private int NavigationStartedCounter_;
       private object _ActiveItem;
       private System.Windows.Point NavigationDirection_;
-      private Thread _StatusProcessor;
+      private Thread _ActiveItemWorker;
       private ContentList FavoritesList_;
       private ContentList m_HighlyRatedList;
       private ContentList MameHighScoresList_;
@@ -309,7 +309,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
               this.NotifyOfPropertyChange("PlatformsList");
               this.NotifyOfPropertyChange("RecentlyPlayedList");
               // The initial selection is queued so it runs after the lists are bound to the view.
-              Threading.PriorityQueue(new Action(this.PushProcessor));
+              Threading.PriorityQueue(new Action(this.InvokeSelectInitialItem));
             }
           }
         }
@@ -328,7 +328,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
          this.Disposed_ = true;
          // Visual-tree work is marshalled to the dispatcher, because the view's controls belong to
          // the UI thread.
-         Threading.Invoke(new Action(this.ChangeProcessor), DispatcherPriority.Input);
+         Threading.Invoke(new Action(this.DisposeViewControls), DispatcherPriority.Input);
          GarbageCollection.Process();
       }
 
@@ -398,12 +398,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
          this.LastDirectionalInput_ = new DateTime?(DateTime.Now);
          bool calllbackResult = false;
         this.LastUpdateFinished_ = DateTime.Now;
-        Threading.Invoke(StopTask, DispatcherPriority.Input);
-        this.CallProcessor();
+        Threading.Invoke(MoveUp, DispatcherPriority.Input);
+        this.QueueActiveItemUpdate();
         return calllbackResult;
         // Runs on the dispatcher at Input priority. It records the time again so the debounce
         // counts from when the move was applied.
-        void StopTask()
+        void MoveUp()
         {
             this.LastUpdateFinished_ = DateTime.Now;
             this.NavigationInProgress = true;
@@ -426,7 +426,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       {
          // Sounds are reset with no platform, because this page is not tied to a single platform.
          App.MainViewModel?.Sound?.InitializeSounds((PlatformBase) null);
-         Threading.Invoke(new Action(this.InsertProcessor), DispatcherPriority.Input);
+         Threading.Invoke(new Action(this.ResumeViewOnActivated), DispatcherPriority.Input);
       }
 
       /// <summary>
@@ -449,10 +449,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
          this.LastDirectionalInput_ = new DateTime?(DateTime.Now);
         bool calllbackResult = false;
         this.LastUpdateFinished_ = DateTime.Now;
-        Threading.Invoke(SearchTask, DispatcherPriority.Input);
-        this.CallProcessor();
+        Threading.Invoke(MoveDown, DispatcherPriority.Input);
+        this.QueueActiveItemUpdate();
         return calllbackResult;
-        void SearchTask()
+        void MoveDown()
         {
             this.LastUpdateFinished_ = DateTime.Now;
             this.NavigationInProgress = true;
@@ -471,10 +471,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       {
         bool calllbackResult = false;
         this.LastUpdateFinished_ = DateTime.Now;
-        Threading.Invoke(MoveTask, DispatcherPriority.Input);
-        this.CallProcessor();
+        Threading.Invoke(MoveLeft, DispatcherPriority.Input);
+        this.QueueActiveItemUpdate();
         return calllbackResult;
-        void MoveTask()
+        void MoveLeft()
         {
             this.LastUpdateFinished_ = DateTime.Now;
             this.NavigationInProgress = true;
@@ -493,10 +493,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       {
         bool calllbackResult = false;
         this.LastUpdateFinished_ = DateTime.Now;
-        Threading.Invoke(CalculateTask, DispatcherPriority.Input);
-        this.CallProcessor();
+        Threading.Invoke(MoveRight, DispatcherPriority.Input);
+        this.QueueActiveItemUpdate();
         return calllbackResult;
-        void CalculateTask()
+        void MoveRight()
         {
             this.LastUpdateFinished_ = DateTime.Now;
             this.NavigationInProgress = true;
@@ -530,12 +530,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       /// </summary>
       public void PauseVideo()
       {
-        Threading.Invoke(this.PopProcessor, DispatcherPriority.Input);
+        Threading.Invoke(this.PauseViewVideos, DispatcherPriority.Input);
       }
 
       public void ResumeVideo()
       {
-        Threading.Invoke(this.MapProcessor, DispatcherPriority.Input);
+        Threading.Invoke(this.ResumeViewVideos, DispatcherPriority.Input);
       }
 
       public bool ShowGameDetails()
@@ -552,18 +552,18 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             return false;
       }
 
-      private void CallProcessor()
+      private void QueueActiveItemUpdate()
       {
         this.LastUpdateFinished_ = DateTime.Now;
-        if (this._StatusProcessor != null)
+        if (this._ActiveItemWorker != null)
           return;
-        this._StatusProcessor = new Thread(UpdateProcessor);
-        this._StatusProcessor.Start();
+        this._ActiveItemWorker = new Thread(SetActiveItemWhenIdle);
+        this._ActiveItemWorker.Start();
         return;
         // Debounce worker. Each navigation call refreshes LastUpdateFinished_, so ActiveItem is
         // committed only after input has been quiet for more than 450 ms. Only one worker runs at
         // a time; later calls just push the deadline back.
-        void UpdateProcessor()
+        void SetActiveItemWhenIdle()
         {
             try
             {
@@ -601,19 +601,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             finally
             {
                 Root.Logging?.PublishInfo("ActiveItem thread stopped!");
-                // Cleared in finally so the next CallProcessor can start a new worker even after
+                // Cleared in finally so the next QueueActiveItemUpdate can start a new worker even after
                 // an exception.
-                this._StatusProcessor = (Thread) null;
+                this._ActiveItemWorker = (Thread) null;
             }
         }
       }
 
-      private void PushProcessor()
+      private void InvokeSelectInitialItem()
       {
-         Threading.Invoke(new Action(this.InstantiateProcessor), DispatcherPriority.Input);
+         Threading.Invoke(new Action(this.SelectInitialItem), DispatcherPriority.Input);
       }
 
-      private void InstantiateProcessor()
+      private void SelectInitialItem()
       {
          this.m_DiscoveryPageList.SelectContent();
          if (this.m_DiscoveryPageList.SelectedListItem is Game selectedListItem1)
@@ -632,7 +632,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             App.MarqueeViewModel?.SelectGame(platform2);
       }
 
-      private void ChangeProcessor()
+      private void DisposeViewControls()
       {
          if (!(this.View is UserControl view))
             return;
@@ -668,7 +668,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       /// Video controls resume and flow images are requeued immediately. Flow videos restart only
       /// after a 1.5 s delay on queued work.
       /// </summary>
-      private void InsertProcessor()
+      private void ResumeViewOnActivated()
       {
          if (!(this.View is UserControl parent))
             return;
@@ -678,12 +678,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             descendant.ResumeVideo();
          foreach (FlowControl descendant in ChildViewModelBase.FindVisualChildren<FlowControl>((DependencyObject) parent))
             descendant.RequeueImages();
-         Threading.PriorityQueue(new Action(ResolveTask));
+         Threading.PriorityQueue(new Action(ResumeFlowVideosLater));
          return;
 
          // The delay sleeps on the queued work item, and the resume itself is dispatched back to
          // the UI thread.
-         void ResolveTask()
+         void ResumeFlowVideosLater()
          {
             Thread.Sleep(1500);
             Threading.Invoke((Action) (() =>
@@ -694,7 +694,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
          }
       }
 
-      private void PopProcessor()
+      private void PauseViewVideos()
       {
          if (!(this.View is UserControl parent))
             return;
@@ -709,7 +709,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       /// <summary>
       /// Unlike activation, resuming here restarts flow videos at once with no delay.
       /// </summary>
-      private void MapProcessor()
+      private void ResumeViewVideos()
       {
          if (!(this.View is UserControl parent))
             return;
