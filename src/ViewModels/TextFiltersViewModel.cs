@@ -17,22 +17,22 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
             this.indexEnabled = true;
         }
 
-        private int ListWrapper;
+        private int visibleRowCount;
 
         /// <summary>
         /// Returns the number of rows the Filters list shows at once, used as the page size. Zero
         /// means not yet measured, so a zero result is measured again on every call.
         /// </summary>
-        private int InstantiateWrapper()
+        private int GetVisibleRowCount()
         {
-            if (this.ListWrapper != 0)
+            if (this.visibleRowCount != 0)
             {
-                return ListWrapper;
+                return visibleRowCount;
             }
-            // Measures synchronously on the dispatcher at Input priority. ListWrapper stays 0 if
+            // Measures synchronously on the dispatcher at Input priority. visibleRowCount stays 0 if
             // no list is found.
-            Threading.Invoke(UpdateWrapper, DispatcherPriority.Input);
-            return this.ListWrapper;
+            Threading.Invoke(MeasureVisibleRowCount, DispatcherPriority.Input);
+            return this.visibleRowCount;
         }
 
         public override void Remeasure() {
@@ -99,7 +99,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
             if (this.SelectedFilter != null) {
                 // Queued at Input priority so the ListBox selection is synced to SelectedFilter
                 // after pending layout.
-                Threading.Invoke(PushWrapper, DispatcherPriority.Input);
+                Threading.Invoke(SyncFiltersListSelection, DispatcherPriority.Input);
             }
 
             LedBlinky.GameSelect(this.SelectedFilter?.Name);
@@ -169,7 +169,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
                 int SelectedFilterIndex = Filters.IndexOf(SelectedFilter);
                 // Clamps to the last item. With 10 visible rows, index 5 and 12 filters, 15 >= 12
                 // selects index 11.
-                FilterViewModel ToBeSelected = (this.InstantiateWrapper() + SelectedFilterIndex >= Filters.Count) ? Filters[Filters.Count - 1] : Filters[this.InstantiateWrapper() + SelectedFilterIndex];
+                FilterViewModel ToBeSelected = (this.GetVisibleRowCount() + SelectedFilterIndex >= Filters.Count) ? Filters[Filters.Count - 1] : Filters[this.GetVisibleRowCount() + SelectedFilterIndex];
             
                 // Returns false when the selection is already at the clamped end, so the caller
                 // sees no move.
@@ -196,7 +196,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
 
                 // With 10 visible rows, index 25 selects 15 and index 7 selects the first item.
                 // Index 10 also lands on 0 either way.
-                var ToBeSelected = (PreviousFilterIndex > this.InstantiateWrapper()) ? this.Filters[SelectedFilterIndex - this.InstantiateWrapper()] : Filters[0];
+                var ToBeSelected = (PreviousFilterIndex > this.GetVisibleRowCount()) ? this.Filters[SelectedFilterIndex - this.GetVisibleRowCount()] : Filters[0];
 
                 if (this.SelectedFilter == ToBeSelected) {
                     return false;
@@ -220,12 +220,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
 
             var lbFilters = uiRoot.FindName("Filters") as ListBox;
             if (lbFilters != null) {
-                lbFilters.SelectionChanged += this.CallWrapper;
+                lbFilters.SelectionChanged += this.OnListSelectionChanged;
             }
 
             var lbIndex = uiRoot.FindName("Index") as ListBox;
             if (lbIndex != null) {
-                lbIndex.SelectionChanged += this.CallWrapper;
+                lbIndex.SelectionChanged += this.OnListSelectionChanged;
             }
 
             // Runs after base.AttachView so that View is set when measuring.
@@ -238,14 +238,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
         /// Serves both the Filters and Index lists, keeping whichever changed scrolled to its
         /// selection.
         /// </summary>
-        private void CallWrapper(object info, SelectionChangedEventArgs cust) {
-            if ((info as ListBox) is not null) {
-                (info as ListBox).ScrollIntoView((info as ListBox).SelectedItem);
+        private void OnListSelectionChanged(object sender, SelectionChangedEventArgs e) {
+            if ((sender as ListBox) is not null) {
+                (sender as ListBox).ScrollIntoView((sender as ListBox).SelectedItem);
             }
             this.NotifyOfPropertyChange(() => this.SelectedItemIndex);
         }
 
-        private void UpdateWrapper()
+        private void MeasureVisibleRowCount()
         {
             if ((UserControl)base.View is not null)
             {
@@ -256,16 +256,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
                 {
                     if (ListBox as ListBox is not null)
                     {
-                        this.ListWrapper = ListBoxHelper.GetNumberOfVerticalVisibleItems(ListBox as ListBox);
+                        this.visibleRowCount = ListBoxHelper.GetNumberOfVerticalVisibleItems(ListBox as ListBox);
                     }
                     else if (LogicalTreeHelper.FindLogicalNode(ListBox, "CenteredLB") as ListBox is not null)
                     {
-                        this.ListWrapper = ListBoxHelper.GetNumberOfVerticalVisibleItems(LogicalTreeHelper.FindLogicalNode(ListBox, "CenteredLB") as ListBox);
+                        this.visibleRowCount = ListBoxHelper.GetNumberOfVerticalVisibleItems(LogicalTreeHelper.FindLogicalNode(ListBox, "CenteredLB") as ListBox);
                     }
                 }
             }
         }
-        private void PushWrapper()
+        private void SyncFiltersListSelection()
         {var lbTemp = ((UserControl)base.View)?.Content as FrameworkElement;
             if (lbTemp?.FindName("Filters") as ListBox is not null)
             {
