@@ -1,5 +1,4 @@
 using System;
-using BigBox.Writers;
 using Unbroken.ValtaLor.Windows;
 using Unbroken.ValtaLor.Windows.Data;
 using Unbroken.ValtaLor.Windows.MenuActions;
@@ -21,11 +20,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
 		/// </summary>
 		public override void OnEnter()
 		{
-			// With the 3D model image view, the flip is handed to IdentifierAuthenticationWriter
+			// With the 3D model image view, the flip is handed to RotateModelsMenuAction
 			// instead.
 			if (Root.DataManager.GetCurrentThemeSpecificBigBoxSettings()?.Use3dModelImageView ?? false)
 			{
-				new IdentifierAuthenticationWriter().OnEnter();
+				new RotateModelsMenuAction().OnEnter();
 			}
 			else
 			{

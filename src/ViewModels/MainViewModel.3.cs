@@ -365,7 +365,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			}
 			else
 			{
-				new global::BigBox.Writers.IdentifierAuthenticationWriter().OnEnter();
+				new RotateModelsMenuAction().OnEnter();
 			}
 		}
 

@@ -1,11 +1,11 @@
 using Unbroken.ValtaLor.Windows.Controls.CoverFlow;
 using Unbroken.ValtaLor.Windows.MenuActions;
 
-namespace BigBox.Writers
+namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
 {
-    internal class IdentifierAuthenticationWriter : MenuActionBase
+    internal class RotateModelsMenuAction : MenuActionBase
     {
-        public IdentifierAuthenticationWriter()
+        public RotateModelsMenuAction()
             : base(null)
         {
         }
