@@ -9,7 +9,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels;
 public class GameDetailsViewModel
     : GameDetailsViewModelBase
 {
-    private bool _CandidateWrapper;
+    private bool _Disposed;
 
     public GameDetailsViewModel(Game game, FilterType filterType)
         : base(game, filterType)
@@ -78,18 +78,18 @@ public class GameDetailsViewModel
 
     protected override void Dispose(bool disposing)
     {
-        if (!_CandidateWrapper)
+        if (!_Disposed)
         {
             if (disposing)
             {
                 // Set before cleanup so later Dispose calls do nothing; a call with disposing
                 // false leaves it unset.
-                _CandidateWrapper = true;
+                _Disposed = true;
 
                 RatingImage?.Dispose();
 
-                // PrintWrapper reads View, so it is handed off before View is cleared.
-                Threading.Invoke(PrintWrapper, DispatcherPriority.Render);
+                // ReleaseViewElements reads View, so it is handed off before View is cleared.
+                Threading.Invoke(ReleaseViewElements, DispatcherPriority.Render);
 
                 View = null!;
 
@@ -98,7 +98,7 @@ public class GameDetailsViewModel
         }
     }
 
-    private void PrintWrapper()
+    private void ReleaseViewElements()
     {
         if (View is not FrameworkElement element)
         {
@@ -108,13 +108,13 @@ public class GameDetailsViewModel
         foreach (var element1 in ChildViewModelBase.GetAllVisualChildren(element))
         {
             // Images only lose their Source; the else means they are never disposed here.
-            if (element1 is Image cont1)
+            if (element1 is Image image)
             {
-                cont1.Source = null!;
+                image.Source = null!;
             }
-            else if (element1 is IDisposable cont2)
+            else if (element1 is IDisposable disposable)
             {
-                cont2.Dispose();
+                disposable.Dispose();
             }
         }
     }
