@@ -19,7 +19,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
 				?? throw new DirectoryNotFoundException()).FullName;
 			// Hooked before the app is created so CefSharp assemblies resolve from the bundled
 			// folder.
-			AppDomain.CurrentDomain.AssemblyResolve += ReflectStatus;
+			AppDomain.CurrentDomain.AssemblyResolve += OnAssemblyResolve;
 			_ = Tablet.TabletDevices;
 			var args = Environment.GetCommandLineArgs();
 			// Config setup is skipped only when the sole argument is exactly "-startupvid".
@@ -32,12 +32,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox
 			app.InitializeComponent();
 			app.Run();
 		}
-		private static Assembly? ReflectStatus(object last, ResolveEventArgs visitor)
+		private static Assembly? OnAssemblyResolve(object sender, ResolveEventArgs args)
 		{
-			if (visitor.Name?.StartsWith("CefSharp") == true)
+			if (args.Name?.StartsWith("CefSharp") == true)
 			{
 				// ReSharper disable once PossibleNullReferenceException
-				string assemblyName = visitor.Name.Split(',', 2)[0] + ".dll";
+				string assemblyName = args.Name.Split(',', 2)[0] + ".dll";
 				string path = Path.Combine(
 					NamingHelper.RootFolder, "ThirdParty", "Chromium",
 					assemblyName
@@ -60,7 +60,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
 				return Assembly.LoadFile(path);
 			}
 			// Theme XAML names the core controls' assembly; those types are compiled into this one.
-			if (visitor.Name?.Split(',', 2)[0] == "Unbroken.ValtaLor.Windows")
+			if (args.Name?.Split(',', 2)[0] == "Unbroken.ValtaLor.Windows")
 			{
 				return typeof(BigBoxProgram).Assembly;
 			}
