@@ -34,7 +34,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 true
             );
 
-            SelectedIndexChanged += Restart;
+            SelectedIndexChanged += OnSelectedIndexChanged;
         }
 
         private bool _disposed;
@@ -137,7 +137,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 {
                     // When the index opens, it highlights the entry for the current game: the star
                     // for a favourite sorted first, else the title's first letter uppercased, else
-                    // "#". The event carries InitialSelection = true so Restart does not move the
+                    // "#". The event carries InitialSelection = true so OnSelectedIndexChanged does not move the
                     // carousel.
                     if (value)
                     {
@@ -210,7 +210,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 }
 
                 // A user-driven change raises the event with InitialSelection = false, which makes
-                // Restart jump the carousel.
+                // OnSelectedIndexChanged jump the carousel.
                 _selectedIndex = value;
                 NotifyOfPropertyChange(() => SelectedIndex);
                 SelectedIndexChanged?.Invoke(this, new SelectedItemChangedEventArgs(false));
@@ -243,9 +243,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// defaulting or from IndexActive matching the current game, and must not move the
         /// carousel.
         /// </summary>
-        private void Restart(object first, SelectedItemChangedEventArgs reg)
+        private void OnSelectedIndexChanged(object sender, SelectedItemChangedEventArgs e)
         {
-            if (!reg.InitialSelection)
+            if (!e.InitialSelection)
             {
                 var selectedItem = SelectedIndex;
 
@@ -620,7 +620,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         // A pending skipMusic is consumed once and uses the details autoplay
                         // setting instead of the list one. If the same game's music is already
                         // playing manually, it is left running: the view is marked as playing and
-                        // Revert clears that when the music stops.
+                        // OnMusicStoppedHandler clears that when the music stops.
                         if (skipMusic)
                         {
                             skipMusic = false;
@@ -642,7 +642,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 {
                                     OnMusicPlaying();
 
-                                    Music.OnMusicStopped += Revert;
+                                    Music.OnMusicStopped += OnMusicStoppedHandler;
                                 }
                             }
                         }
@@ -693,7 +693,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
         }
 
-        private void Setup(string searchQuery, Unbroken.ValtaLor.Windows.Data.Playlist filters)
+        private void LoadGames(string searchQuery, Unbroken.ValtaLor.Windows.Data.Playlist filters)
         {
             var settings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings();
 
@@ -754,12 +754,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         return;
                     }
 
-                    // Removing before adding keeps repeated Setup calls from attaching the
+                    // Removing before adding keeps repeated LoadGames calls from attaching the
                     // handlers twice.
-                    flowControl.IndexUpdatedFromMouse -= Exclude;
-                    flowControl.IndexUpdatedFromMouse += Exclude;
-                    flowControl.MouseClick -= Query;
-                    flowControl.MouseClick += Query;
+                    flowControl.IndexUpdatedFromMouse -= FlowControl_IndexUpdatedFromMouse;
+                    flowControl.IndexUpdatedFromMouse += FlowControl_IndexUpdatedFromMouse;
+                    flowControl.MouseClick -= FlowControl_MouseClick;
+                    flowControl.MouseClick += FlowControl_MouseClick;
 
                     // The horizontal wheel subclasses leave ImageType unset in this path.
                     if ((this as HorizontalWheel1GamesViewModel) == null &&
@@ -825,10 +825,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     return;
                 }
 
-                flowControl.IndexUpdatedFromMouse -= Exclude;
-                flowControl.IndexUpdatedFromMouse += Exclude;
-                flowControl.MouseClick -= Query;
-                flowControl.MouseClick += Query;
+                flowControl.IndexUpdatedFromMouse -= FlowControl_IndexUpdatedFromMouse;
+                flowControl.IndexUpdatedFromMouse += FlowControl_IndexUpdatedFromMouse;
+                flowControl.MouseClick -= FlowControl_MouseClick;
+                flowControl.MouseClick += FlowControl_MouseClick;
 
                 if (flowControl.ImageType == null)
                 {
@@ -901,7 +901,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             filterType = newFilterType;
             name = newName;
 
-            Setup(searchQuery, filters);
+            LoadGames(searchQuery, filters);
 
             IndexVisibility = Visibility.Collapsed;
             IndexActive = false;
@@ -932,7 +932,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 FilterTitleVisibility = Visibility.Visible;
             }
 
-            Add();
+            LoadFilterLogo();
 
             NotifyOfPropertyChange(() => FilterTitle);
             NotifyOfPropertyChange(() => FilterTitleVisibility);
@@ -941,7 +941,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             filterType = FilterType.Platform;
             platform = newPlatform;
 
-            Setup(searchQuery, filters);
+            LoadGames(searchQuery, filters);
         }
 
         protected override GameViewModelBase GetNewGameViewModel(Game game)
@@ -1471,7 +1471,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 var index = (frameworkElement.FindName("Index") as ListBox);
                 if (index != null)
                 {
-                    index.SelectionChanged += new SelectionChangedEventHandler(FocusIndex);
+                    index.SelectionChanged += new SelectionChangedEventHandler(Index_SelectionChanged);
                     Canvas.SetBottom(index, height / 60d);
                     index.Height = height / 19d;
                 }
@@ -1491,16 +1491,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     Canvas.SetBottom(_filterLogo, height / 50d);
                     Canvas.SetRight(_filterLogo, height / 50d);
 
-                    // The logo needs both the element found here and the path set in Init. Add
+                    // The logo needs both the element found here and the path set in Init. LoadFilterLogo
                     // runs from both places because either may come first.
-                    this.Add();
+                    this.LoadFilterLogo();
                 }
             }
         }
 
-        private static void FocusIndex(object key, object selection)
+        private static void Index_SelectionChanged(object sender, object e)
         {
-            if (key is ListBox listBox)
+            if (sender is ListBox listBox)
             {
                 listBox?.ScrollIntoView(listBox.SelectedItem);
             }
@@ -1512,7 +1512,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         }
 
         /// <summary>
-        /// Saves the current game before the carousel is cleared and rebuilt by Setup.
+        /// Saves the current game before the carousel is cleared and rebuilt by LoadGames.
         /// </summary>
         protected override void RefreshGameImages(string imageType)
         {
@@ -1524,7 +1524,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 if (flowControl != null)
                 {
                     flowControl.Clear();
-                    Setup(SearchQuery, Filters);
+                    LoadGames(SearchQuery, Filters);
                 }
             });
         }
@@ -1532,7 +1532,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// <summary>
         /// Mouse-driven carousel changes sync SelectedGame.
         /// </summary>
-        private void Exclude(object item, EventArgs result)
+        private void FlowControl_IndexUpdatedFromMouse(object sender, EventArgs e)
         {
             SelectedGame = FlowControl?.SelectedGame;
         }
@@ -1540,20 +1540,20 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// <summary>
         /// A mouse click acts as Enter and plays the select sound only when Enter was handled.
         /// </summary>
-        private void Query(object asset, EventArgs result)
+        private void FlowControl_MouseClick(object sender, EventArgs e)
         {
             if (OnEnter())
                 App.MainViewModel?.Sound?.PlaySelect();
         }
 
-        private void Revert(object sender, EventArgs e)
+        private void OnMusicStoppedHandler(object sender, EventArgs e)
         {
             OnMusicStopped();
         }
 
         private bool imageLoading = false;
 
-        private void Add()
+        private void LoadFilterLogo()
         {
             // Only the first call that has both a logo element and a path starts a load. Later
             // calls do nothing because imageLoading stays true.
