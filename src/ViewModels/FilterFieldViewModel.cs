@@ -265,7 +265,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// <summary>
         /// Event handler for when a combo selection has changed.
         /// </summary>
-        private void OnFieldSelected(object asset, SelectionChangedEventArgs cont)
+        private void OnFieldSelected(object sender, SelectionChangedEventArgs e)
         {
             SelectedFieldChanged?.Invoke(this, SelectedField);
         }
@@ -273,7 +273,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// <summary>
         /// Event handler for when a combo has been closed.
         /// </summary>
-        private void OnDropDownClosed(object sender, EventArgs cust)
+        private void OnDropDownClosed(object sender, EventArgs e)
         {
             ComboClosed?.Invoke(this, SelectedField);
         }

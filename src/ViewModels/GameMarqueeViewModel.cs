@@ -94,9 +94,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		public object GetView(object? context = null) => View!;
 
-		private void UserControl_Loaded(object param, RoutedEventArgs routedEventArgs)
+		private void UserControl_Loaded(object sender, RoutedEventArgs routedEventArgs)
 		{
-			if (!(param is UserControl uc)) return;
+			if (!(sender is UserControl uc)) return;
 			// Unsubscribes itself, so videos are marked only on the first load after each attach.
 			uc.Loaded -= UserControl_Loaded;
 			foreach (FlowVideo flow in ChildViewModelBase.FindVisualChildren<FlowVideo>(uc))

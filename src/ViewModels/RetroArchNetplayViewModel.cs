@@ -326,7 +326,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
 			}
 		}
 
-		void PromptForLobbyGame(object task, MouseButtonEventArgs args) {
+		void PromptForLobbyGame(object sender, MouseButtonEventArgs args) {
 			App.MainViewModel.ShowPopup(new ConfirmPopupViewModel(null, 
 				Strings.MessageWouldYouLikeToJoinOrSpectate,
 				() => LaunchNetplayGame(Nickname, false, dataGrid?.SelectedItem as RetroArchNetplayLobbyGameFields),

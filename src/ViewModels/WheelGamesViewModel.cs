@@ -528,9 +528,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             Threading.InvokeFunc(ShowGameDetails);
         }
 
-        private void _IndexSelectionChanged(object first, SelectedItemChangedEventArgs token)
+        private void _IndexSelectionChanged(object sender, SelectedItemChangedEventArgs e)
         {
-            if (token.InitialSelection)
+            if (e.InitialSelection)
                 return;
             var firstHorItem = this.SelectedIndex as HorizontalMenuItemViewModel;
             if (firstHorItem == null)
@@ -1344,7 +1344,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             DelayDispose((this.BackgroundViewModel as ImageVideoViewModel));
             this.BackgroundViewModel = new BackgroundViewModel(i);
         }
-        private void OnMusicStoppedHandler(object send, EventArgs map)
+        private void OnMusicStoppedHandler(object sender, EventArgs e)
         {
             this.OnMusicStopped();
         }
