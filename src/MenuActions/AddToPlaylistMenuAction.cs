@@ -33,27 +33,27 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions {
             Threading.Invoke(EditName, DispatcherPriority.Input);
         }
 
-        private void ProcessName(string first) {
+        private void AddToNewPlaylist(string name) {
 
-            first = first?.Trim() ?? string.Empty;
+            name = name?.Trim() ?? string.Empty;
 
             // Names are compared after upper-casing and coercing to a valid file name. A name
             // whose coerced form is empty counts as missing.
-            string validFileName = NamingHelper.CoerceValidFileName(first.ToUpperInvariant());
-            if (string.IsNullOrEmpty(first) || string.IsNullOrEmpty(validFileName)) {
+            string validFileName = NamingHelper.CoerceValidFileName(name.ToUpperInvariant());
+            if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(validFileName)) {
                 App.MainViewModel.ShowMessage(Unbroken.ValtaLor.Properties.Strings.ErrorPlaylistNameRequired, null, true, 0.5f, 0.34f, null, null);
                 return;
             }
 
             foreach(var other in Root.DataManager.Playlists.Values) {
                 // This uses the same comparison, so "Arcade" clashes with an existing "arcade".
-                if (NamingHelper.CoerceValidFileName(other.Name.ToUpperInvariant()) == NamingHelper.CoerceValidFileName(first.Trim().ToUpperInvariant())) {
+                if (NamingHelper.CoerceValidFileName(other.Name.ToUpperInvariant()) == NamingHelper.CoerceValidFileName(name.Trim().ToUpperInvariant())) {
                     App.MainViewModel.ShowMessage(Unbroken.ValtaLor.Properties.Strings.ErrorPlaylistNamesMayNotBeSimilar, null, true, 0.5f, 0.34f, null, null);
                     return;
                 }
             }
 
-            var newPlaylist = new Playlist(first);
+            var newPlaylist = new Playlist(name);
 
             newPlaylist.AddGame(Game, -1);
             newPlaylist.UpdateGameCache();
@@ -66,17 +66,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions {
             App.MainViewModel.ShowMessage(string.Format(CultureInfo.CurrentCulture, Unbroken.ValtaLor.Properties.Strings.MessageGameAddedToPlaylist, Game.Title, newPlaylist.Name), null, true, 0.5f, 0.34f, null, null);
         }
 
-        private void Add(string res) {
+        private void Add(string playlistId) {
 
-            if (string.IsNullOrWhiteSpace(res)) {
+            if (string.IsNullOrWhiteSpace(playlistId)) {
                 PromptForName();
                 return;
             }
 
             // The chosen id may have gone since the list was built. That case falls through to the
             // "no longer exists" message.
-            if (Root.DataManager.Playlists.ContainsKey(res)) {
-                var playlist = Root.DataManager.Playlists[res];
+            if (Root.DataManager.Playlists.ContainsKey(playlistId)) {
+                var playlist = Root.DataManager.Playlists[playlistId];
 
                 // Auto-populating playlists refuse manual additions.
                 if (playlist.AutoPopulate) {
@@ -103,7 +103,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions {
         }
 
         private void KeyboardDone(object sender, EventArgs e) {
-            ProcessName(((KeyboardViewModel)sender).Text);
+            AddToNewPlaylist(((KeyboardViewModel)sender).Text);
         }
     }
 }
