@@ -233,7 +233,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 	      if(m_SelectedTheme==null && Themes.Count>0) {
 		m_IgnoreSetSelected=false;
 		m_SelectedTheme = string.IsNullOrEmpty(m_InitialSelected) ? Themes[0]
-		  : (Themes.FirstOrDefault(IfMatches) ?? Themes[0]);
+		  : (Themes.FirstOrDefault(IsInitialSelected) ?? Themes[0]);
 		return m_SelectedTheme;
 	      }
 	      return m_SelectedTheme;
@@ -267,8 +267,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
         }
 
-        bool IfMatches(ThemeViewModel param) {
-	  return param.Name == m_InitialSelected;
+        bool IsInitialSelected(ThemeViewModel theme) {
+	  return theme.Name == m_InitialSelected;
 	}
 	
         public ThemeDetailsViewModel ThemeDetails
