@@ -132,7 +132,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 NotifyOfPropertyChange(() => ButtonsVisibility);
                 NotifyOfPropertyChange(() => Text);
                 
-                Threading.Queue(_Callback);
+                Threading.Queue(RunWorkAfterConfirm);
             }
             return true;
         }
@@ -248,7 +248,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             OnEnter();
         }
 
-        private void _Callback()
+        private void RunWorkAfterConfirm()
         {
             _WorkAction(ProgressCallback, CancelOperation);
         }
