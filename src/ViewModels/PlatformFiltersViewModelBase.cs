@@ -556,8 +556,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                  this.BackgroundViewModel as ImageVideoViewModel) is { } imageVideoViewModel)
                 imageVideoViewModel.ResumeVideo();
 
-            // Focus setup is queued at Input priority rather than run inline.
-            Threading.Invoke(this.DefineFocus, DispatcherPriority.Input);
+            // Resuming the view's videos is queued at Input priority rather than run inline.
+            Threading.Invoke(this.ResumeVideosAfterActivation, DispatcherPriority.Input);
 
             LedBlinky.GameSelect(this.SelectedPlatform?.Name);
         }
@@ -696,21 +696,21 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             Populate(true, false, false);
         }
 
-        private void DefineFocus()
+        private void ResumeVideosAfterActivation()
         {
             if (this.View is not UserControl userControl)
                 return;
 
             // Two distinct VideoControl types live in different namespaces; both are resumed.
-            foreach (var coverFlow in FindVisualChildren<VideoControl>(userControl))
-                coverFlow.ResumeVideo();
+            foreach (var videoControl in FindVisualChildren<VideoControl>(userControl))
+                videoControl.ResumeVideo();
 
-            foreach (var coverFlow in FindVisualChildren<BigBox.Controls.VideoControl>(userControl))
-                coverFlow.ResumeVideo();
+            foreach (var videoControl in FindVisualChildren<BigBox.Controls.VideoControl>(userControl))
+                videoControl.ResumeVideo();
 
-            // Flow controls requeue their images when focus is defined again.
-            foreach (var coverFlow in FindVisualChildren<FlowControl>(userControl))
-                coverFlow.RequeueImages();
+            // Flow controls requeue their images.
+            foreach (var flowControl in FindVisualChildren<FlowControl>(userControl))
+                flowControl.RequeueImages();
         }
     }
 }
