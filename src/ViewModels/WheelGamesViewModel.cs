@@ -1290,7 +1290,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 this.m_IsWheel = this.FlowControl.CoverFactory is WheelCoverFactory;
             }
         }
-        private void SetVlcBackgroundImage(System.Windows.Media.ImageSource asset)
+        private void SetVlcBackgroundImage(System.Windows.Media.ImageSource image)
         {
             DelayDispose((this.BackgroundViewModel as BackgroundViewModel));
             DelayDispose((this.BackgroundViewModel as ImageVideoViewModel));
@@ -1298,44 +1298,44 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // image, plus videoPath for video.
             ImageVideoViewModel viewModel = new ImageVideoViewModel(false);
             this.BackgroundViewModel = viewModel;
-            viewModel.Init(asset, null);
+            viewModel.Init(image, null);
         }
-        private void SetBackgroundImage(System.Windows.Media.ImageSource item)
+        private void SetBackgroundImage(System.Windows.Media.ImageSource image)
         {
-            this.BackgroundViewModel = new ImageVideoViewModel(item, (string)null, false);
+            this.BackgroundViewModel = new ImageVideoViewModel(image, (string)null, false);
         }
-        private void SetVlcBackgroundVideo(System.Windows.Media.ImageSource asset)
+        private void SetVlcBackgroundVideo(System.Windows.Media.ImageSource image)
         {
             DelayDispose((this.BackgroundViewModel as BackgroundViewModel));
             DelayDispose((this.BackgroundViewModel as ImageVideoViewModel));
             ImageVideoViewModel viewModel = new ImageVideoViewModel(false);
             this.BackgroundViewModel = viewModel;
-            viewModel.Init(asset, this.videoPath);
+            viewModel.Init(image, this.videoPath);
         }
-        private void SetBackgroundVideo(System.Windows.Media.ImageSource param)
+        private void SetBackgroundVideo(System.Windows.Media.ImageSource image)
         {
-            this.BackgroundViewModel = new ImageVideoViewModel(param, this.videoPath, false);
+            this.BackgroundViewModel = new ImageVideoViewModel(image, this.videoPath, false);
         }
-        private void SetVlcImage(System.Windows.Media.ImageSource ident)
-        {
-            DelayDispose((IDisposable)this.ImageVideoViewModel);
-            this.ImageVideoViewModel = new ImageVideoViewModel(false);
-            this.ImageVideoViewModel.Init(ident, null);
-        }
-        private void SetImage(System.Windows.Media.ImageSource setup)
-        {
-            this.ImageVideoViewModel = new ImageVideoViewModel(setup, (string)null, false);
-        }
-        private void SetVlcVideo(System.Windows.Media.ImageSource last)
+        private void SetVlcImage(System.Windows.Media.ImageSource image)
         {
             DelayDispose((IDisposable)this.ImageVideoViewModel);
             this.ImageVideoViewModel = new ImageVideoViewModel(false);
-            this.ImageVideoViewModel.Init(last, this.videoPath);
+            this.ImageVideoViewModel.Init(image, null);
         }
-        private void SetVideo(System.Windows.Media.ImageSource asset)
+        private void SetImage(System.Windows.Media.ImageSource image)
+        {
+            this.ImageVideoViewModel = new ImageVideoViewModel(image, (string)null, false);
+        }
+        private void SetVlcVideo(System.Windows.Media.ImageSource image)
+        {
+            DelayDispose((IDisposable)this.ImageVideoViewModel);
+            this.ImageVideoViewModel = new ImageVideoViewModel(false);
+            this.ImageVideoViewModel.Init(image, this.videoPath);
+        }
+        private void SetVideo(System.Windows.Media.ImageSource image)
         {
             this.ImageVideoViewModel =
-                new ImageVideoViewModel(asset, this.videoPath, false);
+                new ImageVideoViewModel(image, this.videoPath, false);
         }
         private void SetBackground(System.Windows.Media.ImageSource i)
         {
