@@ -53,23 +53,23 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
             App.MainViewModel.ShowPopup(keyboardViewModel);
         }
 
-        private void OnNicknameEntered(string v)
+        private void OnNicknameEntered(string nickname)
         {
-            if (v == null)
+            if (nickname == null)
             {
-                v = string.Empty;
+                nickname = string.Empty;
             }
-            _nickname = v;
+            _nickname = nickname;
             // A blank nickname is rejected. The field is reset to the label text so the reopened
             // keyboard shows it, and the message's callback reopens the prompt.
-            if (v.Trim().Length == 0)
+            if (nickname.Trim().Length == 0)
             {
                 _nickname = Strings.LabelNickname;
                 App.MainViewModel.ShowMessage(Strings.ErrorNicknameRequired, null, true, 0.4f, 0.3f, null, PromptNickname);
                 return;
             }
             // A space anywhere in the nickname is rejected, including a leading or trailing one.
-            if (!v.Contains(" "))
+            if (!nickname.Contains(" "))
             {
                 if (_host)
                 {
@@ -90,21 +90,21 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
             App.MainViewModel.ShowMessage(Strings.ErrorSpacesNotAllowed, null, true, 0.4f, 0.3f, null, PromptNickname);
         }
 
-        private void OnHostAddressEntered(string spec)
+        private void OnHostAddressEntered(string address)
         {
-            if (spec == null)
+            if (address == null)
             {
-                spec = string.Empty;
+                address = string.Empty;
             }
-            _hostSpec = spec;
+            _hostSpec = address;
             // Blank addresses and addresses with spaces get the same handling as nicknames. The
             // message reopens the address prompt and the nickname is kept.
-            if (spec.Trim().Length == 0)
+            if (address.Trim().Length == 0)
             {
                 _hostSpec = Strings.LabelHostAddress;
                 App.MainViewModel.ShowMessage(Strings.ErrorHostAddressRequired, null, true, 0.4f, 0.3f, null, PromptHostAddress);
             }
-            else if (!spec.Contains(" "))
+            else if (!address.Contains(" "))
             {
                 RetroArchNetplay.JoinManual(_nickname, _hostSpec, Game, _emulator,
                     (Game g, Emulator e, string c) => App.MainViewModel.PlayGame(g, null, null, null, e, c),

@@ -51,9 +51,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
             App.MainViewModel.ShowPopup(new SelectOptionPopupViewModel<AdditionalApplication>(Strings.LabelAdditionalAppsVersions, OnAdditionalApplication, options, defaultOption));
         }
 
-        private void OnAdditionalApplication(AdditionalApplication param)
+        private void OnAdditionalApplication(AdditionalApplication application)
         {
-            App.MainViewModel.PlayGame(base.Game, param, onStop, onRefresh);
+            App.MainViewModel.PlayGame(base.Game, application, onStop, onRefresh);
         }
     }
 }

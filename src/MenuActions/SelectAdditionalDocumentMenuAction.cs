@@ -54,9 +54,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
             App.MainViewModel.ShowPopup(new SelectOptionPopupViewModel<AdditionalApplication>(Strings.LabelAdditionalDocuments, OnAdditionalApplication, options, defaultOption));
         }
 
-        private void OnAdditionalApplication(AdditionalApplication first)
+        private void OnAdditionalApplication(AdditionalApplication document)
         {
-            string manualPath = FileHelper.GetFullPath(first.ApplicationPath);
+            string manualPath = FileHelper.GetFullPath(document.ApplicationPath);
             App.MainViewModel.HidePopup();
             // When the built-in reader is off, the document launches through its emulator.
             // Otherwise its full path opens in the web view, returning to _fromViewModel.
@@ -64,25 +64,25 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
             {
                 // An EmulatorId equal to the empty GUID string counts as no emulator. A
                 // not-configured message is shown instead of launching.
-                if (first.EmulatorId != Guid.Empty.ToString())
+                if (document.EmulatorId != Guid.Empty.ToString())
                 {
                     GameBase game;
-                    Game game2 = (Root.DataManager.Games.TryGetValue(first.GameId, out game) ? game as Game : null);
+                    Game game2 = (Root.DataManager.Games.TryGetValue(document.GameId, out game) ? game as Game : null);
                     // The game is null if GameId is not in the game list. The launch goes ahead
                     // when all dependencies exist, or when the missing-dependency check says not
                     // to stop. The check waits for the popup's answer, so it runs off the UI thread.
                     Threading.Queue(delegate
                     {
-                        if (EmulatorDependencies.HasAllRequiredDependencies(game2, first) || !Root.ApplicationSpecific.ShouldStopForMissingDependencies(game2, first))
+                        if (EmulatorDependencies.HasAllRequiredDependencies(game2, document) || !Root.ApplicationSpecific.ShouldStopForMissingDependencies(game2, document))
                         {
-                            Threading.Invoke(() => first.Launch(_game));
+                            Threading.Invoke(() => document.Launch(_game));
                         }
                     });
                 }
                 else
                 {
                     GameBase game3;
-                    Root.ApplicationSpecific.ShowEmulatorNotConfiguredMessage((!Root.DataManager.Games.TryGetValue(first.GameId, out game3)) ? null : (game3 as Game), first);
+                    Root.ApplicationSpecific.ShowEmulatorNotConfiguredMessage((!Root.DataManager.Games.TryGetValue(document.GameId, out game3)) ? null : (game3 as Game), document);
                 }
             }
             else

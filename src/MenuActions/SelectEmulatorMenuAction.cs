@@ -65,13 +65,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
         /// <summary>
         /// An entry without a command line could not pick a core, so it is skipped.
         /// </summary>
-        private bool IsMatchingPlatformWithCommandLine(EmulatorPlatform key)
+        private bool IsMatchingPlatformWithCommandLine(EmulatorPlatform platform)
         {
-            if (!LocalDb.PlatformsMatch(key.Platform, Game.Platform))
+            if (!LocalDb.PlatformsMatch(platform.Platform, Game.Platform))
             {
                 return false;
             }
-            return !string.IsNullOrEmpty(key.CommandLine);
+            return !string.IsNullOrEmpty(platform.CommandLine);
         }
 
         private bool IsMatchingPlatform(EmulatorPlatform platform)

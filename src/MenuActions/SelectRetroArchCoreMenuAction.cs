@@ -27,14 +27,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
             _emulatorId = emulatorId;
         }
 
-        private static string GetCoreName(object info)
+        private static string GetCoreName(object commandLine)
         {
             // Example: -L "cores\snes9x_libretro.dll" becomes snes9x_libretro. A command line
             // without a cores DLL is shown whole, trimmed.
-            var match = new Regex("-l \"?cores\\\\.*?.dll *(\"|”)?", RegexOptions.IgnoreCase).Match((string)info);
+            var match = new Regex("-l \"?cores\\\\.*?.dll *(\"|”)?", RegexOptions.IgnoreCase).Match((string)commandLine);
             return ((string)(match.Success
                 ? match.Value.Replace("”", "").Replace("\"", "").Replace(".dll", "").Replace("-L cores\\", "")
-                : info)).Trim();
+                : commandLine)).Trim();
         }
 
         public override void OnEnter()
@@ -59,10 +59,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.MenuActions
                 optionedEmulatorPlatforms, defaultEmulatorPlatform));
         }
 
-        private void OnCoreSelected(EmulatorPlatform res)
+        private void OnCoreSelected(EmulatorPlatform core)
         {
             App.MainViewModel.PlayGame(Game, null, _stopAction, _refreshAction,
-                Root.DataManager.Emulators[_emulatorId], res.CommandLine, false);
+                Root.DataManager.Emulators[_emulatorId], core.CommandLine, false);
         }
     }
 }

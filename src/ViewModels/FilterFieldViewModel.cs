@@ -68,7 +68,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         {
             // Returns the first field whose label equals the selected name, or null when nothing
             // matches, as for the blank entry or a null selection.
-            get { return m_Fields.FirstOrDefault(ResolveField); }
+            get { return m_Fields.FirstOrDefault(IsSelectedField); }
         }
 
         public string SelectedFieldName
@@ -256,9 +256,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             Threading.Invoke(new Action(FocusPrivate), DispatcherPriority.Input);
         }
 
-        private bool ResolveField(Field info)
+        private bool IsSelectedField(Field field)
         {
-            return info.Label == SelectedFieldName;
+            return field.Label == SelectedFieldName;
         }
 
         #region Event handlers

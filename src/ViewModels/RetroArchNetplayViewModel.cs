@@ -169,24 +169,24 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
 			App.MainViewModel.ShowPopup(vm);
 		}
 
-		static void LaunchNetplayGame(object param, bool isb, object tag) {
-			// With no selected row, tag is null and nothing happens.
-			if (tag is RetroArchNetplayLobbyGameFields fields) {
-				if (!string.IsNullOrWhiteSpace((string)param)) {
+		static void LaunchNetplayGame(object nickname, bool spectate, object lobbyGame) {
+			// With no selected row, lobbyGame is null and nothing happens.
+			if (lobbyGame is RetroArchNetplayLobbyGameFields fields) {
+				if (!string.IsNullOrWhiteSpace((string)nickname)) {
 					// A nickname that still contains a space after trimming is not accepted. The
 					// keyboard is shown again and the new text goes back through these same
 					// checks.
-					if (((string)param).Trim().Contains(" ")) {
-						var vm = new KeyboardViewModel((string)param, Strings.MessagePleaseEnterNicknameFirst);
-						vm.Done += (o, args) => LaunchNetplayGame((o as KeyboardViewModel)?.Text, isb, fields);
+					if (((string)nickname).Trim().Contains(" ")) {
+						var vm = new KeyboardViewModel((string)nickname, Strings.MessagePleaseEnterNicknameFirst);
+						vm.Done += (o, args) => LaunchNetplayGame((o as KeyboardViewModel)?.Text, spectate, fields);
 						App.MainViewModel.ShowPopup(vm);
 					}
 					else {
 						// The trimmed nickname is saved before joining, so a reopened browser with
 						// no nickname argument starts with it.
-						Root.DataManager.Settings.RetroArchNetplayLastNickname = ((string) param).Trim();
+						Root.DataManager.Settings.RetroArchNetplayLastNickname = ((string) nickname).Trim();
 						Root.DataManager.Save(false);
-						RetroArchNetplay.JoinOrSpectateLobbyGame((string) param, fields, isb, (g, a, e, c) => {
+						RetroArchNetplay.JoinOrSpectateLobbyGame((string) nickname, fields, spectate, (g, a, e, c) => {
 							App.MainViewModel.HidePopup();
 							App.MainViewModel.PlayGame(g, a, e, c);
 						}, error => {
@@ -196,8 +196,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
 					}
 				}
 				else {
-					var vm = new KeyboardViewModel((string)param, Strings.MessagePleaseEnterNicknameFirst);
-					vm.Done += (o, args) => LaunchNetplayGame((o as KeyboardViewModel)?.Text, isb, fields);
+					var vm = new KeyboardViewModel((string)nickname, Strings.MessagePleaseEnterNicknameFirst);
+					vm.Done += (o, args) => LaunchNetplayGame((o as KeyboardViewModel)?.Text, spectate, fields);
 					App.MainViewModel.ShowPopup(vm);
 				}
 			}

@@ -462,10 +462,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             BuildMenu();
         }
 
-        private void SetNavigationState(Point info)
+        private void SetNavigationState(Point direction)
         {
             _HorizontalNavigationDirectionTime = DateTime.Now;
-            NavigationDirection = info;
+            NavigationDirection = direction;
             NotifyOfPropertyChange(() => NavigationDirection);
 
             if (_NavigationWorkerThread != null)
