@@ -62,27 +62,27 @@ public sealed class Bootstrapper : BootstrapperBase
 
    private static String ApplyMarqueeCompatibilityMode( Object xaml )
    {
-      var par = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().MarqueeScreenCompatibilityMode;
+      var compatibilityMode = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().MarqueeScreenCompatibilityMode;
 
-      if ( par != MarqueeScreenCompatibilityMode.None )
+      if ( compatibilityMode != MarqueeScreenCompatibilityMode.None )
       {
-         var stackRoot = ( (String)xaml ).IndexOf( "<", ( (String)xaml ).IndexOf( "<UserControl", StringComparison.OrdinalIgnoreCase ) + 12,
+         var contentStart = ( (String)xaml ).IndexOf( "<", ( (String)xaml ).IndexOf( "<UserControl", StringComparison.OrdinalIgnoreCase ) + 12,
                                                    StringComparison.OrdinalIgnoreCase );
          if ( ((String)xaml).Contains( "</UserControl.Resources>" ) )
          {
-            stackRoot = ( (String)xaml ).IndexOf( "</UserControl.Resources>", StringComparison.OrdinalIgnoreCase ) + 24;
+            contentStart = ( (String)xaml ).IndexOf( "</UserControl.Resources>", StringComparison.OrdinalIgnoreCase ) + 24;
          }
 
-         var stackItem1 = ( (String)xaml ).LastIndexOf( "</UserControl", StringComparison.OrdinalIgnoreCase );
+         var contentEnd = ( (String)xaml ).LastIndexOf( "</UserControl", StringComparison.OrdinalIgnoreCase );
 
-         var lexer = ( (String)xaml ).Substring( 0, stackRoot );
-         var stackItem3 = ( (String)xaml ).Substring( stackRoot, stackItem1 - stackRoot );
-         var stackItem2 = ( (String)xaml ).Substring( stackItem1 );
+         var head = ( (String)xaml ).Substring( 0, contentStart );
+         var content = ( (String)xaml ).Substring( contentStart, contentEnd - contentStart );
+         var tail = ( (String)xaml ).Substring( contentEnd );
 
-         switch ( par )
+         switch ( compatibilityMode )
          {
             case MarqueeScreenCompatibilityMode.HalfSizeStretched:
-               stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
+               content = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""1*"" />
                             <RowDefinition Height=""2*"" />
@@ -92,14 +92,14 @@ public sealed class Bootstrapper : BootstrapperBase
                             <Grid.RenderTransform>
                                 <ScaleTransform ScaleY=""2"" />
                             </Grid.RenderTransform>
-                        " + stackItem3 +
+                        " + content +
                @"
                             </Grid>
                         </Grid>
                         ";
                break;
             case MarqueeScreenCompatibilityMode.ThirdSizeStretched:
-               stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
+               content = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""1*"" />
                             <RowDefinition Height=""1*"" />
@@ -109,75 +109,75 @@ public sealed class Bootstrapper : BootstrapperBase
                             <Grid.RenderTransform>
                                 <ScaleTransform ScaleY=""3"" />
                             </Grid.RenderTransform>
-                        " + stackItem3 +
+                        " + content +
                @"
                             </Grid>
                         </Grid>
                         ";
                break;
             case MarqueeScreenCompatibilityMode.BottomHalfCutOff:
-               stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
+               content = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""*"" />
                             <RowDefinition Height=""*"" />
                         </Grid.RowDefinitions>
                         <Grid Grid.Row=""0"" VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
-                        " + stackItem3 +
+                        " + content +
                @"
                             </Grid>
                         </Grid>
                         ";
                break;
             case MarqueeScreenCompatibilityMode.TopHalfCutOff:
-               stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
+               content = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""*"" />
                             <RowDefinition Height=""*"" />
                         </Grid.RowDefinitions>
                         <Grid Grid.Row=""1"" VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
-                        " + stackItem3 +
+                        " + content +
                @"
                             </Grid>
                         </Grid>
                         ";
                break;
             case MarqueeScreenCompatibilityMode.BottomTwoThirdsCutOff:
-               stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
+               content = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""*"" />
                             <RowDefinition Height=""*"" />
                             <RowDefinition Height=""*"" />
                         </Grid.RowDefinitions>
                         <Grid Grid.Row=""0"" VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
-                        " + stackItem3 +
+                        " + content +
                @"
                             </Grid>
                         </Grid>
                         ";
                break;
             case MarqueeScreenCompatibilityMode.TopTwoThirdsCutOff:
-               stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
+               content = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""*"" />
                             <RowDefinition Height=""*"" />
                             <RowDefinition Height=""*"" />
                         </Grid.RowDefinitions>
                         <Grid Grid.Row=""3"" VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
-                        " + stackItem3 +
+                        " + content +
                @"
                             </Grid>
                         </Grid>
                         ";
                break;
             case MarqueeScreenCompatibilityMode.TopAndBottomOneThirdCutOff:
-               stackItem3 = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
+               content = @"<Grid VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
                         <Grid.RowDefinitions>
                             <RowDefinition Height=""*"" />
                             <RowDefinition Height=""*"" />
                             <RowDefinition Height=""*"" />
                         </Grid.RowDefinitions>
                         <Grid Grid.Row=""1"" VerticalAlignment=""Stretch"" HorizontalAlignment=""Stretch"">
-                        " + stackItem3 +
+                        " + content +
                @"
                             </Grid>
                         </Grid>
@@ -185,7 +185,7 @@ public sealed class Bootstrapper : BootstrapperBase
                break;
          }
 
-         var result = lexer + stackItem3 + stackItem2;
+         var result = head + content + tail;
          return result;
       }
 
