@@ -546,7 +546,7 @@ public sealed class Bootstrapper : BootstrapperBase
             {
                return LoadView( defaultPath );
             }
-            catch ( Exception message )
+            catch ( Exception exception )
             {
                Threading.Queue( () =>
                                 {
@@ -554,7 +554,7 @@ public sealed class Bootstrapper : BootstrapperBase
                                    Threading.Invoke( () =>
                                                      MessageBox.Show( String.Format( CultureInfo.CurrentCulture, Strings.ErrorOccurredParsingView,
                                                                                      viewType.Name,
-                                                                                     message ) ), DispatcherPriority.Input );
+                                                                                     exception ) ), DispatcherPriority.Input );
                                 } );
             }
          }
@@ -633,7 +633,7 @@ public sealed class Bootstrapper : BootstrapperBase
       var defaultPath1 = GetThemeViewPath( theme, viewType.Name );
       if ( File.Exists( defaultPath1 ) )
       {
-         var patch = true;
+         var loadThemeView = true;
 
          if ( viewType.Name == "MusicNotificationView" )
          {
@@ -664,12 +664,12 @@ public sealed class Bootstrapper : BootstrapperBase
                   }
                   finally
                   {
-                     patch = false;
+                     loadThemeView = false;
                   }
                }
             }
 
-            if ( patch )
+            if ( loadThemeView )
             {
                patternTarget = Resources.MusicNotificationView1;
 
@@ -696,14 +696,14 @@ public sealed class Bootstrapper : BootstrapperBase
                      }
                      finally
                      {
-                        patch = false;
+                        loadThemeView = false;
                      }
                   }
                }
             }
          }
 
-         if ( patch )
+         if ( loadThemeView )
          {
             try
             {
@@ -812,7 +812,7 @@ public sealed class Bootstrapper : BootstrapperBase
 
                      if ( File.Exists( viewPath ) )
                      {
-                        var temp = true;
+                        var loadThemeView = true;
                         if ( viewType.Name == "ErrorPopupView" )
                         {
                            var f0 = File.ReadAllBytes( viewPath );
@@ -821,7 +821,7 @@ public sealed class Bootstrapper : BootstrapperBase
                            var f2 = Resources.ErrorPopupView1;
                            var f3 = Resources.ErrorPopupView2;
 
-                           temp = true;
+                           loadThemeView = true;
 
                            if ( f0.Length == f1.Length )
                            {
@@ -846,12 +846,12 @@ public sealed class Bootstrapper : BootstrapperBase
                                  }
                                  finally
                                  {
-                                    temp = false;
+                                    loadThemeView = false;
                                  }
                               }
                            }
 
-                           if ( temp )
+                           if ( loadThemeView )
                            {
                               if ( f0.Length == f2.Length )
                               {
@@ -876,13 +876,13 @@ public sealed class Bootstrapper : BootstrapperBase
                                     }
                                     finally
                                     {
-                                       temp = false;
+                                       loadThemeView = false;
                                     }
                                  }
                               }
                            }
 
-                           if ( temp )
+                           if ( loadThemeView )
                            {
                               if ( f0.Length == f3.Length )
                               {
@@ -907,7 +907,7 @@ public sealed class Bootstrapper : BootstrapperBase
                                     }
                                     finally
                                     {
-                                       temp = false;
+                                       loadThemeView = false;
                                     }
                                  }
                               }
@@ -920,7 +920,7 @@ public sealed class Bootstrapper : BootstrapperBase
                            var f1 = Resources.KeyboardView;
                            var f2 = Resources.KeyboardView1;
 
-                           temp = true;
+                           loadThemeView = true;
 
                            if ( f0.Length == f1.Length )
                            {
@@ -945,12 +945,12 @@ public sealed class Bootstrapper : BootstrapperBase
                                  }
                                  finally
                                  {
-                                    temp = false;
+                                    loadThemeView = false;
                                  }
                               }
                            }
 
-                           if ( temp )
+                           if ( loadThemeView )
                            {
                               if ( f0.Length == f2.Length )
                               {
@@ -975,7 +975,7 @@ public sealed class Bootstrapper : BootstrapperBase
                                     }
                                     finally
                                     {
-                                       temp = false;
+                                       loadThemeView = false;
                                     }
                                  }
                               }
@@ -988,7 +988,7 @@ public sealed class Bootstrapper : BootstrapperBase
                            var f1 = Resources.MusicNotificationView;
                            var f2 = Resources.MusicNotificationView1;
 
-                           temp = true;
+                           loadThemeView = true;
 
                            if ( f0.Length == f1.Length )
                            {
@@ -1013,12 +1013,12 @@ public sealed class Bootstrapper : BootstrapperBase
                                  }
                                  finally
                                  {
-                                    temp = false;
+                                    loadThemeView = false;
                                  }
                               }
                            }
 
-                           if ( temp )
+                           if ( loadThemeView )
                            {
                               if ( f0.Length == f2.Length )
                               {
@@ -1043,20 +1043,20 @@ public sealed class Bootstrapper : BootstrapperBase
                                     }
                                     finally
                                     {
-                                       temp = false;
+                                       loadThemeView = false;
                                     }
                                  }
                               }
                            }
                         }
 
-                        if ( temp )
+                        if ( loadThemeView )
                         {
                            try
                            {
                               return LoadView( viewPath );
                            }
-                           catch ( Exception message )
+                           catch ( Exception exception )
                            {
                               Threading.Queue( () =>
                                                {
@@ -1065,7 +1065,7 @@ public sealed class Bootstrapper : BootstrapperBase
                                                                     MessageBox.Show( String.Format(
                                                                                                    CultureInfo.CurrentCulture,
                                                                                                    Strings.ErrorOccurredParsingView,
-                                                                                                   viewType.Name, message ) ),
+                                                                                                   viewType.Name, exception ) ),
                                                                     DispatcherPriority.Input );
                                                } );
                            }
