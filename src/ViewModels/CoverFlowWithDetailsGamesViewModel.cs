@@ -469,10 +469,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                 var screenshots = _selectedGame.GetAllScreenshotImages().ToList();
 
-                // The name "always" holds State.MainWindowActive. While the window is inactive,
-                // backgrounds are built with a null video path, so only the screenshot shows, and
-                // music is stopped.
-                var always = State.MainWindowActive;
+                // While the window is inactive, backgrounds are built with a null video path, so only the
+                // screenshot shows, and music is stopped.
+                var mainWindowActive = State.MainWindowActive;
 
                 if (detailsInstance != instance) return;
 
@@ -488,7 +487,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 // those cases the video's audio wins, so music stops without OnMusicStopped.
                 // Otherwise, with list autoplay off or no music file, music stops and listeners
                 // are told.
-                if (!string.IsNullOrEmpty(videoPath) && !psettings.PrioritizeMusicOverVideoAudio || !always)
+                if (!string.IsNullOrEmpty(videoPath) && !psettings.PrioritizeMusicOverVideoAudio || !mainWindowActive)
                 {
                     Music.StopAndResumeBackground();
                 }
@@ -505,7 +504,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 // background image step below fills BackgroundViewModel.
                 if (Root.DataManager.GetThemeSettings(Root.CurrentBigBoxTheme).GamesUseBackgroundVideos && !string.IsNullOrEmpty(videoPath))
                 {
-                    if (always)
+                    if (mainWindowActive)
                     {
                         // The VLC engine gets an empty view model that is assigned first and then
                         // given its image and path through Init. The other engine receives both in
@@ -551,7 +550,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 }
                 else
                 {
-                    if (always)
+                    if (mainWindowActive)
                     {
                         if (psettings.VideoPlaybackEngine == "VLC")
                         {
@@ -615,7 +614,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 // over video audio.
                 if (string.IsNullOrEmpty(videoPath) || psettings.PrioritizeMusicOverVideoAudio)
                 {
-                    if (always)
+                    if (mainWindowActive)
                     {
                         // A pending skipMusic is consumed once and uses the details autoplay
                         // setting instead of the list one. If the same game's music is already
@@ -1434,8 +1433,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         item.ResumeVideo();
                     }
 
-                    var exits = FindVisualChildren<FlowVideo>(userControl);
-                    foreach (var item in exits)
+                    var flowVideos = FindVisualChildren<FlowVideo>(userControl);
+                    foreach (var item in flowVideos)
                     {
                         if (item.PlayVideo)
                         {

@@ -26,8 +26,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				// Only videos recorded at the last deactivation get their audio setting back.
 				if (isActive)
 				{
-					foreach (var katsu in oldAudios)
-						katsu.Key.PlayAudio = katsu.Value;
+					foreach (var oldAudio in oldAudios)
+						oldAudio.Key.PlayAudio = oldAudio.Value;
 				}
 				else
 				{
