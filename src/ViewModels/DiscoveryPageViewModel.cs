@@ -578,7 +578,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     // again.
                     while ((DateTime.Now - this.LastUpdateFinished_).TotalMilliseconds < 450.0 && (num = (int) (DateTime.Now - this.LastUpdateFinished_).TotalMilliseconds) > 0)
                         Thread.Sleep(num);
-                    Threading.Invoke((Action) (() =>
+                    Threading.Invoke(() =>
                     {
                         // Rechecked on the dispatcher because input handled between the sleep and
                         // this callback may have refreshed the timestamp. In that case the item is
@@ -590,7 +590,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             Root.Logging?.PublishInfo("ActiveItem thread: Item set to " + ((this.ActiveItem as Game)?.Title ?? "NOT A GAME!!!"));
                             calllbackResult = true;
                         }
-                    }), DispatcherPriority.Input);
+                    }, DispatcherPriority.Input);
                 }
             }
             catch (Exception ex)
@@ -603,7 +603,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 Root.Logging?.PublishInfo("ActiveItem thread stopped!");
                 // Cleared in finally so the next QueueActiveItemUpdate can start a new worker even after
                 // an exception.
-                this._ActiveItemWorker = (Thread) null;
+                this._ActiveItemWorker = null;
             }
         }
       }
@@ -636,7 +636,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       {
          if (!(this.View is UserControl view))
             return;
-         foreach (DependencyObject visualChild in ChildViewModelBase.GetAllVisualChildren((DependencyObject) view))
+         foreach (DependencyObject visualChild in ChildViewModelBase.GetAllVisualChildren(view))
          {
             // The order of the checks matters. The video and flow types are matched before the
             // general IDisposable case, so each video is paused or stopped before it is disposed.
@@ -672,11 +672,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       {
          if (!(this.View is UserControl parent))
             return;
-         foreach (Unbroken.ValtaLor.Windows.Controls.VideoControl descendant in ChildViewModelBase.FindVisualChildren<Unbroken.ValtaLor.Windows.Controls.VideoControl>((DependencyObject) parent))
+         foreach (Unbroken.ValtaLor.Windows.Controls.VideoControl descendant in ChildViewModelBase.FindVisualChildren<Unbroken.ValtaLor.Windows.Controls.VideoControl>(parent))
             descendant.ResumeVideo();
-         foreach (Unbroken.ValtaLor.Windows.BigBox.Controls.VideoControl descendant in ChildViewModelBase.FindVisualChildren<Unbroken.ValtaLor.Windows.BigBox.Controls.VideoControl>((DependencyObject) parent))
+         foreach (Unbroken.ValtaLor.Windows.BigBox.Controls.VideoControl descendant in ChildViewModelBase.FindVisualChildren<Unbroken.ValtaLor.Windows.BigBox.Controls.VideoControl>(parent))
             descendant.ResumeVideo();
-         foreach (FlowControl descendant in ChildViewModelBase.FindVisualChildren<FlowControl>((DependencyObject) parent))
+         foreach (FlowControl descendant in ChildViewModelBase.FindVisualChildren<FlowControl>(parent))
             descendant.RequeueImages();
          Threading.PriorityQueue(new Action(ResumeFlowVideosLater));
          return;
@@ -686,11 +686,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
          void ResumeFlowVideosLater()
          {
             Thread.Sleep(1500);
-            Threading.Invoke((Action) (() =>
+            Threading.Invoke(() =>
             {
-               foreach (FlowVideo descendant in ChildViewModelBase.FindVisualChildren<FlowVideo>((DependencyObject) parent))
+               foreach (FlowVideo descendant in ChildViewModelBase.FindVisualChildren<FlowVideo>(parent))
                   descendant.ResumePlay();
-            }), DispatcherPriority.Input);
+            }, DispatcherPriority.Input);
          }
       }
 
@@ -698,11 +698,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       {
          if (!(this.View is UserControl parent))
             return;
-         foreach (Unbroken.ValtaLor.Windows.Controls.VideoControl descendant in ChildViewModelBase.FindVisualChildren<Unbroken.ValtaLor.Windows.Controls.VideoControl>((DependencyObject) parent))
+         foreach (Unbroken.ValtaLor.Windows.Controls.VideoControl descendant in ChildViewModelBase.FindVisualChildren<Unbroken.ValtaLor.Windows.Controls.VideoControl>(parent))
             descendant.PauseVideo();
-         foreach (Unbroken.ValtaLor.Windows.BigBox.Controls.VideoControl descendant in ChildViewModelBase.FindVisualChildren<Unbroken.ValtaLor.Windows.BigBox.Controls.VideoControl>((DependencyObject) parent))
+         foreach (Unbroken.ValtaLor.Windows.BigBox.Controls.VideoControl descendant in ChildViewModelBase.FindVisualChildren<Unbroken.ValtaLor.Windows.BigBox.Controls.VideoControl>(parent))
             descendant.PauseVideo();
-         foreach (FlowVideo descendant in ChildViewModelBase.FindVisualChildren<FlowVideo>((DependencyObject) parent))
+         foreach (FlowVideo descendant in ChildViewModelBase.FindVisualChildren<FlowVideo>(parent))
             descendant.StopPlay();
       }
 
@@ -713,11 +713,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       {
          if (!(this.View is UserControl parent))
             return;
-         foreach (Unbroken.ValtaLor.Windows.Controls.VideoControl descendant in ChildViewModelBase.FindVisualChildren<Unbroken.ValtaLor.Windows.Controls.VideoControl>((DependencyObject) parent))
+         foreach (Unbroken.ValtaLor.Windows.Controls.VideoControl descendant in ChildViewModelBase.FindVisualChildren<Unbroken.ValtaLor.Windows.Controls.VideoControl>(parent))
             descendant.ResumeVideo();
-         foreach (Unbroken.ValtaLor.Windows.BigBox.Controls.VideoControl descendant in ChildViewModelBase.FindVisualChildren<Unbroken.ValtaLor.Windows.BigBox.Controls.VideoControl>((DependencyObject) parent))
+         foreach (Unbroken.ValtaLor.Windows.BigBox.Controls.VideoControl descendant in ChildViewModelBase.FindVisualChildren<Unbroken.ValtaLor.Windows.BigBox.Controls.VideoControl>(parent))
             descendant.ResumeVideo();
-         foreach (FlowVideo descendant in ChildViewModelBase.FindVisualChildren<FlowVideo>((DependencyObject) parent))
+         foreach (FlowVideo descendant in ChildViewModelBase.FindVisualChildren<FlowVideo>(parent))
             descendant.ResumePlay();
       }
    }

@@ -224,14 +224,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		{
 			Guid token = Guid.NewGuid();
 			gameDetailsNavigationToken = token;
-			Threading.Queue((System.Action)(() =>
+			Threading.Queue(() =>
 			{
 				System.Threading.Thread.Sleep(400);
 				if (!(token == gameDetailsNavigationToken))
 					return;
 
 				GameDetailsNavigationInProgress = false;
-			}));
+			});
 		}
 		/// <summary>
 		/// Returns true only when the selection moved, and (0,1) marks an upward move. At the top a

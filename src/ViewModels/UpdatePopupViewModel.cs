@@ -257,7 +257,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       for (; DataManager.SavingThreadStillAlive; Thread.Sleep(500))
       {
       }
-      new ExitMenuAction((Game)null, (Action) (() => Process.Start(Path.Combine(NamingHelper.RootFolder, "Core", "ValtaLor.exe"), "-updatebigbox \"" + destFileName + "\""))).OnEnter();
+      new ExitMenuAction(null, () => Process.Start(Path.Combine(NamingHelper.RootFolder, "Core", "ValtaLor.exe"), "-updatebigbox \"" + destFileName + "\"")).OnEnter();
     }
 
     private void YesBorder_MouseEnter(object sender, MouseEventArgs e) => this.OnYesHover();
