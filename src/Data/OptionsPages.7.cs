@@ -6,96 +6,96 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     {
         private sealed partial class GeneralOptionHandlers
         {
-            public BigBoxSettings policyOrder;
+            public BigBoxSettings settings;
 
-            public BigBoxSettings m_SingletonOrder;
+            public BigBoxSettings m_Global;
 
-            // Stores the chosen primary monitor and moves the screens, like CustomizeAttr.
-            internal void TestAttr(OptionsListItem item)
+            // Stores the chosen primary monitor and moves the screens, like SaveMarqueeMonitorIndex.
+            internal void SavePrimaryMonitorIndex(OptionsListItem item)
             {
-                policyOrder.PrimaryMonitorIndex = int.Parse(item.Value);
+                settings.PrimaryMonitorIndex = int.Parse(item.Value);
 
                 App.MainView?.UpdateScreenPositions();
             }
 
             /// <summary>
-            /// Each setting has up to three handlers. A setter copies the item into policyOrder. A
-            /// loader copies policyOrder into the item. A parameterless method reports the default
-            /// from m_SingletonOrder. In this file m_SingletonOrder is only read. Numbers travel as
+            /// Each setting has up to three handlers. A setter copies the item into settings. A
+            /// loader copies settings into the item. A parameterless method reports the default
+            /// from m_Global. In this file m_Global is only read. Numbers travel as
             /// strings. ToString and int.Parse both use the current culture, so 0 shows as "0" and
             /// parses back to 0.
             /// </summary>
-            internal void DefineAttr(OptionsListItem item)
+            internal void LoadPrimaryMonitorIndex(OptionsListItem item)
             {
-                item.Value = policyOrder.PrimaryMonitorIndex.ToString();
+                item.Value = settings.PrimaryMonitorIndex.ToString();
             }
 
-            internal string PostAttr()
+            internal string GetGlobalPrimaryMonitorIndex()
             {
-                return m_SingletonOrder.PrimaryMonitorIndex.ToString();
+                return m_Global.PrimaryMonitorIndex.ToString();
             }
 
-            internal void CustomizeAttr(OptionsListItem item)
+            internal void SaveMarqueeMonitorIndex(OptionsListItem item)
             {
                 // int.Parse throws before the assignment, so a bad entry leaves
                 // MarqueeMonitorIndex and the screen layout unchanged. Example: "1" becomes 1, and
                 // " 2 " becomes 2 because surrounding whitespace is allowed. "1.0", an empty
                 // string or text throw FormatException, and null throws ArgumentNullException. No
                 // check against the number of attached monitors is made here.
-                policyOrder.MarqueeMonitorIndex = int.Parse(item.Value);
+                settings.MarqueeMonitorIndex = int.Parse(item.Value);
 
                 // Runs only after the new index is stored. When MainView is null the setting still
                 // changes, but no screen positions are refreshed.
                 App.MainView?.UpdateScreenPositions();
             }
 
-            internal void ForgotAttr(OptionsListItem item)
+            internal void LoadMarqueeMonitorIndex(OptionsListItem item)
             {
-                item.Value = policyOrder.MarqueeMonitorIndex.ToString();
+                item.Value = settings.MarqueeMonitorIndex.ToString();
             }
 
-            internal string CreateAttr()
+            internal string GetGlobalMarqueeMonitorIndex()
             {
-                return m_SingletonOrder.MarqueeMonitorIndex.ToString();
+                return m_Global.MarqueeMonitorIndex.ToString();
             }
 
-            internal void OrderAttr(OptionsCheckBoxItem item)
+            internal void SaveMirrorDisplays(OptionsCheckBoxItem item)
             {
-                policyOrder.MirrorDisplays = item.Value;
+                settings.MirrorDisplays = item.Value;
 
                 // The mirror setting is stored before UpdateMirrorDisplays is called. With no
                 // MainView, only the setting changes.
                 App.MainView?.UpdateMirrorDisplays();
             }
 
-            internal void StartAttr(OptionsCheckBoxItem item)
+            internal void LoadMirrorDisplays(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.MirrorDisplays;
+                item.Value = settings.MirrorDisplays;
             }
 
-            internal void FlushAttr(OptionsCheckBoxItem item)
+            internal void SaveShowStartupSplashScreen(OptionsCheckBoxItem item)
             {
-                policyOrder.ShowStartupSplashScreen = item.Value;
+                settings.ShowStartupSplashScreen = item.Value;
             }
 
-            internal void ValidateAttr(OptionsCheckBoxItem item)
+            internal void LoadShowStartupSplashScreen(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.ShowStartupSplashScreen;
+                item.Value = settings.ShowStartupSplashScreen;
             }
 
-            internal void PublishAttr(OptionsCheckBoxItem item)
+            internal void SaveHideTaskbar(OptionsCheckBoxItem item)
             {
-                policyOrder.HideTaskbar = item.Value;
+                settings.HideTaskbar = item.Value;
             }
 
-            internal void ReflectAttr(OptionsCheckBoxItem item)
+            internal void LoadHideTaskbar(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.HideTaskbar;
+                item.Value = settings.HideTaskbar;
             }
 
-            internal void ReadAttr(OptionsCheckBoxItem item)
+            internal void SaveRememberLastGame(OptionsCheckBoxItem item)
             {
-                policyOrder.RememberLastGame = item.Value;
+                settings.RememberLastGame = item.Value;
 
                 // Only turning the option off calls CalculateTemplate. Turning it on just stores
                 // true.
@@ -105,14 +105,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 }
             }
 
-            internal void CallAttr(OptionsCheckBoxItem item)
+            internal void LoadRememberLastGame(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.RememberLastGame;
+                item.Value = settings.RememberLastGame;
             }
 
-            internal void UpdateAttr(OptionsCheckBoxItem item)
+            internal void SaveRememberLastPlatform(OptionsCheckBoxItem item)
             {
-                policyOrder.RememberLastPlatform = item.Value;
+                settings.RememberLastPlatform = item.Value;
 
                 // Only turning the option off calls LoginTemplate. Turning it on just stores true.
                 if (!item.Value)
@@ -121,59 +121,59 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 }
             }
 
-            internal void PushAttr(OptionsCheckBoxItem item)
+            internal void LoadRememberLastPlatform(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.RememberLastPlatform;
+                item.Value = settings.RememberLastPlatform;
             }
 
-            internal void InstantiateAttr(OptionsCheckBoxItem item)
+            internal void SaveSkipGameDetailsScreen(OptionsCheckBoxItem item)
             {
-                policyOrder.SkipGameDetailsScreen = item.Value;
+                settings.SkipGameDetailsScreen = item.Value;
             }
 
-            internal void ChangeAttr(OptionsCheckBoxItem item)
+            internal void LoadSkipGameDetailsScreen(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.SkipGameDetailsScreen;
+                item.Value = settings.SkipGameDetailsScreen;
             }
 
-            internal bool InsertAttr()
+            internal bool GetGlobalSkipGameDetailsScreen()
             {
-                return m_SingletonOrder.SkipGameDetailsScreen;
+                return m_Global.SkipGameDetailsScreen;
             }
 
-            internal void PopAttr(OptionsCheckBoxItem item)
+            internal void SaveShowHiddenGames(OptionsCheckBoxItem item)
             {
-                policyOrder.ShowHiddenGames = item.Value;
+                settings.ShowHiddenGames = item.Value;
             }
 
-            internal void MapAttr(OptionsCheckBoxItem item)
+            internal void LoadShowHiddenGames(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.ShowHiddenGames;
+                item.Value = settings.ShowHiddenGames;
             }
 
-            internal bool CountAttr()
+            internal bool GetGlobalShowHiddenGames()
             {
-                return m_SingletonOrder.ShowHiddenGames;
+                return m_Global.ShowHiddenGames;
             }
 
-            internal void InitAttr(OptionsCheckBoxItem item)
+            internal void SaveShowBrokenGames(OptionsCheckBoxItem item)
             {
-                policyOrder.ShowBrokenGames = item.Value;
+                settings.ShowBrokenGames = item.Value;
             }
 
-            internal void DestroyAttr(OptionsCheckBoxItem item)
+            internal void LoadShowBrokenGames(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.ShowBrokenGames;
+                item.Value = settings.ShowBrokenGames;
             }
 
-            internal bool PrepareAttr()
+            internal bool GetGlobalShowBrokenGames()
             {
-                return m_SingletonOrder.ShowBrokenGames;
+                return m_Global.ShowBrokenGames;
             }
 
-            internal void CompareAttr(OptionsCheckBoxItem item)
+            internal void SaveHideGamesMissingVideos(OptionsCheckBoxItem item)
             {
-                policyOrder.HideGamesMissingVideos = item.Value;
+                settings.HideGamesMissingVideos = item.Value;
 
                 // Only enabling this hide filter calls SortTemplate(false). Disabling it stores
                 // false with no further call. The other HideGamesMissing handlers below follow the
@@ -184,19 +184,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 }
             }
 
-            internal void AwakeAttr(OptionsCheckBoxItem item)
+            internal void LoadHideGamesMissingVideos(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.HideGamesMissingVideos;
+                item.Value = settings.HideGamesMissingVideos;
             }
 
-            internal bool RateAttr()
+            internal bool GetGlobalHideGamesMissingVideos()
             {
-                return m_SingletonOrder.HideGamesMissingVideos;
+                return m_Global.HideGamesMissingVideos;
             }
 
-            internal void ResetAttr(OptionsCheckBoxItem item)
+            internal void SaveHideGamesMissingBoxFrontImage(OptionsCheckBoxItem item)
             {
-                policyOrder.HideGamesMissingBoxFrontImage = item.Value;
+                settings.HideGamesMissingBoxFrontImage = item.Value;
 
                 if (item.Value)
                 {
@@ -204,19 +204,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 }
             }
 
-            internal void PrintAttr(OptionsCheckBoxItem item)
+            internal void LoadHideGamesMissingBoxFrontImage(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.HideGamesMissingBoxFrontImage;
+                item.Value = settings.HideGamesMissingBoxFrontImage;
             }
 
-            internal bool ConcatAttr()
+            internal bool GetGlobalHideGamesMissingBoxFrontImage()
             {
-                return m_SingletonOrder.HideGamesMissingBoxFrontImage;
+                return m_Global.HideGamesMissingBoxFrontImage;
             }
 
-            internal void InvokeAttr(OptionsCheckBoxItem item)
+            internal void SaveHideGamesMissingScreenshotImage(OptionsCheckBoxItem item)
             {
-                policyOrder.HideGamesMissingScreenshotImage = item.Value;
+                settings.HideGamesMissingScreenshotImage = item.Value;
 
                 if (item.Value)
                 {
@@ -224,19 +224,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 }
             }
 
-            internal void AssetAttr(OptionsCheckBoxItem item)
+            internal void LoadHideGamesMissingScreenshotImage(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.HideGamesMissingScreenshotImage;
+                item.Value = settings.HideGamesMissingScreenshotImage;
             }
 
-            internal bool FillAttr()
+            internal bool GetGlobalHideGamesMissingScreenshotImage()
             {
-                return m_SingletonOrder.HideGamesMissingScreenshotImage;
+                return m_Global.HideGamesMissingScreenshotImage;
             }
 
-            internal void CloneAttr(OptionsCheckBoxItem item)
+            internal void SaveHideGamesMissingClearLogoImage(OptionsCheckBoxItem item)
             {
-                policyOrder.HideGamesMissingClearLogoImage = item.Value;
+                settings.HideGamesMissingClearLogoImage = item.Value;
 
                 if (item.Value)
                 {
@@ -244,19 +244,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 }
             }
 
-            internal void ComputeAttr(OptionsCheckBoxItem item)
+            internal void LoadHideGamesMissingClearLogoImage(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.HideGamesMissingClearLogoImage;
+                item.Value = settings.HideGamesMissingClearLogoImage;
             }
 
-            internal bool ManageAttr()
+            internal bool GetGlobalHideGamesMissingClearLogoImage()
             {
-                return m_SingletonOrder.HideGamesMissingClearLogoImage;
+                return m_Global.HideGamesMissingClearLogoImage;
             }
 
-            internal void VisitAttr(OptionsCheckBoxItem item)
+            internal void SaveHideGamesMissingBackgroundImage(OptionsCheckBoxItem item)
             {
-                policyOrder.HideGamesMissingBackgroundImage = item.Value;
+                settings.HideGamesMissingBackgroundImage = item.Value;
 
                 if (item.Value)
                 {
@@ -264,57 +264,57 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 }
             }
 
-            internal void DeleteAttr(OptionsCheckBoxItem item)
+            internal void LoadHideGamesMissingBackgroundImage(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.HideGamesMissingBackgroundImage;
+                item.Value = settings.HideGamesMissingBackgroundImage;
             }
 
-            internal bool StopAttr()
+            internal bool GetGlobalHideGamesMissingBackgroundImage()
             {
-                return m_SingletonOrder.HideGamesMissingBackgroundImage;
+                return m_Global.HideGamesMissingBackgroundImage;
             }
 
-            internal void ResolveAttr(OptionsListItem item)
+            internal void SaveFrameRate(OptionsListItem item)
             {
                 // "60" becomes 60. "60.5", an empty string or text throw FormatException and leave
                 // the stored rate unchanged. A value beyond the int range throws
                 // OverflowException. No range is enforced here.
-                policyOrder.FrameRate = int.Parse(item.Value);
+                settings.FrameRate = int.Parse(item.Value);
             }
 
-            internal void CalcAttr(OptionsListItem item)
+            internal void LoadFrameRate(OptionsListItem item)
             {
-                item.Value = policyOrder.FrameRate.ToString();
+                item.Value = settings.FrameRate.ToString();
             }
 
-            internal string SearchAttr()
+            internal string GetGlobalFrameRate()
             {
-                return m_SingletonOrder.FrameRate.ToString();
+                return m_Global.FrameRate.ToString();
             }
 
-            internal void MoveAttr(OptionsCheckBoxItem item)
+            internal void SaveUseBuiltInPdfReaderForManuals(OptionsCheckBoxItem item)
             {
-                policyOrder.UseBuiltInPdfReaderForManuals = item.Value;
+                settings.UseBuiltInPdfReaderForManuals = item.Value;
             }
 
-            internal void CalculateAttr(OptionsCheckBoxItem item)
+            internal void LoadUseBuiltInPdfReaderForManuals(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.UseBuiltInPdfReaderForManuals;
+                item.Value = settings.UseBuiltInPdfReaderForManuals;
             }
 
-            internal void LoginAttr(OptionsCheckBoxItem item)
+            internal void SaveUseBuiltInPdfReaderForAdditionalAppPdfs(OptionsCheckBoxItem item)
             {
-                policyOrder.UseBuiltInPdfReaderForAdditionalAppPdfs = item.Value;
+                settings.UseBuiltInPdfReaderForAdditionalAppPdfs = item.Value;
             }
 
-            internal void SortAttr(OptionsCheckBoxItem item)
+            internal void LoadUseBuiltInPdfReaderForAdditionalAppPdfs(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.UseBuiltInPdfReaderForAdditionalAppPdfs;
+                item.Value = settings.UseBuiltInPdfReaderForAdditionalAppPdfs;
             }
 
-            internal void RemoveAttr(OptionsCheckBoxItem item)
+            internal void SaveAllowSleep(OptionsCheckBoxItem item)
             {
-                policyOrder.AllowSleep = item.Value;
+                settings.AllowSleep = item.Value;
 
                 // The device release thread is reinitialised after AllowSleep is stored, on every
                 // change in either direction. If MainViewModel or Sound is null, only the setting
@@ -322,19 +322,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 App.MainViewModel?.Sound?.InitializeDeviceReleaseThread();
             }
 
-            internal void ViewAttr(OptionsCheckBoxItem item)
+            internal void LoadAllowSleep(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.AllowSleep;
+                item.Value = settings.AllowSleep;
             }
 
-            internal void SelectAttr(OptionsCheckBoxItem item)
+            internal void SaveRequireHoldToBackToSystem(OptionsCheckBoxItem item)
             {
-                policyOrder.RequireHoldToBackToSystem = item.Value;
+                settings.RequireHoldToBackToSystem = item.Value;
             }
 
-            internal void RunAttr(OptionsCheckBoxItem item)
+            internal void LoadRequireHoldToBackToSystem(OptionsCheckBoxItem item)
             {
-                item.Value = policyOrder.RequireHoldToBackToSystem;
+                item.Value = settings.RequireHoldToBackToSystem;
             }
         }
 

@@ -142,7 +142,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         {
             OptionsPage page = new OptionsPage(Strings.LabelGeneral);
             BigBoxSettings settings = specific ?? global;
-            var h = new GeneralOptionHandlers { policyOrder = settings, m_SingletonOrder = global };
+            var h = new GeneralOptionHandlers { settings = settings, m_Global = global };
             // These entries exist only on the global page. A per-theme General page leaves them
             // out, so they can never be set per theme.
             if (specific == null)
@@ -151,46 +151,46 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 // parameterless delegate, in that order.
                 page.MenuItems.Add(new OptionsListItem(
                     Strings.LabelPrimaryScreen,
-                    i => h.TestAttr(i),
-                    i => h.DefineAttr(i),
+                    i => h.SavePrimaryMonitorIndex(i),
+                    i => h.LoadPrimaryMonitorIndex(i),
                     DisableTemplate,
-                    () => h.PostAttr()));
+                    () => h.GetGlobalPrimaryMonitorIndex()));
                 page.MenuItems.Add(new OptionsListItem(
                     Strings.LabelMarqueeScreen,
-                    i => h.CustomizeAttr(i),
-                    i => h.ForgotAttr(i),
+                    i => h.SaveMarqueeMonitorIndex(i),
+                    i => h.LoadMarqueeMonitorIndex(i),
                     QueryTemplate,
-                    () => h.CreateAttr()));
+                    () => h.GetGlobalMarqueeMonitorIndex()));
                 // The label is picked once, when the page is built, from whether Explorer is the
                 // current shell. Toggling the shell does not relabel an open page; it changes only
                 // when the page is rebuilt.
                 page.MenuItems.Add(new OptionsButtonItem(Native.NativeMethods.ExplorerIsShell ? Strings.LabelEnableShell : Strings.LabelDisableShell, App.ToggleWindowsShell, requiresPremium: true));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelMirrorDisplays, i => h.OrderAttr(i), i => h.StartAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowStartupSplashScreen, i => h.FlushAttr(i), i => h.ValidateAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideTaskbar, i => h.PublishAttr(i), i => h.ReflectAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberLastGameForEachPlatform, i => h.ReadAttr(i), i => h.CallAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberLastPlatform, i => h.UpdateAttr(i), i => h.PushAttr(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelMirrorDisplays, i => h.SaveMirrorDisplays(i), i => h.LoadMirrorDisplays(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowStartupSplashScreen, i => h.SaveShowStartupSplashScreen(i), i => h.LoadShowStartupSplashScreen(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideTaskbar, i => h.SaveHideTaskbar(i), i => h.LoadHideTaskbar(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberLastGameForEachPlatform, i => h.SaveRememberLastGame(i), i => h.LoadRememberLastGame(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberLastPlatform, i => h.SaveRememberLastPlatform(i), i => h.LoadRememberLastPlatform(i)));
             }
             // These entries appear on both the global and the per-theme page. Each one also takes
             // a parameterless delegate, like the list entries above.
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelSkipGameDetailsScreen, i => h.InstantiateAttr(i), i => h.ChangeAttr(i), () => h.InsertAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowHiddenGames, i => h.PopAttr(i), i => h.MapAttr(i), () => h.CountAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowBrokenGames, i => h.InitAttr(i), i => h.DestroyAttr(i), () => h.PrepareAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingVideos, i => h.CompareAttr(i), i => h.AwakeAttr(i), () => h.RateAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingBoxFrontImage, i => h.ResetAttr(i), i => h.PrintAttr(i), () => h.ConcatAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingScreenshotImage, i => h.InvokeAttr(i), i => h.AssetAttr(i), () => h.FillAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingClearLogoImage, i => h.CloneAttr(i), i => h.ComputeAttr(i), () => h.ManageAttr()));
-            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingBackgroundImage, i => h.VisitAttr(i), i => h.DeleteAttr(i), () => h.StopAttr()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelSkipGameDetailsScreen, i => h.SaveSkipGameDetailsScreen(i), i => h.LoadSkipGameDetailsScreen(i), () => h.GetGlobalSkipGameDetailsScreen()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowHiddenGames, i => h.SaveShowHiddenGames(i), i => h.LoadShowHiddenGames(i), () => h.GetGlobalShowHiddenGames()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowBrokenGames, i => h.SaveShowBrokenGames(i), i => h.LoadShowBrokenGames(i), () => h.GetGlobalShowBrokenGames()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingVideos, i => h.SaveHideGamesMissingVideos(i), i => h.LoadHideGamesMissingVideos(i), () => h.GetGlobalHideGamesMissingVideos()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingBoxFrontImage, i => h.SaveHideGamesMissingBoxFrontImage(i), i => h.LoadHideGamesMissingBoxFrontImage(i), () => h.GetGlobalHideGamesMissingBoxFrontImage()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingScreenshotImage, i => h.SaveHideGamesMissingScreenshotImage(i), i => h.LoadHideGamesMissingScreenshotImage(i), () => h.GetGlobalHideGamesMissingScreenshotImage()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingClearLogoImage, i => h.SaveHideGamesMissingClearLogoImage(i), i => h.LoadHideGamesMissingClearLogoImage(i), () => h.GetGlobalHideGamesMissingClearLogoImage()));
+            page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideGamesMissingBackgroundImage, i => h.SaveHideGamesMissingBackgroundImage(i), i => h.LoadHideGamesMissingBackgroundImage(i), () => h.GetGlobalHideGamesMissingBackgroundImage()));
             // This is the second global-only block. Entries are appended, so on the global page
             // these follow the shared entries; on a per-theme page the shared entries are the
             // whole list.
             if (specific == null)
             {
-                page.MenuItems.Add(new OptionsListItem(Strings.LabelFrameRate, i => h.ResolveAttr(i), i => h.CalcAttr(i), GetTemplate, () => h.SearchAttr()));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelUseBuiltInPdfReaderForManuals, i => h.MoveAttr(i), i => h.CalculateAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelUseBuiltInPdfReaderForAdditionalAppPdfs, i => h.LoginAttr(i), i => h.SortAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelAllowSleep, i => h.RemoveAttr(i), i => h.ViewAttr(i)));
-                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRequireHoldBackToSystemMenu, i => h.SelectAttr(i), i => h.RunAttr(i)));
+                page.MenuItems.Add(new OptionsListItem(Strings.LabelFrameRate, i => h.SaveFrameRate(i), i => h.LoadFrameRate(i), GetTemplate, () => h.GetGlobalFrameRate()));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelUseBuiltInPdfReaderForManuals, i => h.SaveUseBuiltInPdfReaderForManuals(i), i => h.LoadUseBuiltInPdfReaderForManuals(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelUseBuiltInPdfReaderForAdditionalAppPdfs, i => h.SaveUseBuiltInPdfReaderForAdditionalAppPdfs(i), i => h.LoadUseBuiltInPdfReaderForAdditionalAppPdfs(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelAllowSleep, i => h.SaveAllowSleep(i), i => h.LoadAllowSleep(i)));
+                page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRequireHoldBackToSystemMenu, i => h.SaveRequireHoldToBackToSystem(i), i => h.LoadRequireHoldToBackToSystem(i)));
                 return page;
             }
             return page;
