@@ -25,191 +25,191 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // View-specific settings take precedence. Without them the page works on the global
             // settings.
             var settings = specific ?? global;
-            var h = new SoundOptionHandlers { _ProcessOrder = settings, specificationOrder = global };
+            var h = new SoundOptionHandlers { _Settings = settings, global = global };
 
             // Theme names serve as both the stored key and the shown label. Two themes with the
             // same name would make ToDictionary throw.
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelSoundPack,
-                o => h.RestartAttr(o),
-                o => h.SetupAttr(o),
+                o => h.SaveSoundPack(o),
+                o => h.LoadSoundPack(o),
                 () => SoundEffectsManager.GetThemes().ToDictionary(s => s, s => s),
-                () => h.DisableAttr(),
+                () => h.GetGlobalSoundPack(),
                 false));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPlayStartupSounds,
-                o => h.ExcludeAttr(o),
-                o => h.QueryAttr(o),
-                () => h.ListAttr(),
+                o => h.SavePlayStartupSound(o),
+                o => h.LoadPlayStartupSound(o),
+                () => h.GetGlobalPlayStartupSound(),
                 false));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPlaySelectSounds,
-                o => h.AddAttr(o),
-                o => h.CancelAttr(o),
-                () => h.ConnectAttr(),
+                o => h.SavePlaySelectSound(o),
+                o => h.LoadPlaySelectSound(o),
+                () => h.GetGlobalPlaySelectSound(),
                 false));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPlayBackSounds,
-                o => h.RegisterAttr(o),
-                o => h.IncludeAttr(o),
-                () => h.VerifyAttr(),
+                o => h.SavePlayBackSound(o),
+                o => h.LoadPlayBackSound(o),
+                () => h.GetGlobalPlayBackSound(),
                 false));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPlayNavigationSounds,
-                o => h.NewAttr(o),
-                o => h.LogoutAttr(o),
-                () => h.GetAttr(),
+                o => h.SavePlayNavigationSound(o),
+                o => h.LoadPlayNavigationSound(o),
+                () => h.GetGlobalPlayNavigationSound(),
                 false));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPlayMoveWhileHoldingNavigation,
-                o => h.SetAttr(o),
-                o => h.RevertAttr(o),
-                () => h.CheckModel()));
+                o => h.SavePlayMoveWhileInputHeld(o),
+                o => h.LoadPlayMoveWhileInputHeld(o),
+                () => h.GetGlobalPlayMoveWhileInputHeld()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelRepeatGameMusic,
-                o => h.CollectModel(o),
-                o => h.FindModel(o),
-                () => h.EnableModel()));
+                o => h.SaveRepeatGameMusic(o),
+                o => h.LoadRepeatGameMusic(o),
+                () => h.GetGlobalRepeatGameMusic()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelAutoPlayMusicInGamesList,
-                o => h.WriteModel(o),
-                o => h.PatchModel(o),
-                () => h.InterruptModel()));
+                o => h.SaveAutoPlayMusicGamesList(o),
+                o => h.LoadAutoPlayMusicGamesList(o),
+                () => h.GetGlobalAutoPlayMusicGamesList()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelAutoPlayMusicInGameDetails,
-                o => h.TestModel(o),
-                o => h.DefineModel(o),
-                () => h.PostModel()));
+                o => h.SaveAutoPlayMusicGameDetails(o),
+                o => h.LoadAutoPlayMusicGameDetails(o),
+                () => h.GetGlobalAutoPlayMusicGameDetails()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelAutoPlayMusicForRecentAndFavoriteGames,
-                o => h.CustomizeModel(o),
-                o => h.ForgotModel(o),
-                () => h.CreateModel()));
+                o => h.SaveAutoPlayMusicRecentFavorites(o),
+                o => h.LoadAutoPlayMusicRecentFavorites(o),
+                () => h.GetGlobalAutoPlayMusicRecentFavorites()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelEnableBackgroundMusic,
-                o => h.OrderModel(o),
-                o => h.StartModel(o),
-                () => h.FlushModel()));
+                o => h.SaveEnableBackgroundMusic(o),
+                o => h.LoadEnableBackgroundMusic(o),
+                () => h.GetGlobalEnableBackgroundMusic()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelShuffleBackgroundMusic,
-                o => h.ValidateModel(o),
-                o => h.PublishModel(o),
-                () => h.ReflectModel()));
+                o => h.SaveShuffleBackgroundMusic(o),
+                o => h.LoadShuffleBackgroundMusic(o),
+                () => h.GetGlobalShuffleBackgroundMusic()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUsePlatformPlaylistCategorySpecificBackgroundMusic,
-                o => h.ReadModel(o),
-                o => h.CallModel(o),
-                () => h.UpdateModel()));
+                o => h.SaveUsePlatformPlaylistCategorySpecificBackgroundMusic(o),
+                o => h.LoadUsePlatformPlaylistCategorySpecificBackgroundMusic(o),
+                () => h.GetGlobalUsePlatformPlaylistCategorySpecificBackgroundMusic()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelShuffleSoundtrackMusic,
-                o => h.PushModel(o),
-                o => h.InstantiateModel(o),
-                () => h.ChangeModel()));
+                o => h.SaveShuffleSoundtrackMusic(o),
+                o => h.LoadShuffleSoundtrackMusic(o),
+                () => h.GetGlobalShuffleSoundtrackMusic()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPrioritizeMusic,
-                o => h.InsertModel(o),
-                o => h.PopModel(o),
-                () => h.MapModel()));
+                o => h.SavePrioritizeMusicOverVideoAudio(o),
+                o => h.LoadPrioritizeMusicOverVideoAudio(o),
+                () => h.GetGlobalPrioritizeMusicOverVideoAudio()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelEnableMusicOnScreenDisplay,
-                o => h.CountModel(o),
-                o => h.InitModel(o),
-                () => h.DestroyModel()));
+                o => h.SaveEnableMusicOnScreenDisplay(o),
+                o => h.LoadEnableMusicOnScreenDisplay(o),
+                () => h.GetGlobalEnableMusicOnScreenDisplay()));
 
             // Each volume becomes a key holding the plain number and a label with a percent sign,
             // so 75 gives "75" and "75%". The same shape is repeated for every volume item below.
             // ToDictionary throws if GetVolumes yields the same value twice.
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelMasterVolume,
-                o => h.PrepareModel(o),
-                o => h.CompareModel(o),
+                o => h.SaveVolumeMaster(o),
+                o => h.LoadVolumeMaster(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => h.AwakeModel(),
+                () => h.GetGlobalVolumeMaster(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelVideoVolume,
-                o => h.RateModel(o),
-                o => h.ResetModel(o),
+                o => h.SaveVolumeVideo(o),
+                o => h.LoadVolumeVideo(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => h.PrintModel()));
+                () => h.GetGlobalVolumeVideo()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelMusicVolume,
-                o => h.ConcatModel(o),
-                o => h.InvokeModel(o),
+                o => h.SaveVolumeMusic(o),
+                o => h.LoadVolumeMusic(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => h.AssetModel()));
+                () => h.GetGlobalVolumeMusic()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelStartupSoundVolume,
-                o => h.FillModel(o),
-                o => h.CloneModel(o),
+                o => h.SaveVolumeStartupSound(o),
+                o => h.LoadVolumeStartupSound(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => h.ComputeModel(),
+                () => h.GetGlobalVolumeStartupSound(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelNavigationSoundVolume,
-                o => h.ManageModel(o),
-                o => h.VisitModel(o),
+                o => h.SaveVolumeNavigationSound(o),
+                o => h.LoadVolumeNavigationSound(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => h.DeleteModel(),
+                () => h.GetGlobalVolumeNavigationSound(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelSelectSoundVolume,
-                o => h.StopModel(o),
-                o => h.ResolveModel(o),
+                o => h.SaveVolumeSelectSound(o),
+                o => h.LoadVolumeSelectSound(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => h.CalcModel(),
+                () => h.GetGlobalVolumeSelectSound(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelBackSoundVolume,
-                o => h.SearchModel(o),
-                o => h.MoveModel(o),
+                o => h.SaveVolumeBackSound(o),
+                o => h.LoadVolumeBackSound(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => h.CalculateModel(),
+                () => h.GetGlobalVolumeBackSound(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelAttractModeMasterVolume,
-                o => h.LoginModel(o),
-                o => h.SortModel(o),
+                o => h.SaveVolumeAttractModeMaster(o),
+                o => h.LoadVolumeAttractModeMaster(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => h.RemoveModel(),
+                () => h.GetGlobalVolumeAttractModeMaster(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelAttractModeNavigationSoundVolume,
-                o => h.SelectModel(o),
-                o => h.RunModel(o),
+                o => h.SaveVolumeAttractModeNavigationSound(o),
+                o => h.LoadVolumeAttractModeNavigationSound(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => h.RestartModel(),
+                () => h.GetGlobalVolumeAttractModeNavigationSound(),
                 false));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelBackgroundMusicVolume,
-                o => h.SetupModel(o),
-                o => h.DisableModel(o),
+                o => h.SaveVolumeBackgroundMusic(o),
+                o => h.LoadVolumeBackgroundMusic(o),
                 () => GetVolumes().ToDictionary(v => v.ToString(), v => v.ToString() + '%'),
-                () => h.ExcludeModel()));
+                () => h.GetGlobalVolumeBackgroundMusic()));
 
             // Lowered here, after the last sound item, to close the window opened at the top of
             // the method.

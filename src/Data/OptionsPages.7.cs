@@ -340,40 +340,40 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
         /// <summary>
         /// Both fields are public and must be assigned before any handler runs. If a field is
-        /// unset, every handler that reads it throws NullReferenceException. _ProcessOrder receives
-        /// and supplies the edited values, and specificationOrder is only read, for defaults.
+        /// unset, every handler that reads it throws NullReferenceException. _Settings receives
+        /// and supplies the edited values, and global is only read, for defaults.
         /// </summary>
         private sealed class SoundOptionHandlers
         {
-            public BigBoxSettings _ProcessOrder;
+            public BigBoxSettings _Settings;
 
-            public BigBoxSettings specificationOrder;
+            public BigBoxSettings global;
 
-            internal void RestartAttr(OptionsListItem item)
+            internal void SaveSoundPack(OptionsListItem item)
             {
                 // The new pack name is stored before InitializeSounds runs. If MainViewModel or
                 // Sound is null, reinitialisation is skipped, but VisitTemplate still runs. The
                 // select-sound toggle and the select volume make the same VisitTemplate call.
-                _ProcessOrder.SoundPack = item.Value;
+                _Settings.SoundPack = item.Value;
 
                 App.MainViewModel?.Sound?.InitializeSounds(null);
 
                 VisitTemplate();
             }
 
-            internal void SetupAttr(OptionsListItem item)
+            internal void LoadSoundPack(OptionsListItem item)
             {
-                item.Value = _ProcessOrder.SoundPack;
+                item.Value = _Settings.SoundPack;
             }
 
-            internal string DisableAttr()
+            internal string GetGlobalSoundPack()
             {
-                return specificationOrder.SoundPack;
+                return global.SoundPack;
             }
 
-            internal void ExcludeAttr(OptionsCheckBoxItem item)
+            internal void SavePlayStartupSound(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.PlayStartupSound = item.Value;
+                _Settings.PlayStartupSound = item.Value;
 
                 // Only turning the startup sound on calls DeleteTemplate. Turning it off just
                 // stores false. A startup-volume change also calls DeleteTemplate.
@@ -383,19 +383,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 }
             }
 
-            internal void QueryAttr(OptionsCheckBoxItem item)
+            internal void LoadPlayStartupSound(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.PlayStartupSound;
+                item.Value = _Settings.PlayStartupSound;
             }
 
-            internal bool ListAttr()
+            internal bool GetGlobalPlayStartupSound()
             {
-                return specificationOrder.PlayStartupSound;
+                return global.PlayStartupSound;
             }
 
-            internal void AddAttr(OptionsCheckBoxItem item)
+            internal void SavePlaySelectSound(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.PlaySelectSound = item.Value;
+                _Settings.PlaySelectSound = item.Value;
 
                 // Only enabling the select sound calls VisitTemplate. Disabling it just stores
                 // false.
@@ -405,19 +405,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 }
             }
 
-            internal void CancelAttr(OptionsCheckBoxItem item)
+            internal void LoadPlaySelectSound(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.PlaySelectSound;
+                item.Value = _Settings.PlaySelectSound;
             }
 
-            internal bool ConnectAttr()
+            internal bool GetGlobalPlaySelectSound()
             {
-                return specificationOrder.PlaySelectSound;
+                return global.PlaySelectSound;
             }
 
-            internal void RegisterAttr(OptionsCheckBoxItem item)
+            internal void SavePlayBackSound(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.PlayBackSound = item.Value;
+                _Settings.PlayBackSound = item.Value;
 
                 // Only enabling the back sound calls StopTemplate. The back-sound volume handler
                 // makes the same call.
@@ -427,19 +427,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 }
             }
 
-            internal void IncludeAttr(OptionsCheckBoxItem item)
+            internal void LoadPlayBackSound(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.PlayBackSound;
+                item.Value = _Settings.PlayBackSound;
             }
 
-            internal bool VerifyAttr()
+            internal bool GetGlobalPlayBackSound()
             {
-                return specificationOrder.PlayBackSound;
+                return global.PlayBackSound;
             }
 
-            internal void NewAttr(OptionsCheckBoxItem item)
+            internal void SavePlayNavigationSound(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.PlayNavigationSound = item.Value;
+                _Settings.PlayNavigationSound = item.Value;
 
                 // Only enabling the navigation sound calls ResolveTemplate(false). Disabling it
                 // stores false with no call.
@@ -449,359 +449,359 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 }
             }
 
-            internal void LogoutAttr(OptionsCheckBoxItem item)
+            internal void LoadPlayNavigationSound(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.PlayNavigationSound;
+                item.Value = _Settings.PlayNavigationSound;
             }
 
-            internal bool GetAttr()
+            internal bool GetGlobalPlayNavigationSound()
             {
-                return specificationOrder.PlayNavigationSound;
+                return global.PlayNavigationSound;
             }
 
-            internal void SetAttr(OptionsCheckBoxItem item)
+            internal void SavePlayMoveWhileInputHeld(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.PlayMoveWhileInputHeld = item.Value;
+                _Settings.PlayMoveWhileInputHeld = item.Value;
             }
 
-            internal void RevertAttr(OptionsCheckBoxItem item)
+            internal void LoadPlayMoveWhileInputHeld(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.PlayMoveWhileInputHeld;
+                item.Value = _Settings.PlayMoveWhileInputHeld;
             }
 
-            internal bool CheckModel()
+            internal bool GetGlobalPlayMoveWhileInputHeld()
             {
-                return specificationOrder.PlayMoveWhileInputHeld;
+                return global.PlayMoveWhileInputHeld;
             }
 
-            internal void CollectModel(OptionsCheckBoxItem item)
+            internal void SaveRepeatGameMusic(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.RepeatGameMusic = item.Value;
+                _Settings.RepeatGameMusic = item.Value;
             }
 
-            internal void FindModel(OptionsCheckBoxItem item)
+            internal void LoadRepeatGameMusic(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.RepeatGameMusic;
+                item.Value = _Settings.RepeatGameMusic;
             }
 
-            internal bool EnableModel()
+            internal bool GetGlobalRepeatGameMusic()
             {
-                return specificationOrder.RepeatGameMusic;
+                return global.RepeatGameMusic;
             }
 
-            internal void WriteModel(OptionsCheckBoxItem item)
+            internal void SaveAutoPlayMusicGamesList(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.AutoPlayMusicGamesList = item.Value;
+                _Settings.AutoPlayMusicGamesList = item.Value;
             }
 
-            internal void PatchModel(OptionsCheckBoxItem item)
+            internal void LoadAutoPlayMusicGamesList(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.AutoPlayMusicGamesList;
+                item.Value = _Settings.AutoPlayMusicGamesList;
             }
 
-            internal bool InterruptModel()
+            internal bool GetGlobalAutoPlayMusicGamesList()
             {
-                return specificationOrder.AutoPlayMusicGamesList;
+                return global.AutoPlayMusicGamesList;
             }
 
-            internal void TestModel(OptionsCheckBoxItem item)
+            internal void SaveAutoPlayMusicGameDetails(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.AutoPlayMusicGameDetails = item.Value;
+                _Settings.AutoPlayMusicGameDetails = item.Value;
             }
 
-            internal void DefineModel(OptionsCheckBoxItem item)
+            internal void LoadAutoPlayMusicGameDetails(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.AutoPlayMusicGameDetails;
+                item.Value = _Settings.AutoPlayMusicGameDetails;
             }
 
-            internal bool PostModel()
+            internal bool GetGlobalAutoPlayMusicGameDetails()
             {
-                return specificationOrder.AutoPlayMusicGameDetails;
+                return global.AutoPlayMusicGameDetails;
             }
 
-            internal void CustomizeModel(OptionsCheckBoxItem item)
+            internal void SaveAutoPlayMusicRecentFavorites(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.AutoPlayMusicRecentFavorites = item.Value;
+                _Settings.AutoPlayMusicRecentFavorites = item.Value;
             }
 
-            internal void ForgotModel(OptionsCheckBoxItem item)
+            internal void LoadAutoPlayMusicRecentFavorites(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.AutoPlayMusicRecentFavorites;
+                item.Value = _Settings.AutoPlayMusicRecentFavorites;
             }
 
-            internal bool CreateModel()
+            internal bool GetGlobalAutoPlayMusicRecentFavorites()
             {
-                return specificationOrder.AutoPlayMusicRecentFavorites;
+                return global.AutoPlayMusicRecentFavorites;
             }
 
-            internal void OrderModel(OptionsCheckBoxItem item)
+            internal void SaveEnableBackgroundMusic(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.EnableBackgroundMusic = item.Value;
+                _Settings.EnableBackgroundMusic = item.Value;
             }
 
-            internal void StartModel(OptionsCheckBoxItem item)
+            internal void LoadEnableBackgroundMusic(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.EnableBackgroundMusic;
+                item.Value = _Settings.EnableBackgroundMusic;
             }
 
-            internal bool FlushModel()
+            internal bool GetGlobalEnableBackgroundMusic()
             {
-                return specificationOrder.EnableBackgroundMusic;
+                return global.EnableBackgroundMusic;
             }
 
-            internal void ValidateModel(OptionsCheckBoxItem item)
+            internal void SaveShuffleBackgroundMusic(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.ShuffleBackgroundMusic = item.Value;
+                _Settings.ShuffleBackgroundMusic = item.Value;
             }
 
-            internal void PublishModel(OptionsCheckBoxItem item)
+            internal void LoadShuffleBackgroundMusic(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.ShuffleBackgroundMusic;
+                item.Value = _Settings.ShuffleBackgroundMusic;
             }
 
-            internal bool ReflectModel()
+            internal bool GetGlobalShuffleBackgroundMusic()
             {
-                return specificationOrder.ShuffleBackgroundMusic;
+                return global.ShuffleBackgroundMusic;
             }
 
-            internal void ReadModel(OptionsCheckBoxItem item)
+            internal void SaveUsePlatformPlaylistCategorySpecificBackgroundMusic(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.UsePlatformPlaylistCategorySpecificBackgroundMusic = item.Value;
+                _Settings.UsePlatformPlaylistCategorySpecificBackgroundMusic = item.Value;
             }
 
-            internal void CallModel(OptionsCheckBoxItem item)
+            internal void LoadUsePlatformPlaylistCategorySpecificBackgroundMusic(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.UsePlatformPlaylistCategorySpecificBackgroundMusic;
+                item.Value = _Settings.UsePlatformPlaylistCategorySpecificBackgroundMusic;
             }
 
-            internal bool UpdateModel()
+            internal bool GetGlobalUsePlatformPlaylistCategorySpecificBackgroundMusic()
             {
-                return specificationOrder.UsePlatformPlaylistCategorySpecificBackgroundMusic;
+                return global.UsePlatformPlaylistCategorySpecificBackgroundMusic;
             }
 
-            internal void PushModel(OptionsCheckBoxItem item)
+            internal void SaveShuffleSoundtrackMusic(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.ShuffleSoundtrackMusic = item.Value;
+                _Settings.ShuffleSoundtrackMusic = item.Value;
             }
 
-            internal void InstantiateModel(OptionsCheckBoxItem item)
+            internal void LoadShuffleSoundtrackMusic(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.ShuffleSoundtrackMusic;
+                item.Value = _Settings.ShuffleSoundtrackMusic;
             }
 
-            internal bool ChangeModel()
+            internal bool GetGlobalShuffleSoundtrackMusic()
             {
-                return specificationOrder.ShuffleSoundtrackMusic;
+                return global.ShuffleSoundtrackMusic;
             }
 
-            internal void InsertModel(OptionsCheckBoxItem item)
+            internal void SavePrioritizeMusicOverVideoAudio(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.PrioritizeMusicOverVideoAudio = item.Value;
+                _Settings.PrioritizeMusicOverVideoAudio = item.Value;
             }
 
-            internal void PopModel(OptionsCheckBoxItem item)
+            internal void LoadPrioritizeMusicOverVideoAudio(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.PrioritizeMusicOverVideoAudio;
+                item.Value = _Settings.PrioritizeMusicOverVideoAudio;
             }
 
-            internal bool MapModel()
+            internal bool GetGlobalPrioritizeMusicOverVideoAudio()
             {
-                return specificationOrder.PrioritizeMusicOverVideoAudio;
+                return global.PrioritizeMusicOverVideoAudio;
             }
 
-            internal void CountModel(OptionsCheckBoxItem item)
+            internal void SaveEnableMusicOnScreenDisplay(OptionsCheckBoxItem item)
             {
-                _ProcessOrder.EnableMusicOnScreenDisplay = item.Value;
+                _Settings.EnableMusicOnScreenDisplay = item.Value;
             }
 
-            internal void InitModel(OptionsCheckBoxItem item)
+            internal void LoadEnableMusicOnScreenDisplay(OptionsCheckBoxItem item)
             {
-                item.Value = _ProcessOrder.EnableMusicOnScreenDisplay;
+                item.Value = _Settings.EnableMusicOnScreenDisplay;
             }
 
-            internal bool DestroyModel()
+            internal bool GetGlobalEnableMusicOnScreenDisplay()
             {
-                return specificationOrder.EnableMusicOnScreenDisplay;
+                return global.EnableMusicOnScreenDisplay;
             }
 
-            internal void PrepareModel(OptionsListItem item)
+            internal void SaveVolumeMaster(OptionsListItem item)
             {
                 // "75" becomes 75. No clamp is applied, so "150" or "-10" is stored as given.
                 // UpdateVolume is skipped when MainViewModel or Sound is null, and VisitTemplate
                 // runs in every case. A parse failure throws before any of these steps.
-                _ProcessOrder.VolumeMaster = int.Parse(item.Value);
+                _Settings.VolumeMaster = int.Parse(item.Value);
 
                 App.MainViewModel?.Sound?.UpdateVolume();
 
                 VisitTemplate();
             }
 
-            internal void CompareModel(OptionsListItem item)
+            internal void LoadVolumeMaster(OptionsListItem item)
             {
-                item.Value = _ProcessOrder.VolumeMaster.ToString();
+                item.Value = _Settings.VolumeMaster.ToString();
             }
 
-            internal string AwakeModel()
+            internal string GetGlobalVolumeMaster()
             {
-                return specificationOrder.VolumeMaster.ToString();
+                return global.VolumeMaster.ToString();
             }
 
             /// <summary>
             /// Only the number is stored. No volume update or template call follows, unlike the
             /// master and sound-effect volumes.
             /// </summary>
-            internal void RateModel(OptionsListItem item)
+            internal void SaveVolumeVideo(OptionsListItem item)
             {
-                _ProcessOrder.VolumeVideo = int.Parse(item.Value);
+                _Settings.VolumeVideo = int.Parse(item.Value);
             }
 
-            internal void ResetModel(OptionsListItem item)
+            internal void LoadVolumeVideo(OptionsListItem item)
             {
-                item.Value = _ProcessOrder.VolumeVideo.ToString();
+                item.Value = _Settings.VolumeVideo.ToString();
             }
 
-            internal string PrintModel()
+            internal string GetGlobalVolumeVideo()
             {
-                return specificationOrder.VolumeVideo.ToString();
+                return global.VolumeVideo.ToString();
             }
 
-            internal void ConcatModel(OptionsListItem item)
+            internal void SaveVolumeMusic(OptionsListItem item)
             {
                 // Only the number is stored. Nothing is refreshed here.
-                _ProcessOrder.VolumeMusic = int.Parse(item.Value);
+                _Settings.VolumeMusic = int.Parse(item.Value);
             }
 
-            internal void InvokeModel(OptionsListItem item)
+            internal void LoadVolumeMusic(OptionsListItem item)
             {
-                item.Value = _ProcessOrder.VolumeMusic.ToString();
+                item.Value = _Settings.VolumeMusic.ToString();
             }
 
-            internal string AssetModel()
+            internal string GetGlobalVolumeMusic()
             {
-                return specificationOrder.VolumeMusic.ToString();
+                return global.VolumeMusic.ToString();
             }
 
-            internal void FillModel(OptionsListItem item)
+            internal void SaveVolumeStartupSound(OptionsListItem item)
             {
                 // The volume is stored first, then DeleteTemplate runs, the same call the
                 // startup-sound toggle makes.
-                _ProcessOrder.VolumeStartupSound = int.Parse(item.Value);
+                _Settings.VolumeStartupSound = int.Parse(item.Value);
 
                 DeleteTemplate();
             }
 
-            internal void CloneModel(OptionsListItem item)
+            internal void LoadVolumeStartupSound(OptionsListItem item)
             {
-                item.Value = _ProcessOrder.VolumeStartupSound.ToString();
+                item.Value = _Settings.VolumeStartupSound.ToString();
             }
 
-            internal string ComputeModel()
+            internal string GetGlobalVolumeStartupSound()
             {
-                return specificationOrder.VolumeStartupSound.ToString();
+                return global.VolumeStartupSound.ToString();
             }
 
-            internal void ManageModel(OptionsListItem item)
+            internal void SaveVolumeNavigationSound(OptionsListItem item)
             {
                 // ResolveTemplate gets false here. The two attract-mode volumes below pass true.
-                _ProcessOrder.VolumeNavigationSound = int.Parse(item.Value);
+                _Settings.VolumeNavigationSound = int.Parse(item.Value);
 
                 ResolveTemplate(false);
             }
 
-            internal void VisitModel(OptionsListItem item)
+            internal void LoadVolumeNavigationSound(OptionsListItem item)
             {
-                item.Value = _ProcessOrder.VolumeNavigationSound.ToString();
+                item.Value = _Settings.VolumeNavigationSound.ToString();
             }
 
-            internal string DeleteModel()
+            internal string GetGlobalVolumeNavigationSound()
             {
-                return specificationOrder.VolumeNavigationSound.ToString();
+                return global.VolumeNavigationSound.ToString();
             }
 
-            internal void StopModel(OptionsListItem item)
+            internal void SaveVolumeSelectSound(OptionsListItem item)
             {
-                _ProcessOrder.VolumeSelectSound = int.Parse(item.Value);
+                _Settings.VolumeSelectSound = int.Parse(item.Value);
 
                 VisitTemplate();
             }
 
-            internal void ResolveModel(OptionsListItem item)
+            internal void LoadVolumeSelectSound(OptionsListItem item)
             {
-                item.Value = _ProcessOrder.VolumeSelectSound.ToString();
+                item.Value = _Settings.VolumeSelectSound.ToString();
             }
 
-            internal string CalcModel()
+            internal string GetGlobalVolumeSelectSound()
             {
-                return specificationOrder.VolumeSelectSound.ToString();
+                return global.VolumeSelectSound.ToString();
             }
 
-            internal void SearchModel(OptionsListItem item)
+            internal void SaveVolumeBackSound(OptionsListItem item)
             {
-                _ProcessOrder.VolumeBackSound = int.Parse(item.Value);
+                _Settings.VolumeBackSound = int.Parse(item.Value);
 
                 StopTemplate();
             }
 
-            internal void MoveModel(OptionsListItem item)
+            internal void LoadVolumeBackSound(OptionsListItem item)
             {
-                item.Value = _ProcessOrder.VolumeBackSound.ToString();
+                item.Value = _Settings.VolumeBackSound.ToString();
             }
 
-            internal string CalculateModel()
+            internal string GetGlobalVolumeBackSound()
             {
-                return specificationOrder.VolumeBackSound.ToString();
+                return global.VolumeBackSound.ToString();
             }
 
-            internal void LoginModel(OptionsListItem item)
+            internal void SaveVolumeAttractModeMaster(OptionsListItem item)
             {
                 // Attract-mode volumes call ResolveTemplate(true), unlike the plain navigation
                 // volume, which passes false.
-                _ProcessOrder.VolumeAttractModeMaster = int.Parse(item.Value);
+                _Settings.VolumeAttractModeMaster = int.Parse(item.Value);
 
                 ResolveTemplate(true);
             }
 
-            internal void SortModel(OptionsListItem item)
+            internal void LoadVolumeAttractModeMaster(OptionsListItem item)
             {
-                item.Value = _ProcessOrder.VolumeAttractModeMaster.ToString();
+                item.Value = _Settings.VolumeAttractModeMaster.ToString();
             }
 
-            internal string RemoveModel()
+            internal string GetGlobalVolumeAttractModeMaster()
             {
-                return specificationOrder.VolumeAttractModeMaster.ToString();
+                return global.VolumeAttractModeMaster.ToString();
             }
 
-            internal void SelectModel(OptionsListItem item)
+            internal void SaveVolumeAttractModeNavigationSound(OptionsListItem item)
             {
-                _ProcessOrder.VolumeAttractModeNavigationSound = int.Parse(item.Value);
+                _Settings.VolumeAttractModeNavigationSound = int.Parse(item.Value);
 
                 ResolveTemplate(true);
             }
 
-            internal void RunModel(OptionsListItem item)
+            internal void LoadVolumeAttractModeNavigationSound(OptionsListItem item)
             {
-                item.Value = _ProcessOrder.VolumeAttractModeNavigationSound.ToString();
+                item.Value = _Settings.VolumeAttractModeNavigationSound.ToString();
             }
 
-            internal string RestartModel()
+            internal string GetGlobalVolumeAttractModeNavigationSound()
             {
-                return specificationOrder.VolumeAttractModeNavigationSound.ToString();
+                return global.VolumeAttractModeNavigationSound.ToString();
             }
 
-            internal void SetupModel(OptionsListItem item)
+            internal void SaveVolumeBackgroundMusic(OptionsListItem item)
             {
                 // Only the number is stored. No volume update is requested here.
-                _ProcessOrder.VolumeBackgroundMusic = int.Parse(item.Value);
+                _Settings.VolumeBackgroundMusic = int.Parse(item.Value);
             }
 
-            internal void DisableModel(OptionsListItem item)
+            internal void LoadVolumeBackgroundMusic(OptionsListItem item)
             {
-                item.Value = _ProcessOrder.VolumeBackgroundMusic.ToString();
+                item.Value = _Settings.VolumeBackgroundMusic.ToString();
             }
 
-            internal string ExcludeModel()
+            internal string GetGlobalVolumeBackgroundMusic()
             {
-                return specificationOrder.VolumeBackgroundMusic.ToString();
+                return global.VolumeBackgroundMusic.ToString();
             }
         }
 
