@@ -228,100 +228,100 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // View-specific settings take precedence. Without them the page works on the global
             // settings.
             var settings = specific ?? global;
-            var h = new TransitionOptionHandlers { comparatorOrder = settings, _MerchantOrder = global };
+            var h = new TransitionOptionHandlers { settings = settings, _Global = global };
 
             // The choices are passed as a delegate, so the dictionary is produced by the item and
             // not here.
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelScreenTransition,
-                o => h.QueryModel(o),
-                o => h.ListModel(o),
+                o => h.SaveScreenTransition(o),
+                o => h.LoadScreenTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.AddModel()));
+                () => h.GetGlobalScreenTransition()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelBackgroundTransition,
-                o => h.CancelModel(o),
-                o => h.ConnectModel(o),
+                o => h.SaveFiltersBackgroundTransition(o),
+                o => h.LoadFiltersBackgroundTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.RegisterModel()));
+                () => h.GetGlobalFiltersBackgroundTransition()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelGameBackgroundTransition,
-                o => h.IncludeModel(o),
-                o => h.VerifyModel(o),
+                o => h.SaveGameBackgroundTransition(o),
+                o => h.LoadGameBackgroundTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.NewModel()));
+                () => h.GetGlobalGameBackgroundTransition()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelGameMainImageTransition,
-                o => h.LogoutModel(o),
-                o => h.GetModel(o),
+                o => h.SaveGameMainImageTransition(o),
+                o => h.LoadGameMainImageTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.SetModel()));
+                () => h.GetGlobalGameMainImageTransition()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelGameImageVideoTransition,
-                o => h.RevertModel(o),
-                o => h.CheckValue(o),
+                o => h.SaveGameImageVideoTransition(o),
+                o => h.LoadGameImageVideoTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.CollectValue()));
+                () => h.GetGlobalGameImageVideoTransition()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelGamesListTransition,
-                o => h.FindValue(o),
-                o => h.EnableValue(o),
+                o => h.SaveGamesListTransition(o),
+                o => h.LoadGamesListTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.WriteValue()));
+                () => h.GetGlobalGamesListTransition()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelGameDetailsTransition,
-                o => h.PatchValue(o),
-                o => h.InterruptValue(o),
+                o => h.SaveGameDetailsTransition(o),
+                o => h.LoadGameDetailsTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.TestValue()));
+                () => h.GetGlobalGameDetailsTransition()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelGameCoverFlowDetailsTransition,
-                o => h.DefineValue(o),
-                o => h.PostValue(o),
+                o => h.SaveGameCoverFlowDetailsTransition(o),
+                o => h.LoadGameCoverFlowDetailsTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.CustomizeValue()));
+                () => h.GetGlobalGameCoverFlowDetailsTransition()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelFiltersMainImageTransition,
-                o => h.ForgotValue(o),
-                o => h.CreateValue(o),
+                o => h.SaveFiltersImageTransition(o),
+                o => h.LoadFiltersImageTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.OrderValue()));
+                () => h.GetGlobalFiltersImageTransition()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelFiltersGameBoxesTransition,
-                o => h.StartValue(o),
-                o => h.FlushValue(o),
+                o => h.SaveFiltersBoxesTransition(o),
+                o => h.LoadFiltersBoxesTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.ValidateValue()));
+                () => h.GetGlobalFiltersBoxesTransition()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelPlatformsVideoTransition,
-                o => h.PublishValue(o),
-                o => h.ReflectValue(o),
+                o => h.SaveFiltersPlatformVideoTransition(o),
+                o => h.LoadFiltersPlatformVideoTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.ReadValue()));
+                () => h.GetGlobalFiltersPlatformVideoTransition()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelPlatformDetailsTransition,
-                o => h.CallValue(o),
-                o => h.UpdateValue(o),
+                o => h.SavePlatformDetailsTransition(o),
+                o => h.LoadPlatformDetailsTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.PushValue()));
+                () => h.GetGlobalPlatformDetailsTransition()));
 
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelPlatformsListTransition,
-                o => h.InstantiateValue(o),
-                o => h.ChangeValue(o),
+                o => h.SavePlatformsListTransition(o),
+                o => h.LoadPlatformsListTransition(o),
                 () => TransitionType.GetDictionary(),
-                () => h.InsertValue()));
+                () => h.GetGlobalPlatformsListTransition()));
 
             return page;
         }

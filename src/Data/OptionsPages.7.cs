@@ -807,209 +807,209 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
         /// <summary>
         /// Transition names are strings copied verbatim, with no parsing, so these handlers have no
-        /// exception path of their own and accept any string, including null. comparatorOrder holds
-        /// the edited values. _MerchantOrder is only read, for the defaults. Both must be assigned
+        /// exception path of their own and accept any string, including null. settings holds
+        /// the edited values. _Global is only read, for the defaults. Both must be assigned
         /// before use.
         /// </summary>
         private sealed class TransitionOptionHandlers
         {
-            public BigBoxSettings comparatorOrder;
+            public BigBoxSettings settings;
 
-            public BigBoxSettings _MerchantOrder;
+            public BigBoxSettings _Global;
 
-            internal void QueryModel(OptionsListItem item)
+            internal void SaveScreenTransition(OptionsListItem item)
             {
-                comparatorOrder.ScreenTransition = item.Value;
+                settings.ScreenTransition = item.Value;
             }
 
-            internal void ListModel(OptionsListItem item)
+            internal void LoadScreenTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.ScreenTransition;
+                item.Value = settings.ScreenTransition;
             }
 
-            internal string AddModel()
+            internal string GetGlobalScreenTransition()
             {
-                return _MerchantOrder.ScreenTransition;
+                return _Global.ScreenTransition;
             }
 
-            internal void CancelModel(OptionsListItem item)
+            internal void SaveFiltersBackgroundTransition(OptionsListItem item)
             {
-                comparatorOrder.FiltersBackgroundTransition = item.Value;
+                settings.FiltersBackgroundTransition = item.Value;
             }
 
-            internal void ConnectModel(OptionsListItem item)
+            internal void LoadFiltersBackgroundTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.FiltersBackgroundTransition;
+                item.Value = settings.FiltersBackgroundTransition;
             }
 
-            internal string RegisterModel()
+            internal string GetGlobalFiltersBackgroundTransition()
             {
-                return _MerchantOrder.FiltersBackgroundTransition;
+                return _Global.FiltersBackgroundTransition;
             }
 
-            internal void IncludeModel(OptionsListItem item)
+            internal void SaveGameBackgroundTransition(OptionsListItem item)
             {
-                comparatorOrder.GameBackgroundTransition = item.Value;
+                settings.GameBackgroundTransition = item.Value;
             }
 
-            internal void VerifyModel(OptionsListItem item)
+            internal void LoadGameBackgroundTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.GameBackgroundTransition;
+                item.Value = settings.GameBackgroundTransition;
             }
 
-            internal string NewModel()
+            internal string GetGlobalGameBackgroundTransition()
             {
-                return _MerchantOrder.GameBackgroundTransition;
+                return _Global.GameBackgroundTransition;
             }
 
-            internal void LogoutModel(OptionsListItem item)
+            internal void SaveGameMainImageTransition(OptionsListItem item)
             {
-                comparatorOrder.GameMainImageTransition = item.Value;
+                settings.GameMainImageTransition = item.Value;
             }
 
-            internal void GetModel(OptionsListItem item)
+            internal void LoadGameMainImageTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.GameMainImageTransition;
+                item.Value = settings.GameMainImageTransition;
             }
 
-            internal string SetModel()
+            internal string GetGlobalGameMainImageTransition()
             {
-                return _MerchantOrder.GameMainImageTransition;
+                return _Global.GameMainImageTransition;
             }
 
-            internal void RevertModel(OptionsListItem item)
+            internal void SaveGameImageVideoTransition(OptionsListItem item)
             {
-                comparatorOrder.GameImageVideoTransition = item.Value;
+                settings.GameImageVideoTransition = item.Value;
             }
 
-            internal void CheckValue(OptionsListItem item)
+            internal void LoadGameImageVideoTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.GameImageVideoTransition;
+                item.Value = settings.GameImageVideoTransition;
             }
 
-            internal string CollectValue()
+            internal string GetGlobalGameImageVideoTransition()
             {
-                return _MerchantOrder.GameImageVideoTransition;
+                return _Global.GameImageVideoTransition;
             }
 
-            internal void FindValue(OptionsListItem item)
+            internal void SaveGamesListTransition(OptionsListItem item)
             {
-                comparatorOrder.GamesListTransition = item.Value;
+                settings.GamesListTransition = item.Value;
             }
 
-            internal void EnableValue(OptionsListItem item)
+            internal void LoadGamesListTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.GamesListTransition;
+                item.Value = settings.GamesListTransition;
             }
 
-            internal string WriteValue()
+            internal string GetGlobalGamesListTransition()
             {
-                return _MerchantOrder.GamesListTransition;
+                return _Global.GamesListTransition;
             }
 
-            internal void PatchValue(OptionsListItem item)
+            internal void SaveGameDetailsTransition(OptionsListItem item)
             {
-                comparatorOrder.GameDetailsTransition = item.Value;
+                settings.GameDetailsTransition = item.Value;
             }
 
-            internal void InterruptValue(OptionsListItem item)
+            internal void LoadGameDetailsTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.GameDetailsTransition;
+                item.Value = settings.GameDetailsTransition;
             }
 
-            internal string TestValue()
+            internal string GetGlobalGameDetailsTransition()
             {
-                return _MerchantOrder.GameDetailsTransition;
+                return _Global.GameDetailsTransition;
             }
 
-            internal void DefineValue(OptionsListItem item)
+            internal void SaveGameCoverFlowDetailsTransition(OptionsListItem item)
             {
-                comparatorOrder.GameCoverFlowDetailsTransition = item.Value;
+                settings.GameCoverFlowDetailsTransition = item.Value;
             }
 
-            internal void PostValue(OptionsListItem item)
+            internal void LoadGameCoverFlowDetailsTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.GameCoverFlowDetailsTransition;
+                item.Value = settings.GameCoverFlowDetailsTransition;
             }
 
-            internal string CustomizeValue()
+            internal string GetGlobalGameCoverFlowDetailsTransition()
             {
-                return _MerchantOrder.GameCoverFlowDetailsTransition;
+                return _Global.GameCoverFlowDetailsTransition;
             }
 
-            internal void ForgotValue(OptionsListItem item)
+            internal void SaveFiltersImageTransition(OptionsListItem item)
             {
-                comparatorOrder.FiltersImageTransition = item.Value;
+                settings.FiltersImageTransition = item.Value;
             }
 
-            internal void CreateValue(OptionsListItem item)
+            internal void LoadFiltersImageTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.FiltersImageTransition;
+                item.Value = settings.FiltersImageTransition;
             }
 
-            internal string OrderValue()
+            internal string GetGlobalFiltersImageTransition()
             {
-                return _MerchantOrder.FiltersImageTransition;
+                return _Global.FiltersImageTransition;
             }
 
-            internal void StartValue(OptionsListItem item)
+            internal void SaveFiltersBoxesTransition(OptionsListItem item)
             {
-                comparatorOrder.FiltersBoxesTransition = item.Value;
+                settings.FiltersBoxesTransition = item.Value;
             }
 
-            internal void FlushValue(OptionsListItem item)
+            internal void LoadFiltersBoxesTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.FiltersBoxesTransition;
+                item.Value = settings.FiltersBoxesTransition;
             }
 
-            internal string ValidateValue()
+            internal string GetGlobalFiltersBoxesTransition()
             {
-                return _MerchantOrder.FiltersBoxesTransition;
+                return _Global.FiltersBoxesTransition;
             }
 
-            internal void PublishValue(OptionsListItem item)
+            internal void SaveFiltersPlatformVideoTransition(OptionsListItem item)
             {
-                comparatorOrder.FiltersPlatformVideoTransition = item.Value;
+                settings.FiltersPlatformVideoTransition = item.Value;
             }
 
-            internal void ReflectValue(OptionsListItem item)
+            internal void LoadFiltersPlatformVideoTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.FiltersPlatformVideoTransition;
+                item.Value = settings.FiltersPlatformVideoTransition;
             }
 
-            internal string ReadValue()
+            internal string GetGlobalFiltersPlatformVideoTransition()
             {
-                return _MerchantOrder.FiltersPlatformVideoTransition;
+                return _Global.FiltersPlatformVideoTransition;
             }
 
-            internal void CallValue(OptionsListItem item)
+            internal void SavePlatformDetailsTransition(OptionsListItem item)
             {
-                comparatorOrder.PlatformDetailsTransition = item.Value;
+                settings.PlatformDetailsTransition = item.Value;
             }
 
-            internal void UpdateValue(OptionsListItem item)
+            internal void LoadPlatformDetailsTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.PlatformDetailsTransition;
+                item.Value = settings.PlatformDetailsTransition;
             }
 
-            internal string PushValue()
+            internal string GetGlobalPlatformDetailsTransition()
             {
-                return _MerchantOrder.PlatformDetailsTransition;
+                return _Global.PlatformDetailsTransition;
             }
 
-            internal void InstantiateValue(OptionsListItem item)
+            internal void SavePlatformsListTransition(OptionsListItem item)
             {
-                comparatorOrder.PlatformsListTransition = item.Value;
+                settings.PlatformsListTransition = item.Value;
             }
 
-            internal void ChangeValue(OptionsListItem item)
+            internal void LoadPlatformsListTransition(OptionsListItem item)
             {
-                item.Value = comparatorOrder.PlatformsListTransition;
+                item.Value = settings.PlatformsListTransition;
             }
 
-            internal string InsertValue()
+            internal string GetGlobalPlatformsListTransition()
             {
-                return _MerchantOrder.PlatformsListTransition;
+                return _Global.PlatformsListTransition;
             }
         }
 
