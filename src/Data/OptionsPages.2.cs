@@ -336,7 +336,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // View-specific settings take precedence. Without them the page works on the global
             // settings.
             var settings = specific ?? global;
-            var h = new ImageOptionHandlers { m_PropertyOrder = settings, repositoryOrder = global };
+            var h = new ImageOptionHandlers { m_Settings = settings, global = global };
 
             // The game image type is offered only on the global page. When view-specific settings
             // are passed, this item is left out entirely.
@@ -346,68 +346,68 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 // would make ToDictionary throw.
                 page.MenuItems.Add(new OptionsListItem(
                     Strings.LabelGameImageType,
-                    o => h.PopValue(o),
-                    o => h.MapValue(o),
+                    o => h.SaveGameImageType(o),
+                    o => h.LoadGameImageType(o),
                     () => PlatformFolder.ImageTypes.ConvertAll(t => t.Type).ToDictionary(s => s, s => s),
                     null));
             }
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelShowClearLogoInGameDetails,
-                o => h.CountValue(o),
-                o => h.InitValue(o),
-                () => h.DestroyValue()));
+                o => h.SaveGameDetailsClearLogos(o),
+                o => h.LoadGameDetailsClearLogos(o),
+                () => h.GetGlobalGameDetailsClearLogos()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelShowPlatformClearLogoInGamesList,
-                o => h.PrepareValue(o),
-                o => h.CompareValue(o),
-                () => h.AwakeValue()));
+                o => h.SaveGamesListPlatformClearLogos(o),
+                o => h.LoadGamesListPlatformClearLogos(o),
+                () => h.GetGlobalGamesListPlatformClearLogos()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelShowBannerImages,
-                o => h.RateValue(o),
-                o => h.ResetValue(o),
-                () => h.PrintValue()));
+                o => h.SaveShowPlatformBannerImages(o),
+                o => h.LoadShowPlatformBannerImages(o),
+                () => h.GetGlobalShowPlatformBannerImages()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUsePlatformFanartBackgrounds,
-                o => h.ConcatValue(o),
-                o => h.InvokeValue(o),
-                () => h.AssetValue()));
+                o => h.SaveFiltersPlatformFanartBackgrounds(o),
+                o => h.LoadFiltersPlatformFanartBackgrounds(o),
+                () => h.GetGlobalFiltersPlatformFanartBackgrounds()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUsePlatformDeviceImageBackgrounds,
-                o => h.FillValue(o),
-                o => h.CloneValue(o),
-                () => h.ComputeValue()));
+                o => h.SaveFiltersPlatformDeviceImageBackgrounds(o),
+                o => h.LoadFiltersPlatformDeviceImageBackgrounds(o),
+                () => h.GetGlobalFiltersPlatformDeviceImageBackgrounds()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUsePlatformClearLogoBackgrounds,
-                o => h.ManageValue(o),
-                o => h.VisitValue(o),
-                () => h.DeleteValue()));
+                o => h.SaveFiltersPlatformClearLogoBackgrounds(o),
+                o => h.LoadFiltersPlatformClearLogoBackgrounds(o),
+                () => h.GetGlobalFiltersPlatformClearLogoBackgrounds()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUseRandomGameImageBackgroundsForFilters,
-                o => h.StopValue(o),
-                o => h.ResolveValue(o),
-                () => h.CalcValue()));
+                o => h.SaveFiltersRandomGameImageBackgrounds(o),
+                o => h.LoadFiltersRandomGameImageBackgrounds(o),
+                () => h.GetGlobalFiltersRandomGameImageBackgrounds()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelPreferClearLogoForMainPlatformImage,
-                o => h.SearchValue(o),
-                o => h.MoveValue(o),
-                () => h.CalculateValue()));
+                o => h.SaveFiltersPreferPlatformClearLogo(o),
+                o => h.LoadFiltersPreferPlatformClearLogo(o),
+                () => h.GetGlobalFiltersPreferPlatformClearLogo()));
 
             // The key is the quality value in PascalCase string form and the label is its display
             // text. The stored setting therefore matches the key, not the text.
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelCoverFlowImageQuality,
-                o => h.LoginValue(o),
-                o => h.SortValue(o),
+                o => h.SaveCoverFlowImageQuality(o),
+                o => h.LoadCoverFlowImageQuality(o),
                 () => CoverFlowItemsControl.QualityOptions.ToDictionary(i => i.Quality.ToStandardPascalCaseString(), i => i.Text),
-                () => h.RemoveValue()));
+                () => h.GetGlobalCoverFlowImageQuality()));
 
             // Reflection opacity values are 0–255 alpha levels. The key is the raw value and the
             // label is that value as a whole-number percentage. For example, 128 gives the key
@@ -415,10 +415,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // 255 gives "100%".
             page.MenuItems.Add(new OptionsListItem(
                 Strings.LabelCoverFlowReflectionOpacity,
-                o => h.ViewValue(o),
-                o => h.SelectValue(o),
+                o => h.SaveCoverFlowReflectionOpacity(o),
+                o => h.LoadCoverFlowReflectionOpacity(o),
                 () => CoverFlowItemsControl.ReflectionOpacityOptions.ConvertAll(i => i.Visibility).ToDictionary(i => i.ToString(), i => (i / 255.0 * 100.0).ToString("0") + "%"),
-                () => h.RunValue()));
+                () => h.GetGlobalCoverFlowReflectionOpacity()));
 
             return page;
         }

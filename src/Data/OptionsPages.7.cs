@@ -1014,149 +1014,149 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         }
 
         /// <summary>
-        /// m_PropertyOrder holds the edited values, and repositoryOrder is only read, for the
+        /// m_Settings holds the edited values, and global is only read, for the
         /// defaults. Both are public and must be assigned before any handler runs.
         /// </summary>
         private sealed class ImageOptionHandlers
         {
-            public BigBoxSettings m_PropertyOrder;
+            public BigBoxSettings m_Settings;
 
-            public BigBoxSettings repositoryOrder;
+            public BigBoxSettings global;
 
             /// <summary>
             /// The image type string is stored verbatim with no check.
             /// </summary>
-            internal void PopValue(OptionsListItem item)
+            internal void SaveGameImageType(OptionsListItem item)
             {
-                m_PropertyOrder.GameImageType = item.Value;
+                m_Settings.GameImageType = item.Value;
             }
 
-            internal void MapValue(OptionsListItem item)
+            internal void LoadGameImageType(OptionsListItem item)
             {
-                item.Value = m_PropertyOrder.GameImageType;
+                item.Value = m_Settings.GameImageType;
             }
 
-            internal void CountValue(OptionsCheckBoxItem item)
+            internal void SaveGameDetailsClearLogos(OptionsCheckBoxItem item)
             {
-                m_PropertyOrder.GameDetailsClearLogos = item.Value;
+                m_Settings.GameDetailsClearLogos = item.Value;
             }
 
-            internal void InitValue(OptionsCheckBoxItem item)
+            internal void LoadGameDetailsClearLogos(OptionsCheckBoxItem item)
             {
-                item.Value = m_PropertyOrder.GameDetailsClearLogos;
+                item.Value = m_Settings.GameDetailsClearLogos;
             }
 
-            internal bool DestroyValue()
+            internal bool GetGlobalGameDetailsClearLogos()
             {
-                return repositoryOrder.GameDetailsClearLogos;
+                return global.GameDetailsClearLogos;
             }
 
-            internal void PrepareValue(OptionsCheckBoxItem item)
+            internal void SaveGamesListPlatformClearLogos(OptionsCheckBoxItem item)
             {
-                m_PropertyOrder.GamesListPlatformClearLogos = item.Value;
+                m_Settings.GamesListPlatformClearLogos = item.Value;
             }
 
-            internal void CompareValue(OptionsCheckBoxItem item)
+            internal void LoadGamesListPlatformClearLogos(OptionsCheckBoxItem item)
             {
-                item.Value = m_PropertyOrder.GamesListPlatformClearLogos;
+                item.Value = m_Settings.GamesListPlatformClearLogos;
             }
 
-            internal bool AwakeValue()
+            internal bool GetGlobalGamesListPlatformClearLogos()
             {
-                return repositoryOrder.GamesListPlatformClearLogos;
+                return global.GamesListPlatformClearLogos;
             }
 
-            internal void RateValue(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformBannerImages(OptionsCheckBoxItem item)
             {
-                m_PropertyOrder.ShowPlatformBannerImages = item.Value;
+                m_Settings.ShowPlatformBannerImages = item.Value;
             }
 
-            internal void ResetValue(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformBannerImages(OptionsCheckBoxItem item)
             {
-                item.Value = m_PropertyOrder.ShowPlatformBannerImages;
+                item.Value = m_Settings.ShowPlatformBannerImages;
             }
 
-            internal bool PrintValue()
+            internal bool GetGlobalShowPlatformBannerImages()
             {
-                return repositoryOrder.ShowPlatformBannerImages;
+                return global.ShowPlatformBannerImages;
             }
 
-            internal void ConcatValue(OptionsCheckBoxItem item)
+            internal void SaveFiltersPlatformFanartBackgrounds(OptionsCheckBoxItem item)
             {
-                m_PropertyOrder.FiltersPlatformFanartBackgrounds = item.Value;
+                m_Settings.FiltersPlatformFanartBackgrounds = item.Value;
             }
 
-            internal void InvokeValue(OptionsCheckBoxItem item)
+            internal void LoadFiltersPlatformFanartBackgrounds(OptionsCheckBoxItem item)
             {
-                item.Value = m_PropertyOrder.FiltersPlatformFanartBackgrounds;
+                item.Value = m_Settings.FiltersPlatformFanartBackgrounds;
             }
 
-            internal bool AssetValue()
+            internal bool GetGlobalFiltersPlatformFanartBackgrounds()
             {
-                return repositoryOrder.FiltersPlatformFanartBackgrounds;
+                return global.FiltersPlatformFanartBackgrounds;
             }
 
-            internal void FillValue(OptionsCheckBoxItem item)
+            internal void SaveFiltersPlatformDeviceImageBackgrounds(OptionsCheckBoxItem item)
             {
-                m_PropertyOrder.FiltersPlatformDeviceImageBackgrounds = item.Value;
+                m_Settings.FiltersPlatformDeviceImageBackgrounds = item.Value;
             }
 
-            internal void CloneValue(OptionsCheckBoxItem item)
+            internal void LoadFiltersPlatformDeviceImageBackgrounds(OptionsCheckBoxItem item)
             {
-                item.Value = m_PropertyOrder.FiltersPlatformDeviceImageBackgrounds;
+                item.Value = m_Settings.FiltersPlatformDeviceImageBackgrounds;
             }
 
-            internal bool ComputeValue()
+            internal bool GetGlobalFiltersPlatformDeviceImageBackgrounds()
             {
-                return repositoryOrder.FiltersPlatformDeviceImageBackgrounds;
+                return global.FiltersPlatformDeviceImageBackgrounds;
             }
 
-            internal void ManageValue(OptionsCheckBoxItem item)
+            internal void SaveFiltersPlatformClearLogoBackgrounds(OptionsCheckBoxItem item)
             {
-                m_PropertyOrder.FiltersPlatformClearLogoBackgrounds = item.Value;
+                m_Settings.FiltersPlatformClearLogoBackgrounds = item.Value;
             }
 
-            internal void VisitValue(OptionsCheckBoxItem item)
+            internal void LoadFiltersPlatformClearLogoBackgrounds(OptionsCheckBoxItem item)
             {
-                item.Value = m_PropertyOrder.FiltersPlatformClearLogoBackgrounds;
+                item.Value = m_Settings.FiltersPlatformClearLogoBackgrounds;
             }
 
-            internal bool DeleteValue()
+            internal bool GetGlobalFiltersPlatformClearLogoBackgrounds()
             {
-                return repositoryOrder.FiltersPlatformClearLogoBackgrounds;
+                return global.FiltersPlatformClearLogoBackgrounds;
             }
 
-            internal void StopValue(OptionsCheckBoxItem item)
+            internal void SaveFiltersRandomGameImageBackgrounds(OptionsCheckBoxItem item)
             {
-                m_PropertyOrder.FiltersRandomGameImageBackgrounds = item.Value;
+                m_Settings.FiltersRandomGameImageBackgrounds = item.Value;
             }
 
-            internal void ResolveValue(OptionsCheckBoxItem item)
+            internal void LoadFiltersRandomGameImageBackgrounds(OptionsCheckBoxItem item)
             {
-                item.Value = m_PropertyOrder.FiltersRandomGameImageBackgrounds;
+                item.Value = m_Settings.FiltersRandomGameImageBackgrounds;
             }
 
-            internal bool CalcValue()
+            internal bool GetGlobalFiltersRandomGameImageBackgrounds()
             {
-                return repositoryOrder.FiltersRandomGameImageBackgrounds;
+                return global.FiltersRandomGameImageBackgrounds;
             }
 
-            internal void SearchValue(OptionsCheckBoxItem item)
+            internal void SaveFiltersPreferPlatformClearLogo(OptionsCheckBoxItem item)
             {
-                m_PropertyOrder.FiltersPreferPlatformClearLogo = item.Value;
+                m_Settings.FiltersPreferPlatformClearLogo = item.Value;
             }
 
-            internal void MoveValue(OptionsCheckBoxItem item)
+            internal void LoadFiltersPreferPlatformClearLogo(OptionsCheckBoxItem item)
             {
-                item.Value = m_PropertyOrder.FiltersPreferPlatformClearLogo;
+                item.Value = m_Settings.FiltersPreferPlatformClearLogo;
             }
 
-            internal bool CalculateValue()
+            internal bool GetGlobalFiltersPreferPlatformClearLogo()
             {
-                return repositoryOrder.FiltersPreferPlatformClearLogo;
+                return global.FiltersPreferPlatformClearLogo;
             }
 
-            internal void LoginValue(OptionsListItem item)
+            internal void SaveCoverFlowImageQuality(OptionsListItem item)
             {
                 // The flag is raised only when the chosen string differs from the stored one by
                 // ordinal comparison. Picking the current quality again leaves
@@ -1164,39 +1164,39 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 // set it stays true through later selections, including a switch back to the first
                 // value. ImageOptionHandlers is not partial and OptionsPages is static, so the
                 // flag is a static member of OptionsPages, shared by every handler instance.
-                if (m_PropertyOrder.CoverFlowImageQuality != item.Value)
+                if (m_Settings.CoverFlowImageQuality != item.Value)
                 {
-                    m_PropertyOrder.CoverFlowImageQuality = item.Value;
+                    m_Settings.CoverFlowImageQuality = item.Value;
 
                     CoverFlowImageQualityChanged = true;
                 }
             }
 
-            internal void SortValue(OptionsListItem item)
+            internal void LoadCoverFlowImageQuality(OptionsListItem item)
             {
-                item.Value = m_PropertyOrder.CoverFlowImageQuality;
+                item.Value = m_Settings.CoverFlowImageQuality;
             }
 
-            internal string RemoveValue()
+            internal string GetGlobalCoverFlowImageQuality()
             {
-                return repositoryOrder.CoverFlowImageQuality;
+                return global.CoverFlowImageQuality;
             }
 
-            internal void ViewValue(OptionsListItem item)
+            internal void SaveCoverFlowReflectionOpacity(OptionsListItem item)
             {
                 // "40" becomes 40. No clamp is applied, so an out-of-range number is stored as
                 // given. Bad text throws FormatException, and the old opacity stays.
-                m_PropertyOrder.CoverFlowReflectionOpacity = int.Parse(item.Value);
+                m_Settings.CoverFlowReflectionOpacity = int.Parse(item.Value);
             }
 
-            internal void SelectValue(OptionsListItem item)
+            internal void LoadCoverFlowReflectionOpacity(OptionsListItem item)
             {
-                item.Value = m_PropertyOrder.CoverFlowReflectionOpacity.ToString();
+                item.Value = m_Settings.CoverFlowReflectionOpacity.ToString();
             }
 
-            internal string RunValue()
+            internal string GetGlobalCoverFlowReflectionOpacity()
             {
-                return repositoryOrder.CoverFlowReflectionOpacity.ToString();
+                return global.CoverFlowReflectionOpacity.ToString();
             }
         }
 
