@@ -433,7 +433,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // View-specific settings take precedence. Without them the page works on the global
             // settings.
             var settings = specific ?? global;
-            var h = new VideoOptionHandlers { advisorOrder = settings, _ResolverOrder = global };
+            var h = new VideoOptionHandlers { settings = settings, _Global = global };
 
             // The playback engine is offered only on the global page. View-specific pages start
             // directly with the background-video switches.
@@ -442,29 +442,29 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 // The stored key is the player name ("VLC", ...) and the shown text its label.
                 page.MenuItems.Add(new OptionsListItem(
                     Strings.LabelVideoPlaybackEngine,
-                    o => h.RestartValue(o),
-                    o => h.SetupValue(o),
+                    o => h.SaveVideoPlaybackEngine(o),
+                    o => h.LoadVideoPlaybackEngine(o),
                     CollectStruct,
                     null));
             }
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUseGameBackgroundVideos,
-                o => h.DisableValue(o),
-                o => h.ExcludeValue(o),
-                () => h.QueryValue()));
+                o => h.SaveGamesUseBackgroundVideos(o),
+                o => h.LoadGamesUseBackgroundVideos(o),
+                () => h.GetGlobalGamesUseBackgroundVideos()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUsePlatformBackgroundVideos,
-                o => h.ListValue(o),
-                o => h.AddValue(o),
-                () => h.CancelValue()));
+                o => h.SavePlatformsUseBackgroundVideos(o),
+                o => h.LoadPlatformsUseBackgroundVideos(o),
+                () => h.GetGlobalPlatformsUseBackgroundVideos()));
 
             page.MenuItems.Add(new OptionsCheckBoxItem(
                 Strings.LabelUseRandomGameVideosForPlatformVideos,
-                o => h.ConnectValue(o),
-                o => h.RegisterValue(o),
-                () => h.IncludeValue()));
+                o => h.SavePlatformsUseRandomGameVideos(o),
+                o => h.LoadPlatformsUseRandomGameVideos(o),
+                () => h.GetGlobalPlatformsUseRandomGameVideos()));
 
             return page;
         }

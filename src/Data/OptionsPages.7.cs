@@ -1201,70 +1201,70 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         }
 
         /// <summary>
-        /// advisorOrder holds the edited values, and _ResolverOrder is only read, for the defaults.
+        /// settings holds the edited values, and _Global is only read, for the defaults.
         /// Both must be assigned before use.
         /// </summary>
         private sealed class VideoOptionHandlers
         {
-            public BigBoxSettings advisorOrder;
+            public BigBoxSettings settings;
 
-            public BigBoxSettings _ResolverOrder;
+            public BigBoxSettings _Global;
 
-            internal void RestartValue(OptionsListItem item)
+            internal void SaveVideoPlaybackEngine(OptionsListItem item)
             {
                 // The engine name is stored verbatim. Nothing is reloaded here, so the choice
                 // takes effect only where VideoPlaybackEngine is later read.
-                advisorOrder.VideoPlaybackEngine = item.Value;
+                settings.VideoPlaybackEngine = item.Value;
             }
 
-            internal void SetupValue(OptionsListItem item)
+            internal void LoadVideoPlaybackEngine(OptionsListItem item)
             {
-                item.Value = advisorOrder.VideoPlaybackEngine;
+                item.Value = settings.VideoPlaybackEngine;
             }
 
-            internal void DisableValue(OptionsCheckBoxItem item)
+            internal void SaveGamesUseBackgroundVideos(OptionsCheckBoxItem item)
             {
-                advisorOrder.GamesUseBackgroundVideos = item.Value;
+                settings.GamesUseBackgroundVideos = item.Value;
             }
 
-            internal void ExcludeValue(OptionsCheckBoxItem item)
+            internal void LoadGamesUseBackgroundVideos(OptionsCheckBoxItem item)
             {
-                item.Value = advisorOrder.GamesUseBackgroundVideos;
+                item.Value = settings.GamesUseBackgroundVideos;
             }
 
-            internal bool QueryValue()
+            internal bool GetGlobalGamesUseBackgroundVideos()
             {
-                return _ResolverOrder.GamesUseBackgroundVideos;
+                return _Global.GamesUseBackgroundVideos;
             }
 
-            internal void ListValue(OptionsCheckBoxItem item)
+            internal void SavePlatformsUseBackgroundVideos(OptionsCheckBoxItem item)
             {
-                advisorOrder.PlatformsUseBackgroundVideos = item.Value;
+                settings.PlatformsUseBackgroundVideos = item.Value;
             }
 
-            internal void AddValue(OptionsCheckBoxItem item)
+            internal void LoadPlatformsUseBackgroundVideos(OptionsCheckBoxItem item)
             {
-                item.Value = advisorOrder.PlatformsUseBackgroundVideos;
+                item.Value = settings.PlatformsUseBackgroundVideos;
             }
 
-            internal bool CancelValue()
+            internal bool GetGlobalPlatformsUseBackgroundVideos()
             {
-                return _ResolverOrder.PlatformsUseBackgroundVideos;
+                return _Global.PlatformsUseBackgroundVideos;
             }
 
-            internal void ConnectValue(OptionsCheckBoxItem item)
+            internal void SavePlatformsUseRandomGameVideos(OptionsCheckBoxItem item)
             {
-                advisorOrder.PlatformsUseRandomGameVideos = item.Value;
+                settings.PlatformsUseRandomGameVideos = item.Value;
             }
 
-            internal void RegisterValue(OptionsCheckBoxItem item)
+            internal void LoadPlatformsUseRandomGameVideos(OptionsCheckBoxItem item)
             {
-                item.Value = advisorOrder.PlatformsUseRandomGameVideos;
+                item.Value = settings.PlatformsUseRandomGameVideos;
             }
 
-            internal bool IncludeValue()
+            internal bool GetGlobalPlatformsUseRandomGameVideos()
             {
-                return _ResolverOrder.PlatformsUseRandomGameVideos;
+                return _Global.PlatformsUseRandomGameVideos;
             }
         }
 
