@@ -24,40 +24,40 @@ public static partial class OptionsPages
         // From here on, specific always points at a real settings object, so the getters below
         // read global values on the global page and per-platform values otherwise.
         specific ??= global;
-        var h = new ViewOptionHandlers { _ParameterOrder = specific, invocationOrder = global };
+        var h = new ViewOptionHandlers { _Settings = specific, global = global };
 
         // Theme and default view apply everywhere, so they are listed only on the global page.
         if (isGlobalPage)
         {
-            ret.MenuItems.Add(new OptionsListItem(Strings.LabelTheme, h.VerifyValue, h.NewValue,
+            ret.MenuItems.Add(new OptionsListItem(Strings.LabelTheme, h.SaveTheme, h.LoadTheme,
                 BigBoxThemeListImporter.GetDictionary, null, true, true));
 
-            ret.MenuItems.Add(new OptionsListItem(Strings.LabelDefaultView, h.LogoutValue, h.GetValue,
+            ret.MenuItems.Add(new OptionsListItem(Strings.LabelDefaultView, h.SaveDefaultView, h.LoadDefaultView,
                 PublishStruct, null, true));
         }
 
-        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberViewForEachPlatform, h.SetValue, h.RevertValue,
-            h.CheckRules));
+        ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberViewForEachPlatform, h.SaveRememberViewForEachPlatform, h.LoadRememberViewForEachPlatform,
+            h.GetGlobalRememberViewForEachPlatform));
 
         ret.MenuItems.Add(new OptionsListItem(Strings.LabelPlatformsListView,
-            h.CollectRules,
-            h.FindRules,
+            h.SavePlatformsListView,
+            h.LoadPlatformsListView,
             BigBoxPlatformsListViews.GetDictionary,
-            h.EnableRules,
+            h.GetGlobalPlatformsListView,
             true));
 
         ret.MenuItems.Add(new OptionsListItem(Strings.LabelGamesListView
-            , h.WriteRules, h.PatchRules, BigBoxGamesListViews.GetDictionary
-            , h.InterruptRules
+            , h.SaveGamesListView, h.LoadGamesListView, BigBoxGamesListViews.GetDictionary
+            , h.GetGlobalGamesListView
             , true));
 
         ret.MenuItems.Add(new OptionsListItem(Strings.LabelWheelMinimumSpeed
-            , h.TestRules, h.DefineRules, ReadStruct
-            , h.PostRules
+            , h.SaveWheelMinimumSpeed, h.LoadWheelMinimumSpeed, ReadStruct
+            , h.GetGlobalWheelMinimumSpeed
             , true));
 
         ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelWheelEasing
-            , h.CustomizeRules, i => i.Value = specific.WheelEasing, () => specific.WheelEasing
+            , h.SaveWheelEasing, i => i.Value = specific.WheelEasing, () => specific.WheelEasing
             , true));
 
         ret.MenuItems.Add(

@@ -1271,105 +1271,105 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         private sealed partial class ViewOptionHandlers
         {
             /// <summary>
-            /// _ParameterOrder holds the edited values, and invocationOrder is only read, for the
+            /// _Settings holds the edited values, and global is only read, for the
             /// defaults. Both are public and must be assigned before any handler runs.
             /// </summary>
-            public BigBoxSettings _ParameterOrder;
+            public BigBoxSettings _Settings;
 
-            public BigBoxSettings invocationOrder;
+            public BigBoxSettings global;
 
-            internal void VerifyValue(OptionsListItem item)
+            internal void SaveTheme(OptionsListItem item)
             {
                 // The theme is stored before ResetPlatformPlaylistThemes runs. The reset happens
                 // on every call, even when the same theme is picked again. CoverFlowImageQuality,
                 // by contrast, compares first.
-                _ParameterOrder.Theme = item.Value;
+                _Settings.Theme = item.Value;
 
                 ResetPlatformPlaylistThemes();
             }
 
-            internal void NewValue(OptionsListItem item)
+            internal void LoadTheme(OptionsListItem item)
             {
-                item.Value = _ParameterOrder.Theme;
+                item.Value = _Settings.Theme;
             }
 
-            internal void LogoutValue(OptionsListItem item)
+            internal void SaveDefaultView(OptionsListItem item)
             {
                 // The view name is stored verbatim with no check.
-                _ParameterOrder.DefaultView = item.Value;
+                _Settings.DefaultView = item.Value;
             }
 
-            internal void GetValue(OptionsListItem item)
+            internal void LoadDefaultView(OptionsListItem item)
             {
-                item.Value = _ParameterOrder.DefaultView;
+                item.Value = _Settings.DefaultView;
             }
 
-            internal void SetValue(OptionsCheckBoxItem item)
+            internal void SaveRememberViewForEachPlatform(OptionsCheckBoxItem item)
             {
-                _ParameterOrder.RememberViewForEachPlatform = item.Value;
+                _Settings.RememberViewForEachPlatform = item.Value;
             }
 
-            internal void RevertValue(OptionsCheckBoxItem item)
+            internal void LoadRememberViewForEachPlatform(OptionsCheckBoxItem item)
             {
-                item.Value = _ParameterOrder.RememberViewForEachPlatform;
+                item.Value = _Settings.RememberViewForEachPlatform;
             }
 
-            internal bool CheckRules()
+            internal bool GetGlobalRememberViewForEachPlatform()
             {
-                return invocationOrder.RememberViewForEachPlatform;
+                return global.RememberViewForEachPlatform;
             }
 
-            internal void CollectRules(OptionsListItem item)
+            internal void SavePlatformsListView(OptionsListItem item)
             {
-                _ParameterOrder.PlatformsListView = item.Value;
+                _Settings.PlatformsListView = item.Value;
             }
 
-            internal void FindRules(OptionsListItem item)
+            internal void LoadPlatformsListView(OptionsListItem item)
             {
-                item.Value = _ParameterOrder.PlatformsListView;
+                item.Value = _Settings.PlatformsListView;
             }
 
-            internal string EnableRules()
+            internal string GetGlobalPlatformsListView()
             {
-                return invocationOrder.PlatformsListView;
+                return global.PlatformsListView;
             }
 
-            internal void WriteRules(OptionsListItem item)
+            internal void SaveGamesListView(OptionsListItem item)
             {
-                _ParameterOrder.GamesListView = item.Value;
+                _Settings.GamesListView = item.Value;
             }
 
-            internal void PatchRules(OptionsListItem item)
+            internal void LoadGamesListView(OptionsListItem item)
             {
-                item.Value = _ParameterOrder.GamesListView;
+                item.Value = _Settings.GamesListView;
             }
 
-            internal string InterruptRules()
+            internal string GetGlobalGamesListView()
             {
-                return invocationOrder.GamesListView;
+                return global.GamesListView;
             }
 
-            internal void TestRules(OptionsListItem item)
+            internal void SaveWheelMinimumSpeed(OptionsListItem item)
             {
                 // "5" becomes 5. No lower or upper bound is applied here. Bad text throws
                 // FormatException, and the old speed stays.
-                _ParameterOrder.WheelMinimumSpeed = int.Parse(item.Value);
+                _Settings.WheelMinimumSpeed = int.Parse(item.Value);
             }
 
-            internal void DefineRules(OptionsListItem item)
+            internal void LoadWheelMinimumSpeed(OptionsListItem item)
             {
-                item.Value = _ParameterOrder.WheelMinimumSpeed.ToString();
+                item.Value = _Settings.WheelMinimumSpeed.ToString();
             }
 
-            internal string PostRules()
+            internal string GetGlobalWheelMinimumSpeed()
             {
-                return invocationOrder.WheelMinimumSpeed.ToString();
+                return global.WheelMinimumSpeed.ToString();
             }
 
-            internal void CustomizeRules(OptionsCheckBoxItem item)
+            internal void SaveWheelEasing(OptionsCheckBoxItem item)
             {
                 // The easing flag is only stored. Nothing is refreshed here.
-                _ParameterOrder.WheelEasing = item.Value;
+                _Settings.WheelEasing = item.Value;
             }
         }
     }
