@@ -246,7 +246,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			// As on the details page, a null specific makes this menu edit the global settings in
 			// place.
 			BigBoxSettings settings = specific ?? globalSettings;
-			var h = new kz { m_ThreadOrder = settings, publisherOrder = globalSettings };
+			var h = new GameDetailsMenuOptionHandlers { m_Settings = settings, global = globalSettings };
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGameMenuTitle, delegate(OptionsCheckBoxItem item)
 			{
 				settings.ShowGameMenuTitle = item.Value;
@@ -380,7 +380,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}, () => globalSettings.ShowContextMenuRetroArchOptions));
 			// The three fullscreen items bind ShowGameMenuViewImagesFullscreen,
 			// ShowGameMenuViewVideoFullscreen and ShowGameMenuViewModelFullscreen (the last two
-			// through kz). ShowGameMenuViewVideoFullscreen and ShowGameMenuPlayVideo above are
+			// through GameDetailsMenuOptionHandlers). ShowGameMenuViewVideoFullscreen and ShowGameMenuPlayVideo above are
 			// different values with different labels.
 			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewImagesFullscreen, delegate(OptionsCheckBoxItem item)
 			{
@@ -389,17 +389,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			{
 				item.Value = settings.ShowGameMenuViewImagesFullscreen;
 			}, () => globalSettings.ShowGameMenuViewImagesFullscreen));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewVideoFullscreen, h.InstantiateUtils, h.ChangeUtils, h.InsertUtils));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewModelFullscreen, h.PopUtils, h.MapUtils, h.CountUtils));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFlipBox, h.InitUtils, h.DestroyUtils, h.PrepareUtils));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFavorite, h.CompareUtils, h.AwakeUtils, h.RateUtils));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewVideoFullscreen, h.SaveShowGameMenuViewVideoFullscreen, h.LoadShowGameMenuViewVideoFullscreen, h.GetGlobalShowGameMenuViewVideoFullscreen));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewModelFullscreen, h.SaveShowGameMenuViewModelFullscreen, h.LoadShowGameMenuViewModelFullscreen, h.GetGlobalShowGameMenuViewModelFullscreen));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFlipBox, h.SaveShowGameMenuFlipBox, h.LoadShowGameMenuFlipBox, h.GetGlobalShowGameMenuFlipBox));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowFavorite, h.SaveShowGameMenuFavorite, h.LoadShowGameMenuFavorite, h.GetGlobalShowGameMenuFavorite));
 			// Each of the paired labels from here down binds one bool for both states, not one per
 			// state. These are hide/unhide, broken/working, completed/incomplete and lock/unlock.
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowHideUnhide, h.ResetUtils, h.PrintUtils, h.ConcatUtils));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMarkAsBrokenWorking, h.InvokeUtils, h.AssetUtils, h.FillUtils));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMarkAsCompletedIncomplete, h.CloneUtils, h.ComputeUtils, h.ManageUtils));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGameLockUnlock, h.VisitUtils, h.DeleteUtils, h.StopUtils));
-			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewRelatedGames, h.ResolveUtils, h.CalcUtils, h.SearchUtils));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowHideUnhide, h.SaveShowGameMenuHidden, h.LoadShowGameMenuHidden, h.GetGlobalShowGameMenuHidden));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMarkAsBrokenWorking, h.SaveShowGameMenuBroken, h.LoadShowGameMenuBroken, h.GetGlobalShowGameMenuBroken));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMarkAsCompletedIncomplete, h.SaveShowGameMenuCompleted, h.LoadShowGameMenuCompleted, h.GetGlobalShowGameMenuCompleted));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGameLockUnlock, h.SaveShowGameLockUnlock, h.LoadShowGameLockUnlock, h.GetGlobalShowGameLockUnlock));
+			menu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowViewRelatedGames, h.SaveShowGameMenuViewRelatedGames, h.LoadShowGameMenuViewRelatedGames, h.GetGlobalShowGameMenuViewRelatedGames));
 			return menu;
 		}
 		/// <summary>

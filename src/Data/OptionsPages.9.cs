@@ -9,196 +9,196 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 {
     public static partial class OptionsPages
     {
-        private sealed partial class kz
+        private sealed partial class GameDetailsMenuOptionHandlers
         {
-            public BigBoxSettings m_ThreadOrder;
-            public BigBoxSettings publisherOrder;
+            public BigBoxSettings m_Settings;
+            public BigBoxSettings global;
 
             /// <summary>
             /// Each check-box option here is handled by three members, in this order. The first
-            /// copies the item into m_ThreadOrder, the second copies m_ThreadOrder back into the
-            /// item, and the bool one reads the same property from publisherOrder. The first two
+            /// copies the item into m_Settings, the second copies m_Settings back into the
+            /// item, and the bool one reads the same property from global. The first two
             /// must name the same property; otherwise a toggle is stored in one place and
             /// redisplayed from another.
             /// </summary>
-            internal void InstantiateUtils(OptionsCheckBoxItem item)
+            internal void SaveShowGameMenuViewVideoFullscreen(OptionsCheckBoxItem item)
             {
-                m_ThreadOrder.ShowGameMenuViewVideoFullscreen = item.Value;
+                m_Settings.ShowGameMenuViewVideoFullscreen = item.Value;
             }
 
             /// <summary>
-            /// Must read the property InstantiateUtils writes, so that a reload of the page shows
+            /// Must read the property SaveShowGameMenuViewVideoFullscreen writes, so that a reload of the page shows
             /// the value just chosen.
             /// </summary>
-            internal void ChangeUtils(OptionsCheckBoxItem item)
+            internal void LoadShowGameMenuViewVideoFullscreen(OptionsCheckBoxItem item)
             {
-                item.Value = m_ThreadOrder.ShowGameMenuViewVideoFullscreen;
+                item.Value = m_Settings.ShowGameMenuViewVideoFullscreen;
             }
 
             /// <summary>
-            /// Reads publisherOrder, not m_ThreadOrder. A value written by InstantiateUtils shows
+            /// Reads global, not m_Settings. A value written by SaveShowGameMenuViewVideoFullscreen shows
             /// here only when both fields refer to the same settings object.
             /// </summary>
-            internal bool InsertUtils()
+            internal bool GetGlobalShowGameMenuViewVideoFullscreen()
             {
-                return publisherOrder.ShowGameMenuViewVideoFullscreen;
+                return global.ShowGameMenuViewVideoFullscreen;
             }
 
             /// <summary>
             /// ViewModelFullscreen is a separate setting from ViewVideoFullscreen above. Swapping
             /// the property names between the two triples would cross-wire their check boxes.
             /// </summary>
-            internal void PopUtils(OptionsCheckBoxItem item)
+            internal void SaveShowGameMenuViewModelFullscreen(OptionsCheckBoxItem item)
             {
-                m_ThreadOrder.ShowGameMenuViewModelFullscreen = item.Value;
+                m_Settings.ShowGameMenuViewModelFullscreen = item.Value;
             }
 
-            internal void MapUtils(OptionsCheckBoxItem item)
+            internal void LoadShowGameMenuViewModelFullscreen(OptionsCheckBoxItem item)
             {
-                item.Value = m_ThreadOrder.ShowGameMenuViewModelFullscreen;
+                item.Value = m_Settings.ShowGameMenuViewModelFullscreen;
             }
 
             /// <summary>
-            /// Reads publisherOrder, like every bool member of this class. The value toggled
-            /// through PopUtils is not seen here unless both fields refer to the same settings.
+            /// Reads global, like every bool member of this class. The value toggled
+            /// through SaveShowGameMenuViewModelFullscreen is not seen here unless both fields refer to the same settings.
             /// </summary>
-            internal bool CountUtils()
+            internal bool GetGlobalShowGameMenuViewModelFullscreen()
             {
-                return publisherOrder.ShowGameMenuViewModelFullscreen;
+                return global.ShowGameMenuViewModelFullscreen;
             }
 
             /// <summary>
             /// Member names carry no meaning of their own here. Pair the members by the property
             /// they touch, not by name.
             /// </summary>
-            internal void InitUtils(OptionsCheckBoxItem item)
+            internal void SaveShowGameMenuFlipBox(OptionsCheckBoxItem item)
             {
-                m_ThreadOrder.ShowGameMenuFlipBox = item.Value;
+                m_Settings.ShowGameMenuFlipBox = item.Value;
             }
 
-            internal void DestroyUtils(OptionsCheckBoxItem item)
+            internal void LoadShowGameMenuFlipBox(OptionsCheckBoxItem item)
             {
-                item.Value = m_ThreadOrder.ShowGameMenuFlipBox;
+                item.Value = m_Settings.ShowGameMenuFlipBox;
             }
 
-            internal bool PrepareUtils()
+            internal bool GetGlobalShowGameMenuFlipBox()
             {
-                return publisherOrder.ShowGameMenuFlipBox;
+                return global.ShowGameMenuFlipBox;
             }
 
             /// <summary>
             /// Favorite, Hidden, Broken and Completed each have their own triple. Adding a new flag
             /// needs all three members, or its check box either never saves or never refreshes.
             /// </summary>
-            internal void CompareUtils(OptionsCheckBoxItem item)
+            internal void SaveShowGameMenuFavorite(OptionsCheckBoxItem item)
             {
-                m_ThreadOrder.ShowGameMenuFavorite = item.Value;
+                m_Settings.ShowGameMenuFavorite = item.Value;
             }
 
-            internal void AwakeUtils(OptionsCheckBoxItem item)
+            internal void LoadShowGameMenuFavorite(OptionsCheckBoxItem item)
             {
-                item.Value = m_ThreadOrder.ShowGameMenuFavorite;
+                item.Value = m_Settings.ShowGameMenuFavorite;
             }
 
-            internal bool RateUtils()
+            internal bool GetGlobalShowGameMenuFavorite()
             {
-                return publisherOrder.ShowGameMenuFavorite;
+                return global.ShowGameMenuFavorite;
             }
 
-            internal void ResetUtils(OptionsCheckBoxItem item)
+            internal void SaveShowGameMenuHidden(OptionsCheckBoxItem item)
             {
-                m_ThreadOrder.ShowGameMenuHidden = item.Value;
+                m_Settings.ShowGameMenuHidden = item.Value;
             }
 
-            internal void PrintUtils(OptionsCheckBoxItem item)
+            internal void LoadShowGameMenuHidden(OptionsCheckBoxItem item)
             {
-                item.Value = m_ThreadOrder.ShowGameMenuHidden;
+                item.Value = m_Settings.ShowGameMenuHidden;
             }
 
             /// <summary>
-            /// Same split as the other bool members: the write goes to m_ThreadOrder, while this
-            /// reads publisherOrder.
+            /// Same split as the other bool members: the write goes to m_Settings, while this
+            /// reads global.
             /// </summary>
-            internal bool ConcatUtils()
+            internal bool GetGlobalShowGameMenuHidden()
             {
-                return publisherOrder.ShowGameMenuHidden;
+                return global.ShowGameMenuHidden;
             }
 
-            internal void InvokeUtils(OptionsCheckBoxItem item)
+            internal void SaveShowGameMenuBroken(OptionsCheckBoxItem item)
             {
-                m_ThreadOrder.ShowGameMenuBroken = item.Value;
+                m_Settings.ShowGameMenuBroken = item.Value;
             }
 
-            internal void AssetUtils(OptionsCheckBoxItem item)
+            internal void LoadShowGameMenuBroken(OptionsCheckBoxItem item)
             {
-                item.Value = m_ThreadOrder.ShowGameMenuBroken;
+                item.Value = m_Settings.ShowGameMenuBroken;
             }
 
-            internal bool FillUtils()
+            internal bool GetGlobalShowGameMenuBroken()
             {
-                return publisherOrder.ShowGameMenuBroken;
+                return global.ShowGameMenuBroken;
             }
 
-            internal void CloneUtils(OptionsCheckBoxItem item)
+            internal void SaveShowGameMenuCompleted(OptionsCheckBoxItem item)
             {
-                m_ThreadOrder.ShowGameMenuCompleted = item.Value;
+                m_Settings.ShowGameMenuCompleted = item.Value;
             }
 
-            internal void ComputeUtils(OptionsCheckBoxItem item)
+            internal void LoadShowGameMenuCompleted(OptionsCheckBoxItem item)
             {
-                item.Value = m_ThreadOrder.ShowGameMenuCompleted;
+                item.Value = m_Settings.ShowGameMenuCompleted;
             }
 
-            internal bool ManageUtils()
+            internal bool GetGlobalShowGameMenuCompleted()
             {
-                return publisherOrder.ShowGameMenuCompleted;
+                return global.ShowGameMenuCompleted;
             }
 
             /// <summary>
             /// Targets ShowGameLockUnlock, which lacks the ShowGameMenu prefix, but it still
             /// follows the same write, read-back and bool-read layout.
             /// </summary>
-            internal void VisitUtils(OptionsCheckBoxItem item)
+            internal void SaveShowGameLockUnlock(OptionsCheckBoxItem item)
             {
-                m_ThreadOrder.ShowGameLockUnlock = item.Value;
+                m_Settings.ShowGameLockUnlock = item.Value;
             }
 
-            internal void DeleteUtils(OptionsCheckBoxItem item)
+            internal void LoadShowGameLockUnlock(OptionsCheckBoxItem item)
             {
-                item.Value = m_ThreadOrder.ShowGameLockUnlock;
+                item.Value = m_Settings.ShowGameLockUnlock;
             }
 
             /// <summary>
-            /// Reads publisherOrder; see InsertUtils for when this matches what the check box last
+            /// Reads global; see GetGlobalShowGameMenuViewVideoFullscreen for when this matches what the check box last
             /// wrote.
             /// </summary>
-            internal bool StopUtils()
+            internal bool GetGlobalShowGameLockUnlock()
             {
-                return publisherOrder.ShowGameLockUnlock;
+                return global.ShowGameLockUnlock;
             }
 
             /// <summary>
-            /// Last game-menu option in this class. Its read-back is CalcUtils and its bool member
-            /// is SearchUtils.
+            /// Last game-menu option in this class. Its read-back is LoadShowGameMenuViewRelatedGames and its bool member
+            /// is GetGlobalShowGameMenuViewRelatedGames.
             /// </summary>
-            internal void ResolveUtils(OptionsCheckBoxItem item)
+            internal void SaveShowGameMenuViewRelatedGames(OptionsCheckBoxItem item)
             {
-                m_ThreadOrder.ShowGameMenuViewRelatedGames = item.Value;
+                m_Settings.ShowGameMenuViewRelatedGames = item.Value;
             }
 
-            internal void CalcUtils(OptionsCheckBoxItem item)
+            internal void LoadShowGameMenuViewRelatedGames(OptionsCheckBoxItem item)
             {
-                item.Value = m_ThreadOrder.ShowGameMenuViewRelatedGames;
+                item.Value = m_Settings.ShowGameMenuViewRelatedGames;
             }
 
-            internal bool SearchUtils()
+            internal bool GetGlobalShowGameMenuViewRelatedGames()
             {
-                return publisherOrder.ShowGameMenuViewRelatedGames;
+                return global.ShowGameMenuViewRelatedGames;
             }
         }
 
         /// <summary>
-        /// Filter detail options, with the same three-member layout as kz. m_RequestOrder both
+        /// Filter detail options, with the same three-member layout as GameDetailsMenuOptionHandlers. m_RequestOrder both
         /// receives and supplies the check-box value, while printerOrder is only read by the bool
         /// members. Both fields are public and are assigned from outside this class before any
         /// member runs.
@@ -507,7 +507,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
             /// <summary>
             /// ReleaseDate, Developer and Manufacturer follow the same three-member pattern. Their
-            /// names (InstantiateMap, ChangeMap, InsertMap and so on) repeat those in kz with a
+            /// names (InstantiateMap, ChangeMap, InsertMap and so on) repeat those in GameDetailsMenuOptionHandlers with a
             /// different suffix.
             /// </summary>
             internal void InstantiateMap(OptionsCheckBoxItem item)
