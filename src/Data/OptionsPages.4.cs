@@ -403,7 +403,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			return menu;
 		}
 		/// <summary>
-		/// Builds the filter details page with the same three-part items, from la. Its properties
+		/// Builds the filter details page with the same three-part items, from FiltersDetailsOptionHandlers. Its properties
 		/// are the ShowFilters* set. The labels it shares with other pages (scroll, title, last
 		/// played, play count, total games, games completed, most played) control values that
 		/// belong to this page only.
@@ -414,17 +414,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			OptionsPage detailsMenu = new OptionsPage(Strings.LabelFiltersDetails);
 			// Null specific again routes every write to the global settings.
 			BigBoxSettings settings = specific ?? globalSettings;
-			var h = new la { m_RequestOrder = settings, printerOrder = globalSettings };
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelScrollDetails, h.MoveUtils, h.CalculateUtils, h.LoginUtils));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTitle, h.SortUtils, h.RemoveUtils, h.ViewUtils));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTotalGames, h.SelectUtils, h.RunUtils, h.RestartUtils));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGamesCompleted, h.SetupUtils, h.DisableUtils, h.ExcludeUtils));
+			var h = new FiltersDetailsOptionHandlers { m_Settings = settings, global = globalSettings };
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelScrollDetails, h.SaveScrollFilterDetails, h.LoadScrollFilterDetails, h.GetGlobalScrollFilterDetails));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTitle, h.SaveShowFiltersTitle, h.LoadShowFiltersTitle, h.GetGlobalShowFiltersTitle));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTotalGames, h.SaveShowFiltersTotalGames, h.LoadShowFiltersTotalGames, h.GetGlobalShowFiltersTotalGames));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGamesCompleted, h.SaveShowFiltersGamesCompleted, h.LoadShowFiltersGamesCompleted, h.GetGlobalShowFiltersGamesCompleted));
 			// ShowFiltersLastPlayed and ShowFiltersLastPlayedGame on the next item are
 			// separate values, each with its own item.
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayed, h.QueryUtils, h.ListUtils, h.AddUtils));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayedGame, h.CancelUtils, h.ConnectUtils, h.RegisterUtils));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayCount, h.IncludeUtils, h.VerifyUtils, h.NewUtils));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMostPlayed, h.LogoutUtils, h.GetUtils, h.SetUtils));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayed, h.SaveShowFiltersLastPlayed, h.LoadShowFiltersLastPlayed, h.GetGlobalShowFiltersLastPlayed));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayedGame, h.SaveShowFiltersLastPlayedGame, h.LoadShowFiltersLastPlayedGame, h.GetGlobalShowFiltersLastPlayedGame));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayCount, h.SaveShowFiltersPlayCount, h.LoadShowFiltersPlayCount, h.GetGlobalShowFiltersPlayCount));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMostPlayed, h.SaveShowFiltersMostPlayed, h.LoadShowFiltersMostPlayed, h.GetGlobalShowFiltersMostPlayed));
 			return detailsMenu;
 		}
 

@@ -198,164 +198,164 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         }
 
         /// <summary>
-        /// Filter detail options, with the same three-member layout as GameDetailsMenuOptionHandlers. m_RequestOrder both
-        /// receives and supplies the check-box value, while printerOrder is only read by the bool
+        /// Filter detail options, with the same three-member layout as GameDetailsMenuOptionHandlers. m_Settings both
+        /// receives and supplies the check-box value, while global is only read by the bool
         /// members. Both fields are public and are assigned from outside this class before any
         /// member runs.
         /// </summary>
-        private sealed class la
+        private sealed class FiltersDetailsOptionHandlers
         {
-            public BigBoxSettings m_RequestOrder;
-            public BigBoxSettings printerOrder;
+            public BigBoxSettings m_Settings;
+            public BigBoxSettings global;
 
             /// <summary>
-            /// Writes straight into m_RequestOrder with no copy or validation, so the setting
+            /// Writes straight into m_Settings with no copy or validation, so the setting
             /// changes as soon as this runs.
             /// </summary>
-            internal void MoveUtils(OptionsCheckBoxItem item)
+            internal void SaveScrollFilterDetails(OptionsCheckBoxItem item)
             {
-                m_RequestOrder.ScrollFilterDetails = item.Value;
+                m_Settings.ScrollFilterDetails = item.Value;
             }
 
             /// <summary>
-            /// Must name the same property as MoveUtils, or the scroll option would redisplay a
+            /// Must name the same property as SaveScrollFilterDetails, or the scroll option would redisplay a
             /// value other than the one saved.
             /// </summary>
-            internal void CalculateUtils(OptionsCheckBoxItem item)
+            internal void LoadScrollFilterDetails(OptionsCheckBoxItem item)
             {
-                item.Value = m_RequestOrder.ScrollFilterDetails;
+                item.Value = m_Settings.ScrollFilterDetails;
             }
 
             /// <summary>
-            /// Reads printerOrder, so it reflects what MoveUtils wrote only if printerOrder and
-            /// m_RequestOrder refer to the same settings.
+            /// Reads global, so it reflects what SaveScrollFilterDetails wrote only if global and
+            /// m_Settings refer to the same settings.
             /// </summary>
-            internal bool LoginUtils()
+            internal bool GetGlobalScrollFilterDetails()
             {
-                return printerOrder.ScrollFilterDetails;
+                return global.ScrollFilterDetails;
             }
 
-            internal void SortUtils(OptionsCheckBoxItem item)
+            internal void SaveShowFiltersTitle(OptionsCheckBoxItem item)
             {
-                m_RequestOrder.ShowFiltersTitle = item.Value;
+                m_Settings.ShowFiltersTitle = item.Value;
             }
 
-            internal void RemoveUtils(OptionsCheckBoxItem item)
+            internal void LoadShowFiltersTitle(OptionsCheckBoxItem item)
             {
-                item.Value = m_RequestOrder.ShowFiltersTitle;
+                item.Value = m_Settings.ShowFiltersTitle;
             }
 
             /// <summary>
-            /// Like LoginUtils, this reads printerOrder rather than m_RequestOrder.
+            /// Like GetGlobalScrollFilterDetails, this reads global rather than m_Settings.
             /// </summary>
-            internal bool ViewUtils()
+            internal bool GetGlobalShowFiltersTitle()
             {
-                return printerOrder.ShowFiltersTitle;
+                return global.ShowFiltersTitle;
             }
 
-            internal void SelectUtils(OptionsCheckBoxItem item)
+            internal void SaveShowFiltersTotalGames(OptionsCheckBoxItem item)
             {
-                m_RequestOrder.ShowFiltersTotalGames = item.Value;
+                m_Settings.ShowFiltersTotalGames = item.Value;
             }
 
-            internal void RunUtils(OptionsCheckBoxItem item)
+            internal void LoadShowFiltersTotalGames(OptionsCheckBoxItem item)
             {
-                item.Value = m_RequestOrder.ShowFiltersTotalGames;
+                item.Value = m_Settings.ShowFiltersTotalGames;
             }
 
-            internal bool RestartUtils()
+            internal bool GetGlobalShowFiltersTotalGames()
             {
-                return printerOrder.ShowFiltersTotalGames;
+                return global.ShowFiltersTotalGames;
             }
 
-            internal void SetupUtils(OptionsCheckBoxItem item)
+            internal void SaveShowFiltersGamesCompleted(OptionsCheckBoxItem item)
             {
-                m_RequestOrder.ShowFiltersGamesCompleted = item.Value;
+                m_Settings.ShowFiltersGamesCompleted = item.Value;
             }
 
-            internal void DisableUtils(OptionsCheckBoxItem item)
+            internal void LoadShowFiltersGamesCompleted(OptionsCheckBoxItem item)
             {
-                item.Value = m_RequestOrder.ShowFiltersGamesCompleted;
+                item.Value = m_Settings.ShowFiltersGamesCompleted;
             }
 
-            internal bool ExcludeUtils()
+            internal bool GetGlobalShowFiltersGamesCompleted()
             {
-                return printerOrder.ShowFiltersGamesCompleted;
+                return global.ShowFiltersGamesCompleted;
             }
 
             /// <summary>
             /// ShowFiltersLastPlayed and ShowFiltersLastPlayedGame are two distinct settings, each
             /// with its own triple. Keep the names exact when editing either.
             /// </summary>
-            internal void QueryUtils(OptionsCheckBoxItem item)
+            internal void SaveShowFiltersLastPlayed(OptionsCheckBoxItem item)
             {
-                m_RequestOrder.ShowFiltersLastPlayed = item.Value;
+                m_Settings.ShowFiltersLastPlayed = item.Value;
             }
 
-            internal void ListUtils(OptionsCheckBoxItem item)
+            internal void LoadShowFiltersLastPlayed(OptionsCheckBoxItem item)
             {
-                item.Value = m_RequestOrder.ShowFiltersLastPlayed;
+                item.Value = m_Settings.ShowFiltersLastPlayed;
             }
 
-            internal bool AddUtils()
+            internal bool GetGlobalShowFiltersLastPlayed()
             {
-                return printerOrder.ShowFiltersLastPlayed;
+                return global.ShowFiltersLastPlayed;
             }
 
             /// <summary>
-            /// Sets LastPlayedGame, not LastPlayed. ConnectUtils and RegisterUtils below belong to
+            /// Sets LastPlayedGame, not LastPlayed. LoadShowFiltersLastPlayedGame and GetGlobalShowFiltersLastPlayedGame below belong to
             /// it.
             /// </summary>
-            internal void CancelUtils(OptionsCheckBoxItem item)
+            internal void SaveShowFiltersLastPlayedGame(OptionsCheckBoxItem item)
             {
-                m_RequestOrder.ShowFiltersLastPlayedGame = item.Value;
+                m_Settings.ShowFiltersLastPlayedGame = item.Value;
             }
 
-            internal void ConnectUtils(OptionsCheckBoxItem item)
+            internal void LoadShowFiltersLastPlayedGame(OptionsCheckBoxItem item)
             {
-                item.Value = m_RequestOrder.ShowFiltersLastPlayedGame;
+                item.Value = m_Settings.ShowFiltersLastPlayedGame;
             }
 
-            internal bool RegisterUtils()
+            internal bool GetGlobalShowFiltersLastPlayedGame()
             {
-                return printerOrder.ShowFiltersLastPlayedGame;
+                return global.ShowFiltersLastPlayedGame;
             }
 
             /// <summary>
             /// PlayCount and MostPlayed below are independent flags; turning one off leaves the
             /// other as it was.
             /// </summary>
-            internal void IncludeUtils(OptionsCheckBoxItem item)
+            internal void SaveShowFiltersPlayCount(OptionsCheckBoxItem item)
             {
-                m_RequestOrder.ShowFiltersPlayCount = item.Value;
+                m_Settings.ShowFiltersPlayCount = item.Value;
             }
 
-            internal void VerifyUtils(OptionsCheckBoxItem item)
+            internal void LoadShowFiltersPlayCount(OptionsCheckBoxItem item)
             {
-                item.Value = m_RequestOrder.ShowFiltersPlayCount;
+                item.Value = m_Settings.ShowFiltersPlayCount;
             }
 
-            internal bool NewUtils()
+            internal bool GetGlobalShowFiltersPlayCount()
             {
-                return printerOrder.ShowFiltersPlayCount;
+                return global.ShowFiltersPlayCount;
             }
 
-            internal void LogoutUtils(OptionsCheckBoxItem item)
+            internal void SaveShowFiltersMostPlayed(OptionsCheckBoxItem item)
             {
-                m_RequestOrder.ShowFiltersMostPlayed = item.Value;
+                m_Settings.ShowFiltersMostPlayed = item.Value;
             }
 
-            internal void GetUtils(OptionsCheckBoxItem item)
+            internal void LoadShowFiltersMostPlayed(OptionsCheckBoxItem item)
             {
-                item.Value = m_RequestOrder.ShowFiltersMostPlayed;
+                item.Value = m_Settings.ShowFiltersMostPlayed;
             }
 
             /// <summary>
-            /// Reads printerOrder, like every bool member of this class.
+            /// Reads global, like every bool member of this class.
             /// </summary>
-            internal bool SetUtils()
+            internal bool GetGlobalShowFiltersMostPlayed()
             {
-                return printerOrder.ShowFiltersMostPlayed;
+                return global.ShowFiltersMostPlayed;
             }
         }
 
