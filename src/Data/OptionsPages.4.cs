@@ -429,7 +429,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 		}
 
 		/// <summary>
-		/// Builds the platform details page, bound to the ShowPlatform* set through lb. No item here
+		/// Builds the platform details page, bound to the ShowPlatform* set through PlatformDetailsOptionHandlers. No item here
 		/// writes filter or game values even where labels repeat from those pages.
 		/// </summary>
 		public static OptionsPage GetPlatformDetailsPage(BigBoxSettings @global, BigBoxSettings? specific = null)
@@ -438,26 +438,26 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			OptionsPage detailsMenu = new OptionsPage(Strings.LabelPlatformDetails);
 			// Null specific routes every write to the global settings, as on the other pages.
 			BigBoxSettings settings = specific ?? globalSettings;
-			var h = new lb { _StubOrder = settings, managerOrder = globalSettings };
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelScrollDetails, h.RevertUtils, h.CheckMap, h.CollectMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTitle, h.FindMap, h.EnableMap, h.WriteMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDefaultEmulator, h.PatchMap, h.InterruptMap, h.TestMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTotalGames, h.DefineMap, h.PostMap, h.CustomizeMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGamesCompleted, h.ForgotMap, h.CreateMap, h.OrderMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayed, h.StartMap, h.FlushMap, h.ValidateMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayCount, h.PublishMap, h.ReflectMap, h.ReadMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMostPlayed, h.CallMap, h.UpdateMap, h.PushMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowReleaseDate, h.InstantiateMap, h.ChangeMap, h.InsertMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDeveloper, h.PopMap, h.MapMap, h.CountMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowManufacturer, h.InitMap, h.DestroyMap, h.PrepareMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowCpu, h.CompareMap, h.AwakeMap, h.RateMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMemory, h.ResetMap, h.PrintMap, h.ConcatMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGraphics, h.InvokeMap, h.AssetMap, h.FillMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowSound, h.CloneMap, h.ComputeMap, h.ManageMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDisplay, h.VisitMap, h.DeleteMap, h.StopMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMedia, h.ResolveMap, h.CalcMap, h.SearchMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMaxControllers, h.MoveMap, h.CalculateMap, h.LoginMap));
-			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowNotes, h.SortMap, h.RemoveMap, h.ViewMap));
+			var h = new PlatformDetailsOptionHandlers { _Settings = settings, global = globalSettings };
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelScrollDetails, h.SaveScrollPlatformDetails, h.LoadScrollPlatformDetails, h.GetGlobalScrollPlatformDetails));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTitle, h.SaveShowPlatformTitle, h.LoadShowPlatformTitle, h.GetGlobalShowPlatformTitle));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDefaultEmulator, h.SaveShowPlatformDefaultEmulator, h.LoadShowPlatformDefaultEmulator, h.GetGlobalShowPlatformDefaultEmulator));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowTotalGames, h.SaveShowPlatformTotalGames, h.LoadShowPlatformTotalGames, h.GetGlobalShowPlatformTotalGames));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGamesCompleted, h.SaveShowPlatformGamesCompleted, h.LoadShowPlatformGamesCompleted, h.GetGlobalShowPlatformGamesCompleted));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowLastPlayed, h.SaveShowPlatformLastPlayed, h.LoadShowPlatformLastPlayed, h.GetGlobalShowPlatformLastPlayed));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowPlayCount, h.SaveShowPlatformPlayCount, h.LoadShowPlatformPlayCount, h.GetGlobalShowPlatformPlayCount));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMostPlayed, h.SaveShowPlatformMostPlayed, h.LoadShowPlatformMostPlayed, h.GetGlobalShowPlatformMostPlayed));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowReleaseDate, h.SaveShowPlatformReleaseDate, h.LoadShowPlatformReleaseDate, h.GetGlobalShowPlatformReleaseDate));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDeveloper, h.SaveShowPlatformDeveloper, h.LoadShowPlatformDeveloper, h.GetGlobalShowPlatformDeveloper));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowManufacturer, h.SaveShowPlatformManufacturer, h.LoadShowPlatformManufacturer, h.GetGlobalShowPlatformManufacturer));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowCpu, h.SaveShowPlatformCpu, h.LoadShowPlatformCpu, h.GetGlobalShowPlatformCpu));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMemory, h.SaveShowPlatformMemory, h.LoadShowPlatformMemory, h.GetGlobalShowPlatformMemory));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGraphics, h.SaveShowPlatformGraphics, h.LoadShowPlatformGraphics, h.GetGlobalShowPlatformGraphics));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowSound, h.SaveShowPlatformSound, h.LoadShowPlatformSound, h.GetGlobalShowPlatformSound));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowDisplay, h.SaveShowPlatformDisplay, h.LoadShowPlatformDisplay, h.GetGlobalShowPlatformDisplay));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMedia, h.SaveShowPlatformMedia, h.LoadShowPlatformMedia, h.GetGlobalShowPlatformMedia));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowMaxControllers, h.SaveShowPlatformMaxControllers, h.LoadShowPlatformMaxControllers, h.GetGlobalShowPlatformMaxControllers));
+			detailsMenu.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowNotes, h.SaveShowPlatformNotes, h.LoadShowPlatformNotes, h.GetGlobalShowPlatformNotes));
 			return detailsMenu;
 		}
 	}

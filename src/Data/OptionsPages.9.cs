@@ -360,330 +360,330 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         }
 
         /// <summary>
-        /// Platform detail options. _StubOrder is the settings written by and read back into the
-        /// check boxes; managerOrder is only read by the bool members. The suffix switches from
+        /// Platform detail options. _Settings is the settings written by and read back into the
+        /// check boxes; global is only read by the bool members. The suffix switches from
         /// Utils to Map after the first member, so a triple can mix suffixes. Match members by
         /// property and by their write, read-back, bool-read position.
         /// </summary>
-        private sealed class lb
+        private sealed class PlatformDetailsOptionHandlers
         {
-            public BigBoxSettings _StubOrder;
-            public BigBoxSettings managerOrder;
+            public BigBoxSettings _Settings;
+            public BigBoxSettings global;
 
             /// <summary>
-            /// Its read-back is CheckMap and its bool member is CollectMap, despite the different
+            /// Its read-back is LoadScrollPlatformDetails and its bool member is GetGlobalScrollPlatformDetails, despite the different
             /// suffix.
             /// </summary>
-            internal void RevertUtils(OptionsCheckBoxItem item)
+            internal void SaveScrollPlatformDetails(OptionsCheckBoxItem item)
             {
-                _StubOrder.ScrollPlatformDetails = item.Value;
+                _Settings.ScrollPlatformDetails = item.Value;
             }
 
-            internal void CheckMap(OptionsCheckBoxItem item)
+            internal void LoadScrollPlatformDetails(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ScrollPlatformDetails;
+                item.Value = _Settings.ScrollPlatformDetails;
             }
 
             /// <summary>
-            /// Reads managerOrder, not _StubOrder. It matches what RevertUtils wrote only when both
+            /// Reads global, not _Settings. It matches what SaveScrollPlatformDetails wrote only when both
             /// fields refer to the same settings.
             /// </summary>
-            internal bool CollectMap()
+            internal bool GetGlobalScrollPlatformDetails()
             {
-                return managerOrder.ScrollPlatformDetails;
+                return global.ScrollPlatformDetails;
             }
 
-            internal void FindMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformTitle(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformTitle = item.Value;
+                _Settings.ShowPlatformTitle = item.Value;
             }
 
-            internal void EnableMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformTitle(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformTitle;
+                item.Value = _Settings.ShowPlatformTitle;
             }
 
-            internal bool WriteMap()
+            internal bool GetGlobalShowPlatformTitle()
             {
-                return managerOrder.ShowPlatformTitle;
+                return global.ShowPlatformTitle;
             }
 
             /// <summary>
             /// Each platform detail line has its own flag, so the number of triples tracks the
             /// number of lines offered on the page.
             /// </summary>
-            internal void PatchMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformDefaultEmulator(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformDefaultEmulator = item.Value;
+                _Settings.ShowPlatformDefaultEmulator = item.Value;
             }
 
-            internal void InterruptMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformDefaultEmulator(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformDefaultEmulator;
+                item.Value = _Settings.ShowPlatformDefaultEmulator;
             }
 
-            internal bool TestMap()
+            internal bool GetGlobalShowPlatformDefaultEmulator()
             {
-                return managerOrder.ShowPlatformDefaultEmulator;
+                return global.ShowPlatformDefaultEmulator;
             }
 
-            internal void DefineMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformTotalGames(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformTotalGames = item.Value;
+                _Settings.ShowPlatformTotalGames = item.Value;
             }
 
-            internal void PostMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformTotalGames(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformTotalGames;
+                item.Value = _Settings.ShowPlatformTotalGames;
             }
 
             /// <summary>
-            /// Like every bool member in this class, this reads managerOrder.
+            /// Like every bool member in this class, this reads global.
             /// </summary>
-            internal bool CustomizeMap()
+            internal bool GetGlobalShowPlatformTotalGames()
             {
-                return managerOrder.ShowPlatformTotalGames;
+                return global.ShowPlatformTotalGames;
             }
 
-            internal void ForgotMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformGamesCompleted(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformGamesCompleted = item.Value;
+                _Settings.ShowPlatformGamesCompleted = item.Value;
             }
 
-            internal void CreateMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformGamesCompleted(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformGamesCompleted;
+                item.Value = _Settings.ShowPlatformGamesCompleted;
             }
 
-            internal bool OrderMap()
+            internal bool GetGlobalShowPlatformGamesCompleted()
             {
-                return managerOrder.ShowPlatformGamesCompleted;
+                return global.ShowPlatformGamesCompleted;
             }
 
-            internal void StartMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformLastPlayed(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformLastPlayed = item.Value;
+                _Settings.ShowPlatformLastPlayed = item.Value;
             }
 
-            internal void FlushMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformLastPlayed(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformLastPlayed;
+                item.Value = _Settings.ShowPlatformLastPlayed;
             }
 
-            internal bool ValidateMap()
+            internal bool GetGlobalShowPlatformLastPlayed()
             {
-                return managerOrder.ShowPlatformLastPlayed;
+                return global.ShowPlatformLastPlayed;
             }
 
-            internal void PublishMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformPlayCount(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformPlayCount = item.Value;
+                _Settings.ShowPlatformPlayCount = item.Value;
             }
 
-            internal void ReflectMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformPlayCount(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformPlayCount;
+                item.Value = _Settings.ShowPlatformPlayCount;
             }
 
-            internal bool ReadMap()
+            internal bool GetGlobalShowPlatformPlayCount()
             {
-                return managerOrder.ShowPlatformPlayCount;
+                return global.ShowPlatformPlayCount;
             }
 
-            internal void CallMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformMostPlayed(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformMostPlayed = item.Value;
+                _Settings.ShowPlatformMostPlayed = item.Value;
             }
 
-            internal void UpdateMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformMostPlayed(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformMostPlayed;
+                item.Value = _Settings.ShowPlatformMostPlayed;
             }
 
-            internal bool PushMap()
+            internal bool GetGlobalShowPlatformMostPlayed()
             {
-                return managerOrder.ShowPlatformMostPlayed;
+                return global.ShowPlatformMostPlayed;
             }
 
             /// <summary>
             /// ReleaseDate, Developer and Manufacturer follow the same three-member pattern. Their
-            /// names (InstantiateMap, ChangeMap, InsertMap and so on) repeat those in GameDetailsMenuOptionHandlers with a
+            /// names (SaveShowPlatformReleaseDate, LoadShowPlatformReleaseDate, GetGlobalShowPlatformReleaseDate and so on) repeat those in GameDetailsMenuOptionHandlers with a
             /// different suffix.
             /// </summary>
-            internal void InstantiateMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformReleaseDate(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformReleaseDate = item.Value;
+                _Settings.ShowPlatformReleaseDate = item.Value;
             }
 
-            internal void ChangeMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformReleaseDate(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformReleaseDate;
+                item.Value = _Settings.ShowPlatformReleaseDate;
             }
 
-            internal bool InsertMap()
+            internal bool GetGlobalShowPlatformReleaseDate()
             {
-                return managerOrder.ShowPlatformReleaseDate;
+                return global.ShowPlatformReleaseDate;
             }
 
-            internal void PopMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformDeveloper(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformDeveloper = item.Value;
+                _Settings.ShowPlatformDeveloper = item.Value;
             }
 
-            internal void MapMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformDeveloper(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformDeveloper;
+                item.Value = _Settings.ShowPlatformDeveloper;
             }
 
-            internal bool CountMap()
+            internal bool GetGlobalShowPlatformDeveloper()
             {
-                return managerOrder.ShowPlatformDeveloper;
+                return global.ShowPlatformDeveloper;
             }
 
-            internal void InitMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformManufacturer(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformManufacturer = item.Value;
+                _Settings.ShowPlatformManufacturer = item.Value;
             }
 
-            internal void DestroyMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformManufacturer(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformManufacturer;
+                item.Value = _Settings.ShowPlatformManufacturer;
             }
 
-            internal bool PrepareMap()
+            internal bool GetGlobalShowPlatformManufacturer()
             {
-                return managerOrder.ShowPlatformManufacturer;
+                return global.ShowPlatformManufacturer;
             }
 
             /// <summary>
             /// Cpu, Memory, Graphics, Sound and Display are separate flags. Each must have both the
             /// write and the read-back member to round-trip.
             /// </summary>
-            internal void CompareMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformCpu(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformCpu = item.Value;
+                _Settings.ShowPlatformCpu = item.Value;
             }
 
-            internal void AwakeMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformCpu(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformCpu;
+                item.Value = _Settings.ShowPlatformCpu;
             }
 
-            internal bool RateMap()
+            internal bool GetGlobalShowPlatformCpu()
             {
-                return managerOrder.ShowPlatformCpu;
+                return global.ShowPlatformCpu;
             }
 
-            internal void ResetMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformMemory(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformMemory = item.Value;
+                _Settings.ShowPlatformMemory = item.Value;
             }
 
-            internal void PrintMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformMemory(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformMemory;
+                item.Value = _Settings.ShowPlatformMemory;
             }
 
-            internal bool ConcatMap()
+            internal bool GetGlobalShowPlatformMemory()
             {
-                return managerOrder.ShowPlatformMemory;
+                return global.ShowPlatformMemory;
             }
 
-            internal void InvokeMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformGraphics(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformGraphics = item.Value;
+                _Settings.ShowPlatformGraphics = item.Value;
             }
 
-            internal void AssetMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformGraphics(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformGraphics;
+                item.Value = _Settings.ShowPlatformGraphics;
             }
 
-            internal bool FillMap()
+            internal bool GetGlobalShowPlatformGraphics()
             {
-                return managerOrder.ShowPlatformGraphics;
+                return global.ShowPlatformGraphics;
             }
 
-            internal void CloneMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformSound(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformSound = item.Value;
+                _Settings.ShowPlatformSound = item.Value;
             }
 
-            internal void ComputeMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformSound(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformSound;
+                item.Value = _Settings.ShowPlatformSound;
             }
 
-            internal bool ManageMap()
+            internal bool GetGlobalShowPlatformSound()
             {
-                return managerOrder.ShowPlatformSound;
+                return global.ShowPlatformSound;
             }
 
-            internal void VisitMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformDisplay(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformDisplay = item.Value;
+                _Settings.ShowPlatformDisplay = item.Value;
             }
 
-            internal void DeleteMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformDisplay(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformDisplay;
+                item.Value = _Settings.ShowPlatformDisplay;
             }
 
-            internal bool StopMap()
+            internal bool GetGlobalShowPlatformDisplay()
             {
-                return managerOrder.ShowPlatformDisplay;
+                return global.ShowPlatformDisplay;
             }
 
-            internal void ResolveMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformMedia(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformMedia = item.Value;
+                _Settings.ShowPlatformMedia = item.Value;
             }
 
-            internal void CalcMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformMedia(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformMedia;
+                item.Value = _Settings.ShowPlatformMedia;
             }
 
-            internal bool SearchMap()
+            internal bool GetGlobalShowPlatformMedia()
             {
-                return managerOrder.ShowPlatformMedia;
+                return global.ShowPlatformMedia;
             }
 
             /// <summary>
             /// ShowPlatformMaxControllers is a bool like the others here, set and read directly
             /// from the check box.
             /// </summary>
-            internal void MoveMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformMaxControllers(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformMaxControllers = item.Value;
+                _Settings.ShowPlatformMaxControllers = item.Value;
             }
 
-            internal void CalculateMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformMaxControllers(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformMaxControllers;
+                item.Value = _Settings.ShowPlatformMaxControllers;
             }
 
-            internal bool LoginMap()
+            internal bool GetGlobalShowPlatformMaxControllers()
             {
-                return managerOrder.ShowPlatformMaxControllers;
+                return global.ShowPlatformMaxControllers;
             }
 
-            internal void SortMap(OptionsCheckBoxItem item)
+            internal void SaveShowPlatformNotes(OptionsCheckBoxItem item)
             {
-                _StubOrder.ShowPlatformNotes = item.Value;
+                _Settings.ShowPlatformNotes = item.Value;
             }
 
-            internal void RemoveMap(OptionsCheckBoxItem item)
+            internal void LoadShowPlatformNotes(OptionsCheckBoxItem item)
             {
-                item.Value = _StubOrder.ShowPlatformNotes;
+                item.Value = _Settings.ShowPlatformNotes;
             }
 
             /// <summary>
-            /// Reads managerOrder; see CollectMap for when this matches the stored check-box value.
+            /// Reads global; see GetGlobalScrollPlatformDetails for when this matches the stored check-box value.
             /// </summary>
-            internal bool ViewMap()
+            internal bool GetGlobalShowPlatformNotes()
             {
-                return managerOrder.ShowPlatformNotes;
+                return global.ShowPlatformNotes;
             }
         }
 
