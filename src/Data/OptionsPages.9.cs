@@ -687,450 +687,450 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             }
         }
 
-        private sealed partial class lc
+        private sealed partial class KeyboardMappingOptionHandlers
         {
             /// <summary>
             /// Keyboard bindings. Each action has four slots: Value1 maps to the unsuffixed
             /// property, and Value2 to Value4 map to the properties ending in 2 to 4. For example,
             /// KeyboardUp, KeyboardUp2, KeyboardUp3 and KeyboardUp4 hold Value1 through Value4.
             /// This class has one settings field and no bool readers, so writes and read-backs
-            /// always go through itemOrder.
+            /// always go through settings.
             /// </summary>
-            public BigBoxSettings itemOrder;
+            public BigBoxSettings settings;
 
             /// <summary>
             /// Copies all four slots unconditionally, so whatever the item holds for an unused slot
             /// is stored as is. Clearing a slot in the item clears it in the settings.
             /// </summary>
-            internal void SelectMap(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardUp(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardUp = item.Value1;
-                itemOrder.KeyboardUp2 = item.Value2;
-                itemOrder.KeyboardUp3 = item.Value3;
-                itemOrder.KeyboardUp4 = item.Value4;
+                settings.KeyboardUp = item.Value1;
+                settings.KeyboardUp2 = item.Value2;
+                settings.KeyboardUp3 = item.Value3;
+                settings.KeyboardUp4 = item.Value4;
             }
 
             /// <summary>
             /// SetAllValues receives the slots in order 1 to 4. Passing them in a different order
             /// would shift a binding into another slot on every save and reload.
             /// </summary>
-            internal void RunMap(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardUp(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardUp, itemOrder.KeyboardUp2, itemOrder.KeyboardUp3, itemOrder.KeyboardUp4);
+                item.SetAllValues(settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4);
             }
 
             /// <summary>
             /// Each action has a write member followed by a read-back member; only the property
             /// name changes between actions.
             /// </summary>
-            internal void RestartMap(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardDown(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardDown = item.Value1;
-                itemOrder.KeyboardDown2 = item.Value2;
-                itemOrder.KeyboardDown3 = item.Value3;
-                itemOrder.KeyboardDown4 = item.Value4;
+                settings.KeyboardDown = item.Value1;
+                settings.KeyboardDown2 = item.Value2;
+                settings.KeyboardDown3 = item.Value3;
+                settings.KeyboardDown4 = item.Value4;
             }
 
-            internal void SetupMap(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardDown(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardDown, itemOrder.KeyboardDown2, itemOrder.KeyboardDown3, itemOrder.KeyboardDown4);
+                item.SetAllValues(settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4);
             }
 
-            internal void DisableMap(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardLeft(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardLeft = item.Value1;
-                itemOrder.KeyboardLeft2 = item.Value2;
-                itemOrder.KeyboardLeft3 = item.Value3;
-                itemOrder.KeyboardLeft4 = item.Value4;
+                settings.KeyboardLeft = item.Value1;
+                settings.KeyboardLeft2 = item.Value2;
+                settings.KeyboardLeft3 = item.Value3;
+                settings.KeyboardLeft4 = item.Value4;
             }
 
-            internal void ExcludeMap(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardLeft(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardLeft, itemOrder.KeyboardLeft2, itemOrder.KeyboardLeft3, itemOrder.KeyboardLeft4);
+                item.SetAllValues(settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4);
             }
 
-            internal void QueryMap(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardRight(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardRight = item.Value1;
-                itemOrder.KeyboardRight2 = item.Value2;
-                itemOrder.KeyboardRight3 = item.Value3;
-                itemOrder.KeyboardRight4 = item.Value4;
+                settings.KeyboardRight = item.Value1;
+                settings.KeyboardRight2 = item.Value2;
+                settings.KeyboardRight3 = item.Value3;
+                settings.KeyboardRight4 = item.Value4;
             }
 
-            internal void ListMap(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardRight(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardRight, itemOrder.KeyboardRight2, itemOrder.KeyboardRight3, itemOrder.KeyboardRight4);
+                item.SetAllValues(settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4);
             }
 
             /// <summary>
             /// Select and Back are separate actions. A key bound to both is stored in both, because
             /// nothing here checks for duplicates across actions.
             /// </summary>
-            internal void AddMap(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardSelect(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardSelect = item.Value1;
-                itemOrder.KeyboardSelect2 = item.Value2;
-                itemOrder.KeyboardSelect3 = item.Value3;
-                itemOrder.KeyboardSelect4 = item.Value4;
+                settings.KeyboardSelect = item.Value1;
+                settings.KeyboardSelect2 = item.Value2;
+                settings.KeyboardSelect3 = item.Value3;
+                settings.KeyboardSelect4 = item.Value4;
             }
 
-            internal void CancelMap(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardSelect(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardSelect, itemOrder.KeyboardSelect2, itemOrder.KeyboardSelect3, itemOrder.KeyboardSelect4);
+                item.SetAllValues(settings.KeyboardSelect, settings.KeyboardSelect2, settings.KeyboardSelect3, settings.KeyboardSelect4);
             }
 
-            internal void ConnectMap(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardBack(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardBack = item.Value1;
-                itemOrder.KeyboardBack2 = item.Value2;
-                itemOrder.KeyboardBack3 = item.Value3;
-                itemOrder.KeyboardBack4 = item.Value4;
+                settings.KeyboardBack = item.Value1;
+                settings.KeyboardBack2 = item.Value2;
+                settings.KeyboardBack3 = item.Value3;
+                settings.KeyboardBack4 = item.Value4;
             }
 
-            internal void RegisterMap(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardBack(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardBack, itemOrder.KeyboardBack2, itemOrder.KeyboardBack3, itemOrder.KeyboardBack4);
+                item.SetAllValues(settings.KeyboardBack, settings.KeyboardBack2, settings.KeyboardBack3, settings.KeyboardBack4);
             }
 
-            internal void IncludeMap(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardPlay(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardPlay = item.Value1;
-                itemOrder.KeyboardPlay2 = item.Value2;
-                itemOrder.KeyboardPlay3 = item.Value3;
-                itemOrder.KeyboardPlay4 = item.Value4;
+                settings.KeyboardPlay = item.Value1;
+                settings.KeyboardPlay2 = item.Value2;
+                settings.KeyboardPlay3 = item.Value3;
+                settings.KeyboardPlay4 = item.Value4;
             }
 
-            internal void VerifyMap(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardPlay(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardPlay, itemOrder.KeyboardPlay2, itemOrder.KeyboardPlay3, itemOrder.KeyboardPlay4);
+                item.SetAllValues(settings.KeyboardPlay, settings.KeyboardPlay2, settings.KeyboardPlay3, settings.KeyboardPlay4);
             }
 
             /// <summary>
             /// PageUp and PageDown follow the same four-slot layout. The suffix numbers must line
             /// up with Value2 to Value4 exactly.
             /// </summary>
-            internal void NewMap(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardPageUp(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardPageUp = item.Value1;
-                itemOrder.KeyboardPageUp2 = item.Value2;
-                itemOrder.KeyboardPageUp3 = item.Value3;
-                itemOrder.KeyboardPageUp4 = item.Value4;
+                settings.KeyboardPageUp = item.Value1;
+                settings.KeyboardPageUp2 = item.Value2;
+                settings.KeyboardPageUp3 = item.Value3;
+                settings.KeyboardPageUp4 = item.Value4;
             }
 
-            internal void LogoutMap(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardPageUp(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardPageUp, itemOrder.KeyboardPageUp2, itemOrder.KeyboardPageUp3, itemOrder.KeyboardPageUp4);
+                item.SetAllValues(settings.KeyboardPageUp, settings.KeyboardPageUp2, settings.KeyboardPageUp3, settings.KeyboardPageUp4);
             }
 
-            internal void GetMap(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardPageDown(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardPageDown = item.Value1;
-                itemOrder.KeyboardPageDown2 = item.Value2;
-                itemOrder.KeyboardPageDown3 = item.Value3;
-                itemOrder.KeyboardPageDown4 = item.Value4;
+                settings.KeyboardPageDown = item.Value1;
+                settings.KeyboardPageDown2 = item.Value2;
+                settings.KeyboardPageDown3 = item.Value3;
+                settings.KeyboardPageDown4 = item.Value4;
             }
 
-            internal void SetMap(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardPageDown(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardPageDown, itemOrder.KeyboardPageDown2, itemOrder.KeyboardPageDown3, itemOrder.KeyboardPageDown4);
+                item.SetAllValues(settings.KeyboardPageDown, settings.KeyboardPageDown2, settings.KeyboardPageDown3, settings.KeyboardPageDown4);
             }
 
             /// <summary>
             /// The suffix changes from Map to Adapter between this writer and its read-back,
-            /// CheckAdapter. Pair them by the FlipBox properties.
+            /// LoadKeyboardFlipBox. Pair them by the FlipBox properties.
             /// </summary>
-            internal void RevertMap(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardFlipBox(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardFlipBox = item.Value1;
-                itemOrder.KeyboardFlipBox2 = item.Value2;
-                itemOrder.KeyboardFlipBox3 = item.Value3;
-                itemOrder.KeyboardFlipBox4 = item.Value4;
+                settings.KeyboardFlipBox = item.Value1;
+                settings.KeyboardFlipBox2 = item.Value2;
+                settings.KeyboardFlipBox3 = item.Value3;
+                settings.KeyboardFlipBox4 = item.Value4;
             }
 
             /// <summary>
-            /// Order matches RevertMap: unsuffixed, then 2, 3, 4.
+            /// Order matches SaveKeyboardFlipBox: unsuffixed, then 2, 3, 4.
             /// </summary>
-            internal void CheckAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardFlipBox(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardFlipBox, itemOrder.KeyboardFlipBox2, itemOrder.KeyboardFlipBox3, itemOrder.KeyboardFlipBox4);
+                item.SetAllValues(settings.KeyboardFlipBox, settings.KeyboardFlipBox2, settings.KeyboardFlipBox3, settings.KeyboardFlipBox4);
             }
 
             /// <summary>
             /// PlayMusic, NextMusicTrack and PreviousMusicTrack are three independent actions, each
             /// with its own four slots.
             /// </summary>
-            internal void CollectAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardPlayMusic(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardPlayMusic = item.Value1;
-                itemOrder.KeyboardPlayMusic2 = item.Value2;
-                itemOrder.KeyboardPlayMusic3 = item.Value3;
-                itemOrder.KeyboardPlayMusic4 = item.Value4;
+                settings.KeyboardPlayMusic = item.Value1;
+                settings.KeyboardPlayMusic2 = item.Value2;
+                settings.KeyboardPlayMusic3 = item.Value3;
+                settings.KeyboardPlayMusic4 = item.Value4;
             }
 
-            internal void FindAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardPlayMusic(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardPlayMusic, itemOrder.KeyboardPlayMusic2, itemOrder.KeyboardPlayMusic3, itemOrder.KeyboardPlayMusic4);
+                item.SetAllValues(settings.KeyboardPlayMusic, settings.KeyboardPlayMusic2, settings.KeyboardPlayMusic3, settings.KeyboardPlayMusic4);
             }
 
-            internal void EnableAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardViewImages(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardViewImages = item.Value1;
-                itemOrder.KeyboardViewImages2 = item.Value2;
-                itemOrder.KeyboardViewImages3 = item.Value3;
-                itemOrder.KeyboardViewImages4 = item.Value4;
+                settings.KeyboardViewImages = item.Value1;
+                settings.KeyboardViewImages2 = item.Value2;
+                settings.KeyboardViewImages3 = item.Value3;
+                settings.KeyboardViewImages4 = item.Value4;
             }
 
-            internal void WriteAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardViewImages(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardViewImages, itemOrder.KeyboardViewImages2, itemOrder.KeyboardViewImages3, itemOrder.KeyboardViewImages4);
+                item.SetAllValues(settings.KeyboardViewImages, settings.KeyboardViewImages2, settings.KeyboardViewImages3, settings.KeyboardViewImages4);
             }
 
-            internal void PatchAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardViewModel(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardViewModel = item.Value1;
-                itemOrder.KeyboardViewModel2 = item.Value2;
-                itemOrder.KeyboardViewModel3 = item.Value3;
-                itemOrder.KeyboardViewModel4 = item.Value4;
+                settings.KeyboardViewModel = item.Value1;
+                settings.KeyboardViewModel2 = item.Value2;
+                settings.KeyboardViewModel3 = item.Value3;
+                settings.KeyboardViewModel4 = item.Value4;
             }
 
-            internal void InterruptAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardViewModel(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardViewModel, itemOrder.KeyboardViewModel2, itemOrder.KeyboardViewModel3, itemOrder.KeyboardViewModel4);
+                item.SetAllValues(settings.KeyboardViewModel, settings.KeyboardViewModel2, settings.KeyboardViewModel3, settings.KeyboardViewModel4);
             }
 
             /// <summary>
             /// ShowAchievements and ShowAchievementProfile are different actions. Mixing their
             /// property names would swap the bindings between them.
             /// </summary>
-            internal void TestAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardShowAchievements(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardShowAchievements = item.Value1;
-                itemOrder.KeyboardShowAchievements2 = item.Value2;
-                itemOrder.KeyboardShowAchievements3 = item.Value3;
-                itemOrder.KeyboardShowAchievements4 = item.Value4;
+                settings.KeyboardShowAchievements = item.Value1;
+                settings.KeyboardShowAchievements2 = item.Value2;
+                settings.KeyboardShowAchievements3 = item.Value3;
+                settings.KeyboardShowAchievements4 = item.Value4;
             }
 
-            internal void DefineAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardShowAchievements(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardShowAchievements, itemOrder.KeyboardShowAchievements2, itemOrder.KeyboardShowAchievements3, itemOrder.KeyboardShowAchievements4);
+                item.SetAllValues(settings.KeyboardShowAchievements, settings.KeyboardShowAchievements2, settings.KeyboardShowAchievements3, settings.KeyboardShowAchievements4);
             }
 
-            internal void PostAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardShowAchievementProfile(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardShowAchievementProfile = item.Value1;
-                itemOrder.KeyboardShowAchievementProfile2 = item.Value2;
-                itemOrder.KeyboardShowAchievementProfile3 = item.Value3;
-                itemOrder.KeyboardShowAchievementProfile4 = item.Value4;
+                settings.KeyboardShowAchievementProfile = item.Value1;
+                settings.KeyboardShowAchievementProfile2 = item.Value2;
+                settings.KeyboardShowAchievementProfile3 = item.Value3;
+                settings.KeyboardShowAchievementProfile4 = item.Value4;
             }
 
-            internal void CustomizeAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardShowAchievementProfile(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardShowAchievementProfile, itemOrder.KeyboardShowAchievementProfile2, itemOrder.KeyboardShowAchievementProfile3, itemOrder.KeyboardShowAchievementProfile4);
+                item.SetAllValues(settings.KeyboardShowAchievementProfile, settings.KeyboardShowAchievementProfile2, settings.KeyboardShowAchievementProfile3, settings.KeyboardShowAchievementProfile4);
             }
 
-            internal void ForgotAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardShowHighScores(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardShowHighScores = item.Value1;
-                itemOrder.KeyboardShowHighScores2 = item.Value2;
-                itemOrder.KeyboardShowHighScores3 = item.Value3;
-                itemOrder.KeyboardShowHighScores4 = item.Value4;
+                settings.KeyboardShowHighScores = item.Value1;
+                settings.KeyboardShowHighScores2 = item.Value2;
+                settings.KeyboardShowHighScores3 = item.Value3;
+                settings.KeyboardShowHighScores4 = item.Value4;
             }
 
-            internal void CreateAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardShowHighScores(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardShowHighScores, itemOrder.KeyboardShowHighScores2, itemOrder.KeyboardShowHighScores3, itemOrder.KeyboardShowHighScores4);
+                item.SetAllValues(settings.KeyboardShowHighScores, settings.KeyboardShowHighScores2, settings.KeyboardShowHighScores3, settings.KeyboardShowHighScores4);
             }
 
             /// <summary>
             /// Stores the keys for setting a star rating. The rating value itself is not touched
             /// here.
             /// </summary>
-            internal void OrderAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardSetStarRating(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardSetStarRating = item.Value1;
-                itemOrder.KeyboardSetStarRating2 = item.Value2;
-                itemOrder.KeyboardSetStarRating3 = item.Value3;
-                itemOrder.KeyboardSetStarRating4 = item.Value4;
+                settings.KeyboardSetStarRating = item.Value1;
+                settings.KeyboardSetStarRating2 = item.Value2;
+                settings.KeyboardSetStarRating3 = item.Value3;
+                settings.KeyboardSetStarRating4 = item.Value4;
             }
 
-            internal void StartAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardSetStarRating(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardSetStarRating, itemOrder.KeyboardSetStarRating2, itemOrder.KeyboardSetStarRating3, itemOrder.KeyboardSetStarRating4);
+                item.SetAllValues(settings.KeyboardSetStarRating, settings.KeyboardSetStarRating2, settings.KeyboardSetStarRating3, settings.KeyboardSetStarRating4);
             }
 
             /// <summary>
             /// Exit bindings are written like any other action. This code does not require at least
             /// one slot to be non-empty.
             /// </summary>
-            internal void FlushAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardExit(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardExit = item.Value1;
-                itemOrder.KeyboardExit2 = item.Value2;
-                itemOrder.KeyboardExit3 = item.Value3;
-                itemOrder.KeyboardExit4 = item.Value4;
+                settings.KeyboardExit = item.Value1;
+                settings.KeyboardExit2 = item.Value2;
+                settings.KeyboardExit3 = item.Value3;
+                settings.KeyboardExit4 = item.Value4;
             }
 
-            internal void ValidateAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardExit(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardExit, itemOrder.KeyboardExit2, itemOrder.KeyboardExit3, itemOrder.KeyboardExit4);
+                item.SetAllValues(settings.KeyboardExit, settings.KeyboardExit2, settings.KeyboardExit3, settings.KeyboardExit4);
             }
 
             /// <summary>
             /// VolumeUp and VolumeDown are separate four-slot sets. Copying one block to make the
             /// other requires renaming all four properties.
             /// </summary>
-            internal void PublishAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardVolumeUp(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardVolumeUp = item.Value1;
-                itemOrder.KeyboardVolumeUp2 = item.Value2;
-                itemOrder.KeyboardVolumeUp3 = item.Value3;
-                itemOrder.KeyboardVolumeUp4 = item.Value4;
+                settings.KeyboardVolumeUp = item.Value1;
+                settings.KeyboardVolumeUp2 = item.Value2;
+                settings.KeyboardVolumeUp3 = item.Value3;
+                settings.KeyboardVolumeUp4 = item.Value4;
             }
 
-            internal void ReflectAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardVolumeUp(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardVolumeUp, itemOrder.KeyboardVolumeUp2, itemOrder.KeyboardVolumeUp3, itemOrder.KeyboardVolumeUp4);
+                item.SetAllValues(settings.KeyboardVolumeUp, settings.KeyboardVolumeUp2, settings.KeyboardVolumeUp3, settings.KeyboardVolumeUp4);
             }
 
-            internal void ReadAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardVolumeDown(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardVolumeDown = item.Value1;
-                itemOrder.KeyboardVolumeDown2 = item.Value2;
-                itemOrder.KeyboardVolumeDown3 = item.Value3;
-                itemOrder.KeyboardVolumeDown4 = item.Value4;
+                settings.KeyboardVolumeDown = item.Value1;
+                settings.KeyboardVolumeDown2 = item.Value2;
+                settings.KeyboardVolumeDown3 = item.Value3;
+                settings.KeyboardVolumeDown4 = item.Value4;
             }
 
-            internal void CallAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardVolumeDown(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardVolumeDown, itemOrder.KeyboardVolumeDown2, itemOrder.KeyboardVolumeDown3, itemOrder.KeyboardVolumeDown4);
+                item.SetAllValues(settings.KeyboardVolumeDown, settings.KeyboardVolumeDown2, settings.KeyboardVolumeDown3, settings.KeyboardVolumeDown4);
             }
 
             /// <summary>
             /// SwitchView, SwitchTheme and SwitchImageType are distinct actions, each written and
-            /// read through itemOrder in slot order.
+            /// read through settings in slot order.
             /// </summary>
-            internal void UpdateAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardSwitchView(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardSwitchView = item.Value1;
-                itemOrder.KeyboardSwitchView2 = item.Value2;
-                itemOrder.KeyboardSwitchView3 = item.Value3;
-                itemOrder.KeyboardSwitchView4 = item.Value4;
+                settings.KeyboardSwitchView = item.Value1;
+                settings.KeyboardSwitchView2 = item.Value2;
+                settings.KeyboardSwitchView3 = item.Value3;
+                settings.KeyboardSwitchView4 = item.Value4;
             }
 
-            internal void PushAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardSwitchView(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardSwitchView, itemOrder.KeyboardSwitchView2, itemOrder.KeyboardSwitchView3, itemOrder.KeyboardSwitchView4);
+                item.SetAllValues(settings.KeyboardSwitchView, settings.KeyboardSwitchView2, settings.KeyboardSwitchView3, settings.KeyboardSwitchView4);
             }
 
-            internal void InstantiateAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardSwitchTheme(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardSwitchTheme = item.Value1;
-                itemOrder.KeyboardSwitchTheme2 = item.Value2;
-                itemOrder.KeyboardSwitchTheme3 = item.Value3;
-                itemOrder.KeyboardSwitchTheme4 = item.Value4;
+                settings.KeyboardSwitchTheme = item.Value1;
+                settings.KeyboardSwitchTheme2 = item.Value2;
+                settings.KeyboardSwitchTheme3 = item.Value3;
+                settings.KeyboardSwitchTheme4 = item.Value4;
             }
 
-            internal void ChangeAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardSwitchTheme(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardSwitchTheme, itemOrder.KeyboardSwitchTheme2, itemOrder.KeyboardSwitchTheme3, itemOrder.KeyboardSwitchTheme4);
+                item.SetAllValues(settings.KeyboardSwitchTheme, settings.KeyboardSwitchTheme2, settings.KeyboardSwitchTheme3, settings.KeyboardSwitchTheme4);
             }
 
-            internal void InsertAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardSwitchImageType(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardSwitchImageType = item.Value1;
-                itemOrder.KeyboardSwitchImageType2 = item.Value2;
-                itemOrder.KeyboardSwitchImageType3 = item.Value3;
-                itemOrder.KeyboardSwitchImageType4 = item.Value4;
+                settings.KeyboardSwitchImageType = item.Value1;
+                settings.KeyboardSwitchImageType2 = item.Value2;
+                settings.KeyboardSwitchImageType3 = item.Value3;
+                settings.KeyboardSwitchImageType4 = item.Value4;
             }
 
-            internal void PopAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardSwitchImageType(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardSwitchImageType, itemOrder.KeyboardSwitchImageType2, itemOrder.KeyboardSwitchImageType3, itemOrder.KeyboardSwitchImageType4);
+                item.SetAllValues(settings.KeyboardSwitchImageType, settings.KeyboardSwitchImageType2, settings.KeyboardSwitchImageType3, settings.KeyboardSwitchImageType4);
             }
 
             /// <summary>
-            /// Writes the bindings for the game details screen; CountAdapter reads the same four
+            /// Writes the bindings for the game details screen; LoadKeyboardShowGameDetailsScreen reads the same four
             /// properties back.
             /// </summary>
-            internal void MapAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardShowGameDetailsScreen(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardShowGameDetailsScreen = item.Value1;
-                itemOrder.KeyboardShowGameDetailsScreen2 = item.Value2;
-                itemOrder.KeyboardShowGameDetailsScreen3 = item.Value3;
-                itemOrder.KeyboardShowGameDetailsScreen4 = item.Value4;
+                settings.KeyboardShowGameDetailsScreen = item.Value1;
+                settings.KeyboardShowGameDetailsScreen2 = item.Value2;
+                settings.KeyboardShowGameDetailsScreen3 = item.Value3;
+                settings.KeyboardShowGameDetailsScreen4 = item.Value4;
             }
 
-            internal void CountAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardShowGameDetailsScreen(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardShowGameDetailsScreen, itemOrder.KeyboardShowGameDetailsScreen2, itemOrder.KeyboardShowGameDetailsScreen3, itemOrder.KeyboardShowGameDetailsScreen4);
+                item.SetAllValues(settings.KeyboardShowGameDetailsScreen, settings.KeyboardShowGameDetailsScreen2, settings.KeyboardShowGameDetailsScreen3, settings.KeyboardShowGameDetailsScreen4);
             }
 
             /// <summary>
             /// Search and Filter below use separate properties, even though both open browsing
             /// tools.
             /// </summary>
-            internal void InitAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardSearch(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardSearch = item.Value1;
-                itemOrder.KeyboardSearch2 = item.Value2;
-                itemOrder.KeyboardSearch3 = item.Value3;
-                itemOrder.KeyboardSearch4 = item.Value4;
+                settings.KeyboardSearch = item.Value1;
+                settings.KeyboardSearch2 = item.Value2;
+                settings.KeyboardSearch3 = item.Value3;
+                settings.KeyboardSearch4 = item.Value4;
             }
 
-            internal void DestroyAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardSearch(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardSearch, itemOrder.KeyboardSearch2, itemOrder.KeyboardSearch3, itemOrder.KeyboardSearch4);
+                item.SetAllValues(settings.KeyboardSearch, settings.KeyboardSearch2, settings.KeyboardSearch3, settings.KeyboardSearch4);
             }
 
-            internal void PrepareAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardFilter(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardFilter = item.Value1;
-                itemOrder.KeyboardFilter2 = item.Value2;
-                itemOrder.KeyboardFilter3 = item.Value3;
-                itemOrder.KeyboardFilter4 = item.Value4;
+                settings.KeyboardFilter = item.Value1;
+                settings.KeyboardFilter2 = item.Value2;
+                settings.KeyboardFilter3 = item.Value3;
+                settings.KeyboardFilter4 = item.Value4;
             }
 
-            internal void CompareAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardFilter(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardFilter, itemOrder.KeyboardFilter2, itemOrder.KeyboardFilter3, itemOrder.KeyboardFilter4);
+                item.SetAllValues(settings.KeyboardFilter, settings.KeyboardFilter2, settings.KeyboardFilter3, settings.KeyboardFilter4);
             }
 
-            internal void AwakeAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardNextMusicTrack(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardNextMusicTrack = item.Value1;
-                itemOrder.KeyboardNextMusicTrack2 = item.Value2;
-                itemOrder.KeyboardNextMusicTrack3 = item.Value3;
-                itemOrder.KeyboardNextMusicTrack4 = item.Value4;
+                settings.KeyboardNextMusicTrack = item.Value1;
+                settings.KeyboardNextMusicTrack2 = item.Value2;
+                settings.KeyboardNextMusicTrack3 = item.Value3;
+                settings.KeyboardNextMusicTrack4 = item.Value4;
             }
 
-            internal void RateAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardNextMusicTrack(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardNextMusicTrack, itemOrder.KeyboardNextMusicTrack2, itemOrder.KeyboardNextMusicTrack3, itemOrder.KeyboardNextMusicTrack4);
+                item.SetAllValues(settings.KeyboardNextMusicTrack, settings.KeyboardNextMusicTrack2, settings.KeyboardNextMusicTrack3, settings.KeyboardNextMusicTrack4);
             }
 
-            internal void ResetAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardPreviousMusicTrack(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardPreviousMusicTrack = item.Value1;
-                itemOrder.KeyboardPreviousMusicTrack2 = item.Value2;
-                itemOrder.KeyboardPreviousMusicTrack3 = item.Value3;
-                itemOrder.KeyboardPreviousMusicTrack4 = item.Value4;
+                settings.KeyboardPreviousMusicTrack = item.Value1;
+                settings.KeyboardPreviousMusicTrack2 = item.Value2;
+                settings.KeyboardPreviousMusicTrack3 = item.Value3;
+                settings.KeyboardPreviousMusicTrack4 = item.Value4;
             }
 
-            internal void PrintAdapter(OptionsKeyboardMappingItem item)
+            internal void LoadKeyboardPreviousMusicTrack(OptionsKeyboardMappingItem item)
             {
-                item.SetAllValues(itemOrder.KeyboardPreviousMusicTrack, itemOrder.KeyboardPreviousMusicTrack2, itemOrder.KeyboardPreviousMusicTrack3, itemOrder.KeyboardPreviousMusicTrack4);
+                item.SetAllValues(settings.KeyboardPreviousMusicTrack, settings.KeyboardPreviousMusicTrack2, settings.KeyboardPreviousMusicTrack3, settings.KeyboardPreviousMusicTrack4);
             }
 
             /// <summary>
             /// Writes the four attract-mode slots in the same order as the other actions:
             /// unsuffixed, then 2 to 4.
             /// </summary>
-            internal void ConcatAdapter(OptionsKeyboardMappingItem item)
+            internal void SaveKeyboardStartAttractMode(OptionsKeyboardMappingItem item)
             {
-                itemOrder.KeyboardStartAttractMode = item.Value1;
-                itemOrder.KeyboardStartAttractMode2 = item.Value2;
-                itemOrder.KeyboardStartAttractMode3 = item.Value3;
-                itemOrder.KeyboardStartAttractMode4 = item.Value4;
+                settings.KeyboardStartAttractMode = item.Value1;
+                settings.KeyboardStartAttractMode2 = item.Value2;
+                settings.KeyboardStartAttractMode3 = item.Value3;
+                settings.KeyboardStartAttractMode4 = item.Value4;
             }
         }
     }

@@ -9,7 +9,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         /// Builds a new page on each call. Its rows read from and write to the given settings
         /// object. Each row gets a save action that copies the item's four keys (Value1..Value4) into
         /// the four BigBoxSettings keys of its action and a load action that copies them back, from
-        /// lc where it has the pair, else inline. Both actions capture s, so edits land on that same
+        /// KeyboardMappingOptionHandlers where it has the pair, else inline. Both actions capture s, so edits land on that same
         /// instance. Both actions of a row must name the same properties, or the value shown and
         /// the value saved drift apart. To add an action, add its Keyboard* properties and a row. The action list differs from the controller bindings page, so a new action
         /// has to be added to each page separately. Only the pause-screen row passes a fourth
@@ -23,40 +23,40 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // OptionsPage already holds instead of assigning a new one, so OptionsPage must have a
             // non-null MenuItems by this point. Rows are added in the order listed, so moving a
             // line moves its row.
-            var h = new lc { itemOrder = s };
+            var h = new KeyboardMappingOptionHandlers { settings = s };
             return new OptionsPage( Strings.LabelKeyboardMappings )
             {
                 MenuItems =
                 {
-                    new OptionsKeyboardMappingItem( Strings.LabelUp, h.SelectMap, h.RunMap ),
-                    new OptionsKeyboardMappingItem( Strings.LabelDown, h.RestartMap, h.SetupMap ),
-                    new OptionsKeyboardMappingItem( Strings.LabelLeft, h.DisableMap, h.ExcludeMap ),
-                    new OptionsKeyboardMappingItem( Strings.LabelRight, h.QueryMap, h.ListMap ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSelect, h.AddMap, h.CancelMap ),
-                    new OptionsKeyboardMappingItem( Strings.LabelBack, h.ConnectMap, h.RegisterMap ),
-                    new OptionsKeyboardMappingItem( Strings.LabelPlay, h.IncludeMap, h.VerifyMap ),
-                    new OptionsKeyboardMappingItem( Strings.LabelPageUp, h.NewMap, h.LogoutMap ),
-                    new OptionsKeyboardMappingItem( Strings.LabelPageDown, h.GetMap, h.SetMap ),
-                    new OptionsKeyboardMappingItem( Strings.LabelFlipBox, h.RevertMap, h.CheckAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelPlayMusic, h.CollectAdapter, h.FindAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelViewImages, h.EnableAdapter, h.WriteAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelView3dModel, h.PatchAdapter, h.InterruptAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelViewGameAchievements, h.TestAdapter, h.DefineAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelViewAchievementsProfile, h.PostAdapter, h.CustomizeAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelViewCommunityHighScores, h.ForgotAdapter, h.CreateAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSetStarRating, h.OrderAdapter, h.StartAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelExit, h.FlushAdapter, h.ValidateAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelIncreaseVolume, h.PublishAdapter, h.ReflectAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelDecreaseVolume, h.ReadAdapter, h.CallAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSwitchView, h.UpdateAdapter, h.PushAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSwitchTheme, h.InstantiateAdapter, h.ChangeAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSwitchImageType, h.InsertAdapter, h.PopAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelShowGameDetailsScreen, h.MapAdapter, h.CountAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelSearch, h.InitAdapter, h.DestroyAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelFilter, h.PrepareAdapter, h.CompareAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelNextMusicTrack, h.AwakeAdapter, h.RateAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelPreviousMusicTrack, h.ResetAdapter, h.PrintAdapter ),
-                    new OptionsKeyboardMappingItem( Strings.LabelStartAttractMode, h.ConcatAdapter, item => item.SetAllValues( s.KeyboardStartAttractMode, s.KeyboardStartAttractMode2, s.KeyboardStartAttractMode3, s.KeyboardStartAttractMode4 ) ),
+                    new OptionsKeyboardMappingItem( Strings.LabelUp, h.SaveKeyboardUp, h.LoadKeyboardUp ),
+                    new OptionsKeyboardMappingItem( Strings.LabelDown, h.SaveKeyboardDown, h.LoadKeyboardDown ),
+                    new OptionsKeyboardMappingItem( Strings.LabelLeft, h.SaveKeyboardLeft, h.LoadKeyboardLeft ),
+                    new OptionsKeyboardMappingItem( Strings.LabelRight, h.SaveKeyboardRight, h.LoadKeyboardRight ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSelect, h.SaveKeyboardSelect, h.LoadKeyboardSelect ),
+                    new OptionsKeyboardMappingItem( Strings.LabelBack, h.SaveKeyboardBack, h.LoadKeyboardBack ),
+                    new OptionsKeyboardMappingItem( Strings.LabelPlay, h.SaveKeyboardPlay, h.LoadKeyboardPlay ),
+                    new OptionsKeyboardMappingItem( Strings.LabelPageUp, h.SaveKeyboardPageUp, h.LoadKeyboardPageUp ),
+                    new OptionsKeyboardMappingItem( Strings.LabelPageDown, h.SaveKeyboardPageDown, h.LoadKeyboardPageDown ),
+                    new OptionsKeyboardMappingItem( Strings.LabelFlipBox, h.SaveKeyboardFlipBox, h.LoadKeyboardFlipBox ),
+                    new OptionsKeyboardMappingItem( Strings.LabelPlayMusic, h.SaveKeyboardPlayMusic, h.LoadKeyboardPlayMusic ),
+                    new OptionsKeyboardMappingItem( Strings.LabelViewImages, h.SaveKeyboardViewImages, h.LoadKeyboardViewImages ),
+                    new OptionsKeyboardMappingItem( Strings.LabelView3dModel, h.SaveKeyboardViewModel, h.LoadKeyboardViewModel ),
+                    new OptionsKeyboardMappingItem( Strings.LabelViewGameAchievements, h.SaveKeyboardShowAchievements, h.LoadKeyboardShowAchievements ),
+                    new OptionsKeyboardMappingItem( Strings.LabelViewAchievementsProfile, h.SaveKeyboardShowAchievementProfile, h.LoadKeyboardShowAchievementProfile ),
+                    new OptionsKeyboardMappingItem( Strings.LabelViewCommunityHighScores, h.SaveKeyboardShowHighScores, h.LoadKeyboardShowHighScores ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSetStarRating, h.SaveKeyboardSetStarRating, h.LoadKeyboardSetStarRating ),
+                    new OptionsKeyboardMappingItem( Strings.LabelExit, h.SaveKeyboardExit, h.LoadKeyboardExit ),
+                    new OptionsKeyboardMappingItem( Strings.LabelIncreaseVolume, h.SaveKeyboardVolumeUp, h.LoadKeyboardVolumeUp ),
+                    new OptionsKeyboardMappingItem( Strings.LabelDecreaseVolume, h.SaveKeyboardVolumeDown, h.LoadKeyboardVolumeDown ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSwitchView, h.SaveKeyboardSwitchView, h.LoadKeyboardSwitchView ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSwitchTheme, h.SaveKeyboardSwitchTheme, h.LoadKeyboardSwitchTheme ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSwitchImageType, h.SaveKeyboardSwitchImageType, h.LoadKeyboardSwitchImageType ),
+                    new OptionsKeyboardMappingItem( Strings.LabelShowGameDetailsScreen, h.SaveKeyboardShowGameDetailsScreen, h.LoadKeyboardShowGameDetailsScreen ),
+                    new OptionsKeyboardMappingItem( Strings.LabelSearch, h.SaveKeyboardSearch, h.LoadKeyboardSearch ),
+                    new OptionsKeyboardMappingItem( Strings.LabelFilter, h.SaveKeyboardFilter, h.LoadKeyboardFilter ),
+                    new OptionsKeyboardMappingItem( Strings.LabelNextMusicTrack, h.SaveKeyboardNextMusicTrack, h.LoadKeyboardNextMusicTrack ),
+                    new OptionsKeyboardMappingItem( Strings.LabelPreviousMusicTrack, h.SaveKeyboardPreviousMusicTrack, h.LoadKeyboardPreviousMusicTrack ),
+                    new OptionsKeyboardMappingItem( Strings.LabelStartAttractMode, h.SaveKeyboardStartAttractMode, item => item.SetAllValues( s.KeyboardStartAttractMode, s.KeyboardStartAttractMode2, s.KeyboardStartAttractMode3, s.KeyboardStartAttractMode4 ) ),
                     new OptionsKeyboardMappingItem( Strings.LabelSpinWheelWhilePressed, item => { s.KeyboardWheelSpin = item.Value1; s.KeyboardWheelSpin2 = item.Value2; s.KeyboardWheelSpin3 = item.Value3; s.KeyboardWheelSpin4 = item.Value4; }, item => item.SetAllValues( s.KeyboardWheelSpin, s.KeyboardWheelSpin2, s.KeyboardWheelSpin3, s.KeyboardWheelSpin4 ) ),
                     new OptionsKeyboardMappingItem( Strings.LabelShowDiscoveryCenter, item => { s.KeyboardShowDiscoveryCenter = item.Value1; s.KeyboardShowDiscoveryCenter2 = item.Value2; s.KeyboardShowDiscoveryCenter3 = item.Value3; s.KeyboardShowDiscoveryCenter4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowDiscoveryCenter, s.KeyboardShowDiscoveryCenter2, s.KeyboardShowDiscoveryCenter3, s.KeyboardShowDiscoveryCenter4 ) ),
                     new OptionsKeyboardMappingItem( Strings.LabelShowAllGames, item => { s.KeyboardShowAllGames = item.Value1; s.KeyboardShowAllGames2 = item.Value2; s.KeyboardShowAllGames3 = item.Value3; s.KeyboardShowAllGames4 = item.Value4; }, item => item.SetAllValues( s.KeyboardShowAllGames, s.KeyboardShowAllGames2, s.KeyboardShowAllGames3, s.KeyboardShowAllGames4 ) ),
