@@ -361,9 +361,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
         /// <summary>
         /// Platform detail options. _Settings is the settings written by and read back into the
-        /// check boxes; global is only read by the bool members. The suffix switches from
-        /// Utils to Map after the first member, so a triple can mix suffixes. Match members by
-        /// property and by their write, read-back, bool-read position.
+        /// check boxes; global is only read by the bool members.
         /// </summary>
         private sealed class PlatformDetailsOptionHandlers
         {
@@ -371,8 +369,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             public BigBoxSettings global;
 
             /// <summary>
-            /// Its read-back is LoadScrollPlatformDetails and its bool member is GetGlobalScrollPlatformDetails, despite the different
-            /// suffix.
+            /// Its read-back is LoadScrollPlatformDetails and its bool member is GetGlobalScrollPlatformDetails.
             /// </summary>
             internal void SaveScrollPlatformDetails(OptionsCheckBoxItem item)
             {
@@ -506,9 +503,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             }
 
             /// <summary>
-            /// ReleaseDate, Developer and Manufacturer follow the same three-member pattern. Their
-            /// names (SaveShowPlatformReleaseDate, LoadShowPlatformReleaseDate, GetGlobalShowPlatformReleaseDate and so on) repeat those in GameDetailsMenuOptionHandlers with a
-            /// different suffix.
+            /// ReleaseDate, Developer and Manufacturer follow the same three-member pattern.
             /// </summary>
             internal void SaveShowPlatformReleaseDate(OptionsCheckBoxItem item)
             {
@@ -836,8 +831,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             }
 
             /// <summary>
-            /// The suffix changes from Map to Adapter between this writer and its read-back,
-            /// LoadKeyboardFlipBox. Pair them by the FlipBox properties.
+            /// Its read-back is LoadKeyboardFlipBox. Pair them by the FlipBox properties.
             /// </summary>
             internal void SaveKeyboardFlipBox(OptionsKeyboardMappingItem item)
             {
