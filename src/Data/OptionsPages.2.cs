@@ -19,7 +19,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // The flag is raised before any sound item is built and lowered just before the
             // return, so it is true only while this page's items are being constructed. Items
             // added after the reset below fall outside that window.
-            ConnectionParams = true;
+            IsBuildingSoundPage = true;
 
             var page = new OptionsPage(Strings.LabelSoundMenu);
             // View-specific settings take precedence. Without them the page works on the global
@@ -213,7 +213,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
             // Lowered here, after the last sound item, to close the window opened at the top of
             // the method.
-            ConnectionParams = false;
+            IsBuildingSoundPage = false;
 
             return page;
         }

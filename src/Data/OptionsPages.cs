@@ -14,7 +14,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         /// When true, the four sound helpers at the end of this class skip playback. It is the
         /// single switch that mutes menu sounds from these pages.
         /// </summary>
-        private static bool ConnectionParams;
+        private static bool IsBuildingSoundPage;
 
         public static bool CoverFlowImageQualityChanged { get; set; }
 
@@ -196,35 +196,35 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             return page;
         }
         /// <summary>
-        /// Plays the select sound unless ConnectionParams is set. The null-conditional calls make
+        /// Plays the select sound unless IsBuildingSoundPage is set. The null-conditional calls make
         /// this a silent no-op when there is no main view model or sound object yet, rather than
         /// throwing.
         /// </summary>
         private static void VisitTemplate()
         {
-            if (!ConnectionParams)
+            if (!IsBuildingSoundPage)
                 App.MainViewModel?.Sound?.PlaySelect();
         }
 
         private static void DeleteTemplate()
         {
-            if (!ConnectionParams)
+            if (!IsBuildingSoundPage)
                 App.MainViewModel?.Sound?.PlayStartup();
         }
 
         private static void StopTemplate()
         {
-            if (!ConnectionParams)
+            if (!IsBuildingSoundPage)
                 App.MainViewModel?.Sound?.PlayBack();
         }
 
         /// <summary>
-        /// isinit defaults to false and is passed straight to PlayMove. ConnectionParams suppresses
+        /// isinit defaults to false and is passed straight to PlayMove. IsBuildingSoundPage suppresses
         /// this sound just as it does the other three.
         /// </summary>
         private static void ResolveTemplate(bool isinit = false)
         {
-            if (!ConnectionParams)
+            if (!IsBuildingSoundPage)
                 App.MainViewModel?.Sound?.PlayMove(isinit);
         }
     }
