@@ -15,7 +15,7 @@ public static partial class OptionsPages
     {
         // The flag is raised only while this page's items are built and lowered just before
         // returning. Any new early return has to lower it as well.
-        m_AccountParams = true;
+        m_BuildingViewsPage = true;
         var ret = new OptionsPage(Strings.LabelViews);
 
         // A null specific marks the global page. This must be captured before the fallback below,
@@ -101,7 +101,7 @@ public static partial class OptionsPages
 
         // Lowered here, after every item has been added, so item construction above still sees it
         // raised.
-        m_AccountParams = false;
+        m_BuildingViewsPage = false;
 
         return ret;
     }

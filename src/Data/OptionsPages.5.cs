@@ -121,29 +121,29 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
 		/// <summary>
 		/// The folder name is the key (the stored value, as in the fixed lists below) and the label
-		/// the value. When m_AccountParams is false, the label gets a suffix appended. The folder is
+		/// the value. When m_BuildingViewsPage is false, the label gets a suffix appended. The folder is
 		/// rescanned on every access, and a missing Themes folder throws from Directory.GetDirectories.
 		/// </summary>
-		public static Dictionary<string, string> Themes => Directory.GetDirectories(Path.Combine(NamingHelper.RootFolder, "Themes")).Select(Path.GetFileName).ToDictionary((string name) => name, (string name) => (!m_AccountParams) ? $"{name} {Strings.LabelExpandBranches}" : name);
+		public static Dictionary<string, string> Themes => Directory.GetDirectories(Path.Combine(NamingHelper.RootFolder, "Themes")).Select(Path.GetFileName).ToDictionary((string name) => name, (string name) => (!m_BuildingViewsPage) ? $"{name} {Strings.LabelExpandBranches}" : name);
 
 		/// <summary>
 		/// Same layout as Themes: folder name as key, label as value, read from StartupThemes on
 		/// each access.
 		/// </summary>
 		public static Dictionary<string, string> StartupThemes => (from path in Directory.GetDirectories(Path.Combine(NamingHelper.RootFolder, "StartupThemes"))
-			select Path.GetFileName(path)).ToDictionary((string name) => name, (string name) => (!m_AccountParams) ? $"{name} {Strings.LabelCopyBranches}" : name);
+			select Path.GetFileName(path)).ToDictionary((string name) => name, (string name) => (!m_BuildingViewsPage) ? $"{name} {Strings.LabelCopyBranches}" : name);
 
 		/// <summary>
 		/// Same layout, read from PauseThemes, with its own suffix string.
 		/// </summary>
 		public static Dictionary<string, string> PauseThemes => (from path in Directory.GetDirectories(Path.Combine(NamingHelper.RootFolder, "PauseThemes"))
-			select Path.GetFileName(path)).ToDictionary((string name) => name, (string name) => (!m_AccountParams) ? $"{name} {Strings.LabelImportBranches}" : name);
+			select Path.GetFileName(path)).ToDictionary((string name) => name, (string name) => (!m_BuildingViewsPage) ? $"{name} {Strings.LabelImportBranches}" : name);
 
 		private static Dictionary<string, string> RestartTemplate()
 		{
 			// Same layout over the Sounds folder.
 			return (from path in Directory.GetDirectories(Path.Combine(NamingHelper.RootFolder, "Sounds"))
-				select Path.GetFileName(path)).ToDictionary((string name) => (!m_AccountParams) ? $"{name} {Strings.LabelRemovePlatformMedia}" : name);
+				select Path.GetFileName(path)).ToDictionary((string name) => (!m_BuildingViewsPage) ? $"{name} {Strings.LabelRemovePlatformMedia}" : name);
 		}
 
 		private static Dictionary<string, string> DisableTemplate()
@@ -995,8 +995,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
 		public static void ResetPlatformPlaylistThemes()
 		{
-			// When m_AccountParams is true, no theme is touched.
-			if (m_AccountParams)
+			// When m_BuildingViewsPage is true, no theme is touched.
+			if (m_BuildingViewsPage)
 			{
 				return;
 			}

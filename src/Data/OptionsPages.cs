@@ -9,7 +9,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     public static partial class OptionsPages
     {
         private static readonly MissingMediaProcessor FacadeParams;
-        private static bool m_AccountParams;
+        private static bool m_BuildingViewsPage;
         /// <summary>
         /// When true, the four sound helpers at the end of this class skip playback. It is the
         /// single switch that mutes menu sounds from these pages.
