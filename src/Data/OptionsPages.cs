@@ -8,7 +8,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 {
     public static partial class OptionsPages
     {
-        private static readonly MissingMediaProcessor FacadeParams;
+        private static readonly MissingMediaProcessor MediaProcessor;
         private static bool m_BuildingViewsPage;
         /// <summary>
         /// When true, the four sound helpers at the end of this class skip playback. It is the
