@@ -352,13 +352,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             internal void SaveSoundPack(OptionsListItem item)
             {
                 // The new pack name is stored before InitializeSounds runs. If MainViewModel or
-                // Sound is null, reinitialisation is skipped, but VisitTemplate still runs. The
-                // select-sound toggle and the select volume make the same VisitTemplate call.
+                // Sound is null, reinitialisation is skipped, but PlaySelectSound still runs. The
+                // select-sound toggle and the select volume make the same PlaySelectSound call.
                 _Settings.SoundPack = item.Value;
 
                 App.MainViewModel?.Sound?.InitializeSounds(null);
 
-                VisitTemplate();
+                PlaySelectSound();
             }
 
             internal void LoadSoundPack(OptionsListItem item)
@@ -375,11 +375,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 _Settings.PlayStartupSound = item.Value;
 
-                // Only turning the startup sound on calls DeleteTemplate. Turning it off just
-                // stores false. A startup-volume change also calls DeleteTemplate.
+                // Only turning the startup sound on calls PlayStartupSound. Turning it off just
+                // stores false. A startup-volume change also calls PlayStartupSound.
                 if (item.Value)
                 {
-                    DeleteTemplate();
+                    PlayStartupSound();
                 }
             }
 
@@ -397,11 +397,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 _Settings.PlaySelectSound = item.Value;
 
-                // Only enabling the select sound calls VisitTemplate. Disabling it just stores
+                // Only enabling the select sound calls PlaySelectSound. Disabling it just stores
                 // false.
                 if (item.Value)
                 {
-                    VisitTemplate();
+                    PlaySelectSound();
                 }
             }
 
@@ -419,11 +419,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 _Settings.PlayBackSound = item.Value;
 
-                // Only enabling the back sound calls StopTemplate. The back-sound volume handler
+                // Only enabling the back sound calls PlayBackSound. The back-sound volume handler
                 // makes the same call.
                 if (item.Value)
                 {
-                    StopTemplate();
+                    PlayBackSound();
                 }
             }
 
@@ -441,11 +441,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 _Settings.PlayNavigationSound = item.Value;
 
-                // Only enabling the navigation sound calls ResolveTemplate(false). Disabling it
+                // Only enabling the navigation sound calls PlayMoveSound(false). Disabling it
                 // stores false with no call.
                 if (item.Value)
                 {
-                    ResolveTemplate(false);
+                    PlayMoveSound(false);
                 }
             }
 
@@ -627,13 +627,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             internal void SaveVolumeMaster(OptionsListItem item)
             {
                 // "75" becomes 75. No clamp is applied, so "150" or "-10" is stored as given.
-                // UpdateVolume is skipped when MainViewModel or Sound is null, and VisitTemplate
+                // UpdateVolume is skipped when MainViewModel or Sound is null, and PlaySelectSound
                 // runs in every case. A parse failure throws before any of these steps.
                 _Settings.VolumeMaster = int.Parse(item.Value);
 
                 App.MainViewModel?.Sound?.UpdateVolume();
 
-                VisitTemplate();
+                PlaySelectSound();
             }
 
             internal void LoadVolumeMaster(OptionsListItem item)
@@ -683,11 +683,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
             internal void SaveVolumeStartupSound(OptionsListItem item)
             {
-                // The volume is stored first, then DeleteTemplate runs, the same call the
+                // The volume is stored first, then PlayStartupSound runs, the same call the
                 // startup-sound toggle makes.
                 _Settings.VolumeStartupSound = int.Parse(item.Value);
 
-                DeleteTemplate();
+                PlayStartupSound();
             }
 
             internal void LoadVolumeStartupSound(OptionsListItem item)
@@ -702,10 +702,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
             internal void SaveVolumeNavigationSound(OptionsListItem item)
             {
-                // ResolveTemplate gets false here. The two attract-mode volumes below pass true.
+                // PlayMoveSound gets false here. The two attract-mode volumes below pass true.
                 _Settings.VolumeNavigationSound = int.Parse(item.Value);
 
-                ResolveTemplate(false);
+                PlayMoveSound(false);
             }
 
             internal void LoadVolumeNavigationSound(OptionsListItem item)
@@ -722,7 +722,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 _Settings.VolumeSelectSound = int.Parse(item.Value);
 
-                VisitTemplate();
+                PlaySelectSound();
             }
 
             internal void LoadVolumeSelectSound(OptionsListItem item)
@@ -739,7 +739,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 _Settings.VolumeBackSound = int.Parse(item.Value);
 
-                StopTemplate();
+                PlayBackSound();
             }
 
             internal void LoadVolumeBackSound(OptionsListItem item)
@@ -754,11 +754,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
             internal void SaveVolumeAttractModeMaster(OptionsListItem item)
             {
-                // Attract-mode volumes call ResolveTemplate(true), unlike the plain navigation
+                // Attract-mode volumes call PlayMoveSound(true), unlike the plain navigation
                 // volume, which passes false.
                 _Settings.VolumeAttractModeMaster = int.Parse(item.Value);
 
-                ResolveTemplate(true);
+                PlayMoveSound(true);
             }
 
             internal void LoadVolumeAttractModeMaster(OptionsListItem item)
@@ -775,7 +775,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 _Settings.VolumeAttractModeNavigationSound = int.Parse(item.Value);
 
-                ResolveTemplate(true);
+                PlayMoveSound(true);
             }
 
             internal void LoadVolumeAttractModeNavigationSound(OptionsListItem item)

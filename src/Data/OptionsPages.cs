@@ -200,19 +200,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         /// this a silent no-op when there is no main view model or sound object yet, rather than
         /// throwing.
         /// </summary>
-        private static void VisitTemplate()
+        private static void PlaySelectSound()
         {
             if (!IsBuildingSoundPage)
                 App.MainViewModel?.Sound?.PlaySelect();
         }
 
-        private static void DeleteTemplate()
+        private static void PlayStartupSound()
         {
             if (!IsBuildingSoundPage)
                 App.MainViewModel?.Sound?.PlayStartup();
         }
 
-        private static void StopTemplate()
+        private static void PlayBackSound()
         {
             if (!IsBuildingSoundPage)
                 App.MainViewModel?.Sound?.PlayBack();
@@ -222,7 +222,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         /// isinit defaults to false and is passed straight to PlayMove. IsBuildingSoundPage suppresses
         /// this sound just as it does the other three.
         /// </summary>
-        private static void ResolveTemplate(bool isinit = false)
+        private static void PlayMoveSound(bool isinit = false)
         {
             if (!IsBuildingSoundPage)
                 App.MainViewModel?.Sound?.PlayMove(isinit);
