@@ -444,7 +444,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                     Strings.LabelVideoPlaybackEngine,
                     o => h.SaveVideoPlaybackEngine(o),
                     o => h.LoadVideoPlaybackEngine(o),
-                    CollectStruct,
+                    GetVideoPlaybackEngines,
                     null));
             }
 

@@ -33,7 +33,7 @@ public static partial class OptionsPages
                 BigBoxThemeListImporter.GetDictionary, null, true, true));
 
             ret.MenuItems.Add(new OptionsListItem(Strings.LabelDefaultView, h.SaveDefaultView, h.LoadDefaultView,
-                PublishStruct, null, true));
+                GetDefaultViews, null, true));
         }
 
         ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelRememberViewForEachPlatform, h.SaveRememberViewForEachPlatform, h.LoadRememberViewForEachPlatform,
@@ -52,7 +52,7 @@ public static partial class OptionsPages
             , true));
 
         ret.MenuItems.Add(new OptionsListItem(Strings.LabelWheelMinimumSpeed
-            , h.SaveWheelMinimumSpeed, h.LoadWheelMinimumSpeed, ReadStruct
+            , h.SaveWheelMinimumSpeed, h.LoadWheelMinimumSpeed, GetWheelMinimumSpeeds
             , h.GetGlobalWheelMinimumSpeed
             , true));
 
@@ -66,7 +66,7 @@ public static partial class OptionsPages
 
         ret.MenuItems.Add(new OptionsListItem(Strings.Label3dModelWheelMinimumSpeed,
             new Action<OptionsListItem>(_ => { }), new Action<OptionsListItem>(_ => { }),
-            UpdateStruct,
+            Get3dModelWheelMinimumSpeeds,
             () => 0.ToString(), true));
 
         ret.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelShowGamesListTitle, i => specific.ShowGamesListTitle = i.Value,

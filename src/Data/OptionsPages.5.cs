@@ -50,7 +50,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}, () => StartupThemes, () => string.Empty, true, false));
 			optionsPage.MenuItems.Add(new OptionsListItem(Strings.LabelMinimumStartupScreenDisplayTime, delegate(OptionsListItem item)
 			{
-				// item.Value is the list key, not the label. With PatchStruct the key is in
+				// item.Value is the list key, not the label. With GetMinimumDisplayTimes the key is in
 				// milliseconds, so "3000" parses to 3000. Keys come from int.ToString and contain
 				// only digits, so int.Parse reads them back.
 				global.MinimumStartupScreenDisplayTime = int.Parse(item.Value);
@@ -58,7 +58,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}, delegate(OptionsListItem item)
 			{
 				item.Value = specific.MinimumStartupScreenDisplayTime.ToString();
-			}, () => PatchStruct(), () => string.Empty, true, false));
+			}, () => GetMinimumDisplayTimes(), () => string.Empty, true, false));
 			optionsPage.MenuItems.Add(new OptionsListItem(Strings.LabelMinimumShutdownScreenDisplayTime, delegate(OptionsListItem item)
 			{
 				global.MinimumShutdownScreenDisplayTime = int.Parse(item.Value);
@@ -66,7 +66,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}, delegate(OptionsListItem item)
 			{
 				item.Value = specific.MinimumShutdownScreenDisplayTime.ToString();
-			}, () => PatchStruct(), () => string.Empty, true, false));
+			}, () => GetMinimumDisplayTimes(), () => string.Empty, true, false));
 			optionsPage.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelHideMouseCursorOnStartupScreens, delegate(OptionsCheckBoxItem item)
 			{
 				global.HideMouseCursorOnStartupScreens = item.Value;
@@ -139,14 +139,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 		public static Dictionary<string, string> PauseThemes => (from path in Directory.GetDirectories(Path.Combine(NamingHelper.RootFolder, "PauseThemes"))
 			select Path.GetFileName(path)).ToDictionary((string name) => name, (string name) => (!m_BuildingViewsPage) ? $"{name} {Strings.LabelImportBranches}" : name);
 
-		private static Dictionary<string, string> RestartTemplate()
+		private static Dictionary<string, string> GetSoundPacks()
 		{
 			// Same layout over the Sounds folder.
 			return (from path in Directory.GetDirectories(Path.Combine(NamingHelper.RootFolder, "Sounds"))
 				select Path.GetFileName(path)).ToDictionary((string name) => (!m_BuildingViewsPage) ? $"{name} {Strings.LabelRemovePlatformMedia}" : name);
 		}
 
-		private static Dictionary<string, string> DisableTemplate()
+		private static Dictionary<string, string> GetScreens()
 		{
 			// Keys are zero-based screen indexes and labels are one-based. Screen 0 is shown with
 			// ValueScreen formatted with 1. The list size follows the screens attached at call
@@ -160,10 +160,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			return dictionary;
 		}
 
-		private static Dictionary<string, string> QueryTemplate()
+		private static Dictionary<string, string> GetMarqueeScreens()
 		{
 			// "-1" is added first so "none" sits ahead of the real screens. The screens then
-			// follow with the same zero-based keys as DisableTemplate.
+			// follow with the same zero-based keys as GetScreens.
 			Dictionary<string, string> dictionary = new Dictionary<string, string>
 			{
 				{
@@ -179,7 +179,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			return dictionary;
 		}
 
-		private static Dictionary<string, string> AddTemplate()
+		private static Dictionary<string, string> GetMarqueeScreenCompatibilityModes()
 		{
 			// Keys are enum member names. Renaming a MarqueeScreenCompatibilityMode member changes
 			// the key that item.Value carries.
@@ -220,7 +220,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> ConnectTemplate()
+		private static Dictionary<string, string> GetAttractModeDelays()
 		{
 			// Keys are seconds: 30 up to 600, which is ten minutes.
 			return new Dictionary<string, string>
@@ -252,7 +252,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> IncludeTemplate()
+		private static Dictionary<string, string> GetPercentagesInTens()
 		{
 			// Keys are whole percentages in steps of 10, from 0 to 100.
 			return new Dictionary<string, string>
@@ -304,7 +304,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> NewTemplate()
+		private static Dictionary<string, string> GetImageQualities()
 		{
 			Dictionary<string, string> dictionary;
 			// Only when Root.TotalRam exceeds 10,000,000,000 does the list offer 600 and 800.
@@ -333,7 +333,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			return dictionary;
 		}
 
-		private static Dictionary<string, string> GetTemplate()
+		private static Dictionary<string, string> GetFrameRates()
 		{
 			// Keys are frames per second. Entries are listed in insertion order, so 60 appears
 			// before 50.
@@ -382,7 +382,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> RevertTemplate()
+		private static Dictionary<string, string> GetPercentageLabelsInFives()
 		{
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
 			// Step 5 from 0 to 100 inclusive gives 21 entries, each formatted through
@@ -394,7 +394,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			return dictionary;
 		}
 
-		private static Dictionary<string, string> CollectStruct()
+		private static Dictionary<string, string> GetVideoPlaybackEngines()
 		{
 			// Keys are the player names as plain text, and only the labels are localized.
 			return new Dictionary<string, string>
@@ -410,7 +410,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> EnableStruct()
+		private static Dictionary<string, string> GetThemeViewSwitchingTimes()
 		{
 			// Keys are seconds, from 10 up to 1800, which is thirty minutes.
 			return new Dictionary<string, string>
@@ -454,7 +454,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> PatchStruct()
+		private static Dictionary<string, string> GetMinimumDisplayTimes()
 		{
 			// Keys are milliseconds. 1000 is one second and 5000 is five seconds. These feed the
 			// startup and shutdown minimum display times.
@@ -483,7 +483,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> TestStruct()
+		private static Dictionary<string, string> GetAttractModeTimesPerMovement()
 		{
 			// Keys are seconds, from 5 up to 300.
 			return new Dictionary<string, string>
@@ -527,7 +527,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> PostStruct()
+		private static Dictionary<string, string> GetAttractModeMaximumSpeeds()
 		{
 			// Keys are milliseconds, from 10 to 70 in steps of 10.
 			return new Dictionary<string, string>
@@ -563,7 +563,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> ForgotStruct()
+		private static Dictionary<string, string> GetAttractModeMinimumSpeeds()
 		{
 			// Keys are milliseconds and are listed from 300 down to 100.
 			return new Dictionary<string, string>
@@ -591,7 +591,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> OrderStruct()
+		private static Dictionary<string, string> GetImageGroups()
 		{
 			// Like the theme lists, the label is the key and the group code is the value. A group
 			// with no ImageInfo gets no bracketed system name. Two groups producing the same label
@@ -608,7 +608,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			});
 		}
 
-		private static Dictionary<string, string> FlushStruct()
+		private static Dictionary<string, string> GetPercentagesInFives()
 		{
 			// Keys are whole percentages in steps of 5, from 0 to 100, which gives 21 entries.
 			return new Dictionary<string, string>
@@ -700,7 +700,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> PublishStruct()
+		private static Dictionary<string, string> GetDefaultViews()
 		{
 			// Keys are fixed English view names and are what item.Value carries. Only the labels
 			// are localized.
@@ -769,9 +769,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> ReadStruct()
+		private static Dictionary<string, string> GetWheelMinimumSpeeds()
 		{
-			// Same keys as UpdateStruct. Only the labels for 200 and 400 differ, marking which one
+			// Same keys as Get3dModelWheelMinimumSpeeds. Only the labels for 200 and 400 differ, marking which one
 			// is the default.
 			return new Dictionary<string, string>
 			{
@@ -806,7 +806,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static Dictionary<string, string> UpdateStruct()
+		private static Dictionary<string, string> Get3dModelWheelMinimumSpeeds()
 		{
 			return new Dictionary<string, string>
 			{

@@ -30,7 +30,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 {
                     new OptionsCheckBoxItem (Strings.LabelIgnoreThemeMarqueeViews, i => s.MarqueeIgnoreThemeViews = i.Value, i => i.Value = s.MarqueeIgnoreThemeViews),
                     new OptionsCheckBoxItem (Strings.LabelStretchMarqueeImages, i => s.MarqueeStretchImages = i.Value, i => i.Value = s.MarqueeStretchImages),
-                    new OptionsListItem (Strings.LabelWonkyMarqueeScreenHardwareCompatibilityMode, i => s.MarqueeScreenCompatibilityMode = System.Enum.Parse<MarqueeScreenCompatibilityMode>(i.Value), i => i.Value = s.MarqueeScreenCompatibilityMode.ToString(), AddTemplate)
+                    new OptionsListItem (Strings.LabelWonkyMarqueeScreenHardwareCompatibilityMode, i => s.MarqueeScreenCompatibilityMode = System.Enum.Parse<MarqueeScreenCompatibilityMode>(i.Value), i => i.Value = s.MarqueeScreenCompatibilityMode.ToString(), GetMarqueeScreenCompatibilityModes)
                 }
             };
 
@@ -61,10 +61,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 {
                     new OptionsCheckBoxItem (Strings.LabelEnableAttractMode, i => s.EnableAttractMode = i.Value, i => i.Value = s.EnableAttractMode),
                     new OptionsCheckBoxItem (Strings.LabelSwitchBetweenPlatformsFilters, i => s.AttractModeSwitchFilters = i.Value, i => i.Value = s.AttractModeSwitchFilters),
-                    new OptionsListItem (Strings.LabelWaitTime, i => s.AttractModeDelay = int.Parse(i.Value), i => i.Value = s.AttractModeDelay.ToString(), ConnectTemplate),
-                    new OptionsListItem (Strings.LabelTimePerMovement, i => s.AttractModeTimePerMovement = int.Parse(i.Value), i => i.Value = s.AttractModeTimePerMovement.ToString(), TestStruct),
-                    new OptionsListItem (Strings.LabelMaximumSpeed, i => s.AttractModeMaximumSpeed = int.Parse(i.Value), i => i.Value = s.AttractModeMaximumSpeed.ToString(), PostStruct),
-                    new OptionsListItem (Strings.LabelMinimumSpeed, i => s.AttractModeMinimumSpeed = int.Parse(i.Value), i => i.Value = s.AttractModeMinimumSpeed.ToString(), ForgotStruct),
+                    new OptionsListItem (Strings.LabelWaitTime, i => s.AttractModeDelay = int.Parse(i.Value), i => i.Value = s.AttractModeDelay.ToString(), GetAttractModeDelays),
+                    new OptionsListItem (Strings.LabelTimePerMovement, i => s.AttractModeTimePerMovement = int.Parse(i.Value), i => i.Value = s.AttractModeTimePerMovement.ToString(), GetAttractModeTimesPerMovement),
+                    new OptionsListItem (Strings.LabelMaximumSpeed, i => s.AttractModeMaximumSpeed = int.Parse(i.Value), i => i.Value = s.AttractModeMaximumSpeed.ToString(), GetAttractModeMaximumSpeeds),
+                    new OptionsListItem (Strings.LabelMinimumSpeed, i => s.AttractModeMinimumSpeed = int.Parse(i.Value), i => i.Value = s.AttractModeMinimumSpeed.ToString(), GetAttractModeMinimumSpeeds),
                     new OptionsCheckBoxItem (Strings.LabelPlayMoveWhileInAttractMode, i => s.PlayMoveInAttractMode = i.Value, i => i.Value = s.PlayMoveInAttractMode)
                 }
             };
@@ -74,7 +74,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 MenuItems =
                 {
-                    new OptionsListItem (Strings.LabelTimeBetweenThemeViewSwitching, i => s.ThemesDemoSecondsBetweenThemeViewSwitching = int.Parse(i.Value), i => i.Value = s.ThemesDemoSecondsBetweenThemeViewSwitching.ToString(), EnableStruct, requiresPremium: true),
+                    new OptionsListItem (Strings.LabelTimeBetweenThemeViewSwitching, i => s.ThemesDemoSecondsBetweenThemeViewSwitching = int.Parse(i.Value), i => i.Value = s.ThemesDemoSecondsBetweenThemeViewSwitching.ToString(), GetThemeViewSwitchingTimes, requiresPremium: true),
                     new OptionsCheckBoxItem (Strings.LabelShowDetailsNotification, i => s.ThemesDemoShowDetailsNotification = i.Value, i => i.Value = s.ThemesDemoShowDetailsNotification, requiresPremium: true),
                     new OptionsCheckBoxItem (Strings.LabelFadeDetailsNotification, i => s.ThemesDemoFadeDetailsNotification = i.Value, i => i.Value = s.ThemesDemoFadeDetailsNotification, requiresPremium: true),
                     new OptionsCheckBoxItem (Strings.LabelExcludeDefaultTheme, i => s.ThemesDemoExcludeDefaultTheme = i.Value, i => i.Value = s.ThemesDemoExcludeDefaultTheme, requiresPremium: true),
@@ -153,13 +153,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                     Strings.LabelPrimaryScreen,
                     i => h.SavePrimaryMonitorIndex(i),
                     i => h.LoadPrimaryMonitorIndex(i),
-                    DisableTemplate,
+                    GetScreens,
                     () => h.GetGlobalPrimaryMonitorIndex()));
                 page.MenuItems.Add(new OptionsListItem(
                     Strings.LabelMarqueeScreen,
                     i => h.SaveMarqueeMonitorIndex(i),
                     i => h.LoadMarqueeMonitorIndex(i),
-                    QueryTemplate,
+                    GetMarqueeScreens,
                     () => h.GetGlobalMarqueeMonitorIndex()));
                 // The label is picked once, when the page is built, from whether Explorer is the
                 // current shell. Toggling the shell does not relabel an open page; it changes only
@@ -186,7 +186,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // whole list.
             if (specific == null)
             {
-                page.MenuItems.Add(new OptionsListItem(Strings.LabelFrameRate, i => h.SaveFrameRate(i), i => h.LoadFrameRate(i), GetTemplate, () => h.GetGlobalFrameRate()));
+                page.MenuItems.Add(new OptionsListItem(Strings.LabelFrameRate, i => h.SaveFrameRate(i), i => h.LoadFrameRate(i), GetFrameRates, () => h.GetGlobalFrameRate()));
                 page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelUseBuiltInPdfReaderForManuals, i => h.SaveUseBuiltInPdfReaderForManuals(i), i => h.LoadUseBuiltInPdfReaderForManuals(i)));
                 page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelUseBuiltInPdfReaderForAdditionalAppPdfs, i => h.SaveUseBuiltInPdfReaderForAdditionalAppPdfs(i), i => h.LoadUseBuiltInPdfReaderForAdditionalAppPdfs(i)));
                 page.MenuItems.Add(new OptionsCheckBoxItem(Strings.LabelAllowSleep, i => h.SaveAllowSleep(i), i => h.LoadAllowSleep(i)));
