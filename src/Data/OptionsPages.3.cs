@@ -126,10 +126,10 @@ public static partial class OptionsPages
             new OptionsButtonItem(Strings.LabelRefreshAllImages,
                 (_, _) => RefreshAllImages(), false),
             new OptionsButtonItem(Strings.LabelForcePopulateAllGameWheelImages,
-                (_, _) => RemoveTemplate(),
+                (_, _) => ForcePopulateAllGameWheelImages(),
                 false),
             new OptionsButtonItem(Strings.LabelForcePopulateAllCoverFlowImages,
-                (_, _) => SelectTemplate(),
+                (_, _) => ForcePopulateAllCoverFlowImages(),
                 false),
         }
     };

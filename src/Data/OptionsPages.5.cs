@@ -841,7 +841,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			};
 		}
 
-		private static void CalcTemplate()
+		private static void QueueClearLastGames()
 		{
 			// The wait message is shown first, and the reset itself runs later through
 			// Threading.Queue.
@@ -861,7 +861,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			});
 		}
 
-		private static void SearchTemplate()
+		private static void QueueClearLastPlatform()
 		{
 			App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, allowClose: false, 0.5f, 0.34f, null, null);
 			Threading.Queue(delegate
@@ -945,7 +945,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			});
 		}
 
-		private static void MoveTemplate()
+		private static void QueueResetPlatformPlaylistThemes()
 		{
 			App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, null, allowClose: false, 0.5f, 0.34f, null, null);
 			Threading.Queue(delegate
@@ -967,9 +967,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			});
 		}
 
-		private static void CalculateTemplate()
+		private static void ClearLastGames()
 		{
-			// This is the direct version of CalcTemplate. It shows no message, queues nothing, and
+			// This is the direct version of QueueClearLastGames. It shows no message, queues nothing, and
 			// also tolerates a null DataManager.
 			ConcurrentDictionary<string, PlatformBase> platforms = Root.DataManager?.Platforms;
 			if (platforms == null)
@@ -982,9 +982,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}
 		}
 
-		private static void LoginTemplate()
+		private static void ClearLastPlatform()
 		{
-			// This is the direct version of SearchTemplate, and it also tolerates a null
+			// This is the direct version of QueueClearLastPlatform, and it also tolerates a null
 			// DataManager.
 			BigBoxSettings settings = Root.DataManager?.GetGlobalBigBoxSettings();
 			if (settings != null)
@@ -1010,7 +1010,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}
 		}
 
-		private static void SortTemplate(bool usedef)
+		private static void ForcePopulateMissingMedia(bool usedef)
 		{
 			// With no main view model, nothing is shown and nothing is processed.
 			if (App.MainViewModel == null)
@@ -1049,14 +1049,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}, false));
 		}
 
-		private static void RemoveTemplate()
+		private static void ForcePopulateAllGameWheelImages()
 		{
-			App.MainViewModel.ShowPopup(new ForcePopulateViewModel(Strings.MessageForcePopulateGameWheelImages, ViewTemplate, true));
+			App.MainViewModel.ShowPopup(new ForcePopulateViewModel(Strings.MessageForcePopulateGameWheelImages, PopulateGameWheelImages, true));
 		}
 
-		private static void ViewTemplate(Action<int, int> key, Func<bool> pred)
+		private static void PopulateGameWheelImages(Action<int, int> key, Func<bool> pred)
 		{
-			// Same loop as SortTemplate but always with "Clear Logos". The save is posted at Input
+			// Same loop as ForcePopulateMissingMedia but always with "Clear Logos". The save is posted at Input
 			// priority rather than Background.
 			List<GameBase> list = Root.DataManager.Games.Values.ToList();
 			int num = 0;
@@ -1077,9 +1077,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 			}, DispatcherPriority.Input);
 		}
 
-		private static void SelectTemplate()
+		private static void ForcePopulateAllCoverFlowImages()
 		{
-			App.MainViewModel.ShowPopup(new ForcePopulateViewModel(Strings.MessageForcePopulateCoverFlowImages, RunTemplate, true));
+			App.MainViewModel.ShowPopup(new ForcePopulateViewModel(Strings.MessageForcePopulateCoverFlowImages, PopulateCoverFlowImages, true));
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 {
     public static partial class OptionsPages
     {
-        static void RunTemplate(Action<int,int> item, Func<bool> cont)
+        static void PopulateCoverFlowImages(Action<int,int> item, Func<bool> cont)
         {
             // Copied to a list so the count used for the total stays fixed during the loop.
             List<Unbroken.ValtaLor.Data.GameBase> games = Root.DataManager.Games.Values.ToList();

@@ -97,11 +97,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 settings.RememberLastGame = item.Value;
 
-                // Only turning the option off calls CalculateTemplate. Turning it on just stores
+                // Only turning the option off calls ClearLastGames. Turning it on just stores
                 // true.
                 if (!item.Value)
                 {
-                    CalculateTemplate();
+                    ClearLastGames();
                 }
             }
 
@@ -114,10 +114,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 settings.RememberLastPlatform = item.Value;
 
-                // Only turning the option off calls LoginTemplate. Turning it on just stores true.
+                // Only turning the option off calls ClearLastPlatform. Turning it on just stores true.
                 if (!item.Value)
                 {
-                    LoginTemplate();
+                    ClearLastPlatform();
                 }
             }
 
@@ -175,12 +175,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             {
                 settings.HideGamesMissingVideos = item.Value;
 
-                // Only enabling this hide filter calls SortTemplate(false). Disabling it stores
+                // Only enabling this hide filter calls ForcePopulateMissingMedia(false). Disabling it stores
                 // false with no further call. The other HideGamesMissing handlers below follow the
                 // same rule.
                 if (item.Value)
                 {
-                    SortTemplate(false);
+                    ForcePopulateMissingMedia(false);
                 }
             }
 
@@ -200,7 +200,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
                 if (item.Value)
                 {
-                    SortTemplate(false);
+                    ForcePopulateMissingMedia(false);
                 }
             }
 
@@ -220,7 +220,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
                 if (item.Value)
                 {
-                    SortTemplate(false);
+                    ForcePopulateMissingMedia(false);
                 }
             }
 
@@ -240,7 +240,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
                 if (item.Value)
                 {
-                    SortTemplate(false);
+                    ForcePopulateMissingMedia(false);
                 }
             }
 
@@ -260,7 +260,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
                 if (item.Value)
                 {
-                    SortTemplate(false);
+                    ForcePopulateMissingMedia(false);
                 }
             }
 
