@@ -114,7 +114,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 {
                     new OptionsButtonItem(
                         string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.LabelResetThemeSpecificSettings,
-                            theme), (i, vm) => InterruptAttr(theme))
+                            theme), (i, vm) => ResetThemeSpecificSettings(theme))
                 }
             };
 
@@ -122,7 +122,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         /// Copies every global setting into the theme's own settings object (the one the open theme
         /// options screen edits and saves), then reloads that screen's pages.
         /// </summary>
-        private static void InterruptAttr(string theme)
+        private static void ResetThemeSpecificSettings(string theme)
         {
             BigBoxSettings global = Root.DataManager.GetGlobalBigBoxSettings();
             BigBoxSettings specific = Root.DataManager.GetThemeSpecificBigBoxSettings(theme);
