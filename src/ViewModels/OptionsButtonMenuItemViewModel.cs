@@ -12,17 +12,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     /// </summary>
     public class OptionsButtonMenuItemViewModel : OptionsMenuItemViewModelBase
     {
-        private readonly OptionsButtonItem m_Schema;
+        private readonly OptionsButtonItem m_Item;
 
         public OptionsButtonMenuItemViewModel(OptionsButtonItem item)
         {
-            m_Schema = item;
+            m_Item = item;
             RequiresPremium = item.RequiresPremium;
         }
 
         public string Name
         {
-            get { return m_Schema.Name; }
+            get { return m_Item.Name; }
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             {
                 // PressAction may be null. It receives both the schema item and this view model,
                 // so the action can call RefreshName after renaming the item.
-                m_Schema.PressAction?.Invoke(m_Schema, this);
+                m_Item.PressAction?.Invoke(m_Item, this);
             }
 
             return true;

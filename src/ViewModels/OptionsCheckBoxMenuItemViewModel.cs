@@ -13,24 +13,24 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     /// </summary>
     public class OptionsCheckBoxMenuItemViewModel : OptionsMenuItemViewModelBase
     {
-        private readonly OptionsCheckBoxItem m_Schema;
+        private readonly OptionsCheckBoxItem m_Item;
 
         private string m_Name;
 
         public OptionsCheckBoxMenuItemViewModel(OptionsCheckBoxItem item)
         {
-            m_Schema = item;
+            m_Item = item;
             RequiresPremium = item.RequiresPremium;
 
             // The name carries " * " only when an original-value function exists and reports a
             // value other than the current one. The unmarked form keeps one leading space.
-            if (m_Schema.GetOriginalValueFunction != null && m_Schema.GetOriginalValueFunction() != m_Schema.Value)
+            if (m_Item.GetOriginalValueFunction != null && m_Item.GetOriginalValueFunction() != m_Item.Value)
             {
-                Name = " * " + m_Schema.Name;
+                Name = " * " + m_Item.Name;
             }
             else
             {
-                Name = " " + m_Schema.Name;
+                Name = " " + m_Item.Name;
             }
         }
 
@@ -55,20 +55,20 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// </summary>
         public bool IsChecked
         {
-            get => m_Schema.Value;
+            get => m_Item.Value;
             set
             {
                 // The value goes to the schema at once. The marker is rebuilt on every set, so
                 // toggling back to the original value removes the " * ".
-                m_Schema.Value = value;
+                m_Item.Value = value;
                 NotifyOfPropertyChange(() => IsChecked);
-                if (m_Schema.GetOriginalValueFunction != null && m_Schema.GetOriginalValueFunction() != m_Schema.Value)
+                if (m_Item.GetOriginalValueFunction != null && m_Item.GetOriginalValueFunction() != m_Item.Value)
                 {
-                    Name = " * " + m_Schema.Name;
+                    Name = " * " + m_Item.Name;
                 }
                 else
                 {
-                    Name = " " + m_Schema.Name;
+                    Name = " " + m_Item.Name;
                 }
             }
         }
@@ -90,7 +90,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 IsChecked = !IsChecked;
             }
 
-            return m_Schema.PlayDefaultSound;
+            return m_Item.PlayDefaultSound;
         }
 
         public override void AttachView(object view, object context = null)

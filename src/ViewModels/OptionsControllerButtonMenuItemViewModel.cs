@@ -15,7 +15,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     /// </summary>
     public class OptionsControllerButtonMenuItemViewModel : OptionsMenuItemViewModelBase
     {
-        private readonly OptionsControllerBindingItem m_Schema;
+        private readonly OptionsControllerBindingItem m_Item;
 
         /// <summary>
         /// Stays false until a status with no input arrives. Buttons still held when capture
@@ -27,7 +27,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
         public OptionsControllerButtonMenuItemViewModel(OptionsControllerBindingItem item)
         {
-            m_Schema = item;
+            m_Item = item;
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// </summary>
         public string Name
         {
-            get { return m_Schema.Name; }
+            get { return m_Item.Name; }
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// </summary>
         public string Text
         {
-            get { return m_Schema.Text; }
+            get { return m_Item.Text; }
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 TakingInput = false;
                 m_WaitingForInput = false;
                 App.MainViewModel.HidePopup();
-                m_Schema.ClearBindings();
+                m_Item.ClearBindings();
                 NotifyOfPropertyChange(() => TakingInput);
                 NotifyOfPropertyChange(() => Text);
                 App.ProcessGameControllersOverride = null;
@@ -106,7 +106,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     App.MainViewModel.HidePopup();
                     // The pair is added, not substituted, so earlier bindings remain. Only Escape
                     // clears them.
-                    m_Schema.AddBindingPair(button, modifier);
+                    m_Item.AddBindingPair(button, modifier);
                     NotifyOfPropertyChange(() => TakingInput);
                     NotifyOfPropertyChange(() => Text);
                     App.ProcessGameControllersOverride = null;

@@ -16,7 +16,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     /// </summary>
     public class OptionsKeyboardMappingMenuItemViewModel : OptionsMenuItemViewModelBase
     {
-        private readonly OptionsKeyboardMappingItem m_Schema;
+        private readonly OptionsKeyboardMappingItem m_Item;
 
         /// <summary>
         /// Identifies the current capture. It is renewed on every Enter and every key read, so an
@@ -28,7 +28,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
         public OptionsKeyboardMappingMenuItemViewModel(OptionsKeyboardMappingItem item)
         {
-            m_Schema = item;
+            m_Item = item;
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// </summary>
         public string Name
         {
-            get { return m_Schema.Name; }
+            get { return m_Item.Name; }
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// </summary>
         public string Text
         {
-            get { return m_TakingInput ? Strings.LabelPressKeyOrWait : m_Schema.Text; }
+            get { return m_TakingInput ? Strings.LabelPressKeyOrWait : m_Item.Text; }
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 return;
             }
             TakingInput = false;
-            m_Schema.SetAllValues(0, 0, 0, 0);
+            m_Item.SetAllValues(0, 0, 0, 0);
             NotifyOfPropertyChange(() => TakingInput);
             NotifyOfPropertyChange(() => Text);
             App.HandleKeyDownOverride = null;
@@ -102,9 +102,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             var intKey = (int)key;
 
             // In single mode, each key replaces whatever was set before.
-            if (!m_Schema.Multiple)
+            if (!m_Item.Multiple)
             {
-                m_Schema.SetAllValues(intKey, 0, 0, 0);
+                m_Item.SetAllValues(intKey, 0, 0, 0);
                 NotifyOfPropertyChange(() => TakingInput);
                 NotifyOfPropertyChange(() => Text);
                 App.HandleKeyDownOverride = null;
@@ -114,31 +114,31 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // A key already in the set resets the mapping to that key alone. Otherwise the key
             // fills the first empty slot, and when all four slots are full the mapping starts
             // over. Example: 5,7,0,0 plus key 9 gives 5,7,9,0; then key 7 gives 7,0,0,0.
-            if (m_Schema.Value1 == intKey || m_Schema.Value2 == intKey || m_Schema.Value3 == intKey || m_Schema.Value4 == intKey)
+            if (m_Item.Value1 == intKey || m_Item.Value2 == intKey || m_Item.Value3 == intKey || m_Item.Value4 == intKey)
             {
-                m_Schema.SetAllValues(intKey, 0, 0, 0);
+                m_Item.SetAllValues(intKey, 0, 0, 0);
             }
             else
             {
-                if (m_Schema.Value1 == 0)
+                if (m_Item.Value1 == 0)
                 {
-                    m_Schema.SetAllValues(intKey, m_Schema.Value2, m_Schema.Value3, m_Schema.Value4);
+                    m_Item.SetAllValues(intKey, m_Item.Value2, m_Item.Value3, m_Item.Value4);
                 }
-                else if (m_Schema.Value2 == 0)
+                else if (m_Item.Value2 == 0)
                 {
-                    m_Schema.SetAllValues(m_Schema.Value1, intKey, m_Schema.Value3, m_Schema.Value4);
+                    m_Item.SetAllValues(m_Item.Value1, intKey, m_Item.Value3, m_Item.Value4);
                 }
-                else if (m_Schema.Value3 == 0)
+                else if (m_Item.Value3 == 0)
                 {
-                    m_Schema.SetAllValues(m_Schema.Value1, m_Schema.Value2, intKey, m_Schema.Value4);
+                    m_Item.SetAllValues(m_Item.Value1, m_Item.Value2, intKey, m_Item.Value4);
                 }
-                else if (m_Schema.Value4 == 0)
+                else if (m_Item.Value4 == 0)
                 {
-                    m_Schema.SetAllValues(m_Schema.Value1, m_Schema.Value2, m_Schema.Value3, intKey);
+                    m_Item.SetAllValues(m_Item.Value1, m_Item.Value2, m_Item.Value3, intKey);
                 }
                 else
                 {
-                    m_Schema.SetAllValues(intKey, 0, 0, 0);
+                    m_Item.SetAllValues(intKey, 0, 0, 0);
                 }
             }
 

@@ -13,24 +13,24 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     /// </summary>
     public class OptionsListMenuItemViewModel : OptionsMenuItemViewModelBase
     {
-        private readonly OptionsListItem m_Schema;
+        private readonly OptionsListItem m_Item;
 
         private string m_Text;
 
         public OptionsListMenuItemViewModel(OptionsListItem item)
         {
-            m_Schema = item;
+            m_Item = item;
             RequiresPremium = item.RequiresPremium;
 
             // The "* " goes before the name inside the colon pair. Strings are compared by value,
             // and the label shows the schema's Text rather than the raw Value.
-            if (m_Schema.GetOriginalValueFunction != null && m_Schema.GetOriginalValueFunction() != m_Schema.Value)
+            if (m_Item.GetOriginalValueFunction != null && m_Item.GetOriginalValueFunction() != m_Item.Value)
             {
-                Text = string.Format(Strings.LabelColonPair, "* " + m_Schema.Name, m_Schema.Text);
+                Text = string.Format(Strings.LabelColonPair, "* " + m_Item.Name, m_Item.Text);
             }
             else
             {
-                Text = string.Format(Strings.LabelColonPair, m_Schema.Name, m_Schema.Text);
+                Text = string.Format(Strings.LabelColonPair, m_Item.Name, m_Item.Text);
             }
         }
 
@@ -54,17 +54,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         {
             if (RequiresPremium && !Root.StateManager.IsPremium)
             {
-                Telemetry.TrialPopupShown("OptionChange", m_Schema.Name);
+                Telemetry.TrialPopupShown("OptionChange", m_Item.Name);
                 App.MainViewModel.ShowTrialRestrictionPopup();
                 return true;
             }
 
             // Without any values no popup opens and false is returned. The popup opens with the
             // current value preselected.
-            if (m_Schema.Values.Count > 0)
+            if (m_Item.Values.Count > 0)
             {
-                App.MainViewModel.ShowPopup(new SelectOptionPopupViewModel<string>(string.Format(Strings.LabelSetValue, m_Schema.Name), OnValueSelected, m_Schema.Values, m_Schema.Value));
-                return m_Schema.PlayDefaultSound;
+                App.MainViewModel.ShowPopup(new SelectOptionPopupViewModel<string>(string.Format(Strings.LabelSetValue, m_Item.Name), OnValueSelected, m_Item.Values, m_Item.Value));
+                return m_Item.PlayDefaultSound;
             }
 
             return false;
@@ -78,53 +78,53 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         {
             if (RequiresPremium && !Root.StateManager.IsPremium)
             {
-                Telemetry.TrialPopupShown("OptionChange", m_Schema.Name);
+                Telemetry.TrialPopupShown("OptionChange", m_Item.Name);
                 App.MainViewModel.ShowTrialRestrictionPopup();
                 return true;
             }
 
-            if (m_Schema.Values.Count == 0)
+            if (m_Item.Values.Count == 0)
             {
                 return false;
             }
 
             // The marker is rebuilt after every step, so stepping back to the original value
             // removes it.
-            m_Schema.Previous();
-            if (m_Schema.GetOriginalValueFunction != null && m_Schema.GetOriginalValueFunction() != m_Schema.Value)
+            m_Item.Previous();
+            if (m_Item.GetOriginalValueFunction != null && m_Item.GetOriginalValueFunction() != m_Item.Value)
             {
-                Text = string.Format(Strings.LabelColonPair, "* " + m_Schema.Name, m_Schema.Text);
+                Text = string.Format(Strings.LabelColonPair, "* " + m_Item.Name, m_Item.Text);
             }
             else
             {
-                Text = string.Format(Strings.LabelColonPair, m_Schema.Name, m_Schema.Text);
+                Text = string.Format(Strings.LabelColonPair, m_Item.Name, m_Item.Text);
             }
 
-            return m_Schema.PlayDefaultSound;
+            return m_Item.PlayDefaultSound;
         }
 
         public bool OnRight()
         {
             if (RequiresPremium && !Root.StateManager.IsPremium)
             {
-                Telemetry.TrialPopupShown("OptionChange", m_Schema.Name);
+                Telemetry.TrialPopupShown("OptionChange", m_Item.Name);
                 App.MainViewModel.ShowTrialRestrictionPopup();
                 return true;
             }
 
-            if (m_Schema.Values.Count > 0)
+            if (m_Item.Values.Count > 0)
             {
-                m_Schema.Next();
-                if (m_Schema.GetOriginalValueFunction != null && m_Schema.GetOriginalValueFunction() != m_Schema.Value)
+                m_Item.Next();
+                if (m_Item.GetOriginalValueFunction != null && m_Item.GetOriginalValueFunction() != m_Item.Value)
                 {
-                    Text = string.Format(Strings.LabelColonPair, "* " + m_Schema.Name, m_Schema.Text);
+                    Text = string.Format(Strings.LabelColonPair, "* " + m_Item.Name, m_Item.Text);
                 }
                 else
                 {
-                    Text = string.Format(Strings.LabelColonPair, m_Schema.Name, m_Schema.Text);
+                    Text = string.Format(Strings.LabelColonPair, m_Item.Name, m_Item.Text);
                 }
 
-                return m_Schema.PlayDefaultSound;
+                return m_Item.PlayDefaultSound;
             }
 
             return false;
@@ -161,14 +161,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         {
             App.MainViewModel.HidePopup();
 
-            m_Schema.Value = value;
-            if (m_Schema.GetOriginalValueFunction != null && m_Schema.GetOriginalValueFunction() != m_Schema.Value)
+            m_Item.Value = value;
+            if (m_Item.GetOriginalValueFunction != null && m_Item.GetOriginalValueFunction() != m_Item.Value)
             {
-                Text = string.Format(Strings.LabelColonPair, "* " + m_Schema.Name, m_Schema.Text);
+                Text = string.Format(Strings.LabelColonPair, "* " + m_Item.Name, m_Item.Text);
             }
             else
             {
-                Text = string.Format(Strings.LabelColonPair, m_Schema.Name, m_Schema.Text);
+                Text = string.Format(Strings.LabelColonPair, m_Item.Name, m_Item.Text);
             }
         }
 
