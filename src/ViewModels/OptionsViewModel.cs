@@ -157,7 +157,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         public void Reload()
         {
             originalTheme = Root.DataManager.GetGlobalBigBoxSettings().Theme;
-            Threading.Invoke((Action)ReloadPages, DispatcherPriority.Background);
+            Threading.Invoke(ReloadPages, DispatcherPriority.Background);
         }
 
         public BindableCollection<MenuItemViewModel> MenuItems
@@ -273,7 +273,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 // The message goes up before the save is queued, so it is visible for the whole
                 // save.
                 mainModel.ShowMessage(Strings.MessagePleaseWait, null, false, 0.5f, 0.34f, null, null);
-                Threading.Queue((Action)SaveAndClose);
+                Threading.Queue(SaveAndClose);
                 // This is the only path that returns false; it means the screen is closing rather
                 // than handling the key.
                 return false;
@@ -517,7 +517,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         private void SaveAndClose()
         {
             Thread.Sleep(100);
-            Threading.Invoke((Action)ApplySettings, DispatcherPriority.Background);
+            Threading.Invoke(ApplySettings, DispatcherPriority.Background);
         }
 
         /// <summary>
@@ -537,13 +537,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             mainModel.InitializeController();
             mainModel.InitializeMouse();
             mainModel.NotifyOfPropertyChange<Unbroken.ValtaLor.Windows.Transitions.TransitionSelector>(() => mainModel.TransitionSelector);
-            Threading.Invoke((Action)(() => App.LoadThemePlugins(Root.DataManager.GetGlobalBigBoxSettings().Theme)), DispatcherPriority.Background);
+            Threading.Invoke(() => App.LoadThemePlugins(Root.DataManager.GetGlobalBigBoxSettings().Theme), DispatcherPriority.Background);
             mainModel.ShowSystem(true);
             App.AttractMode.Initialize();
             // Read once into a local so the queued lambda uses the settings as they were after the
             // save.
             var globalBigBoxSettings = Root.DataManager.GetGlobalBigBoxSettings();
-            Threading.Invoke((Action)(() => KeyboardAutomation.Initialize(globalBigBoxSettings.EnableKeyboardAutomation, globalBigBoxSettings.KeyboardAutomationHoldKey, globalBigBoxSettings.KeyboardAutomationCloseKey, globalBigBoxSettings.KeyboardAutomationStartKey, globalBigBoxSettings.KeyboardAutomationVolumeUpKey, globalBigBoxSettings.KeyboardAutomationVolumeDownKey, globalBigBoxSettings.KeyboardGamePause, globalBigBoxSettings.KeyboardAutomationGamePauseKey, App.MainViewModel.GamePause, App.MainViewModel.GamePauseValid, 0, globalBigBoxSettings.KeyboardAutomationScreenshot)), DispatcherPriority.Background);
+            Threading.Invoke(() => KeyboardAutomation.Initialize(globalBigBoxSettings.EnableKeyboardAutomation, globalBigBoxSettings.KeyboardAutomationHoldKey, globalBigBoxSettings.KeyboardAutomationCloseKey, globalBigBoxSettings.KeyboardAutomationStartKey, globalBigBoxSettings.KeyboardAutomationVolumeUpKey, globalBigBoxSettings.KeyboardAutomationVolumeDownKey, globalBigBoxSettings.KeyboardGamePause, globalBigBoxSettings.KeyboardAutomationGamePauseKey, App.MainViewModel.GamePause, App.MainViewModel.GamePauseValid, 0, globalBigBoxSettings.KeyboardAutomationScreenshot), DispatcherPriority.Background);
             // Plugins are told only when the global theme differs from the one recorded in Reload.
             if (originalTheme != Root.DataManager.GetGlobalBigBoxSettings().Theme)
             {
