@@ -69,7 +69,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             OptionsPage platformDetailsPage = OptionsPages.GetPlatformDetailsPage(globalBigBoxSettings, themeSpecificBigBoxSettings);
             // Index 0 is always Back. Its null page means selecting it shows no options page, and
             // the SelectedMenuItem getter makes it the default selection.
-            var newBindableCollection = new BindableCollection<MenuItemViewModel>
+            this.menuItems = new BindableCollection<MenuItemViewModel>
             {
                 new MenuItemViewModel(Strings.LabelBack, null, new MethodMenuAction(FireEscape)),
                 new MenuItemViewModel(thmePgSpecificPage.Name, new OptionsPageViewModel(thmePgSpecificPage), new MethodMenuAction(SelectFirstOptionIfNone)),
@@ -86,7 +86,6 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 new MenuItemViewModel(filtersDetailsPage.Name, new OptionsPageViewModel(filtersDetailsPage), new MethodMenuAction(SelectFirstOptionIfNone)),
                 new MenuItemViewModel(platformDetailsPage.Name, new OptionsPageViewModel(platformDetailsPage), new MethodMenuAction(SelectFirstOptionIfNone))
             };
-            this.menuItems = newBindableCollection;
         }
 
         /// <summary>
@@ -120,7 +119,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             OptionsPage gameControllersPage = OptionsPages.GetGameControllersPage(globalBigBoxSettings);
             OptionsPage gameControllerMappingsPage = OptionsPages.GetGameControllerMappingsPage();
             OptionsPage mousePage = OptionsPages.GetMousePage(globalBigBoxSettings);
-            var newBindableCollection = new BindableCollection<MenuItemViewModel>
+            this.menuItems = new BindableCollection<MenuItemViewModel>
             {
                 new MenuItemViewModel(Strings.LabelBack, null, new MethodMenuAction(FireEscape)),
                 new MenuItemViewModel(generalPage.Name, new OptionsPageViewModel(generalPage), new MethodMenuAction(SelectFirstOptionIfNone)),
@@ -146,7 +145,6 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 new MenuItemViewModel(gameControllerMappingsPage.Name, new OptionsPageViewModel(gameControllerMappingsPage), new MethodMenuAction(SelectFirstOptionIfNone)),
                 new MenuItemViewModel(mousePage.Name, new OptionsPageViewModel(mousePage), new MethodMenuAction(SelectFirstOptionIfNone))
             };
-            this.menuItems = newBindableCollection;
         }
 
         /// <summary>
@@ -303,9 +301,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 }
                 if (!held)
                 {
-                    OptionsPageViewModel optionsPageViewModel = currentOptionsPage;
                     var menu = currentOptionsPage.MenuItems;
-                    optionsPageViewModel.SelectedMenuItem = menu[menu.Count - 1];
+                    currentOptionsPage.SelectedMenuItem = menu[menu.Count - 1];
                     return true;
                 }
                 return false;
@@ -405,10 +402,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         public override bool OnPageUp()
         {
             int index = MenuItems.IndexOf(SelectedMenuItem);
-            int num = index;
             // Example: 8 visible rows, index 10 goes to 2. Index 8 or less goes straight to the
             // first item.
-            MenuItemViewModel destinationModule = index > visibleItemCount ? MenuItems[num - visibleItemCount] : MenuItems[0];
+            MenuItemViewModel destinationModule = index > visibleItemCount ? MenuItems[index - visibleItemCount] : MenuItems[0];
             if (SelectedMenuItem == destinationModule)
             {
                 return false;
