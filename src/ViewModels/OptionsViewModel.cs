@@ -54,7 +54,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             var themeSpecificBigBoxSettings = Root.DataManager.GetThemeSpecificBigBoxSettings(specificTheme);
             var globalBigBoxSettings = Root.DataManager.GetGlobalBigBoxSettings();
             themeSpecificSettings = themeSpecificBigBoxSettings;
-            OptionsPage thmePgSpecificPage = OptionsPages.GetThemeSpecificPage(specificTheme);
+            OptionsPage themeSpecificPage = OptionsPages.GetThemeSpecificPage(specificTheme);
             OptionsPage generalPage = OptionsPages.GetGeneralPage(globalBigBoxSettings, themeSpecificBigBoxSettings);
             OptionsPage viewsPage = OptionsPages.GetViewsPage(globalBigBoxSettings, themeSpecificBigBoxSettings);
             OptionsPage imagesPage = OptionsPages.GetImagesPage(globalBigBoxSettings, themeSpecificBigBoxSettings);
@@ -72,7 +72,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             this.menuItems = new BindableCollection<MenuItemViewModel>
             {
                 new MenuItemViewModel(Strings.LabelBack, null, new MethodMenuAction(FireEscape)),
-                new MenuItemViewModel(thmePgSpecificPage.Name, new OptionsPageViewModel(thmePgSpecificPage), new MethodMenuAction(SelectFirstOptionIfNone)),
+                new MenuItemViewModel(themeSpecificPage.Name, new OptionsPageViewModel(themeSpecificPage), new MethodMenuAction(SelectFirstOptionIfNone)),
                 new MenuItemViewModel(generalPage.Name, new OptionsPageViewModel(generalPage), new MethodMenuAction(SelectFirstOptionIfNone)),
                 new MenuItemViewModel(viewsPage.Name, new OptionsPageViewModel(viewsPage), new MethodMenuAction(SelectFirstOptionIfNone)),
                 new MenuItemViewModel(imagesPage.Name, new OptionsPageViewModel(imagesPage), new MethodMenuAction(SelectFirstOptionIfNone)),
