@@ -27,7 +27,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
         /// <summary>
         /// Premium-only items show the trial prompt instead of running the action. Both paths
-        /// return true, whereas the list and checkbox items return their schema's PlayDefaultSound.
+        /// return true, whereas the list and checkbox items return their item's PlayDefaultSound.
         /// </summary>
         public override bool OnEnter()
         {
@@ -38,7 +38,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
             else
             {
-                // PressAction may be null. It receives both the schema item and this view model,
+                // PressAction may be null. It receives both the options item and this view model,
                 // so the action can call RefreshName after renaming the item.
                 m_Item.PressAction?.Invoke(m_Item, this);
             }
@@ -47,8 +47,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         }
 
         /// <summary>
-        /// Name reads straight from the schema, so nothing raises a change for it on its own. Call
-        /// this after the schema's name changes.
+        /// Name reads straight from the item, so nothing raises a change for it on its own. Call
+        /// this after the item's name changes.
         /// </summary>
         public void RefreshName()
         {

@@ -58,7 +58,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             get => m_Item.Value;
             set
             {
-                // The value goes to the schema at once. The marker is rebuilt on every set, so
+                // The value goes to the item at once. The marker is rebuilt on every set, so
                 // toggling back to the original value removes the " * ".
                 m_Item.Value = value;
                 NotifyOfPropertyChange(() => IsChecked);
@@ -75,7 +75,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
         /// <summary>
         /// A premium-locked item returns true without toggling. Otherwise the return value is the
-        /// schema's PlayDefaultSound.
+        /// item's PlayDefaultSound.
         /// </summary>
         public override bool OnEnter()
         {

@@ -23,7 +23,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             RequiresPremium = item.RequiresPremium;
 
             // The "* " goes before the name inside the colon pair. Strings are compared by value,
-            // and the label shows the schema's Text rather than the raw Value.
+            // and the label shows the item's Text rather than the raw Value.
             if (m_Item.GetOriginalValueFunction != null && m_Item.GetOriginalValueFunction() != m_Item.Value)
             {
                 Text = string.Format(Strings.LabelColonPair, "* " + m_Item.Name, m_Item.Text);

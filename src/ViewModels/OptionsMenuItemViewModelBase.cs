@@ -8,7 +8,7 @@ using Unbroken.ValtaLor.Windows.BigBox.Data;
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 {
     /// <summary>
-    /// Subclasses copy RequiresPremium from their schema item and size their controls in AttachView
+    /// Subclasses copy RequiresPremium from their options item and size their controls in AttachView
     /// from the stored View.
     /// </summary>
     public abstract class OptionsMenuItemViewModelBase : PropertyChangedBase, IViewAware
