@@ -84,7 +84,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     {
       // A pair with the same binding and hold binding as an existing one is ignored, and nothing
       // is committed.
-      if (m_Pairs.Any<ControllerBindingPair>((Func<ControllerBindingPair, bool>) (bindingPair => bindingPair.Binding == binding && bindingPair.HoldBinding == holdBinding)))
+      if (m_Pairs.Any<ControllerBindingPair>(bindingPair => bindingPair.Binding == binding && bindingPair.HoldBinding == holdBinding))
         return;
       m_Pairs.Add(new ControllerBindingPair(binding, holdBinding));
       CommitBindings();
@@ -98,7 +98,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     {
       // The matching keys are copied to a list first, so the removals work on a fixed set while
       // the dictionary changes.
-      foreach (string key in Root.DataManager.InputBindings.Where<KeyValuePair<string, InputBinding>>((Func<KeyValuePair<string, InputBinding>, bool>) (p => p.Value.InputAction == InputAction)).Select<KeyValuePair<string, InputBinding>, string>((Func<KeyValuePair<string, InputBinding>, string>) (p => p.Key)).ToList<string>())
+      foreach (string key in Root.DataManager.InputBindings.Where<KeyValuePair<string, InputBinding>>(p => p.Value.InputAction == InputAction).Select<KeyValuePair<string, InputBinding>, string>(p => p.Key).ToList<string>())
       {
         InputBinding inputBinding;
         Root.DataManager.InputBindings.TryRemove(key, out inputBinding);
@@ -111,7 +111,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     {
       // Pairs are rebuilt from the store, so any pairs not committed are dropped.
       m_Pairs.Clear();
-      foreach (InputBinding inputBinding in ((IEnumerable<InputBinding>) Root.DataManager.InputBindings.Values).Where<InputBinding>((Func<InputBinding, bool>) (bi => bi.InputAction == InputAction)))
+      foreach (InputBinding inputBinding in Root.DataManager.InputBindings.Values.Where<InputBinding>(bi => bi.InputAction == InputAction))
         m_Pairs.Add(new ControllerBindingPair(inputBinding.ControllerBinding, inputBinding.ControllerHoldBinding));
     }
 

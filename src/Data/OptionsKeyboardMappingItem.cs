@@ -92,10 +92,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     {
       get
       {
-        string str1 = Value1 == 0 ? (string) null : ((Key) Value1).ToString();
-        string str2 = Value2 == 0 ? (string) null : ((Key) Value2).ToString();
-        string str3 = Value3 == 0 ? (string) null : ((Key) Value3).ToString();
-        string key = Value4 == 0 ? (string) null : ((Key) Value4).ToString();
+        string str1 = Value1 == 0 ? null : ((Key) Value1).ToString();
+        string str2 = Value2 == 0 ? null : ((Key) Value2).ToString();
+        string str3 = Value3 == 0 ? null : ((Key) Value3).ToString();
+        string key = Value4 == 0 ? null : ((Key) Value4).ToString();
         bool flag = false;
         StringBuilder stringBuilder = new StringBuilder();
         if (!string.IsNullOrEmpty(str1))

@@ -27,7 +27,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     /// The getter is called again on every read. A null getter gives an empty dictionary.
     /// </summary>
     public IReadOnlyDictionary<string, string> Values =>
-      (IReadOnlyDictionary<string, string>) (this.m_GetValues?.Invoke() ?? new Dictionary<string, string>());
+      this.m_GetValues?.Invoke() ?? new Dictionary<string, string>();
 
     public OptionsListItem(
       string name,
@@ -80,7 +80,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
     }
 
     public string Text =>
-      string.IsNullOrEmpty(Value) || !m_Values.ContainsKey(Value) ? (string) null : m_Values[Value];
+      string.IsNullOrEmpty(Value) || !m_Values.ContainsKey(Value) ? null : m_Values[Value];
 
     private Action<OptionsListItem> SaveAction => m_SaveAction;
 
@@ -94,12 +94,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         List<string> source = m_Values.Keys.ToList<string>();
         // Keys are ordered as numbers when both parse as int, so "2" comes before "10". Otherwise
         // the current culture decides.
-        source.Sort((Comparison<string>) ((value1, value2) =>
+        source.Sort((value1, value2) =>
         {
           int result1;
           int result2;
           return int.TryParse(value1, out result1) && int.TryParse(value2, out result2) ? result1.CompareTo(result2) : string.Compare(value1, value2, StringComparison.CurrentCulture);
-        }));
+        });
         int num = source.IndexOf(Value);
         // After the last key this wraps to the first.
         Value = source.Count > num + 1 ? source[num + 1] : source[0];
@@ -112,7 +112,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
           Value = key;
       }
       else
-        Value = (string) null;
+        Value = null;
     }
 
     public void Previous()
@@ -121,12 +121,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
       if (!string.IsNullOrEmpty(this.Value) && this.m_Values.ContainsKey(this.Value))
       {
         List<string> source = this.m_Values.Keys.ToList<string>();
-        source.Sort((Comparison<string>) ((value1, value2) =>
+        source.Sort((value1, value2) =>
         {
           int result1;
           int result2;
           return int.TryParse(value1, out result1) && int.TryParse(value2, out result2) ? result1.CompareTo(result2) : string.Compare(value1, value2, StringComparison.CurrentCulture);
-        }));
+        });
         int num = source.IndexOf(this.Value);
         // Before the first key this wraps to the last.
         this.Value = num > 0 ? source[num - 1] : source[source.Count - 1];
@@ -144,7 +144,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         }
       }
       else
-        this.Value = (string) null;
+        this.Value = null;
     }
     }
 }
