@@ -49,10 +49,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         /// </summary>
         public static ObservableCollection<OptionsPageItem> GetKeyboardPage()
         {
-            // itemOrder is the shared BigBoxSettings instance, not a copy. Every ItemWatcher below
+            // settings is the shared BigBoxSettings instance, not a copy. Every ItemWatcher below
             // assigns into it directly, and every ResetItemHandler reads back from it. A reset
             // therefore restores whatever the instance holds at that moment, not factory defaults.
-            var itemOrder = BigBoxSettings.Instance;
+            var settings = BigBoxSettings.Instance;
 
             
             // A new collection with new items is made on every call, so state held by one page's
@@ -68,16 +68,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                     Text = ResourceHelper.Get("OptionsKeyboardMappingStartAttractMode"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardStartAttractMode = item.Value1;
-                        itemOrder.KeyboardStartAttractMode2 = item.Value2;
-                        itemOrder.KeyboardStartAttractMode3 = item.Value3;
-                        itemOrder.KeyboardStartAttractMode4 = item.Value4;
+                        settings.KeyboardStartAttractMode = item.Value1;
+                        settings.KeyboardStartAttractMode2 = item.Value2;
+                        settings.KeyboardStartAttractMode3 = item.Value3;
+                        settings.KeyboardStartAttractMode4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardStartAttractMode,
-                    Value2 = itemOrder.KeyboardStartAttractMode2,
-                    Value3 = itemOrder.KeyboardStartAttractMode3,
-                    Value4 = itemOrder.KeyboardStartAttractMode4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardStartAttractMode, itemOrder.KeyboardStartAttractMode2, itemOrder.KeyboardStartAttractMode3, itemOrder.KeyboardStartAttractMode4)
+                    Value1 = settings.KeyboardStartAttractMode,
+                    Value2 = settings.KeyboardStartAttractMode2,
+                    Value3 = settings.KeyboardStartAttractMode3,
+                    Value4 = settings.KeyboardStartAttractMode4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardStartAttractMode, settings.KeyboardStartAttractMode2, settings.KeyboardStartAttractMode3, settings.KeyboardStartAttractMode4)
                 },
                 new OptionsKeyboardMappingItem
                 {
@@ -87,295 +87,295 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                         // All four slots are written on every change, so clearing a slot in the
                         // editor also clears the stored binding for that slot. The slot order here
                         // must match the order used for loading and reset.
-                        itemOrder.KeyboardWheelSpin = item.Value1;
-                        itemOrder.KeyboardWheelSpin2 = item.Value2;
-                        itemOrder.KeyboardWheelSpin3 = item.Value3;
-                        itemOrder.KeyboardWheelSpin4 = item.Value4;
+                        settings.KeyboardWheelSpin = item.Value1;
+                        settings.KeyboardWheelSpin2 = item.Value2;
+                        settings.KeyboardWheelSpin3 = item.Value3;
+                        settings.KeyboardWheelSpin4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardWheelSpin,
-                    Value2 = itemOrder.KeyboardWheelSpin2,
-                    Value3 = itemOrder.KeyboardWheelSpin3,
-                    Value4 = itemOrder.KeyboardWheelSpin4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardWheelSpin, itemOrder.KeyboardWheelSpin2, itemOrder.KeyboardWheelSpin3, itemOrder.KeyboardWheelSpin4)
+                    Value1 = settings.KeyboardWheelSpin,
+                    Value2 = settings.KeyboardWheelSpin2,
+                    Value3 = settings.KeyboardWheelSpin3,
+                    Value4 = settings.KeyboardWheelSpin4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardWheelSpin, settings.KeyboardWheelSpin2, settings.KeyboardWheelSpin3, settings.KeyboardWheelSpin4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowDiscoveryCenter"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowDiscoveryCenter = item.Value1;
-                        itemOrder.KeyboardShowDiscoveryCenter2 = item.Value2;
-                        itemOrder.KeyboardShowDiscoveryCenter3 = item.Value3;
-                        itemOrder.KeyboardShowDiscoveryCenter4 = item.Value4;
+                        settings.KeyboardShowDiscoveryCenter = item.Value1;
+                        settings.KeyboardShowDiscoveryCenter2 = item.Value2;
+                        settings.KeyboardShowDiscoveryCenter3 = item.Value3;
+                        settings.KeyboardShowDiscoveryCenter4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowDiscoveryCenter,
-                    Value2 = itemOrder.KeyboardShowDiscoveryCenter2,
-                    Value3 = itemOrder.KeyboardShowDiscoveryCenter3,
-                    Value4 = itemOrder.KeyboardShowDiscoveryCenter4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowDiscoveryCenter, itemOrder.KeyboardShowDiscoveryCenter2, itemOrder.KeyboardShowDiscoveryCenter3, itemOrder.KeyboardShowDiscoveryCenter4)
+                    Value1 = settings.KeyboardShowDiscoveryCenter,
+                    Value2 = settings.KeyboardShowDiscoveryCenter2,
+                    Value3 = settings.KeyboardShowDiscoveryCenter3,
+                    Value4 = settings.KeyboardShowDiscoveryCenter4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowDiscoveryCenter, settings.KeyboardShowDiscoveryCenter2, settings.KeyboardShowDiscoveryCenter3, settings.KeyboardShowDiscoveryCenter4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowAllGames"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowAllGames = item.Value1;
-                        itemOrder.KeyboardShowAllGames2 = item.Value2;
-                        itemOrder.KeyboardShowAllGames3 = item.Value3;
-                        itemOrder.KeyboardShowAllGames4 = item.Value4;
+                        settings.KeyboardShowAllGames = item.Value1;
+                        settings.KeyboardShowAllGames2 = item.Value2;
+                        settings.KeyboardShowAllGames3 = item.Value3;
+                        settings.KeyboardShowAllGames4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowAllGames,
-                    Value2 = itemOrder.KeyboardShowAllGames2,
-                    Value3 = itemOrder.KeyboardShowAllGames3,
-                    Value4 = itemOrder.KeyboardShowAllGames4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowAllGames, itemOrder.KeyboardShowAllGames2, itemOrder.KeyboardShowAllGames3, itemOrder.KeyboardShowAllGames4)
+                    Value1 = settings.KeyboardShowAllGames,
+                    Value2 = settings.KeyboardShowAllGames2,
+                    Value3 = settings.KeyboardShowAllGames3,
+                    Value4 = settings.KeyboardShowAllGames4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowAllGames, settings.KeyboardShowAllGames2, settings.KeyboardShowAllGames3, settings.KeyboardShowAllGames4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowPlatforms"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowPlatforms = item.Value1;
-                        itemOrder.KeyboardShowPlatforms2 = item.Value2;
-                        itemOrder.KeyboardShowPlatforms3 = item.Value3;
-                        itemOrder.KeyboardShowPlatforms4 = item.Value4;
+                        settings.KeyboardShowPlatforms = item.Value1;
+                        settings.KeyboardShowPlatforms2 = item.Value2;
+                        settings.KeyboardShowPlatforms3 = item.Value3;
+                        settings.KeyboardShowPlatforms4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowPlatforms,
-                    Value2 = itemOrder.KeyboardShowPlatforms2,
-                    Value3 = itemOrder.KeyboardShowPlatforms3,
-                    Value4 = itemOrder.KeyboardShowPlatforms4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowPlatforms, itemOrder.KeyboardShowPlatforms2, itemOrder.KeyboardShowPlatforms3, itemOrder.KeyboardShowPlatforms4)
+                    Value1 = settings.KeyboardShowPlatforms,
+                    Value2 = settings.KeyboardShowPlatforms2,
+                    Value3 = settings.KeyboardShowPlatforms3,
+                    Value4 = settings.KeyboardShowPlatforms4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowPlatforms, settings.KeyboardShowPlatforms2, settings.KeyboardShowPlatforms3, settings.KeyboardShowPlatforms4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowPlatformCategories"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowPlatformCategories = item.Value1;
-                        itemOrder.KeyboardShowPlatformCategories2 = item.Value2;
-                        itemOrder.KeyboardShowPlatformCategories3 = item.Value3;
-                        itemOrder.KeyboardShowPlatformCategories4 = item.Value4;
+                        settings.KeyboardShowPlatformCategories = item.Value1;
+                        settings.KeyboardShowPlatformCategories2 = item.Value2;
+                        settings.KeyboardShowPlatformCategories3 = item.Value3;
+                        settings.KeyboardShowPlatformCategories4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowPlatformCategories,
-                    Value2 = itemOrder.KeyboardShowPlatformCategories2,
-                    Value3 = itemOrder.KeyboardShowPlatformCategories3,
-                    Value4 = itemOrder.KeyboardShowPlatformCategories4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowPlatformCategories, itemOrder.KeyboardShowPlatformCategories2, itemOrder.KeyboardShowPlatformCategories3, itemOrder.KeyboardShowPlatformCategories4)
+                    Value1 = settings.KeyboardShowPlatformCategories,
+                    Value2 = settings.KeyboardShowPlatformCategories2,
+                    Value3 = settings.KeyboardShowPlatformCategories3,
+                    Value4 = settings.KeyboardShowPlatformCategories4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowPlatformCategories, settings.KeyboardShowPlatformCategories2, settings.KeyboardShowPlatformCategories3, settings.KeyboardShowPlatformCategories4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowPlaylists"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowPlaylists = item.Value1;
-                        itemOrder.KeyboardShowPlaylists2 = item.Value2;
-                        itemOrder.KeyboardShowPlaylists3 = item.Value3;
-                        itemOrder.KeyboardShowPlaylists4 = item.Value4;
+                        settings.KeyboardShowPlaylists = item.Value1;
+                        settings.KeyboardShowPlaylists2 = item.Value2;
+                        settings.KeyboardShowPlaylists3 = item.Value3;
+                        settings.KeyboardShowPlaylists4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowPlaylists,
-                    Value2 = itemOrder.KeyboardShowPlaylists2,
-                    Value3 = itemOrder.KeyboardShowPlaylists3,
-                    Value4 = itemOrder.KeyboardShowPlaylists4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowPlaylists, itemOrder.KeyboardShowPlaylists2, itemOrder.KeyboardShowPlaylists3, itemOrder.KeyboardShowPlaylists4)
+                    Value1 = settings.KeyboardShowPlaylists,
+                    Value2 = settings.KeyboardShowPlaylists2,
+                    Value3 = settings.KeyboardShowPlaylists3,
+                    Value4 = settings.KeyboardShowPlaylists4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowPlaylists, settings.KeyboardShowPlaylists2, settings.KeyboardShowPlaylists3, settings.KeyboardShowPlaylists4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowGenres"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowGenres = item.Value1;
-                        itemOrder.KeyboardShowGenres2 = item.Value2;
-                        itemOrder.KeyboardShowGenres3 = item.Value3;
-                        itemOrder.KeyboardShowGenres4 = item.Value4;
+                        settings.KeyboardShowGenres = item.Value1;
+                        settings.KeyboardShowGenres2 = item.Value2;
+                        settings.KeyboardShowGenres3 = item.Value3;
+                        settings.KeyboardShowGenres4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowGenres,
-                    Value2 = itemOrder.KeyboardShowGenres2,
-                    Value3 = itemOrder.KeyboardShowGenres3,
-                    Value4 = itemOrder.KeyboardShowGenres4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowGenres, itemOrder.KeyboardShowGenres2, itemOrder.KeyboardShowGenres3, itemOrder.KeyboardShowGenres4)
+                    Value1 = settings.KeyboardShowGenres,
+                    Value2 = settings.KeyboardShowGenres2,
+                    Value3 = settings.KeyboardShowGenres3,
+                    Value4 = settings.KeyboardShowGenres4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowGenres, settings.KeyboardShowGenres2, settings.KeyboardShowGenres3, settings.KeyboardShowGenres4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowDevelopers"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowDevelopers = item.Value1;
-                        itemOrder.KeyboardShowDevelopers2 = item.Value2;
-                        itemOrder.KeyboardShowDevelopers3 = item.Value3;
-                        itemOrder.KeyboardShowDevelopers4 = item.Value4;
+                        settings.KeyboardShowDevelopers = item.Value1;
+                        settings.KeyboardShowDevelopers2 = item.Value2;
+                        settings.KeyboardShowDevelopers3 = item.Value3;
+                        settings.KeyboardShowDevelopers4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowDevelopers,
-                    Value2 = itemOrder.KeyboardShowDevelopers2,
-                    Value3 = itemOrder.KeyboardShowDevelopers3,
-                    Value4 = itemOrder.KeyboardShowDevelopers4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowDevelopers, itemOrder.KeyboardShowDevelopers2, itemOrder.KeyboardShowDevelopers3, itemOrder.KeyboardShowDevelopers4)
+                    Value1 = settings.KeyboardShowDevelopers,
+                    Value2 = settings.KeyboardShowDevelopers2,
+                    Value3 = settings.KeyboardShowDevelopers3,
+                    Value4 = settings.KeyboardShowDevelopers4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowDevelopers, settings.KeyboardShowDevelopers2, settings.KeyboardShowDevelopers3, settings.KeyboardShowDevelopers4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowPublishers"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowPublishers = item.Value1;
-                        itemOrder.KeyboardShowPublishers2 = item.Value2;
-                        itemOrder.KeyboardShowPublishers3 = item.Value3;
-                        itemOrder.KeyboardShowPublishers4 = item.Value4;
+                        settings.KeyboardShowPublishers = item.Value1;
+                        settings.KeyboardShowPublishers2 = item.Value2;
+                        settings.KeyboardShowPublishers3 = item.Value3;
+                        settings.KeyboardShowPublishers4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowPublishers,
-                    Value2 = itemOrder.KeyboardShowPublishers2,
-                    Value3 = itemOrder.KeyboardShowPublishers3,
-                    Value4 = itemOrder.KeyboardShowPublishers4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowPublishers, itemOrder.KeyboardShowPublishers2, itemOrder.KeyboardShowPublishers3, itemOrder.KeyboardShowPublishers4)
+                    Value1 = settings.KeyboardShowPublishers,
+                    Value2 = settings.KeyboardShowPublishers2,
+                    Value3 = settings.KeyboardShowPublishers3,
+                    Value4 = settings.KeyboardShowPublishers4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowPublishers, settings.KeyboardShowPublishers2, settings.KeyboardShowPublishers3, settings.KeyboardShowPublishers4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowRatings"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowRatings = item.Value1;
-                        itemOrder.KeyboardShowRatings2 = item.Value2;
-                        itemOrder.KeyboardShowRatings3 = item.Value3;
-                        itemOrder.KeyboardShowRatings4 = item.Value4;
+                        settings.KeyboardShowRatings = item.Value1;
+                        settings.KeyboardShowRatings2 = item.Value2;
+                        settings.KeyboardShowRatings3 = item.Value3;
+                        settings.KeyboardShowRatings4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowRatings,
-                    Value2 = itemOrder.KeyboardShowRatings2,
-                    Value3 = itemOrder.KeyboardShowRatings3,
-                    Value4 = itemOrder.KeyboardShowRatings4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowRatings, itemOrder.KeyboardShowRatings2, itemOrder.KeyboardShowRatings3, itemOrder.KeyboardShowRatings4)
+                    Value1 = settings.KeyboardShowRatings,
+                    Value2 = settings.KeyboardShowRatings2,
+                    Value3 = settings.KeyboardShowRatings3,
+                    Value4 = settings.KeyboardShowRatings4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowRatings, settings.KeyboardShowRatings2, settings.KeyboardShowRatings3, settings.KeyboardShowRatings4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowPlayModes"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowPlayModes = item.Value1;
-                        itemOrder.KeyboardShowPlayModes2 = item.Value2;
-                        itemOrder.KeyboardShowPlayModes3 = item.Value3;
-                        itemOrder.KeyboardShowPlayModes4 = item.Value4;
+                        settings.KeyboardShowPlayModes = item.Value1;
+                        settings.KeyboardShowPlayModes2 = item.Value2;
+                        settings.KeyboardShowPlayModes3 = item.Value3;
+                        settings.KeyboardShowPlayModes4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowPlayModes,
-                    Value2 = itemOrder.KeyboardShowPlayModes2,
-                    Value3 = itemOrder.KeyboardShowPlayModes3,
-                    Value4 = itemOrder.KeyboardShowPlayModes4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowPlayModes, itemOrder.KeyboardShowPlayModes2, itemOrder.KeyboardShowPlayModes3, itemOrder.KeyboardShowPlayModes4)
+                    Value1 = settings.KeyboardShowPlayModes,
+                    Value2 = settings.KeyboardShowPlayModes2,
+                    Value3 = settings.KeyboardShowPlayModes3,
+                    Value4 = settings.KeyboardShowPlayModes4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowPlayModes, settings.KeyboardShowPlayModes2, settings.KeyboardShowPlayModes3, settings.KeyboardShowPlayModes4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowRegions"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowRegions = item.Value1;
-                        itemOrder.KeyboardShowRegions2 = item.Value2;
-                        itemOrder.KeyboardShowRegions3 = item.Value3;
-                        itemOrder.KeyboardShowRegions4 = item.Value4;
+                        settings.KeyboardShowRegions = item.Value1;
+                        settings.KeyboardShowRegions2 = item.Value2;
+                        settings.KeyboardShowRegions3 = item.Value3;
+                        settings.KeyboardShowRegions4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowRegions,
-                    Value2 = itemOrder.KeyboardShowRegions2,
-                    Value3 = itemOrder.KeyboardShowRegions3,
-                    Value4 = itemOrder.KeyboardShowRegions4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowRegions, itemOrder.KeyboardShowRegions2, itemOrder.KeyboardShowRegions3, itemOrder.KeyboardShowRegions4)
+                    Value1 = settings.KeyboardShowRegions,
+                    Value2 = settings.KeyboardShowRegions2,
+                    Value3 = settings.KeyboardShowRegions3,
+                    Value4 = settings.KeyboardShowRegions4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowRegions, settings.KeyboardShowRegions2, settings.KeyboardShowRegions3, settings.KeyboardShowRegions4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowSeries"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowSeries = item.Value1;
-                        itemOrder.KeyboardShowSeries2 = item.Value2;
-                        itemOrder.KeyboardShowSeries3 = item.Value3;
-                        itemOrder.KeyboardShowSeries4 = item.Value4;
+                        settings.KeyboardShowSeries = item.Value1;
+                        settings.KeyboardShowSeries2 = item.Value2;
+                        settings.KeyboardShowSeries3 = item.Value3;
+                        settings.KeyboardShowSeries4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowSeries,
-                    Value2 = itemOrder.KeyboardShowSeries2,
-                    Value3 = itemOrder.KeyboardShowSeries3,
-                    Value4 = itemOrder.KeyboardShowSeries4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowSeries, itemOrder.KeyboardShowSeries2, itemOrder.KeyboardShowSeries3, itemOrder.KeyboardShowSeries4)
+                    Value1 = settings.KeyboardShowSeries,
+                    Value2 = settings.KeyboardShowSeries2,
+                    Value3 = settings.KeyboardShowSeries3,
+                    Value4 = settings.KeyboardShowSeries4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowSeries, settings.KeyboardShowSeries2, settings.KeyboardShowSeries3, settings.KeyboardShowSeries4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowStatuses"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowStatuses = item.Value1;
-                        itemOrder.KeyboardShowStatuses2 = item.Value2;
-                        itemOrder.KeyboardShowStatuses3 = item.Value3;
-                        itemOrder.KeyboardShowStatuses4 = item.Value4;
+                        settings.KeyboardShowStatuses = item.Value1;
+                        settings.KeyboardShowStatuses2 = item.Value2;
+                        settings.KeyboardShowStatuses3 = item.Value3;
+                        settings.KeyboardShowStatuses4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowStatuses,
-                    Value2 = itemOrder.KeyboardShowStatuses2,
-                    Value3 = itemOrder.KeyboardShowStatuses3,
-                    Value4 = itemOrder.KeyboardShowStatuses4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowStatuses, itemOrder.KeyboardShowStatuses2, itemOrder.KeyboardShowStatuses3, itemOrder.KeyboardShowStatuses4)
+                    Value1 = settings.KeyboardShowStatuses,
+                    Value2 = settings.KeyboardShowStatuses2,
+                    Value3 = settings.KeyboardShowStatuses3,
+                    Value4 = settings.KeyboardShowStatuses4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowStatuses, settings.KeyboardShowStatuses2, settings.KeyboardShowStatuses3, settings.KeyboardShowStatuses4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingShowSources"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardShowSources = item.Value1;
-                        itemOrder.KeyboardShowSources2 = item.Value2;
-                        itemOrder.KeyboardShowSources3 = item.Value3;
-                        itemOrder.KeyboardShowSources4 = item.Value4;
+                        settings.KeyboardShowSources = item.Value1;
+                        settings.KeyboardShowSources2 = item.Value2;
+                        settings.KeyboardShowSources3 = item.Value3;
+                        settings.KeyboardShowSources4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardShowSources,
-                    Value2 = itemOrder.KeyboardShowSources2,
-                    Value3 = itemOrder.KeyboardShowSources3,
-                    Value4 = itemOrder.KeyboardShowSources4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardShowSources, itemOrder.KeyboardShowSources2, itemOrder.KeyboardShowSources3, itemOrder.KeyboardShowSources4)
+                    Value1 = settings.KeyboardShowSources,
+                    Value2 = settings.KeyboardShowSources2,
+                    Value3 = settings.KeyboardShowSources3,
+                    Value4 = settings.KeyboardShowSources4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardShowSources, settings.KeyboardShowSources2, settings.KeyboardShowSources3, settings.KeyboardShowSources4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingPdfReaderZoomIn"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardPdfReaderZoomIn = item.Value1;
-                        itemOrder.KeyboardPdfReaderZoomIn2 = item.Value2;
-                        itemOrder.KeyboardPdfReaderZoomIn3 = item.Value3;
-                        itemOrder.KeyboardPdfReaderZoomIn4 = item.Value4;
+                        settings.KeyboardPdfReaderZoomIn = item.Value1;
+                        settings.KeyboardPdfReaderZoomIn2 = item.Value2;
+                        settings.KeyboardPdfReaderZoomIn3 = item.Value3;
+                        settings.KeyboardPdfReaderZoomIn4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardPdfReaderZoomIn,
-                    Value2 = itemOrder.KeyboardPdfReaderZoomIn2,
-                    Value3 = itemOrder.KeyboardPdfReaderZoomIn3,
-                    Value4 = itemOrder.KeyboardPdfReaderZoomIn4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardPdfReaderZoomIn, itemOrder.KeyboardPdfReaderZoomIn2, itemOrder.KeyboardPdfReaderZoomIn3, itemOrder.KeyboardPdfReaderZoomIn4)
+                    Value1 = settings.KeyboardPdfReaderZoomIn,
+                    Value2 = settings.KeyboardPdfReaderZoomIn2,
+                    Value3 = settings.KeyboardPdfReaderZoomIn3,
+                    Value4 = settings.KeyboardPdfReaderZoomIn4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardPdfReaderZoomIn, settings.KeyboardPdfReaderZoomIn2, settings.KeyboardPdfReaderZoomIn3, settings.KeyboardPdfReaderZoomIn4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingPdfReaderZoomOut"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardPdfReaderZoomOut = item.Value1;
-                        itemOrder.KeyboardPdfReaderZoomOut2 = item.Value2;
-                        itemOrder.KeyboardPdfReaderZoomOut3 = item.Value3;
-                        itemOrder.KeyboardPdfReaderZoomOut4 = item.Value4;
+                        settings.KeyboardPdfReaderZoomOut = item.Value1;
+                        settings.KeyboardPdfReaderZoomOut2 = item.Value2;
+                        settings.KeyboardPdfReaderZoomOut3 = item.Value3;
+                        settings.KeyboardPdfReaderZoomOut4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardPdfReaderZoomOut,
-                    Value2 = itemOrder.KeyboardPdfReaderZoomOut2,
-                    Value3 = itemOrder.KeyboardPdfReaderZoomOut3,
-                    Value4 = itemOrder.KeyboardPdfReaderZoomOut4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardPdfReaderZoomOut, itemOrder.KeyboardPdfReaderZoomOut2, itemOrder.KeyboardPdfReaderZoomOut3, itemOrder.KeyboardPdfReaderZoomOut4)
+                    Value1 = settings.KeyboardPdfReaderZoomOut,
+                    Value2 = settings.KeyboardPdfReaderZoomOut2,
+                    Value3 = settings.KeyboardPdfReaderZoomOut3,
+                    Value4 = settings.KeyboardPdfReaderZoomOut4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardPdfReaderZoomOut, settings.KeyboardPdfReaderZoomOut2, settings.KeyboardPdfReaderZoomOut3, settings.KeyboardPdfReaderZoomOut4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingLockUnlock"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardLockUnlock = item.Value1;
-                        itemOrder.KeyboardLockUnlock2 = item.Value2;
-                        itemOrder.KeyboardLockUnlock3 = item.Value3;
-                        itemOrder.KeyboardLockUnlock4 = item.Value4;
+                        settings.KeyboardLockUnlock = item.Value1;
+                        settings.KeyboardLockUnlock2 = item.Value2;
+                        settings.KeyboardLockUnlock3 = item.Value3;
+                        settings.KeyboardLockUnlock4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardLockUnlock,
-                    Value2 = itemOrder.KeyboardLockUnlock2,
-                    Value3 = itemOrder.KeyboardLockUnlock3,
-                    Value4 = itemOrder.KeyboardLockUnlock4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardLockUnlock, itemOrder.KeyboardLockUnlock2, itemOrder.KeyboardLockUnlock3, itemOrder.KeyboardLockUnlock4)
+                    Value1 = settings.KeyboardLockUnlock,
+                    Value2 = settings.KeyboardLockUnlock2,
+                    Value3 = settings.KeyboardLockUnlock3,
+                    Value4 = settings.KeyboardLockUnlock4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardLockUnlock, settings.KeyboardLockUnlock2, settings.KeyboardLockUnlock3, settings.KeyboardLockUnlock4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingGamePause"),
-                    ItemWatcher = item => itemOrder.KeyboardGamePause = item.Value1,
-                    Value1 = itemOrder.KeyboardGamePause,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardGamePause)
+                    ItemWatcher = item => settings.KeyboardGamePause = item.Value1,
+                    Value1 = settings.KeyboardGamePause,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardGamePause)
                 },
                 new OptionsKeyboardMappingItem
                 {
@@ -385,96 +385,96 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                         // From here on the settings names carry an explicit 1 for the first slot,
                         // e.g. KeyboardViewSystemMenu1. The earlier rows have no suffix on their
                         // first slot, so copy names exactly when adding rows.
-                        itemOrder.KeyboardViewSystemMenu1 = item.Value1;
-                        itemOrder.KeyboardViewSystemMenu2 = item.Value2;
-                        itemOrder.KeyboardViewSystemMenu3 = item.Value3;
-                        itemOrder.KeyboardViewSystemMenu4 = item.Value4;
+                        settings.KeyboardViewSystemMenu1 = item.Value1;
+                        settings.KeyboardViewSystemMenu2 = item.Value2;
+                        settings.KeyboardViewSystemMenu3 = item.Value3;
+                        settings.KeyboardViewSystemMenu4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardViewSystemMenu1,
-                    Value2 = itemOrder.KeyboardViewSystemMenu2,
-                    Value3 = itemOrder.KeyboardViewSystemMenu3,
-                    Value4 = itemOrder.KeyboardViewSystemMenu4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardViewSystemMenu1, itemOrder.KeyboardViewSystemMenu2, itemOrder.KeyboardViewSystemMenu3, itemOrder.KeyboardViewSystemMenu4)
+                    Value1 = settings.KeyboardViewSystemMenu1,
+                    Value2 = settings.KeyboardViewSystemMenu2,
+                    Value3 = settings.KeyboardViewSystemMenu3,
+                    Value4 = settings.KeyboardViewSystemMenu4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardViewSystemMenu1, settings.KeyboardViewSystemMenu2, settings.KeyboardViewSystemMenu3, settings.KeyboardViewSystemMenu4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingOpenIndex"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardOpenIndex1 = item.Value1;
-                        itemOrder.KeyboardOpenIndex2 = item.Value2;
-                        itemOrder.KeyboardOpenIndex3 = item.Value3;
-                        itemOrder.KeyboardOpenIndex4 = item.Value4;
+                        settings.KeyboardOpenIndex1 = item.Value1;
+                        settings.KeyboardOpenIndex2 = item.Value2;
+                        settings.KeyboardOpenIndex3 = item.Value3;
+                        settings.KeyboardOpenIndex4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardOpenIndex1,
-                    Value2 = itemOrder.KeyboardOpenIndex2,
-                    Value3 = itemOrder.KeyboardOpenIndex3,
-                    Value4 = itemOrder.KeyboardOpenIndex4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardOpenIndex1, itemOrder.KeyboardOpenIndex2, itemOrder.KeyboardOpenIndex3, itemOrder.KeyboardOpenIndex4)
+                    Value1 = settings.KeyboardOpenIndex1,
+                    Value2 = settings.KeyboardOpenIndex2,
+                    Value3 = settings.KeyboardOpenIndex3,
+                    Value4 = settings.KeyboardOpenIndex4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardOpenIndex1, settings.KeyboardOpenIndex2, settings.KeyboardOpenIndex3, settings.KeyboardOpenIndex4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingRotateModelUp"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardRotateModelUp1 = item.Value1;
-                        itemOrder.KeyboardRotateModelUp2 = item.Value2;
-                        itemOrder.KeyboardRotateModelUp3 = item.Value3;
-                        itemOrder.KeyboardRotateModelUp4 = item.Value4;
+                        settings.KeyboardRotateModelUp1 = item.Value1;
+                        settings.KeyboardRotateModelUp2 = item.Value2;
+                        settings.KeyboardRotateModelUp3 = item.Value3;
+                        settings.KeyboardRotateModelUp4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardRotateModelUp1,
-                    Value2 = itemOrder.KeyboardRotateModelUp2,
-                    Value3 = itemOrder.KeyboardRotateModelUp3,
-                    Value4 = itemOrder.KeyboardRotateModelUp4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardRotateModelUp1, itemOrder.KeyboardRotateModelUp2, itemOrder.KeyboardRotateModelUp3, itemOrder.KeyboardRotateModelUp4)
+                    Value1 = settings.KeyboardRotateModelUp1,
+                    Value2 = settings.KeyboardRotateModelUp2,
+                    Value3 = settings.KeyboardRotateModelUp3,
+                    Value4 = settings.KeyboardRotateModelUp4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardRotateModelUp1, settings.KeyboardRotateModelUp2, settings.KeyboardRotateModelUp3, settings.KeyboardRotateModelUp4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingRotateModelDown"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardRotateModelDown1 = item.Value1;
-                        itemOrder.KeyboardRotateModelDown2 = item.Value2;
-                        itemOrder.KeyboardRotateModelDown3 = item.Value3;
-                        itemOrder.KeyboardRotateModelDown4 = item.Value4;
+                        settings.KeyboardRotateModelDown1 = item.Value1;
+                        settings.KeyboardRotateModelDown2 = item.Value2;
+                        settings.KeyboardRotateModelDown3 = item.Value3;
+                        settings.KeyboardRotateModelDown4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardRotateModelDown1,
-                    Value2 = itemOrder.KeyboardRotateModelDown2,
-                    Value3 = itemOrder.KeyboardRotateModelDown3,
-                    Value4 = itemOrder.KeyboardRotateModelDown4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardRotateModelDown1, itemOrder.KeyboardRotateModelDown2, itemOrder.KeyboardRotateModelDown3, itemOrder.KeyboardRotateModelDown4)
+                    Value1 = settings.KeyboardRotateModelDown1,
+                    Value2 = settings.KeyboardRotateModelDown2,
+                    Value3 = settings.KeyboardRotateModelDown3,
+                    Value4 = settings.KeyboardRotateModelDown4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardRotateModelDown1, settings.KeyboardRotateModelDown2, settings.KeyboardRotateModelDown3, settings.KeyboardRotateModelDown4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingRotateModelLeft"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardRotateModelLeft1 = item.Value1;
-                        itemOrder.KeyboardRotateModelLeft2 = item.Value2;
-                        itemOrder.KeyboardRotateModelLeft3 = item.Value3;
-                        itemOrder.KeyboardRotateModelLeft4 = item.Value4;
+                        settings.KeyboardRotateModelLeft1 = item.Value1;
+                        settings.KeyboardRotateModelLeft2 = item.Value2;
+                        settings.KeyboardRotateModelLeft3 = item.Value3;
+                        settings.KeyboardRotateModelLeft4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardRotateModelLeft1,
-                    Value2 = itemOrder.KeyboardRotateModelLeft2,
-                    Value3 = itemOrder.KeyboardRotateModelLeft3,
-                    Value4 = itemOrder.KeyboardRotateModelLeft4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardRotateModelLeft1, itemOrder.KeyboardRotateModelLeft2, itemOrder.KeyboardRotateModelLeft3, itemOrder.KeyboardRotateModelLeft4)
+                    Value1 = settings.KeyboardRotateModelLeft1,
+                    Value2 = settings.KeyboardRotateModelLeft2,
+                    Value3 = settings.KeyboardRotateModelLeft3,
+                    Value4 = settings.KeyboardRotateModelLeft4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardRotateModelLeft1, settings.KeyboardRotateModelLeft2, settings.KeyboardRotateModelLeft3, settings.KeyboardRotateModelLeft4)
                 },
                 new OptionsKeyboardMappingItem
                 {
                     Text = ResourceHelper.Get("OptionsKeyboardMappingRotateModelRight"),
                     ItemWatcher = item =>
                     {
-                        itemOrder.KeyboardRotateModelRight1 = item.Value1;
-                        itemOrder.KeyboardRotateModelRight2 = item.Value2;
-                        itemOrder.KeyboardRotateModelRight3 = item.Value3;
-                        itemOrder.KeyboardRotateModelRight4 = item.Value4;
+                        settings.KeyboardRotateModelRight1 = item.Value1;
+                        settings.KeyboardRotateModelRight2 = item.Value2;
+                        settings.KeyboardRotateModelRight3 = item.Value3;
+                        settings.KeyboardRotateModelRight4 = item.Value4;
                     },
-                    Value1 = itemOrder.KeyboardRotateModelRight1,
-                    Value2 = itemOrder.KeyboardRotateModelRight2,
-                    Value3 = itemOrder.KeyboardRotateModelRight3,
-                    Value4 = itemOrder.KeyboardRotateModelRight4,
-                    ResetItemHandler = item => item.SetAllValues(itemOrder.KeyboardRotateModelRight1, itemOrder.KeyboardRotateModelRight2, itemOrder.KeyboardRotateModelRight3, itemOrder.KeyboardRotateModelRight4)
+                    Value1 = settings.KeyboardRotateModelRight1,
+                    Value2 = settings.KeyboardRotateModelRight2,
+                    Value3 = settings.KeyboardRotateModelRight3,
+                    Value4 = settings.KeyboardRotateModelRight4,
+                    ResetItemHandler = item => item.SetAllValues(settings.KeyboardRotateModelRight1, settings.KeyboardRotateModelRight2, settings.KeyboardRotateModelRight3, settings.KeyboardRotateModelRight4)
                 }
             };
         }
