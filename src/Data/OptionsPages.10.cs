@@ -59,7 +59,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             // items is never shared with the items from another call.
             return new ObservableCollection<OptionsPageItem>
             {
-                new OptioinsHeaderItem
+                new OptionsHeaderItem
                 {
                     Text = ResourceHelper.Get("OptionsHeaderKeyboard")
                 },
@@ -489,7 +489,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             var settings = BigBoxSettings.Instance;
             return new ObservableCollection<OptionsPageItem>
             {
-                new OptioinsHeaderItem
+                new OptionsHeaderItem
                 {
                     Text = ResourceHelper.Get("OptionsHeaderGamepad")
                 },
@@ -596,7 +596,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             var settings = BigBoxSettings.Instance;
             return new ObservableCollection<OptionsPageItem>
             {
-                new OptioinsHeaderItem
+                new OptionsHeaderItem
                 {
                     Text = ResourceHelper.Get("OptionsHeaderMouse")
                 },
@@ -638,7 +638,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             var defaults = new BigBoxSettings();
             return new ObservableCollection<OptionsPageItem>
             {
-                new OptioinsHeaderItem
+                new OptionsHeaderItem
                 {
                     Text = ResourceHelper.Get("OptionsHeaderStartAndShutdown")
                 },
@@ -703,7 +703,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
             return new ObservableCollection<OptionsPageItem>
             {
-                new OptioinsHeaderItem
+                new OptionsHeaderItem
                 {
                     Text = ResourceHelper.Get("OptionsHeaderPauseScreen")
                 },
@@ -748,7 +748,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             var settings = BigBoxSettings.Instance;
             return new ObservableCollection<OptionsPageItem>
             {
-                new OptioinsHeaderItem
+                new OptionsHeaderItem
                 {
                     Text = ResourceHelper.Get("OptionsHeaderMarqueeScreen")
                 },
@@ -794,7 +794,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         {
             return new ObservableCollection<OptionsPageItem>
             {
-                new OptioinsHeaderItem
+                new OptionsHeaderItem
                 {
                     Text = ResourceHelper.Get("OptionsHeaderClearMedatdataCache")
                 },
@@ -828,7 +828,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             return new ObservableCollection<OptionsPageItem>
             {
 
-                new OptioinsHeaderItem
+                new OptionsHeaderItem
                 {
                     Text = ResourceHelper.Get("OptionsHeaderClearImageCache")
                 },
@@ -888,7 +888,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             
             return new ObservableCollection<OptionsPageItem>
             {
-                new OptioinsHeaderItem
+                new OptionsHeaderItem
                 {
                     Text = ResourceHelper.Get("OptionsHeaderAttractMode")
                 },
@@ -956,7 +956,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
             var settings = BigBoxSettings.Instance;
             return new ObservableCollection<OptionsPageItem>
             {
-                new OptioinsHeaderItem
+                new OptionsHeaderItem
                 {
                     Text = ResourceHelper.Get("OptionsHeaderKeyboardAutomation")
                 },
