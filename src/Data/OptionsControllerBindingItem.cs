@@ -32,8 +32,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
       m_Name = name;
       m_InputAction = inputAction;
       m_Pairs = new List<ControllerBindingPair>();
-      m_SaveAction = new Action<OptionsControllerBindingItem>(RunSave);
-      m_LoadAction = new Action<OptionsControllerBindingItem>(RunLoad);
+      m_SaveAction = RunSave;
+      m_LoadAction = RunLoad;
       RunLoad(this);
     }
 

@@ -61,11 +61,11 @@ public static partial class OptionsPages
             , true));
 
         ret.MenuItems.Add(
-            new OptionsCheckBoxItem(Strings.Label3dModelsInCoverFlowViews, new Action<OptionsCheckBoxItem>(_ => { }),
-                new Action<OptionsCheckBoxItem>(_ => { }), () => true, true, false));
+            new OptionsCheckBoxItem(Strings.Label3dModelsInCoverFlowViews, _ => { },
+                _ => { }, () => true, true, false));
 
         ret.MenuItems.Add(new OptionsListItem(Strings.Label3dModelWheelMinimumSpeed,
-            new Action<OptionsListItem>(_ => { }), new Action<OptionsListItem>(_ => { }),
+            _ => { }, _ => { },
             Get3dModelWheelMinimumSpeeds,
             () => 0.ToString(), true));
 
