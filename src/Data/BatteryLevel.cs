@@ -28,7 +28,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
                 // A background thread does not keep the process alive on exit.
                 IsBackground = true
             }.Start();
-            SystemEvents.PowerModeChanged += new PowerModeChangedEventHandler(OnPowerModeChanged);
+            SystemEvents.PowerModeChanged += OnPowerModeChanged;
         }
 
         public double? BatteryLife
@@ -60,7 +60,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
         {
             // The loop stops after its current sleep, so one more notification can follow.
             _disposed = true;
-            SystemEvents.PowerModeChanged -= new PowerModeChangedEventHandler(OnPowerModeChanged);
+            SystemEvents.PowerModeChanged -= OnPowerModeChanged;
         }
 
         private void OnPowerModeChanged(object sender, PowerModeChangedEventArgs e)
