@@ -474,10 +474,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// Every call restamps lastNavigationTime, but at most one reset thread exists at a time.
         /// Further calls while it runs only extend its wait.
         /// </summary>
-        private void SetNavigationDirection(Point ident)
+        private void SetNavigationDirection(Point direction)
         {
             lastNavigationTime = DateTime.Now;
-            NavigationDirection = ident;
+            NavigationDirection = direction;
             base.NotifyOfPropertyChange<Point>(() => NavigationDirection);
             if (navigationResetThread != null)
             {
