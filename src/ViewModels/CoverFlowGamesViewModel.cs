@@ -662,7 +662,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 return false;
             }
 
-            var prevIsSystemMenu = App.MainViewModel.FlushVisitor().PreviousModelIsSystemMenu;
+            var prevIsSystemMenu = App.MainViewModel.GetNavigationManager().PreviousModelIsSystemMenu;
             var requireHoldToBackToSystem = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings()?.RequireHoldToBackToSystem ?? false;
             // Returning from a system menu with hold required: a tap is reported as unhandled, and
             // only a held press leaves.

@@ -1059,7 +1059,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // If held mode is required to back "off" of secondary menu items (CoverFlow Details), then
             // don't return back. Unless we arrived here from the system menu, and the system menu is also
             // hold protected, in which case we can fall through here.
-            var arrivedFromSystemMenu = App.MainViewModel.FlushVisitor().PreviousModelIsSystemMenu;
+            var arrivedFromSystemMenu = App.MainViewModel.GetNavigationManager().PreviousModelIsSystemMenu;
 
             // A missing theme settings object counts as hold not required.
             var mustHoldToTravelBack = (Root.DataManager.GetCurrentThemeSpecificBigBoxSettings()?.RequireHoldToBackToSystem ?? false);

@@ -337,7 +337,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
          // When this page was opened from the system menu and the setting requires a hold, a short
          // press is left unhandled. If no global settings are found, the press goes back to the
          // system menu.
-         if (App.MainViewModel.FlushVisitor().PreviousModelIsSystemMenu && !held)
+         if (App.MainViewModel.GetNavigationManager().PreviousModelIsSystemMenu && !held)
          {
             bool? nullable;
             if (Root.DataManager.GetGlobalBigBoxSettings() is BigBoxSettings globalBigBoxSettings)

@@ -1233,7 +1233,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 if (SelectedGame is null)
                     return false;
 
-                var previousModelIsSystemMenu = App.MainViewModel.FlushVisitor().PreviousModelIsSystemMenu;
+                var previousModelIsSystemMenu = App.MainViewModel.GetNavigationManager().PreviousModelIsSystemMenu;
                 var requireHoldToBackToSystemMenu =
                     Root.DataManager.GetCurrentThemeSpecificBigBoxSettings()?.RequireHoldToBackToSystem ?? false;
 

@@ -235,7 +235,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       if (!Root.StateManager.IsBigBoxLocked)
       {
         Root.StateManager.IsBigBoxLocked = true;
-        this.strategyService.UpdateLockState();
+        this.navigationManager.UpdateLockState();
         return;
       }
       string pin = Root.DataManager.GetGlobalBigBoxSettings().LockPin ?? string.Empty;
@@ -244,7 +244,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         if (entered != pin)
           return;
         Root.StateManager.IsBigBoxLocked = false;
-        this.strategyService.UpdateLockState();
+        this.navigationManager.UpdateLockState();
       })));
     }
 
@@ -607,7 +607,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     public void ShowGames()
     {
-      this.strategyService.BackToGames();
+      this.navigationManager.BackToGames();
       // In advanced LED mode the LED list is named after the filter title of the games view that
       // is now active. It is null if that view is not a games view.
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? (this.ActiveViewModel as GamesViewModelBase)?.FilterTitle : (string) null);
@@ -615,8 +615,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     public void Back()
     {
-      // Change notifications are raised only when the strategy actually went back.
-      if (!this.strategyService.Back())
+      // Change notifications are raised only when the navigation manager actually went back.
+      if (!this.navigationManager.Back())
         return;
       this.NotifyOfPropertyChange((Expression<Func<ChildViewModelBase>>) (() => this.ActiveViewModel));
       this.NotifyOfPropertyChange((Expression<Func<UIElement>>) (() => this.ActiveView));

@@ -284,7 +284,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				return;
 			}
 
-			if (strategyService.OnEnter())
+			if (navigationManager.OnEnter())
 			{
 				// Forward is set only after the page accepts Enter, so the next page change plays
 				// as a forward transition.
@@ -306,7 +306,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				return;
 			}
 
-			if (strategyService.OnEscape(false))
+			if (navigationManager.OnEscape(false))
 			{
 				var swappableTransition = m_WrapperSchema as ForwardBackwardTransitionSelector;
 				if (swappableTransition != null)
@@ -430,7 +430,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				return;
 			}
 
-			if (!strategyService.OnPageDown())
+			if (!navigationManager.OnPageDown())
 				return;
 			
 			Sound?.PlayMove();
@@ -446,7 +446,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				return;
 			}
 
-			if (!strategyService.OnPageUp())
+			if (!navigationManager.OnPageUp())
 				return;
 
 			Sound?.PlayMove();
@@ -464,7 +464,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				return;
 			}
 
-			if (strategyService.OnUp(false, onlyUpPressed))
+			if (navigationManager.OnUp(false, onlyUpPressed))
 				Sound?.PlayMove();
 		}
 
@@ -481,7 +481,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			// Held input plays the move sound only if the settings allow it. Outside attract mode
 			// that needs PlayMoveWhileInputHeld; in attract mode it needs PlayMoveInAttractMode.
 			// Missing settings count as false.
-			if (strategyService.OnUp(true, onlyUpPressed))
+			if (navigationManager.OnUp(true, onlyUpPressed))
 			{
 				// Theme-specific settings win. Global settings are used only when the current
 				// theme has none.
@@ -512,7 +512,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				return;
 			}
 
-			if (strategyService.OnDown(false, onlyDownPressed))
+			if (navigationManager.OnDown(false, onlyDownPressed))
 				Sound?.PlayMove();
 		}
 
@@ -526,7 +526,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				return;
 			}
 
-			if (strategyService.OnDown(true, onlyDownPressed))
+			if (navigationManager.OnDown(true, onlyDownPressed))
 			{
 				var bigBoxSettings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings() ?? Root.DataManager.GetGlobalBigBoxSettings();
 				if (!Root.StateManager.IsBigBoxInAttractMode)
@@ -555,7 +555,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				return;
 			}
 
-			if (strategyService.OnLeft(false, onlyLeftPressed))
+			if (navigationManager.OnLeft(false, onlyLeftPressed))
 				Sound?.PlayMove();
 		}
 
@@ -569,7 +569,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				return;
 			}
 
-			if (strategyService.OnLeft(true, onlyLeftPressed))
+			if (navigationManager.OnLeft(true, onlyLeftPressed))
 			{
 				var bigBoxSettings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings() ?? Root.DataManager.GetGlobalBigBoxSettings();
 				if (!Root.StateManager.IsBigBoxInAttractMode)
@@ -598,7 +598,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				return;
 			}
 
-			if (!strategyService.OnRight(false, onlyRightPressed))
+			if (!navigationManager.OnRight(false, onlyRightPressed))
 				return;
 
 			Sound?.PlayMove();
@@ -614,7 +614,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				return;
 			}
 
-			if (strategyService.OnRight(true, onlyRightPressed))
+			if (navigationManager.OnRight(true, onlyRightPressed))
 			{
 				var bigBoxSettings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings() ?? Root.DataManager.GetGlobalBigBoxSettings();
 				if (!Root.StateManager.IsBigBoxInAttractMode)

@@ -493,7 +493,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         internal void MoveSchema(ChildViewModelBase setup, bool ispol, string control = null)
         {
             // Selecting the view that is already active does nothing, including no theme reload.
-            if (this.strategyService.ActiveViewModel == setup)
+            if (this.navigationManager.ActiveViewModel == setup)
             {
                 return;
             }
@@ -534,7 +534,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 Telemetry.ThemeChanged(theme);
             }
             App.MarqueeViewModel?.ShowBlank();
-            this.strategyService.LoadViewModel(setup, ispol, control);
+            this.navigationManager.LoadViewModel(setup, ispol, control);
             // Notifications are raised after the load so that bindings read the new view.
             base.NotifyOfPropertyChange<ChildViewModelBase>(() => ActiveViewModel);
             base.NotifyOfPropertyChange<System.Windows.UIElement>(() => ActiveView);
@@ -548,7 +548,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// </summary>
         private void CalculateSchema(ChildViewModelBase i, string pol)
         {
-            if (this.strategyService.ActiveViewModel == i)
+            if (this.navigationManager.ActiveViewModel == i)
             {
                 return;
             }
@@ -586,7 +586,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
 
             App.MarqueeViewModel?.ShowBlank();
-            this.strategyService.SwapViewModel(i, pol);
+            this.navigationManager.SwapViewModel(i, pol);
 
             base.NotifyOfPropertyChange<ChildViewModelBase>(() => ActiveViewModel);
             base.NotifyOfPropertyChange<System.Windows.UIElement>(() => ActiveView);

@@ -129,9 +129,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		// Set once the first activation has queued the update check.
 		private bool regSchema;
 
-		private readonly NavigationManager strategyService = new NavigationManager();
+		private readonly NavigationManager navigationManager = new NavigationManager();
 
-		internal NavigationManager FlushVisitor() => strategyService;
+		internal NavigationManager GetNavigationManager() => navigationManager;
 
 		public Visibility MemoryTestingVisibility { get; set; }
 
@@ -275,7 +275,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		/// </summary>
 		private void SelectInitialView()
 		{
-			strategyService.ShowInitialView(() =>
+			navigationManager.ShowInitialView(() =>
 			{
 				ShowSystem(true);
 				Back();
@@ -560,7 +560,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		/// <summary>
 		/// Ignores popups, so the screen under an open popup can still be reached.
 		/// </summary>
-		public ChildViewModelBase NonPopupActiveViewModel => strategyService.ActiveViewModel;
+		public ChildViewModelBase NonPopupActiveViewModel => navigationManager.ActiveViewModel;
 
 		public ThemeDemoNotificationViewModel ThemeDemoNotificationViewModel
 		{
@@ -588,7 +588,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			{
 				// The secondary popup takes precedence over the primary popup, which takes
 				// precedence over the navigated screen.
-				return SecondaryPopupViewModel ?? PopupViewModel ?? strategyService.ActiveViewModel;
+				return SecondaryPopupViewModel ?? PopupViewModel ?? navigationManager.ActiveViewModel;
 			}
 			set
 			{
@@ -596,7 +596,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			}
 		}
 
-		public string PreviousViewModelTitle => strategyService.PreviousModelString;
+		public string PreviousViewModelTitle => navigationManager.PreviousModelString;
 
 		public string TrialModeLabel => Unbroken.ValtaLor.Properties.Strings.LabelTrialModeAllCaps;
 

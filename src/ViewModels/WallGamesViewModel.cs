@@ -682,7 +682,7 @@ public class WallGamesViewModel : GamesViewModelBase
         if (SelectedGame == null)
             return false;
 
-        bool shouldBackToSystem = App.MainViewModel.FlushVisitor().PreviousModelIsSystemMenu;
+        bool shouldBackToSystem = App.MainViewModel.GetNavigationManager().PreviousModelIsSystemMenu;
         bool requireHoldToBackToSystem = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings()?.RequireHoldToBackToSystem ?? false;
         // When returning to the system menu needs a hold, a plain press is ignored here and
         // returns false.

@@ -862,7 +862,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
             if (m_SelectedGame == null)
                 return false;
-            bool flag = App.MainViewModel.FlushVisitor().PreviousModelIsSystemMenu;
+            bool flag = App.MainViewModel.GetNavigationManager().PreviousModelIsSystemMenu;
             BigBoxSettings settings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings();
             bool requireHoldToBackToSystem = settings?.RequireHoldToBackToSystem ?? false;
             // When coming from the system menu with hold-to-go-back required, a short press is not
