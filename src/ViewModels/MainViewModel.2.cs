@@ -313,8 +313,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // "PlatformCategories" differs from the navigation title "Platform Categories".
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Platforms" : (string) null);
       FiltersViewModelBase platformsView = this.GetPlatformsView();
-      // The view is shown through MoveSchema first and only then told it is active.
-      this.MoveSchema((ViewModelBase) platformsView, true, "Platforms");
+      // The view is shown through ShowViewModel first and only then told it is active.
+      this.ShowViewModel((ViewModelBase) platformsView, true, "Platforms");
       ((ViewModelBase) platformsView).OnActivated();
     }
 
@@ -322,12 +322,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     {
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Platforms" : (string) null);
       FiltersViewModelBase platformsView = this.GetPlatformsView();
-      // A swap replaces the current view through CalculateSchema, while the other path adds it
-      // through MoveSchema with false.
+      // A swap replaces the current view through SwapViewModel, while the other path adds it
+      // through ShowViewModel with false.
       if (swap)
-        this.CalculateSchema((ViewModelBase) platformsView, "Platforms");
+        this.SwapViewModel((ViewModelBase) platformsView, "Platforms");
       else
-        this.MoveSchema((ViewModelBase) platformsView, false, "Platforms");
+        this.ShowViewModel((ViewModelBase) platformsView, false, "Platforms");
       ((ViewModelBase) platformsView).OnActivated();
     }
 
@@ -335,7 +335,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     {
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Playlists" : (string) null);
       FiltersViewModelBase playlistsView = this.GetPlaylistsView();
-      this.MoveSchema((ViewModelBase) playlistsView, true, "Playlists");
+      this.ShowViewModel((ViewModelBase) playlistsView, true, "Playlists");
       ((ViewModelBase) playlistsView).OnActivated();
     }
 
@@ -344,9 +344,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Playlists" : (string) null);
       FiltersViewModelBase playlistsView = this.GetPlaylistsView();
       if (swap)
-        this.CalculateSchema((ViewModelBase) playlistsView, "Playlists");
+        this.SwapViewModel((ViewModelBase) playlistsView, "Playlists");
       else
-        this.MoveSchema((ViewModelBase) playlistsView, false, "Playlists");
+        this.ShowViewModel((ViewModelBase) playlistsView, false, "Playlists");
       ((ViewModelBase) playlistsView).OnActivated();
     }
 
@@ -354,7 +354,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     {
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlatformCategories" : (string) null);
       FiltersViewModelBase categoriesView = this.GetPlatformCategoriesView();
-      this.MoveSchema((ViewModelBase) categoriesView, true, "Platform Categories");
+      this.ShowViewModel((ViewModelBase) categoriesView, true, "Platform Categories");
       ((ViewModelBase) categoriesView).OnActivated();
     }
 
@@ -363,9 +363,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlatformCategories" : (string) null);
       FiltersViewModelBase categoriesView = this.GetPlatformCategoriesView();
       if (swap)
-        this.CalculateSchema((ViewModelBase) categoriesView, "Platform Categories");
+        this.SwapViewModel((ViewModelBase) categoriesView, "Platform Categories");
       else
-        this.MoveSchema((ViewModelBase) categoriesView, false, "Platform Categories");
+        this.ShowViewModel((ViewModelBase) categoriesView, false, "Platform Categories");
       ((ViewModelBase) categoriesView).OnActivated();
     }
 
@@ -374,7 +374,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Genres" : (string) null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Genre);
       filtersViewModel.Populate(true);
-      this.MoveSchema((ViewModelBase) filtersViewModel, true, "Genres");
+      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Genres");
       ((ViewModelBase) filtersViewModel).OnActivated();
     }
 
@@ -383,7 +383,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Developers" : (string) null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Developer);
       filtersViewModel.Populate(true);
-      this.MoveSchema((ViewModelBase) filtersViewModel, true, "Developers");
+      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Developers");
       ((ViewModelBase) filtersViewModel).OnActivated();
     }
 
@@ -392,7 +392,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Publishers" : (string) null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Publisher);
       filtersViewModel.Populate(true);
-      this.MoveSchema((ViewModelBase) filtersViewModel, true, "Publishers");
+      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Publishers");
       ((ViewModelBase) filtersViewModel).OnActivated();
     }
 
@@ -401,7 +401,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Ratings" : (string) null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Rating);
       filtersViewModel.Populate(true);
-      this.MoveSchema((ViewModelBase) filtersViewModel, true, "Ratings");
+      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Ratings");
       ((ViewModelBase) filtersViewModel).OnActivated();
     }
 
@@ -410,7 +410,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlayModes" : (string) null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.PlayMode);
       filtersViewModel.Populate(true);
-      this.MoveSchema((ViewModelBase) filtersViewModel, true, "Play Modes");
+      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Play Modes");
       ((ViewModelBase) filtersViewModel).OnActivated();
     }
 
@@ -420,7 +420,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Region);
       filtersViewModel.Populate(true);
       filtersViewModel.Populate(true);
-      this.MoveSchema((ViewModelBase) filtersViewModel, true, "Regions");
+      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Regions");
       ((ViewModelBase) filtersViewModel).OnActivated();
     }
 
@@ -429,7 +429,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Series" : (string) null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Series);
       filtersViewModel.Populate(true);
-      this.MoveSchema((ViewModelBase) filtersViewModel, true, "Series");
+      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Series");
       ((ViewModelBase) filtersViewModel).OnActivated();
     }
 
@@ -438,7 +438,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Statuses" : (string) null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Status);
       filtersViewModel.Populate(true);
-      this.MoveSchema((ViewModelBase) filtersViewModel, true, "Statuses");
+      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Statuses");
       ((ViewModelBase) filtersViewModel).OnActivated();
     }
 
@@ -447,7 +447,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Sources" : (string) null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Source);
       filtersViewModel.Populate(true);
-      this.MoveSchema((ViewModelBase) filtersViewModel, true, "Sources");
+      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Sources");
       ((ViewModelBase) filtersViewModel).OnActivated();
     }
 
@@ -560,7 +560,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         optionsViewModel.Reload();
         optionsViewModel.SelectedMenuItem = optionsViewModel.MenuItems[1];
         // Options is a navigated screen (its items open popups over it), shown in place of the message.
-        Threading.Invoke((Action) (() => { this.HidePopup(); this.MoveSchema((ChildViewModelBase) optionsViewModel, false); }));
+        Threading.Invoke((Action) (() => { this.HidePopup(); this.ShowViewModel((ChildViewModelBase) optionsViewModel, false); }));
       }));
     }
 
@@ -577,7 +577,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     {
       OptionsViewModel optionsViewModel = new OptionsViewModel(this);
       optionsViewModel.Reload();
-      Threading.Invoke((Action) (() => { this.HidePopup(); this.MoveSchema((ChildViewModelBase) optionsViewModel, false); }));
+      Threading.Invoke((Action) (() => { this.HidePopup(); this.ShowViewModel((ChildViewModelBase) optionsViewModel, false); }));
     }
 
     /// <summary>
@@ -589,7 +589,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     {
       // Sounds are reset to those with no platform before the system menu is shown.
       this.Sound?.InitializeSounds((Unbroken.ValtaLor.Data.PlatformBase) null);
-      this.MoveSchema((ViewModelBase) new SystemViewModel(this), rebuild);
+      this.ShowViewModel((ViewModelBase) new SystemViewModel(this), rebuild);
       // Without advanced LED mode nothing is sent here, so the LED list is left as it was, unlike
       // the other screens, which clear it.
       if (!Root.DataManager.Settings.LedBlinkyUseAdvanced)
@@ -661,7 +661,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // In advanced LED mode the discover page uses the PlatformCategories LED list.
       LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlatformCategories" : (string) null);
       DiscoveryPageViewModel detailsPageViewModel = new DiscoveryPageViewModel();
-      this.MoveSchema((ViewModelBase) detailsPageViewModel, true, (string) null);
+      this.ShowViewModel((ViewModelBase) detailsPageViewModel, true, (string) null);
       ((ViewModelBase) detailsPageViewModel).OnActivated();
     }
 
@@ -674,9 +674,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       LedBlinky.ListChange((string) null);
       DiscoveryPageViewModel detailsPageViewModel = new DiscoveryPageViewModel();
       if (swap)
-        this.CalculateSchema((ViewModelBase) detailsPageViewModel, (string) null);
+        this.SwapViewModel((ViewModelBase) detailsPageViewModel, (string) null);
       else
-        this.MoveSchema((ViewModelBase) detailsPageViewModel, false, (string) null);
+        this.ShowViewModel((ViewModelBase) detailsPageViewModel, false, (string) null);
       ((ViewModelBase) detailsPageViewModel).OnActivated();
     }
 
@@ -685,7 +685,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       this.ActivePlaylist = (Playlist) null;
       this.CalcSchema();
       GamesViewModelBase activeViewModel = this.PrepareSchema(FilterType.Games, (Platform) null);
-      // All games is shown by setting ActiveViewModel directly rather than through MoveSchema. Its
+      // All games is shown by setting ActiveViewModel directly rather than through ShowViewModel. Its
       // filters are applied afterwards on queued work.
       this.ActiveViewModel = (ChildViewModelBase) activeViewModel;
       string str;
@@ -758,9 +758,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         this.Sound?.InitializeSounds((Unbroken.ValtaLor.Data.PlatformBase) null);
       }
       if (swap)
-        this.CalculateSchema((ViewModelBase) gamesViewModelBase, string.Format("{0} - {1}", (object) filterType, (object) name));
+        this.SwapViewModel((ViewModelBase) gamesViewModelBase, string.Format("{0} - {1}", (object) filterType, (object) name));
       else
-        this.MoveSchema((ViewModelBase) gamesViewModelBase, false, string.Format("{0} - {1}", (object) filterType, (object) name));
+        this.ShowViewModel((ViewModelBase) gamesViewModelBase, false, string.Format("{0} - {1}", (object) filterType, (object) name));
       // The games are loaded after the switch, on queued work, so the new view is already on
       // screen.
       Threading.Queue((Action) (() =>

@@ -82,9 +82,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 			// set game listing screen
 			if (!swap)
-				MoveSchema(viewModel, false, type);
+				ShowViewModel(viewModel, false, type);
 			else
-				CalculateSchema(viewModel, type);
+				SwapViewModel(viewModel, type);
 
 			// queue re-scanning games which require scan to be complete
 			Threading.Queue(() => viewModel.Init(platform, query, filters));

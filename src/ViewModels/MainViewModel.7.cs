@@ -490,21 +490,21 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }, true, null);
         }
 
-        internal void MoveSchema(ChildViewModelBase setup, bool ispol, string control = null)
+        internal void ShowViewModel(ChildViewModelBase viewModel, bool resetTree, string telemetry = null)
         {
             // Selecting the view that is already active does nothing, including no theme reload.
-            if (this.navigationManager.ActiveViewModel == setup)
+            if (this.navigationManager.ActiveViewModel == viewModel)
             {
                 return;
             }
             // A null view skips theme handling but is still passed to LoadViewModel.
-            if (setup != null)
+            if (viewModel != null)
             {
                 // Theme precedence: the global theme, then a platform-filtered list's platform
                 // theme, then "Default" when empty. BigBoxThemeOverride wins over all of them.
                 string theme = Root.DataManager?.GetGlobalBigBoxSettings()?.Theme;
 
-                GamesViewModelBase vm = setup as GamesViewModelBase;
+                GamesViewModelBase vm = viewModel as GamesViewModelBase;
 
                 if (vm != null)
                 {
@@ -534,7 +534,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 Telemetry.ThemeChanged(theme);
             }
             App.MarqueeViewModel?.ShowBlank();
-            this.navigationManager.LoadViewModel(setup, ispol, control);
+            this.navigationManager.LoadViewModel(viewModel, resetTree, telemetry);
             // Notifications are raised after the load so that bindings read the new view.
             base.NotifyOfPropertyChange<ChildViewModelBase>(() => ActiveViewModel);
             base.NotifyOfPropertyChange<System.Windows.UIElement>(() => ActiveView);
@@ -543,21 +543,21 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         }
 
         /// <summary>
-        /// This follows the same theme rules as MoveSchema, but it swaps instead of loading and
+        /// This follows the same theme rules as ShowViewModel, but it swaps instead of loading and
         /// sends no telemetry.
         /// </summary>
-        private void CalculateSchema(ChildViewModelBase i, string pol)
+        private void SwapViewModel(ChildViewModelBase viewModel, string telemetry)
         {
-            if (this.navigationManager.ActiveViewModel == i)
+            if (this.navigationManager.ActiveViewModel == viewModel)
             {
                 return;
             }
 
-            if (i != null)
+            if (viewModel != null)
             {
                 string theme = Root.DataManager?.GetGlobalBigBoxSettings()?.Theme;
 
-                GamesViewModelBase vm = i as GamesViewModelBase;
+                GamesViewModelBase vm = viewModel as GamesViewModelBase;
 
                 if (vm != null)
                 {
@@ -586,7 +586,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
 
             App.MarqueeViewModel?.ShowBlank();
-            this.navigationManager.SwapViewModel(i, pol);
+            this.navigationManager.SwapViewModel(viewModel, telemetry);
 
             base.NotifyOfPropertyChange<ChildViewModelBase>(() => ActiveViewModel);
             base.NotifyOfPropertyChange<System.Windows.UIElement>(() => ActiveView);

@@ -592,7 +592,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			}
 			set
 			{
-				MoveSchema(value, false, null);
+				ShowViewModel(value, false, null);
 			}
 		}
 

@@ -25,7 +25,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     App.MainViewModel.ShowMessage(task.Exception?.GetBaseException().Message);
                     return;
                 }
-                App.MainViewModel.MoveSchema(new ThemeManagerViewModel(task.Result, title, filter.ShowInstalled, filter.ShowAvailable, filter.ShowInstalledWithUpdates,
+                App.MainViewModel.ShowViewModel(new ThemeManagerViewModel(task.Result, title, filter.ShowInstalled, filter.ShowAvailable, filter.ShowInstalledWithUpdates,
                     filter.ShowAvailableNewUpdated, filter.ShowAvailablePopular, filter.Startup, filter.Pause, filter.SelectedFilterValue), false, title);
             }, DispatcherPriority.Input));
         }
