@@ -670,7 +670,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // The swap variant clears the active playlist and always clears the LED list, whatever the
       // LED mode.
       this.ActivePlaylist = (Playlist) null;
-      this.CalcSchema();
+      this.PauseFiltersVideo();
       LedBlinky.ListChange((string) null);
       DiscoveryPageViewModel detailsPageViewModel = new DiscoveryPageViewModel();
       if (swap)
@@ -683,7 +683,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     public void ShowAllGames()
     {
       this.ActivePlaylist = (Playlist) null;
-      this.CalcSchema();
+      this.PauseFiltersVideo();
       GamesViewModelBase activeViewModel = this.PrepareSchema(FilterType.Games, (Platform) null);
       // All games is shown by setting ActiveViewModel directly rather than through ShowViewModel. Its
       // filters are applied afterwards on queued work.
@@ -721,7 +721,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       bool swap = false)
     {
       this.ActivePlaylist = (Playlist) null;
-      this.CalcSchema();
+      this.PauseFiltersVideo();
       // The LED list follows the name only for Platform filters, and this includes a playlist
       // reached through a Platform filter. Every other filter type clears the list.
       LedBlinky.ListChange(filterType == FilterType.Platform ? name : (string) null);

@@ -27,7 +27,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		public void ShowGames(string query, Playlist filters)
 		{
 			ActivePlaylist = null;
-			CalcSchema();
+			PauseFiltersVideo();
 
 			// LED Blinky
 			LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? (filters as IPlatform)?.Name : null);
@@ -60,7 +60,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			ActivePlaylist = platform as Playlist;
 
 			// recalc view
-			CalcSchema();
+			PauseFiltersVideo();
 
 			// LED Blinky
 			LedBlinky.ListChange(platform.Name);
@@ -94,7 +94,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		{
 			// ensure the platform is always loaded
 			Root.DataManager.Platforms.TryGetValue(game.Platform, out var other);
-			CalcSchema();
+			PauseFiltersVideo();
 
 			// create the new view model
 			var viewModel = new TextGamesViewModel(
@@ -126,7 +126,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				Root.DataManager.Platforms.TryGetValue(game.Platform, out platform);
 
 			// recalc view
-			CalcSchema();
+			PauseFiltersVideo();
 
 			// create the new view model
 			var viewModel = new TextGamesViewModel(
@@ -148,7 +148,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				Root.Logging?.PublishWarning($"Filter opened during attract mode!\n\nCurrent View: {ActiveViewModel.GetType().Name}\n{new StackTrace()}");
 
 			// recalc view
-			CalcSchema();
+			PauseFiltersVideo();
 
 			(ActiveViewModel as GamesViewModelBase)?.PauseVideo();
 			Music.StopAndResumeBackground();
@@ -163,7 +163,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		public void ShowOnScreenKeyboard(string text, Action<string> onFinished)
 		{
 			// recalc view
-			CalcSchema();
+			PauseFiltersVideo();
 
 			(ActiveViewModel as GamesViewModelBase)?.PauseVideo();
 			Music.StopAndResumeBackground();
@@ -178,7 +178,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		public void ShowSearchPopup()
 		{
 			// recalc view
-			CalcSchema();
+			PauseFiltersVideo();
 
 			(ActiveViewModel as GamesViewModelBase)?.PauseVideo();
 			Music.StopAndResumeBackground();

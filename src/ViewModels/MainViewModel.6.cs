@@ -603,7 +603,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// <summary>
         /// Only filter views have a video to pause, so every other active view is left unchanged.
         /// </summary>
-        private void CalcSchema()
+        private void PauseFiltersVideo()
         {
             FiltersViewModelBase viewModelBase = ActiveViewModel as FiltersViewModelBase;
             if (viewModelBase == null)

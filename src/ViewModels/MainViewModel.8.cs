@@ -183,7 +183,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 							break;
 						}
 						App.AttractMode.Stop();
-						CalcSchema();
+						PauseFiltersVideo();
 						ComputeSchema();
 						// The overrides are set before the theme plugins load, the XAML is copied
 						// and the view is shown, so the new theme and view apply to what ShowGames
@@ -306,7 +306,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 							break;
 						}
 						App.AttractMode.Stop();
-						CalcSchema();
+						PauseFiltersVideo();
 						ComputeSchema();
 						Root.BigBoxThemeOverride = theme;
 						ThemeSettings.PlatformsListViewOverride = platformsListView;
