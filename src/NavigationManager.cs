@@ -387,7 +387,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
                         case "All Games":
                             // This view is shown at once and filled on a queued thread after 250
                             // ms. This branch makes no LedBlinky list change.
-                            GamesViewModelBase allGamesViewModel = App.MainViewModel.PrepareSchema(FilterType.All);
+                            GamesViewModelBase allGamesViewModel = App.MainViewModel.GetGamesView(FilterType.All);
                             defaultViewModel = allGamesViewModel;
                             Threading.Queue(delegate
                             {
@@ -609,7 +609,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
             }
             else
             {
-                GamesViewModelBase allGamesViewModel = App.MainViewModel.PrepareSchema(FilterType.All);
+                GamesViewModelBase allGamesViewModel = App.MainViewModel.GetGamesView(FilterType.All);
                 LoadViewModel(allGamesViewModel, resetTree: true, "All Games");
                 App.MainViewModel.Sound?.PlaySelect();
             }

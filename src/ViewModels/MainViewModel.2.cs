@@ -48,7 +48,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       return (FiltersViewModelBase) playlistsView;
     }
 
-    internal GamesViewModelBase PrepareSchema(FilterType filterType, Platform platform = null)
+    internal GamesViewModelBase GetGamesView(FilterType filterType, Platform platform = null)
     {
       string theme;
       // Theme precedence is the override, then the platform's own BigBoxTheme, then the global
@@ -684,7 +684,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     {
       this.ActivePlaylist = (Playlist) null;
       this.PauseFiltersVideo();
-      GamesViewModelBase activeViewModel = this.PrepareSchema(FilterType.Games, (Platform) null);
+      GamesViewModelBase activeViewModel = this.GetGamesView(FilterType.Games, (Platform) null);
       // All games is shown by setting ActiveViewModel directly rather than through ShowViewModel. Its
       // filters are applied afterwards on queued work.
       this.ActiveViewModel = (ChildViewModelBase) activeViewModel;
@@ -737,24 +737,24 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
           if (Enumerable.Any<Playlist>((IEnumerable<Playlist>) Root.DataManager.Playlists.Values, (Func<Playlist, bool>) (pl => pl.Name == name)))
           {
             Playlist playlist = Enumerable.FirstOrDefault<Playlist>((IEnumerable<Playlist>) Root.DataManager.Playlists.Values, (Func<Playlist, bool>) (pl => pl.Name == name));
-            gamesViewModelBase = this.PrepareSchema(filterType, (Platform) playlist);
+            gamesViewModelBase = this.GetGamesView(filterType, (Platform) playlist);
             this.Sound?.InitializeSounds((Unbroken.ValtaLor.Data.PlatformBase) playlist);
           }
           else
           {
-            gamesViewModelBase = this.PrepareSchema(filterType, (Platform) null);
+            gamesViewModelBase = this.GetGamesView(filterType, (Platform) null);
             this.Sound?.InitializeSounds((Unbroken.ValtaLor.Data.PlatformBase) null);
           }
         }
         else
         {
-          gamesViewModelBase = this.PrepareSchema(filterType, (Platform) platform);
+          gamesViewModelBase = this.GetGamesView(filterType, (Platform) platform);
           this.Sound?.InitializeSounds(platform);
         }
       }
       else
       {
-        gamesViewModelBase = this.PrepareSchema(filterType, (Platform) null);
+        gamesViewModelBase = this.GetGamesView(filterType, (Platform) null);
         this.Sound?.InitializeSounds((Unbroken.ValtaLor.Data.PlatformBase) null);
       }
       if (swap)

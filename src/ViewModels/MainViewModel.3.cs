@@ -33,7 +33,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? (filters as IPlatform)?.Name : null);
 
 			// create the new view model
-			var viewModel = PrepareSchema(FilterType.Search, null);
+			var viewModel = GetGamesView(FilterType.Search, null);
 
 			// preload sounds
 			Sound?.InitializeSounds(filters as PlatformBase);
@@ -66,7 +66,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			LedBlinky.ListChange(platform.Name);
 
 			// create the new view model
-			var viewModel = PrepareSchema(FilterType.Platform, platform);
+			var viewModel = GetGamesView(FilterType.Platform, platform);
 			var playlist = platform as Playlist;
 			// Playlist is tested before PlatformCategory, so an object that is both is labelled a
 			// playlist. A blank or whitespace ScrapeAs falls back to Name: ScrapeAs " " with Name
