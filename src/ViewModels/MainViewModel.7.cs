@@ -529,7 +529,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     theme = Root.BigBoxThemeOverride;
                 }
 
-                this.DestroySchema(theme);
+                this.SetCurrentTheme(theme);
 
                 Telemetry.ThemeChanged(theme);
             }
@@ -582,7 +582,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     theme = Root.BigBoxThemeOverride;
                 }
 
-                this.DestroySchema(theme);
+                this.SetCurrentTheme(theme);
             }
 
             App.MarqueeViewModel?.ShowBlank();

@@ -222,17 +222,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			}
 		}
 
-		private void DestroySchema(string instance)
+		private void SetCurrentTheme(string theme)
 		{
 			// Re-selecting the current theme is a no-op.
-			if (currentTheme == instance)
+			if (currentTheme == theme)
 			{
 				return;
 			}
 			// The global theme is updated before settings are looked up. If the theme has no
 			// settings, the aspect flags keep the previous theme's values.
-			Root.CurrentBigBoxTheme = (currentTheme = instance);
-			ThemeSettings themeSettings = Root.DataManager?.GetThemeSettings(instance);
+			Root.CurrentBigBoxTheme = (currentTheme = theme);
+			ThemeSettings themeSettings = Root.DataManager?.GetThemeSettings(theme);
 			if (themeSettings == null)
 			{
 				return;
