@@ -224,13 +224,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       }
     }
 
-    public void LockUnlock() => Threading.Invoke(new Action(this.DisableSchema), DispatcherPriority.Input);
+    public void LockUnlock() => Threading.Invoke(new Action(this.ToggleLock), DispatcherPriority.Input);
 
     /// <summary>
     /// Locking takes no PIN. Unlocking asks for the global LockPin, and with none set an empty
     /// entry unlocks. The system menus are rebuilt for the new state.
     /// </summary>
-    private void DisableSchema()
+    private void ToggleLock()
     {
       if (!Root.StateManager.IsBigBoxLocked)
       {
