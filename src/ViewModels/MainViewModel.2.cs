@@ -264,7 +264,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     /// The popup is raised through the dispatcher at Input priority, so this may be called from any
     /// thread.
     /// </summary>
-    private void CompareSchema(string item) => Threading.Invoke((Action) (() => App.MainViewModel.ShowSecondaryPopup((ChildViewModelBase) new CoverFlowGameDetailsPopupViewModel(item))), DispatcherPriority.Input);
+    private void ShowDetailsPopup(string text) => Threading.Invoke((Action) (() => App.MainViewModel.ShowSecondaryPopup((ChildViewModelBase) new CoverFlowGameDetailsPopupViewModel(text))), DispatcherPriority.Input);
 
     public void SetPin() => Threading.Invoke(new Action(this.ExcludeSchema), DispatcherPriority.Input);
 

@@ -636,7 +636,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         public void ShowMameHighScoresPopup(IGame game)
         {
             // HidePopup is passed so the leaderboards popup can close itself.
-            ShowPopup(new MameGameLeaderboardsPopupViewModel(game, new Action(HidePopup), CompareSchema, 0));
+            ShowPopup(new MameGameLeaderboardsPopupViewModel(game, new Action(HidePopup), ShowDetailsPopup, 0));
         }
 
         /// <summary>
