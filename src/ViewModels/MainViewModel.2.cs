@@ -266,17 +266,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     /// </summary>
     private void ShowDetailsPopup(string text) => Threading.Invoke((Action) (() => App.MainViewModel.ShowSecondaryPopup((ChildViewModelBase) new CoverFlowGameDetailsPopupViewModel(text))), DispatcherPriority.Input);
 
-    public void SetPin() => Threading.Invoke(new Action(this.ExcludeSchema), DispatcherPriority.Input);
+    public void SetPin() => Threading.Invoke(new Action(this.ShowSetPinPopup), DispatcherPriority.Input);
 
-    public void ClearPin() => Threading.Invoke(new Action(this.QuerySchema), DispatcherPriority.Input);
+    public void ClearPin() => Threading.Invoke(new Action(this.ClearLockPin), DispatcherPriority.Input);
 
     /// <summary>
     /// Both are reached from the options screen, which saves the settings when it closes. The PIN
     /// popup opens over the options screen.
     /// </summary>
-    private void ExcludeSchema() => this.ShowSecondaryPopup((ChildViewModelBase) new PinPopupViewModel(Strings.LabelSetPin, (Action<string>) (pin => Root.DataManager.GetGlobalBigBoxSettings().LockPin = pin)));
+    private void ShowSetPinPopup() => this.ShowSecondaryPopup((ChildViewModelBase) new PinPopupViewModel(Strings.LabelSetPin, (Action<string>) (pin => Root.DataManager.GetGlobalBigBoxSettings().LockPin = pin)));
 
-    private void QuerySchema() => Root.DataManager.GetGlobalBigBoxSettings().LockPin = (string) null;
+    private void ClearLockPin() => Root.DataManager.GetGlobalBigBoxSettings().LockPin = (string) null;
 
     private void AwakeSchema(string def) => Threading.Invoke((Action) (() =>
     {
