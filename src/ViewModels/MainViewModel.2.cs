@@ -278,15 +278,15 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     private void ClearLockPin() => Root.DataManager.GetGlobalBigBoxSettings().LockPin = (string) null;
 
-    private void AwakeSchema(string def) => Threading.Invoke((Action) (() =>
+    private void ShowThemeSettingsForm(string theme) => Threading.Invoke((Action) (() =>
     {
       // The settings form is shown modally with no owner window.
-      new EditSettingsForm(def).ShowDialog((System.Windows.Forms.IWin32Window) null);
+      new EditSettingsForm(theme).ShowDialog((System.Windows.Forms.IWin32Window) null);
     }), DispatcherPriority.Input);
 
-    private void RateSchema(string info) => Threading.Invoke((Action) (() =>
+    private void ShowThemeSettingsFormWithDefaultTheme(string theme) => Threading.Invoke((Action) (() =>
     {
-      new EditSettingsForm(info, this.SetDefaultTheme()).ShowDialog((System.Windows.Forms.IWin32Window) null);
+      new EditSettingsForm(theme, this.SetDefaultTheme()).ShowDialog((System.Windows.Forms.IWin32Window) null);
     }), DispatcherPriority.Input);
 
     /// <summary>
