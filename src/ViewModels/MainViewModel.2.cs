@@ -567,13 +567,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     public void ShowOptions()
     {
       App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, allowClose: false);
-      Threading.Queue(new Action(this.ListSchema));
+      Threading.Queue(new Action(this.LoadOptions));
     }
 
     /// <summary>
     /// Builds the global options screen and shows it in place of the please-wait message.
     /// </summary>
-    private void ListSchema()
+    private void LoadOptions()
     {
       OptionsViewModel optionsViewModel = new OptionsViewModel(this);
       optionsViewModel.Reload();
