@@ -90,7 +90,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			Threading.Queue(() => viewModel.Init(platform, query, filters));
 		}
 
-		internal void ResetSchema(Game game, ChildViewModelBase returnViewModel)
+		internal void ShowGameDirectly(Game game, ChildViewModelBase returnViewModel)
 		{
 			// ensure the platform is always loaded
 			Root.DataManager.Platforms.TryGetValue(game.Platform, out var other);

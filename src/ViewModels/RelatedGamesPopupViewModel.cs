@@ -420,12 +420,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
               {
                 if (gameSuggestion.LocalGame != null)
                 {
-                  // Read before the popup is disposed and hidden, then handed to ResetSchema
+                  // Read before the popup is disposed and hidden, then handed to ShowGameDirectly
                   // together with the local game.
                   ChildViewModelBase previousViewModel = App.MainViewModel.PreviousViewModel;
                   this.Dispose(true);
                   App.MainViewModel.HidePopup();
-                  App.MainViewModel.ResetSchema((object) gameSuggestion.LocalGame as Unbroken.ValtaLor.Windows.Data.Game, previousViewModel);
+                  App.MainViewModel.ShowGameDirectly((object) gameSuggestion.LocalGame as Unbroken.ValtaLor.Windows.Data.Game, previousViewModel);
                   return true;
                 }
                 // A suggestion with no local game opens its database page in a secondary popup,
