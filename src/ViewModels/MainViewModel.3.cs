@@ -172,7 +172,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			// this allows screen animations that change the currently active
 			//	view model to finish and for the popup manager to manage the
 			//	correct popup type
-			Threading.Invoke(() => RegisterSchema(text, onFinished), DispatcherPriority.Input);
+			Threading.Invoke(() => ShowKeyboard(text, onFinished), DispatcherPriority.Input);
 		}
 
 		public void ShowSearchPopup()
@@ -187,13 +187,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			// this allows screen animations that change the currently active
 			//	view model to finish and for the popup manager to manage the
 			//	correct popup type
-			Threading.Invoke(() => RegisterSchema(string.Empty, Search), DispatcherPriority.Input);
+			Threading.Invoke(() => ShowKeyboard(string.Empty, Search), DispatcherPriority.Input);
 		}
 
 		/// <summary>
 		/// Opens the on-screen keyboard; its Done key hands the typed text to onFinished.
 		/// </summary>
-		private void RegisterSchema(string text, Action<string> onFinished)
+		private void ShowKeyboard(string text, Action<string> onFinished)
 		{
 			var keyboard = new KeyboardViewModel(text);
 			keyboard.Done += (sender, e) => onFinished(keyboard.Text);
