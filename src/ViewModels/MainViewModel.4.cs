@@ -134,23 +134,23 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             BigBoxSettings settings = Root.DataManager.GetGlobalBigBoxSettings();
             // Release clears only the first group that matches, so a key bound to both Wheel Spin
             // and a direction clears just the wheel-spin flag.
-            if (InvokeSchema((int)key, settings.KeyboardWheelSpin, settings.KeyboardWheelSpin2, settings.KeyboardWheelSpin3, settings.KeyboardWheelSpin4))
+            if (IsBoundKey((int)key, settings.KeyboardWheelSpin, settings.KeyboardWheelSpin2, settings.KeyboardWheelSpin3, settings.KeyboardWheelSpin4))
             {
                 App.AttractMode.WheelSpinPressed = false;
             }
-            else if (InvokeSchema((int)key, settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4))
+            else if (IsBoundKey((int)key, settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4))
             {
                 serviceSchema = false;
             }
-            else if (InvokeSchema((int)key, settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4))
+            else if (IsBoundKey((int)key, settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4))
             {
                 schemaSchema = false;
             }
-            else if (InvokeSchema((int)key, settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4))
+            else if (IsBoundKey((int)key, settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4))
             {
                 _VisitorSchema = false;
             }
-            else if (InvokeSchema((int)key, settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4))
+            else if (IsBoundKey((int)key, settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4))
             {
                 _ParamsSchema = false;
             }
@@ -165,7 +165,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// <summary>
         /// A key matches if it equals any of the four binding slots for one action.
         /// </summary>
-        private static bool InvokeSchema(int key, int binding1, int binding2, int binding3, int binding4)
+        private static bool IsBoundKey(int key, int binding1, int binding2, int binding3, int binding4)
         {
             return (key == binding1) || (key == binding2) || (key == binding3) || (key == binding4);
         }
@@ -181,7 +181,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // Back-hold timing starts on the first auto-repeat of a Back binding and keeps that
             // first timestamp while the key stays down. Any other key, or a fresh non-repeat
             // press, clears both the timestamp and the long-press latch.
-            if (e.IsRepeat && InvokeSchema(keyCode, settings.KeyboardBack, settings.KeyboardBack2, settings.KeyboardBack3, settings.KeyboardBack4))
+            if (e.IsRepeat && IsBoundKey(keyCode, settings.KeyboardBack, settings.KeyboardBack2, settings.KeyboardBack3, settings.KeyboardBack4))
             {
                 m_AdapterSchema ??= DateTime.Now;
             }
@@ -193,7 +193,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // While typing, every key except Select, Back and the four directions returns false,
             // so the key passes on to the text input. Those six still go through the normal
             // handling below.
-            if (TypingEnabled && !InvokeSchema(keyCode, settings.KeyboardSelect, settings.KeyboardSelect2, settings.KeyboardSelect3, settings.KeyboardSelect4) && !InvokeSchema(keyCode, settings.KeyboardBack, settings.KeyboardBack2, settings.KeyboardBack3, settings.KeyboardBack4) && !InvokeSchema(keyCode, settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4) && !InvokeSchema(keyCode, settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4) && !InvokeSchema(keyCode, settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4) && !InvokeSchema(keyCode, settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4))
+            if (TypingEnabled && !IsBoundKey(keyCode, settings.KeyboardSelect, settings.KeyboardSelect2, settings.KeyboardSelect3, settings.KeyboardSelect4) && !IsBoundKey(keyCode, settings.KeyboardBack, settings.KeyboardBack2, settings.KeyboardBack3, settings.KeyboardBack4) && !IsBoundKey(keyCode, settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4) && !IsBoundKey(keyCode, settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4) && !IsBoundKey(keyCode, settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4) && !IsBoundKey(keyCode, settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4))
             {
                 return false;
             }
@@ -201,15 +201,15 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // tracking and the typing check above still run first.
             if (App.HandleKeyDownOverride == null)
             {
-                if (InvokeSchema(keyCode, settings.KeyboardSelect, settings.KeyboardSelect2, settings.KeyboardSelect3, settings.KeyboardSelect4) && !e.IsRepeat)
+                if (IsBoundKey(keyCode, settings.KeyboardSelect, settings.KeyboardSelect2, settings.KeyboardSelect3, settings.KeyboardSelect4) && !e.IsRepeat)
                 {
                     OnEnter();
                 }
-                else if (InvokeSchema(keyCode, settings.KeyboardBack, settings.KeyboardBack2, settings.KeyboardBack3, settings.KeyboardBack4) && !e.IsRepeat)
+                else if (IsBoundKey(keyCode, settings.KeyboardBack, settings.KeyboardBack2, settings.KeyboardBack3, settings.KeyboardBack4) && !e.IsRepeat)
                 {
                     OnEscape();
                 }
-                else if (InvokeSchema(keyCode, settings.KeyboardBack, settings.KeyboardBack2, settings.KeyboardBack3, settings.KeyboardBack4) && m_AdapterSchema.HasValue && (DateTime.Now - m_AdapterSchema.Value).TotalSeconds >= 3.0)
+                else if (IsBoundKey(keyCode, settings.KeyboardBack, settings.KeyboardBack2, settings.KeyboardBack3, settings.KeyboardBack4) && m_AdapterSchema.HasValue && (DateTime.Now - m_AdapterSchema.Value).TotalSeconds >= 3.0)
                 {
                     // The latch makes the long-press escape fire once per hold. Every later repeat
                     // is swallowed here until the hold is reset above.
@@ -220,7 +220,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     tokenSchema = true;
                     OnEscape(true);
                 }
-                else if (InvokeSchema(keyCode, settings.KeyboardExit, settings.KeyboardExit2, settings.KeyboardExit3, settings.KeyboardExit4) && !e.IsRepeat)
+                else if (IsBoundKey(keyCode, settings.KeyboardExit, settings.KeyboardExit2, settings.KeyboardExit3, settings.KeyboardExit4) && !e.IsRepeat)
                 {
                     OnExit();
                 }
@@ -229,43 +229,43 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     ModelPreviewViewModel modelPreviewViewModel = ActiveViewModel as ModelPreviewViewModel;
                     if (modelPreviewViewModel == null)
                     {
-                        if (InvokeSchema(keyCode, settings.KeyboardFlipBox, settings.KeyboardFlipBox2, settings.KeyboardFlipBox3, settings.KeyboardFlipBox4) && !e.IsRepeat)
+                        if (IsBoundKey(keyCode, settings.KeyboardFlipBox, settings.KeyboardFlipBox2, settings.KeyboardFlipBox3, settings.KeyboardFlipBox4) && !e.IsRepeat)
                         {
                             OnFlipBox();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardPageDown, settings.KeyboardPageDown2, settings.KeyboardPageDown3, settings.KeyboardPageDown4))
+                        else if (IsBoundKey(keyCode, settings.KeyboardPageDown, settings.KeyboardPageDown2, settings.KeyboardPageDown3, settings.KeyboardPageDown4))
                         {
                             OnPageDown();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardPageUp, settings.KeyboardPageUp2, settings.KeyboardPageUp3, settings.KeyboardPageUp4))
+                        else if (IsBoundKey(keyCode, settings.KeyboardPageUp, settings.KeyboardPageUp2, settings.KeyboardPageUp3, settings.KeyboardPageUp4))
                         {
                             OnPageUp();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardPlay, settings.KeyboardPlay2, settings.KeyboardPlay3, settings.KeyboardPlay4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardPlay, settings.KeyboardPlay2, settings.KeyboardPlay3, settings.KeyboardPlay4) && !e.IsRepeat)
                         {
                             OnPlay();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardPlayMusic, settings.KeyboardPlayMusic2, settings.KeyboardPlayMusic3, settings.KeyboardPlayMusic4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardPlayMusic, settings.KeyboardPlayMusic2, settings.KeyboardPlayMusic3, settings.KeyboardPlayMusic4) && !e.IsRepeat)
                         {
                             OnPlayMusic();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardViewImages, settings.KeyboardViewImages2, settings.KeyboardViewImages3, settings.KeyboardViewImages4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardViewImages, settings.KeyboardViewImages2, settings.KeyboardViewImages3, settings.KeyboardViewImages4) && !e.IsRepeat)
                         {
                             OnViewImages();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardViewModel, settings.KeyboardViewModel2, settings.KeyboardViewModel3, settings.KeyboardViewModel4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardViewModel, settings.KeyboardViewModel2, settings.KeyboardViewModel3, settings.KeyboardViewModel4) && !e.IsRepeat)
                         {
                             OnViewModel();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardVolumeDown, settings.KeyboardVolumeDown2, settings.KeyboardVolumeDown3, settings.KeyboardVolumeDown4))
+                        else if (IsBoundKey(keyCode, settings.KeyboardVolumeDown, settings.KeyboardVolumeDown2, settings.KeyboardVolumeDown3, settings.KeyboardVolumeDown4))
                         {
                             OnVolumeDown();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardVolumeUp, settings.KeyboardVolumeUp2, settings.KeyboardVolumeUp3, settings.KeyboardVolumeUp4))
+                        else if (IsBoundKey(keyCode, settings.KeyboardVolumeUp, settings.KeyboardVolumeUp2, settings.KeyboardVolumeUp3, settings.KeyboardVolumeUp4))
                         {
                             OnVolumeUp();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4))
+                        else if (IsBoundKey(keyCode, settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4))
                         {
                             _VisitorSchema = true;
                             if (e.IsRepeat)
@@ -281,7 +281,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 OnUp(!serviceSchema && !schemaSchema);
                             }
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4))
+                        else if (IsBoundKey(keyCode, settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4))
                         {
                             _ParamsSchema = true;
                             if (!e.IsRepeat)
@@ -293,7 +293,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 OnDownHeld(!serviceSchema && !schemaSchema);
                             }
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4))
+                        else if (IsBoundKey(keyCode, settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4))
                         {
                             serviceSchema = true;
                             if (e.IsRepeat)
@@ -307,7 +307,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 OnLeft(!_VisitorSchema && !_ParamsSchema);
                             }
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4))
+                        else if (IsBoundKey(keyCode, settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4))
                         {
                             schemaSchema = true;
                             if (e.IsRepeat)
@@ -319,7 +319,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 OnRight(!_VisitorSchema && !_ParamsSchema);
                             }
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardOpenIndex1, settings.KeyboardOpenIndex2, settings.KeyboardOpenIndex3, settings.KeyboardOpenIndex4))
+                        else if (IsBoundKey(keyCode, settings.KeyboardOpenIndex1, settings.KeyboardOpenIndex2, settings.KeyboardOpenIndex3, settings.KeyboardOpenIndex4))
                         {
                             // The specific views are tested before the GamesViewModelBase
                             // fallback. The fallback opens the index only outside the game details
@@ -349,7 +349,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 gamesListViewModel.IndexActive = true;
                             }
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardViewSystemMenu1, settings.KeyboardViewSystemMenu2, settings.KeyboardViewSystemMenu3, settings.KeyboardViewSystemMenu4))
+                        else if (IsBoundKey(keyCode, settings.KeyboardViewSystemMenu1, settings.KeyboardViewSystemMenu2, settings.KeyboardViewSystemMenu3, settings.KeyboardViewSystemMenu4))
                         {
                             // The system menu does not reopen on top of itself or over Options.
                             if (!(ActiveViewModel is SystemViewModel) && !(ActiveViewModel is OptionsViewModel))
@@ -358,29 +358,29 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 ShowSystem(false);
                             }
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardSwitchView, settings.KeyboardSwitchView2, settings.KeyboardSwitchView3, settings.KeyboardSwitchView4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardSwitchView, settings.KeyboardSwitchView2, settings.KeyboardSwitchView3, settings.KeyboardSwitchView4) && !e.IsRepeat)
                         {
                             OnSwitchView();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardSwitchImageType, settings.KeyboardSwitchImageType2, settings.KeyboardSwitchImageType3, settings.KeyboardSwitchImageType4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardSwitchImageType, settings.KeyboardSwitchImageType2, settings.KeyboardSwitchImageType3, settings.KeyboardSwitchImageType4) && !e.IsRepeat)
                         {
                             OnSwitchImageType();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowGameDetailsScreen, settings.KeyboardShowGameDetailsScreen2, settings.KeyboardShowGameDetailsScreen3, settings.KeyboardShowGameDetailsScreen4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowGameDetailsScreen, settings.KeyboardShowGameDetailsScreen2, settings.KeyboardShowGameDetailsScreen3, settings.KeyboardShowGameDetailsScreen4) && !e.IsRepeat)
                         {
                             OnShowGameDetailsScreen();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardSearch, settings.KeyboardSearch2, settings.KeyboardSearch3, settings.KeyboardSearch4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardSearch, settings.KeyboardSearch2, settings.KeyboardSearch3, settings.KeyboardSearch4) && !e.IsRepeat)
                         {
                             ShowSearchPopup();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardFilter, settings.KeyboardFilter2, settings.KeyboardFilter3, settings.KeyboardFilter4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardFilter, settings.KeyboardFilter2, settings.KeyboardFilter3, settings.KeyboardFilter4) && !e.IsRepeat)
                         {
                             GamesViewModelBase gamesViewModel = ActiveViewModel as GamesViewModelBase;
                             // Outside a games view the filter popup receives null filters.
                             ShowFilterPopup(gamesViewModel?.Filters);
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardNextMusicTrack, settings.KeyboardNextMusicTrack2, settings.KeyboardNextMusicTrack3, settings.KeyboardNextMusicTrack4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardNextMusicTrack, settings.KeyboardNextMusicTrack2, settings.KeyboardNextMusicTrack3, settings.KeyboardNextMusicTrack4) && !e.IsRepeat)
                         {
                             // Volume is the music or background-music level, chosen by whether
                             // music was started manually, scaled by the master volume and
@@ -388,74 +388,74 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             // gives 40.
                             Music.NextTrack((int)((Music.IsManuallyPlaying ? settings.VolumeMusic : settings.VolumeBackgroundMusic) * settings.GetMasterVolume(false)));
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardPreviousMusicTrack, settings.KeyboardPreviousMusicTrack2, settings.KeyboardPreviousMusicTrack3, settings.KeyboardPreviousMusicTrack4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardPreviousMusicTrack, settings.KeyboardPreviousMusicTrack2, settings.KeyboardPreviousMusicTrack3, settings.KeyboardPreviousMusicTrack4) && !e.IsRepeat)
                         {
                             Music.PreviousTrack((int)((!Music.IsManuallyPlaying ? settings.VolumeBackgroundMusic : settings.VolumeMusic) * settings.GetMasterVolume(false)));
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowDiscoveryCenter, settings.KeyboardShowDiscoveryCenter2, settings.KeyboardShowDiscoveryCenter3, settings.KeyboardShowDiscoveryCenter4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowDiscoveryCenter, settings.KeyboardShowDiscoveryCenter2, settings.KeyboardShowDiscoveryCenter3, settings.KeyboardShowDiscoveryCenter4) && !e.IsRepeat)
                         {
                             ShowDiscoverPage();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowPlatforms, settings.KeyboardShowPlatforms2, settings.KeyboardShowPlatforms3, settings.KeyboardShowPlatforms4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowPlatforms, settings.KeyboardShowPlatforms2, settings.KeyboardShowPlatforms3, settings.KeyboardShowPlatforms4) && !e.IsRepeat)
                         {
                             ShowPlatforms();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowPlatformCategories, settings.KeyboardShowPlatformCategories2, settings.KeyboardShowPlatformCategories3, settings.KeyboardShowPlatformCategories4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowPlatformCategories, settings.KeyboardShowPlatformCategories2, settings.KeyboardShowPlatformCategories3, settings.KeyboardShowPlatformCategories4) && !e.IsRepeat)
                         {
                             ShowPlatformCategories();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowPlaylists, settings.KeyboardShowPlaylists2, settings.KeyboardShowPlaylists3, settings.KeyboardShowPlaylists4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowPlaylists, settings.KeyboardShowPlaylists2, settings.KeyboardShowPlaylists3, settings.KeyboardShowPlaylists4) && !e.IsRepeat)
                         {
                             ShowPlaylists();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowAllGames, settings.KeyboardShowAllGames2, settings.KeyboardShowAllGames3, settings.KeyboardShowAllGames4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowAllGames, settings.KeyboardShowAllGames2, settings.KeyboardShowAllGames3, settings.KeyboardShowAllGames4) && !e.IsRepeat)
                         {
                             ShowAllGames();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowGenres, settings.KeyboardShowGenres2, settings.KeyboardShowGenres3, settings.KeyboardShowGenres4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowGenres, settings.KeyboardShowGenres2, settings.KeyboardShowGenres3, settings.KeyboardShowGenres4) && !e.IsRepeat)
                         {
                             ShowGenres();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowDevelopers, settings.KeyboardShowDevelopers2, settings.KeyboardShowDevelopers3, settings.KeyboardShowDevelopers4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowDevelopers, settings.KeyboardShowDevelopers2, settings.KeyboardShowDevelopers3, settings.KeyboardShowDevelopers4) && !e.IsRepeat)
                         {
                             ShowDevelopers();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowPublishers, settings.KeyboardShowPublishers2, settings.KeyboardShowPublishers3, settings.KeyboardShowPublishers4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowPublishers, settings.KeyboardShowPublishers2, settings.KeyboardShowPublishers3, settings.KeyboardShowPublishers4) && !e.IsRepeat)
                         {
                             ShowPublishers();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowRatings, settings.KeyboardShowRatings2, settings.KeyboardShowRatings3, settings.KeyboardShowRatings4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowRatings, settings.KeyboardShowRatings2, settings.KeyboardShowRatings3, settings.KeyboardShowRatings4) && !e.IsRepeat)
                         {
                             ShowRatings();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowPlayModes, settings.KeyboardShowPlayModes2, settings.KeyboardShowPlayModes3, settings.KeyboardShowPlayModes4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowPlayModes, settings.KeyboardShowPlayModes2, settings.KeyboardShowPlayModes3, settings.KeyboardShowPlayModes4) && !e.IsRepeat)
                         {
                             ShowPlayModes();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowRegions, settings.KeyboardShowRegions2, settings.KeyboardShowRegions3, settings.KeyboardShowRegions4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowRegions, settings.KeyboardShowRegions2, settings.KeyboardShowRegions3, settings.KeyboardShowRegions4) && !e.IsRepeat)
                         {
                             ShowRegions();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowSeries, settings.KeyboardShowSeries2, settings.KeyboardShowSeries3, settings.KeyboardShowSeries4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowSeries, settings.KeyboardShowSeries2, settings.KeyboardShowSeries3, settings.KeyboardShowSeries4) && !e.IsRepeat)
                         {
                             ShowSeries();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowStatuses, settings.KeyboardShowStatuses2, settings.KeyboardShowStatuses3, settings.KeyboardShowStatuses4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowStatuses, settings.KeyboardShowStatuses2, settings.KeyboardShowStatuses3, settings.KeyboardShowStatuses4) && !e.IsRepeat)
                         {
                             ShowStatuses();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowSources, settings.KeyboardShowSources2, settings.KeyboardShowSources3, settings.KeyboardShowSources4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowSources, settings.KeyboardShowSources2, settings.KeyboardShowSources3, settings.KeyboardShowSources4) && !e.IsRepeat)
                         {
                             ShowSources();
                         }
-                        else if (!(ActiveViewModel is DiscoveryPageViewModel) && InvokeSchema(keyCode, settings.KeyboardStartAttractMode, settings.KeyboardStartAttractMode2, settings.KeyboardStartAttractMode3, settings.KeyboardStartAttractMode4) && !e.IsRepeat)
+                        else if (!(ActiveViewModel is DiscoveryPageViewModel) && IsBoundKey(keyCode, settings.KeyboardStartAttractMode, settings.KeyboardStartAttractMode2, settings.KeyboardStartAttractMode3, settings.KeyboardStartAttractMode4) && !e.IsRepeat)
                         {
                             // Initialize followed by an immediate TimerElapsed starts attract mode
                             // without waiting for its timer. The Discovery page never starts it.
                             App.AttractMode.Initialize();
                             App.AttractMode.TimerElapsed(this, null);
                         }
-                        else if (!(ActiveViewModel is DiscoveryPageViewModel) && InvokeSchema(keyCode, settings.KeyboardWheelSpin, settings.KeyboardWheelSpin2, settings.KeyboardWheelSpin3, settings.KeyboardWheelSpin4) && !e.IsRepeat)
+                        else if (!(ActiveViewModel is DiscoveryPageViewModel) && IsBoundKey(keyCode, settings.KeyboardWheelSpin, settings.KeyboardWheelSpin2, settings.KeyboardWheelSpin3, settings.KeyboardWheelSpin4) && !e.IsRepeat)
                         {
                             // WheelSpinPressed stays true until the key is released in
                             // HandleKeyUp.
@@ -464,12 +464,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             App.AttractMode.Initialize();
                             App.AttractMode.TimerElapsed(this, null);
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardSwitchTheme, settings.KeyboardSwitchTheme2, settings.KeyboardSwitchTheme3, settings.KeyboardSwitchTheme4) && !e.IsRepeat && !Root.StateManager.IsBigBoxLocked)
+                        else if (IsBoundKey(keyCode, settings.KeyboardSwitchTheme, settings.KeyboardSwitchTheme2, settings.KeyboardSwitchTheme3, settings.KeyboardSwitchTheme4) && !e.IsRepeat && !Root.StateManager.IsBigBoxLocked)
                         {
                             // Theme switching is ignored while BigBox is locked.
                             FillSchema();
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowAchievements, settings.KeyboardShowAchievements2, settings.KeyboardShowAchievements3, settings.KeyboardShowAchievements4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowAchievements, settings.KeyboardShowAchievements2, settings.KeyboardShowAchievements3, settings.KeyboardShowAchievements4) && !e.IsRepeat)
                         {
                             // Achievements need a games view with a selected game. Otherwise the
                             // key does nothing.
@@ -479,7 +479,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 ShowAchievementsPopup(gamesViewModel.SelectedGame);
                             }
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowAchievementProfile, settings.KeyboardShowAchievementProfile2, settings.KeyboardShowAchievementProfile3, settings.KeyboardShowAchievementProfile4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowAchievementProfile, settings.KeyboardShowAchievementProfile2, settings.KeyboardShowAchievementProfile3, settings.KeyboardShowAchievementProfile4) && !e.IsRepeat)
                         {
                             // The achievement profile opens only when no popup is showing.
                             // AssetSchema is called again just before it opens.
@@ -489,7 +489,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 OpenAchievementProfileMenuAction.Go();
                             }
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardShowHighScores, settings.KeyboardShowHighScores2, settings.KeyboardShowHighScores3, settings.KeyboardShowHighScores4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardShowHighScores, settings.KeyboardShowHighScores2, settings.KeyboardShowHighScores3, settings.KeyboardShowHighScores4) && !e.IsRepeat)
                         {
                             // High scores do nothing while another popup is open. Otherwise
                             // VerifySchema is dispatched at Send, the highest dispatcher priority.
@@ -500,7 +500,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             AssetSchema();
                             Threading.Invoke(DispatcherPriority.Send, VerifySchema);
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardSetStarRating, settings.KeyboardSetStarRating2, settings.KeyboardSetStarRating3, settings.KeyboardSetStarRating4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardSetStarRating, settings.KeyboardSetStarRating2, settings.KeyboardSetStarRating3, settings.KeyboardSetStarRating4) && !e.IsRepeat)
                         {
                             GamesViewModelBase user = ActiveViewModel as GamesViewModelBase;
                             if (user != null && user.SelectedGame != null)
@@ -515,7 +515,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 });
                             }
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardPdfReaderZoomIn, settings.KeyboardPdfReaderZoomIn2, settings.KeyboardPdfReaderZoomIn3, settings.KeyboardPdfReaderZoomIn4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardPdfReaderZoomIn, settings.KeyboardPdfReaderZoomIn2, settings.KeyboardPdfReaderZoomIn3, settings.KeyboardPdfReaderZoomIn4) && !e.IsRepeat)
                         {
                             // Zoom goes to a web view first and otherwise to an achievements
                             // popup. Any other view ignores it.
@@ -530,7 +530,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 webViewModel.ZoomIn();
                             }
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardPdfReaderZoomOut, settings.KeyboardPdfReaderZoomOut2, settings.KeyboardPdfReaderZoomOut3, settings.KeyboardPdfReaderZoomOut4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardPdfReaderZoomOut, settings.KeyboardPdfReaderZoomOut2, settings.KeyboardPdfReaderZoomOut3, settings.KeyboardPdfReaderZoomOut4) && !e.IsRepeat)
                         {
                             WebViewModel webViewModel = ActiveViewModel as WebViewModel;
                             if (webViewModel == null)
@@ -543,7 +543,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 webViewModel.ZoomOut();
                             }
                         }
-                        else if (InvokeSchema(keyCode, settings.KeyboardLockUnlock, settings.KeyboardLockUnlock2, settings.KeyboardLockUnlock3, settings.KeyboardLockUnlock4) && !e.IsRepeat)
+                        else if (IsBoundKey(keyCode, settings.KeyboardLockUnlock, settings.KeyboardLockUnlock2, settings.KeyboardLockUnlock3, settings.KeyboardLockUnlock4) && !e.IsRepeat)
                         {
                             Sound?.PlaySelect();
                             LockUnlock();
@@ -552,7 +552,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         {
                             // This is the fallback for any key that matched nothing above. It is
                             // called with all four flags false for unbound keys.
-                            FlowModel.RotateModels(InvokeSchema(keyCode, settings.KeyboardRotateModelLeft1, settings.KeyboardRotateModelLeft2, settings.KeyboardRotateModelLeft3, settings.KeyboardRotateModelLeft4), InvokeSchema(keyCode, settings.KeyboardRotateModelRight1, settings.KeyboardRotateModelRight2, settings.KeyboardRotateModelRight3, settings.KeyboardRotateModelRight4), InvokeSchema(keyCode, settings.KeyboardRotateModelUp1, settings.KeyboardRotateModelUp2, settings.KeyboardRotateModelUp3, settings.KeyboardRotateModelUp4), InvokeSchema(keyCode, settings.KeyboardRotateModelDown1, settings.KeyboardRotateModelDown2, settings.KeyboardRotateModelDown3, settings.KeyboardRotateModelDown4));
+                            FlowModel.RotateModels(IsBoundKey(keyCode, settings.KeyboardRotateModelLeft1, settings.KeyboardRotateModelLeft2, settings.KeyboardRotateModelLeft3, settings.KeyboardRotateModelLeft4), IsBoundKey(keyCode, settings.KeyboardRotateModelRight1, settings.KeyboardRotateModelRight2, settings.KeyboardRotateModelRight3, settings.KeyboardRotateModelRight4), IsBoundKey(keyCode, settings.KeyboardRotateModelUp1, settings.KeyboardRotateModelUp2, settings.KeyboardRotateModelUp3, settings.KeyboardRotateModelUp4), IsBoundKey(keyCode, settings.KeyboardRotateModelDown1, settings.KeyboardRotateModelDown2, settings.KeyboardRotateModelDown3, settings.KeyboardRotateModelDown4));
                         }
                     }
                     else
@@ -560,18 +560,18 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         // In the 3D model preview, directions translate the model, rotate bindings
                         // rotate it, and the PDF zoom bindings zoom it. These checks are not
                         // exclusive, so a key bound to several actions triggers each of them.
-                        if (InvokeSchema(keyCode, settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4) || InvokeSchema(keyCode, settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4) || InvokeSchema(keyCode, settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4) || InvokeSchema(keyCode, settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4))
+                        if (IsBoundKey(keyCode, settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4) || IsBoundKey(keyCode, settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4) || IsBoundKey(keyCode, settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4) || IsBoundKey(keyCode, settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4))
                         {
-                            modelPreviewViewModel.TranslateModel(InvokeSchema(keyCode, settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4), InvokeSchema(keyCode, settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4), InvokeSchema(keyCode, settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4), InvokeSchema(keyCode, settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4));
+                            modelPreviewViewModel.TranslateModel(IsBoundKey(keyCode, settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4), IsBoundKey(keyCode, settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4), IsBoundKey(keyCode, settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4), IsBoundKey(keyCode, settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4));
                         }
                         // This is called for every key in the preview, with all four flags false
                         // when the key is not a rotate binding.
-                        modelPreviewViewModel.RotateModel(InvokeSchema(keyCode, settings.KeyboardRotateModelLeft1, settings.KeyboardRotateModelLeft2, settings.KeyboardRotateModelLeft3, settings.KeyboardRotateModelLeft4), InvokeSchema(keyCode, settings.KeyboardRotateModelRight1, settings.KeyboardRotateModelRight2, settings.KeyboardRotateModelRight3, settings.KeyboardRotateModelRight4), InvokeSchema(keyCode, settings.KeyboardRotateModelUp1, settings.KeyboardRotateModelUp2, settings.KeyboardRotateModelUp3, settings.KeyboardRotateModelUp4), InvokeSchema(keyCode, settings.KeyboardRotateModelDown1, settings.KeyboardRotateModelDown2, settings.KeyboardRotateModelDown3, settings.KeyboardRotateModelDown4));
-                        if (InvokeSchema(keyCode, settings.KeyboardPdfReaderZoomIn, settings.KeyboardPdfReaderZoomIn2, settings.KeyboardPdfReaderZoomIn3, settings.KeyboardPdfReaderZoomIn4))
+                        modelPreviewViewModel.RotateModel(IsBoundKey(keyCode, settings.KeyboardRotateModelLeft1, settings.KeyboardRotateModelLeft2, settings.KeyboardRotateModelLeft3, settings.KeyboardRotateModelLeft4), IsBoundKey(keyCode, settings.KeyboardRotateModelRight1, settings.KeyboardRotateModelRight2, settings.KeyboardRotateModelRight3, settings.KeyboardRotateModelRight4), IsBoundKey(keyCode, settings.KeyboardRotateModelUp1, settings.KeyboardRotateModelUp2, settings.KeyboardRotateModelUp3, settings.KeyboardRotateModelUp4), IsBoundKey(keyCode, settings.KeyboardRotateModelDown1, settings.KeyboardRotateModelDown2, settings.KeyboardRotateModelDown3, settings.KeyboardRotateModelDown4));
+                        if (IsBoundKey(keyCode, settings.KeyboardPdfReaderZoomIn, settings.KeyboardPdfReaderZoomIn2, settings.KeyboardPdfReaderZoomIn3, settings.KeyboardPdfReaderZoomIn4))
                         {
                             modelPreviewViewModel.ZoomIn();
                         }
-                        if (InvokeSchema(keyCode, settings.KeyboardPdfReaderZoomOut, settings.KeyboardPdfReaderZoomOut2, settings.KeyboardPdfReaderZoomOut3, settings.KeyboardPdfReaderZoomOut4))
+                        if (IsBoundKey(keyCode, settings.KeyboardPdfReaderZoomOut, settings.KeyboardPdfReaderZoomOut2, settings.KeyboardPdfReaderZoomOut3, settings.KeyboardPdfReaderZoomOut4))
                         {
                             modelPreviewViewModel.ZoomOut();
                         }
