@@ -174,7 +174,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         {
             // This runs before anything else, so every key press stops attract mode and may end a
             // theme demo.
-            AssetSchema();
+            StopAttractModeAndDemo();
             Key pressedKey = (e.Key == Key.System) ? e.SystemKey : e.Key;
             int keyCode = (int)pressedKey;
             BigBoxSettings settings = Root.DataManager.GetGlobalBigBoxSettings();
@@ -482,10 +482,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         else if (IsBoundKey(keyCode, settings.KeyboardShowAchievementProfile, settings.KeyboardShowAchievementProfile2, settings.KeyboardShowAchievementProfile3, settings.KeyboardShowAchievementProfile4) && !e.IsRepeat)
                         {
                             // The achievement profile opens only when no popup is showing.
-                            // AssetSchema is called again just before it opens.
+                            // StopAttractModeAndDemo is called again just before it opens.
                             if (App.MainViewModel.PopupViewModel == null)
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 OpenAchievementProfileMenuAction.Go();
                             }
                         }
@@ -497,7 +497,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             {
                                 return true;
                             }
-                            AssetSchema();
+                            StopAttractModeAndDemo();
                             Threading.Invoke(DispatcherPriority.Send, VerifySchema);
                         }
                         else if (IsBoundKey(keyCode, settings.KeyboardSetStarRating, settings.KeyboardSetStarRating2, settings.KeyboardSetStarRating3, settings.KeyboardSetStarRating4) && !e.IsRepeat)
@@ -586,7 +586,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// <summary>
         /// A Guid.Empty demo id means no theme demo is running.
         /// </summary>
-        private void AssetSchema()
+        private void StopAttractModeAndDemo()
         {
             if (_ConfigurationSchema != Guid.Empty)
             {
@@ -611,7 +611,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
         public void StartThemeDemo(Guid instance)
         {
-            // The id and start time are set before the thread starts, so AssetSchema sees the demo
+            // The id and start time are set before the thread starts, so StopAttractModeAndDemo sees the demo
             // as active from its first key. ThemeDemo makes its thread a background thread, so it
             // does not keep the process alive.
             _ConfigurationSchema = instance;

@@ -56,7 +56,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         continue;
                     }
                     // A false result means normal handling goes ahead below. A true result sends
-                    // the pass to the final else, which only calls AssetSchema, so no other
+                    // the pass to the final else, which only calls StopAttractModeAndDemo, so no other
                     // binding is acted on in that pass.
                     if (!GameControllerHandler.ProcessControllerAutomation(gameControllerStatus, InputAction.IncreaseVolume, InputAction.DecreaseVolume, InputAction.ShowValtaLor, InputAction.DismissOverlay, InputAction.Return, new Action(GamePause), InputAction.ShowSystemPauseScreen))
                     {
@@ -88,11 +88,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         {
                             // Each action is handed to Threading.Invoke at
                             // DispatcherPriority.Send, the highest dispatcher priority, so it
-                            // reaches the UI thread from this loop. AssetSchema is always called
+                            // reaches the UI thread from this loop. StopAttractModeAndDemo is always called
                             // before the dispatch.
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Accept))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnEnter()));
                             }
                             // Return works as a short press or a long hold. watcherSchema stores
@@ -106,7 +106,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 m_InterpreterSchema = false;
                                 if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Return))
                                 {
-                                    AssetSchema();
+                                    StopAttractModeAndDemo();
                                     Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnEscape()));
                                 }
                             }
@@ -131,19 +131,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                     if (timeSpan1.TotalSeconds >= 3.0)
                                     {
                                         m_InterpreterSchema = true;
-                                        AssetSchema();
+                                        StopAttractModeAndDemo();
                                         Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnEscape(true)));
                                     }
                                 }
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Exit))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnExit()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.FlipBoxArt))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnFlipBox()));
                             }
                             // Paging fires on the press and again on every pass while held, so a
@@ -151,172 +151,172 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             // second.
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Next) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.Next))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnPageDown()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Previous) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.Previous))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnPageUp()));
                             }
                             // Play is skipped when Accept was also just pressed in the same pass,
                             // so a shared or simultaneous press runs only OnEnter.
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.PlaySelectedGame) && !gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Accept))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnPlay()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.PlaySelectedGameVideo))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnPlayMusic()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowImages))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnViewImages()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewModel))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnViewModel()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ChangeView))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnSwitchView()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ChangeVideoImageMode))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnSwitchImageType()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayContextMenu))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnShowGameDetailsScreen()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Search))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSearchPopup()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Filter))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowFilterPopup((ActiveViewModel as GamesViewModelBase)?.Filters)));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.NextVideo))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => NextMusicTrack(bigBoxSettings)));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.PreviousVideo))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => PreviousMusicTrack(bigBoxSettings)));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.IncreaseVolume))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => NativeMethods.VolumeUp()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DecreaseVolume))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => NativeMethods.VolumeDown()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlatformHome))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowDiscoverPage()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlatforms))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPlatforms()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlatformCategories))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPlatformCategories()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlaylists))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPlaylists()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayAllGames))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowAllGames()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayGenres))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowGenres()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayDevelopers))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowDevelopers()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPublishers))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPublishers()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayRatings))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowRatings()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlayModes))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPlayModes()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayRegions))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowRegions()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplaySeries))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSeries()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayStatuses))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowStatuses()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplaySources))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSources()));
                             }
                             // StartAttractMode and RandomGame presses are ignored while the
                             // discovery page is active.
                             if (!(ActiveViewModel is DiscoveryPageViewModel) && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.StartAttractMode))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => WriteVisitor()));
                             }
                             if (!(ActiveViewModel is DiscoveryPageViewModel) && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RandomGame))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => PatchVisitor()));
                             }
                             // ChangeTheme is ignored while Big Box is locked.
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ChangeTheme) && !Root.StateManager.IsBigBoxLocked)
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => FillSchema()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewGameAchievements))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => InterruptVisitor()));
                             }
                             // These two only run when no popup is open.
@@ -324,17 +324,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             // thread, without Threading.Invoke.
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewAchievementsProfile) && App.MainViewModel.PopupViewModel == null)
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 OpenAchievementProfileMenuAction.Go();
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewCommunityHighScores) && App.MainViewModel.PopupViewModel == null)
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => VerifySchema()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.SetStarRating))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => DefineVisitor()));
                             }
                             // ZoomIn and ZoomOut dispatch these on the press in every view. In a
@@ -342,17 +342,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             // previewViewModel.ZoomIn/ZoomOut below, so both happen there.
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ZoomIn))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => PostVisitor()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ZoomOut))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => CustomizeVisitor()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Lock))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => { Sound?.PlaySelect(); LockUnlock(); }));
                             }
                             // This runs on release in every view, including the discovery page
@@ -409,42 +409,42 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             }
                             else if (gameControllerStatus.GetIsBindingHeldForAction(InputAction.MenuUp))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 OnUpHeld(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuLeft, InputAction.MenuRight));
                             }
                             else if (gameControllerStatus.GetIsBindingHeldForAction(InputAction.MenuDown))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 OnDownHeld(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuLeft, InputAction.MenuRight));
                             }
                             else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MenuUp))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 OnUp(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuLeft, InputAction.MenuRight));
                             }
                             else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MenuDown))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 OnDown(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuLeft, InputAction.MenuRight));
                             }
                             else if (gameControllerStatus.GetIsBindingHeldForAction(InputAction.MenuLeft))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 OnLeftHeld(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuUp, InputAction.MenuDown));
                             }
                             else if (gameControllerStatus.GetIsBindingHeldForAction(InputAction.MenuRight))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 OnRightHeld(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuUp, InputAction.MenuDown));
                             }
                             else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MenuLeft))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 OnLeft(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuUp, InputAction.MenuDown));
                             }
                             else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.MenuRight))
                             {
-                                AssetSchema();
+                                StopAttractModeAndDemo();
                                 OnRight(gameControllerStatus.GetAreBindingsInactive(InputAction.MenuUp, InputAction.MenuDown));
                             }
                             else if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ScreenCapture) && ScreenCapture.CanCapture)
@@ -496,8 +496,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     }
                     else
                     {
-                        // Automation handled this pass, so only AssetSchema runs here.
-                        AssetSchema();
+                        // Automation handled this pass, so only StopAttractModeAndDemo runs here.
+                        StopAttractModeAndDemo();
                         walkerSchema = DateTime.Now;
                     }
                 }
