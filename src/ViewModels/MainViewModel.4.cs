@@ -492,13 +492,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         else if (IsBoundKey(keyCode, settings.KeyboardShowHighScores, settings.KeyboardShowHighScores2, settings.KeyboardShowHighScores3, settings.KeyboardShowHighScores4) && !e.IsRepeat)
                         {
                             // High scores do nothing while another popup is open. Otherwise
-                            // VerifySchema is dispatched at Send, the highest dispatcher priority.
+                            // ShowSelectedGameHighScores is dispatched at Send, the highest dispatcher priority.
                             if (App.MainViewModel.PopupViewModel != null)
                             {
                                 return true;
                             }
                             StopAttractModeAndDemo();
-                            Threading.Invoke(DispatcherPriority.Send, VerifySchema);
+                            Threading.Invoke(DispatcherPriority.Send, ShowSelectedGameHighScores);
                         }
                         else if (IsBoundKey(keyCode, settings.KeyboardSetStarRating, settings.KeyboardSetStarRating2, settings.KeyboardSetStarRating3, settings.KeyboardSetStarRating4) && !e.IsRepeat)
                         {
@@ -642,7 +642,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// <summary>
         /// The high scores open for the selected game of a games view; anywhere else nothing opens.
         /// </summary>
-        private void VerifySchema()
+        private void ShowSelectedGameHighScores()
         {
             GamesViewModelBase gamesViewModel = ActiveViewModel as GamesViewModelBase;
             if (gamesViewModel != null && gamesViewModel.SelectedGame != null)

@@ -330,7 +330,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewCommunityHighScores) && App.MainViewModel.PopupViewModel == null)
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => VerifySchema()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSelectedGameHighScores()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.SetStarRating))
                             {
