@@ -156,7 +156,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
             else if (key == Key.PrintScreen && !e.IsRepeat)
             {
-                ManageSchema();
+                SaveScreenshot();
             }
             // Always reports the key as handled, whether or not it matched a binding.
             return true;

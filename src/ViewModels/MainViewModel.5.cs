@@ -154,7 +154,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       }
     }
 
-    private void ManageSchema()
+    private void SaveScreenshot()
     {
       object nonPopupActiveViewModel = (object) this.NonPopupActiveViewModel;
       string str1;
