@@ -467,7 +467,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         else if (IsBoundKey(keyCode, settings.KeyboardSwitchTheme, settings.KeyboardSwitchTheme2, settings.KeyboardSwitchTheme3, settings.KeyboardSwitchTheme4) && !e.IsRepeat && !Root.StateManager.IsBigBoxLocked)
                         {
                             // Theme switching is ignored while BigBox is locked.
-                            FillSchema();
+                            ShowSwitchThemePopup();
                         }
                         else if (IsBoundKey(keyCode, settings.KeyboardShowAchievements, settings.KeyboardShowAchievements2, settings.KeyboardShowAchievements3, settings.KeyboardShowAchievements4) && !e.IsRepeat)
                         {

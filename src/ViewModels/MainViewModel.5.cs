@@ -26,7 +26,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 {
   public partial class MainViewModel : PropertyChangedBase, IBigBoxMainViewModel
   {
-    private void FillSchema()
+    private void ShowSwitchThemePopup()
     {
       string label = Strings.LabelSelectNewGlobalTheme;
       string selectedTemplate = Root.CurrentBigBoxTheme;

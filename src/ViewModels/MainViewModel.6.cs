@@ -312,7 +312,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ChangeTheme) && !Root.StateManager.IsBigBoxLocked)
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => FillSchema()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSwitchThemePopup()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewGameAchievements))
                             {
