@@ -140,19 +140,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
             else if (IsBoundKey((int)key, settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4))
             {
-                serviceSchema = false;
+                leftKeyHeld = false;
             }
             else if (IsBoundKey((int)key, settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4))
             {
-                schemaSchema = false;
+                rightKeyHeld = false;
             }
             else if (IsBoundKey((int)key, settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4))
             {
-                _VisitorSchema = false;
+                _UpKeyHeld = false;
             }
             else if (IsBoundKey((int)key, settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4))
             {
-                _ParamsSchema = false;
+                _DownKeyHeld = false;
             }
             else if (key == Key.PrintScreen && !e.IsRepeat)
             {
@@ -267,56 +267,56 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         }
                         else if (IsBoundKey(keyCode, settings.KeyboardUp, settings.KeyboardUp2, settings.KeyboardUp3, settings.KeyboardUp4))
                         {
-                            _VisitorSchema = true;
+                            _UpKeyHeld = true;
                             if (e.IsRepeat)
                             {
                                 // Each direction records that it is held, and the matching flag is
                                 // cleared in HandleKeyUp. The argument is true only while neither
                                 // Left nor Right is held, so a diagonal is not treated as a plain
                                 // vertical move.
-                                OnUpHeld(!serviceSchema && !schemaSchema);
+                                OnUpHeld(!leftKeyHeld && !rightKeyHeld);
                             }
                             else
                             {
-                                OnUp(!serviceSchema && !schemaSchema);
+                                OnUp(!leftKeyHeld && !rightKeyHeld);
                             }
                         }
                         else if (IsBoundKey(keyCode, settings.KeyboardDown, settings.KeyboardDown2, settings.KeyboardDown3, settings.KeyboardDown4))
                         {
-                            _ParamsSchema = true;
+                            _DownKeyHeld = true;
                             if (!e.IsRepeat)
                             {
-                                OnDown(!serviceSchema && !schemaSchema);
+                                OnDown(!leftKeyHeld && !rightKeyHeld);
                             }
                             else
                             {
-                                OnDownHeld(!serviceSchema && !schemaSchema);
+                                OnDownHeld(!leftKeyHeld && !rightKeyHeld);
                             }
                         }
                         else if (IsBoundKey(keyCode, settings.KeyboardLeft, settings.KeyboardLeft2, settings.KeyboardLeft3, settings.KeyboardLeft4))
                         {
-                            serviceSchema = true;
+                            leftKeyHeld = true;
                             if (e.IsRepeat)
                             {
                                 // Likewise, the argument is true only while neither Up nor Down is
                                 // held.
-                                OnLeftHeld(!_VisitorSchema && !_ParamsSchema);
+                                OnLeftHeld(!_UpKeyHeld && !_DownKeyHeld);
                             }
                             else
                             {
-                                OnLeft(!_VisitorSchema && !_ParamsSchema);
+                                OnLeft(!_UpKeyHeld && !_DownKeyHeld);
                             }
                         }
                         else if (IsBoundKey(keyCode, settings.KeyboardRight, settings.KeyboardRight2, settings.KeyboardRight3, settings.KeyboardRight4))
                         {
-                            schemaSchema = true;
+                            rightKeyHeld = true;
                             if (e.IsRepeat)
                             {
-                                OnRightHeld(!_VisitorSchema && !_ParamsSchema);
+                                OnRightHeld(!_UpKeyHeld && !_DownKeyHeld);
                             }
                             else
                             {
-                                OnRight(!_VisitorSchema && !_ParamsSchema);
+                                OnRight(!_UpKeyHeld && !_DownKeyHeld);
                             }
                         }
                         else if (IsBoundKey(keyCode, settings.KeyboardOpenIndex1, settings.KeyboardOpenIndex2, settings.KeyboardOpenIndex3, settings.KeyboardOpenIndex4))

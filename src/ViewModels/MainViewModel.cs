@@ -104,13 +104,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		private DateTime _AuthenticationSchema;
 
 		// Keyboard directions held down: up, down, left, right.
-		private bool _VisitorSchema;
+		private bool _UpKeyHeld;
 
-		private bool _ParamsSchema;
+		private bool _DownKeyHeld;
 
-		private bool serviceSchema;
+		private bool leftKeyHeld;
 
-		private bool schemaSchema;
+		private bool rightKeyHeld;
 
 		// Back held down (keyboard, then controller): when the hold began and the once-per-hold latch.
 		private DateTime? m_AdapterSchema;
