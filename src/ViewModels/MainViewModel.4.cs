@@ -183,12 +183,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // press, clears both the timestamp and the long-press latch.
             if (e.IsRepeat && IsBoundKey(keyCode, settings.KeyboardBack, settings.KeyboardBack2, settings.KeyboardBack3, settings.KeyboardBack4))
             {
-                m_AdapterSchema ??= DateTime.Now;
+                m_BackKeyHoldStart ??= DateTime.Now;
             }
             else
             {
-                m_AdapterSchema = null;
-                tokenSchema = false;
+                m_BackKeyHoldStart = null;
+                backKeyHoldHandled = false;
             }
             // While typing, every key except Select, Back and the four directions returns false,
             // so the key passes on to the text input. Those six still go through the normal
@@ -209,15 +209,15 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 {
                     OnEscape();
                 }
-                else if (IsBoundKey(keyCode, settings.KeyboardBack, settings.KeyboardBack2, settings.KeyboardBack3, settings.KeyboardBack4) && m_AdapterSchema.HasValue && (DateTime.Now - m_AdapterSchema.Value).TotalSeconds >= 3.0)
+                else if (IsBoundKey(keyCode, settings.KeyboardBack, settings.KeyboardBack2, settings.KeyboardBack3, settings.KeyboardBack4) && m_BackKeyHoldStart.HasValue && (DateTime.Now - m_BackKeyHoldStart.Value).TotalSeconds >= 3.0)
                 {
                     // The latch makes the long-press escape fire once per hold. Every later repeat
                     // is swallowed here until the hold is reset above.
-                    if (tokenSchema)
+                    if (backKeyHoldHandled)
                     {
                         return true;
                     }
-                    tokenSchema = true;
+                    backKeyHoldHandled = true;
                     OnEscape(true);
                 }
                 else if (IsBoundKey(keyCode, settings.KeyboardExit, settings.KeyboardExit2, settings.KeyboardExit3, settings.KeyboardExit4) && !e.IsRepeat)

@@ -113,9 +113,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		private bool rightKeyHeld;
 
 		// Back held down (keyboard, then controller): when the hold began and the once-per-hold latch.
-		private DateTime? m_AdapterSchema;
+		private DateTime? m_BackKeyHoldStart;
 
-		private bool tokenSchema;
+		private bool backKeyHoldHandled;
 
 		private DateTime? watcherSchema;
 
