@@ -95,15 +95,15 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 StopAttractModeAndDemo();
                                 Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnEnter()));
                             }
-                            // Return works as a short press or a long hold. watcherSchema stores
-                            // when the hold began and m_InterpreterSchema makes the long-hold
+                            // Return works as a short press or a long hold. returnHoldStart stores
+                            // when the hold began and m_ReturnHoldHandled makes the long-hold
                             // action fire once per hold. Releasing the binding clears both.
                             // OnEscape is only checked in a pass where the binding is not reported
                             // as held.
                             if (!gameControllerStatus.GetIsBindingHeldForAction(InputAction.Return))
                             {
-                                watcherSchema = new DateTime?();
-                                m_InterpreterSchema = false;
+                                returnHoldStart = new DateTime?();
+                                m_ReturnHoldHandled = false;
                                 if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Return))
                                 {
                                     StopAttractModeAndDemo();
@@ -115,22 +115,22 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 // On the first held pass there is no start time yet, so the
                                 // current time is stored. dateTime1 exists only to seed that
                                 // value.
-                                DateTime? nullable1 = watcherSchema;
+                                DateTime? nullable1 = returnHoldStart;
                                 DateTime dateTime1 = nullable1.GetValueOrDefault();
                                 if (!nullable1.HasValue)
                                 {
                                     dateTime1 = DateTime.Now;
-                                    watcherSchema = new DateTime?(dateTime1);
+                                    returnHoldStart = new DateTime?(dateTime1);
                                 }
-                                if (!m_InterpreterSchema)
+                                if (!m_ReturnHoldHandled)
                                 {
-                                    TimeSpan timeSpan1 = DateTime.Now.Subtract(watcherSchema.Value);
+                                    TimeSpan timeSpan1 = DateTime.Now.Subtract(returnHoldStart.Value);
                                     // Holding for 3 seconds, about 120 passes at 25 ms, fires
                                     // OnEscape(true) once. It does not fire again until Return has
                                     // been released and held again.
                                     if (timeSpan1.TotalSeconds >= 3.0)
                                     {
-                                        m_InterpreterSchema = true;
+                                        m_ReturnHoldHandled = true;
                                         StopAttractModeAndDemo();
                                         Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnEscape(true)));
                                     }

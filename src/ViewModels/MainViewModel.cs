@@ -117,9 +117,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		private bool backKeyHoldHandled;
 
-		private DateTime? watcherSchema;
+		private DateTime? returnHoldStart;
 
-		private bool m_InterpreterSchema;
+		private bool m_ReturnHoldHandled;
 
 		// The game being played runs in DOSBox (templateSchema) or ScummVM (_StructSchema).
 		private bool templateSchema;
