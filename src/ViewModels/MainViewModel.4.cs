@@ -588,14 +588,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// </summary>
         private void StopAttractModeAndDemo()
         {
-            if (_ConfigurationSchema != Guid.Empty)
+            if (_ThemeDemoId != Guid.Empty)
             {
                 // Keys within the first 3 seconds of StartThemeDemo only stop attract mode and
                 // leave the demo running. After that, any key ends the demo and clears the theme
                 // and list-view overrides.
-                if (DateTime.Now.Subtract(_AttrSchema).TotalSeconds > 3.0)
+                if (DateTime.Now.Subtract(_ThemeDemoStartTime).TotalSeconds > 3.0)
                 {
-                    _ConfigurationSchema = Guid.Empty;
+                    _ThemeDemoId = Guid.Empty;
                     ThemeDemoNotificationViewModel = null;
                     App.AttractMode.Stop();
                     HidePopup();
@@ -614,8 +614,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // The id and start time are set before the thread starts, so StopAttractModeAndDemo sees the demo
             // as active from its first key. ThemeDemo makes its thread a background thread, so it
             // does not keep the process alive.
-            _ConfigurationSchema = instance;
-            _AttrSchema = DateTime.Now;
+            _ThemeDemoId = instance;
+            _ThemeDemoStartTime = DateTime.Now;
             new Thread(() => ThemeDemo(instance)).Start();
         }
 

@@ -178,7 +178,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 						// The demo id is rechecked after every wait, and a mismatch breaks out of
 						// the endless loop and ends the thread, so a new or stopped demo ends this
 						// one within one sleep.
-						if (_ConfigurationSchema != demoId)
+						if (_ThemeDemoId != demoId)
 						{
 							break;
 						}
@@ -200,7 +200,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 						ShowGames(platform);
 						Thread.Sleep(1500);
 
-						if (_ConfigurationSchema != demoId)
+						if (_ThemeDemoId != demoId)
 						{
 							break;
 						}
@@ -224,7 +224,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 							ThemeDemoNotificationViewModel = new ThemeDemoNotificationViewModel(string.Format(CultureInfo.CurrentCulture, Strings.LabelThemeWithValue, theme), string.Format(CultureInfo.CurrentCulture, Strings.LabelViewWithValue, BigBoxGamesListViews.GetDictionary()[gamesView]), string.Format(CultureInfo.CurrentCulture, Strings.LabelPlatformWithValue, platform.Name));
 						}
 						Thread.Sleep(1500);
-						if (_ConfigurationSchema != demoId)
+						if (_ThemeDemoId != demoId)
 						{
 							break;
 						}
@@ -233,7 +233,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 						App.AttractMode.Initialize();
 						App.AttractMode.TimerElapsed(this, null);
 						Thread.Sleep(7000);
-						if (_ConfigurationSchema != demoId)
+						if (_ThemeDemoId != demoId)
 						{
 							break;
 						}
@@ -247,7 +247,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 						// seconds plus 3, so a setting of 20 gives 23 s per switch, plus any wait
 						// for attract mode to stop spinning.
 						Thread.Sleep((globalBigBoxSettings.ThemesDemoSecondsBetweenThemeViewSwitching * 1000) - 7000);
-						if (_ConfigurationSchema != demoId)
+						if (_ThemeDemoId != demoId)
 						{
 							break;
 						}
@@ -301,7 +301,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 						{
 							Thread.Sleep(1000);
 						}
-						if (_ConfigurationSchema != demoId)
+						if (_ThemeDemoId != demoId)
 						{
 							break;
 						}
@@ -319,7 +319,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 						App.CopyThemeXaml(theme);
 						ShowPlatforms();
 						Thread.Sleep(1500);
-						if (_ConfigurationSchema != demoId)
+						if (_ThemeDemoId != demoId)
 						{
 							break;
 						}
@@ -340,14 +340,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 							ThemeDemoNotificationViewModel = new ThemeDemoNotificationViewModel(string.Format(CultureInfo.CurrentCulture, Strings.LabelThemeWithValue, theme), string.Format(CultureInfo.CurrentCulture, Strings.LabelViewWithValue, BigBoxPlatformsListViews.GetDictionary()[platformsListView]), Strings.LabelPlatformsListView);
 						}
 						Thread.Sleep(1500);
-						if (_ConfigurationSchema != demoId)
+						if (_ThemeDemoId != demoId)
 						{
 							break;
 						}
 						App.AttractMode.Initialize();
 						App.AttractMode.TimerElapsed(this, null);
 						Thread.Sleep(7000);
-						if (_ConfigurationSchema != demoId)
+						if (_ThemeDemoId != demoId)
 						{
 							break;
 						}
@@ -356,7 +356,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 							ThemeDemoNotificationViewModel = null;
 						}
 						Thread.Sleep((globalBigBoxSettings.ThemesDemoSecondsBetweenThemeViewSwitching * 1000) - 7000);
-						if (_ConfigurationSchema != demoId)
+						if (_ThemeDemoId != demoId)
 						{
 							break;
 						}

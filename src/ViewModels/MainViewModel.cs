@@ -93,9 +93,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		private bool typingEnabled;
 
 		// Theme demo: its id (Guid.Empty when none runs) and start time.
-		private Guid _ConfigurationSchema;
+		private Guid _ThemeDemoId;
 
-		private DateTime _AttrSchema;
+		private DateTime _ThemeDemoStartTime;
 
 		// The controller poll loop runs while m_RoleSchema holds the id it was started with.
 		private Guid m_RoleSchema;
