@@ -349,10 +349,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		public void KillControllerThread()
 		{
-			// m_RoleSchema is replaced only while m_ProducerSchema exists and is running. When it
+			// m_ControllerLoopId is replaced only while m_ControllerThread exists and is running. When it
 			// is null or finished, nothing changes.
-			if (m_ProducerSchema?.IsAlive == true)
-				m_RoleSchema = Guid.NewGuid();
+			if (m_ControllerThread?.IsAlive == true)
+				m_ControllerLoopId = Guid.NewGuid();
 		}
 
 		public void OnFlipBox()

@@ -22,7 +22,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     {
         /// <summary>
         /// Controller poll loop; it blocks with Thread.Sleep, so it has to run on its own thread.
-        /// It keeps running only while m_RoleSchema still equals the Guid it was started with, so
+        /// It keeps running only while m_ControllerLoopId still equals the Guid it was started with, so
         /// assigning a new Guid ends this loop at its next pass, and a loop started with that new
         /// Guid takes over.
         /// </summary>
@@ -31,7 +31,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             DateTime walkerSchema = DateTime.Now;
             while (!App.Exiting)
             {
-                if (m_RoleSchema != param)
+                if (m_ControllerLoopId != param)
                     return;
                 DateTime adapterImpl = DateTime.Now;
                 TimeSpan timeSpan = adapterImpl.Subtract(walkerSchema);
@@ -513,14 +513,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// </summary>
         private void LogoutSchema()
         {
-            Guid id = m_RoleSchema = Guid.NewGuid();
+            Guid id = m_ControllerLoopId = Guid.NewGuid();
             BigBoxSettings settings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings();
             if (!settings.EnableGamepad)
                 return;
             GameControllerHandler.Initialize(true, settings.UseAllControllers, settings.GamepadId, settings.GamepadName);
-            Thread? previous = m_ProducerSchema;
-            m_ProducerSchema = new Thread(() => WaitForThreadAndStop(ref previous, id)) { IsBackground = true };
-            m_ProducerSchema.Start();
+            Thread? previous = m_ControllerThread;
+            m_ControllerThread = new Thread(() => WaitForThreadAndStop(ref previous, id)) { IsBackground = true };
+            m_ControllerThread.Start();
         }
 
         // Controller bindings whose keyboard counterparts HandleKeyDown handles inline.

@@ -52,7 +52,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		private bool isMouseCaptured;
 
-		private Thread m_ProducerSchema;
+		private Thread m_ControllerThread;
 
 		private DateTime lastInputTime;
 
@@ -97,8 +97,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		private DateTime _ThemeDemoStartTime;
 
-		// The controller poll loop runs while m_RoleSchema holds the id it was started with.
-		private Guid m_RoleSchema;
+		// The controller poll loop runs while m_ControllerLoopId holds the id it was started with.
+		private Guid m_ControllerLoopId;
 
 		// When the last game pause was accepted.
 		private DateTime _AuthenticationSchema;
