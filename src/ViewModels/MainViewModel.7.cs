@@ -57,12 +57,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // Calls within 1000 ms of the last accepted call are ignored. The timestamp moves only
             // when a call is accepted. For calls at 0, 600 and 1100 ms, the one at 600 is dropped
             // and the one at 1100 runs, since 1100 ms have passed since 0.
-            if (DateTime.Now.Subtract(_AuthenticationSchema) < TimeSpan.FromMilliseconds(1000))
+            if (DateTime.Now.Subtract(_LastGamePauseTime) < TimeSpan.FromMilliseconds(1000))
             {
                 return;
             }
 
-            _AuthenticationSchema = DateTime.Now;
+            _LastGamePauseTime = DateTime.Now;
 
             // This is the exit script chosen in PlayGame, already carrying the emulator's exe
             // name.

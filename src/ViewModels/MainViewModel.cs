@@ -101,7 +101,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		private Guid m_ControllerLoopId;
 
 		// When the last game pause was accepted.
-		private DateTime _AuthenticationSchema;
+		private DateTime _LastGamePauseTime;
 
 		// Keyboard directions held down: up, down, left, right.
 		private bool _UpKeyHeld;
