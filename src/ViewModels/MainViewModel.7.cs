@@ -78,7 +78,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             if (EmulatorBeingRun != null)
             {
                 // The placeholder becomes ExeBeingRun, the bare file name set in PlayGame, for
-                // example "DOSBox.exe" when templateSchema was set. A script that is null stays
+                // example "DOSBox.exe" when usingDosBox was set. A script that is null stays
                 // null.
                 pauseScriptContents = EmulatorBeingRun.PauseAutoHotkeyScript?.Replace("{{{StartupEXE}}}", ExeBeingRun);
                 resumeScriptContents = EmulatorBeingRun.ResumeAutoHotkeyScript?.Replace("{{{StartupEXE}}}", ExeBeingRun);
@@ -93,11 +93,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // With no emulator, forced activation defaults to true.
             bool forceScreenOpen =  EmulatorBeingRun?.ForcefulPauseScreenActivation ?? true;
 
-            // PlayGame sets templateSchema from UseDosBox and _StructSchema from UseScummVm. The
+            // PlayGame sets usingDosBox from UseDosBox and _UsingScummVm from UseScummVm. The
             // values forced here can still be replaced by the game override block that follows.
-            if (!templateSchema)
+            if (!usingDosBox)
             {
-                if (_StructSchema)
+                if (_UsingScummVm)
                 {
                     Threading.Invoke(PauseScreenViewModel.UnloadAssets, System.Windows.Threading.DispatcherPriority.Input);
                     GetScummVmPauseScreenScripts(out pauseScriptContents, out resumeScriptContents, out resetScriptContents, out saveScriptContents, out loadScriptContents, out swapDiscsScriptContents);
@@ -278,8 +278,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     ExeBeingRun = (app == null) ? Path.GetFileName(game.ApplicationPath) : Path.GetFileName(app.ApplicationPath);
                 }
 
-                templateSchema = false;
-                _StructSchema = false;
+                usingDosBox = false;
+                _UsingScummVm = false;
 
                 // With an explicit emulator both flags stay false. With an app, only its UseDosBox
                 // counts. Only a bare game can set both.
@@ -287,24 +287,24 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 {
                     if (emulator == null)
                     {
-                        templateSchema = app.UseDosBox;
+                        usingDosBox = app.UseDosBox;
                     }
                 }
                 else
                 {
-                    templateSchema = game.UseDosBox;
-                    _StructSchema = game.UseScummVm;
+                    usingDosBox = game.UseDosBox;
+                    _UsingScummVm = game.UseScummVm;
                 }
 
                 // ExeBeingRun is overwritten after the emulator step, so pause scripts substitute
                 // "DOSBox.exe" or "scummvm.exe".
-                if (templateSchema)
+                if (usingDosBox)
                 {
                     Threading.Invoke(new Action(DOSBoxLauncher.StartDosBoxAsync), System.Windows.Threading.DispatcherPriority.Input);
                     ExeBeingRun = "DOSBox.exe";
                 }
 
-                if (_StructSchema)
+                if (_UsingScummVm)
                 {
                     Threading.Invoke(new Action(ScummVmLauncher.StartScummVmAsync), System.Windows.Threading.DispatcherPriority.Input);
                     ExeBeingRun = "scummvm.exe";

@@ -121,10 +121,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		private bool m_ReturnHoldHandled;
 
-		// The game being played runs in DOSBox (templateSchema) or ScummVM (_StructSchema).
-		private bool templateSchema;
+		// The game being played runs in DOSBox (usingDosBox) or ScummVM (_UsingScummVm).
+		private bool usingDosBox;
 
-		private bool _StructSchema;
+		private bool _UsingScummVm;
 
 		// Set once the first activation has queued the update check.
 		private bool regSchema;
