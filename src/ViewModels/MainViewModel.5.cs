@@ -132,10 +132,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // Keeping the screenshots only forgets them: setting LastGameLaunched again starts a new, empty set.
       if (ScreenCapture.HasScreenshots)
         this.Confirm(string.Format(Strings.MessageWouldYouLikeToKeepScreenshots, (object) ScreenCapture.ScreenshotCount, (object) ScreenCapture.LastGameLaunched.Title), Strings.LabelKeepScreenshotsQuestion, (Action) (() => ScreenCapture.LastGameLaunched = ScreenCapture.LastGameLaunched), true, new Action(ScreenCapture.ClearScreenshots));
-      // regSchema makes sure ResolveSchema is queued only on the first activation.
-      if (!this.regSchema)
+      // updateCheckQueued makes sure ResolveSchema is queued only on the first activation.
+      if (!this.updateCheckQueued)
       {
-        this.regSchema = true;
+        this.updateCheckQueued = true;
         Threading.PriorityQueue(new Action(this.ResolveSchema));
       }
       // This is the same 10-second test as above, written as a negation, so resuming text and

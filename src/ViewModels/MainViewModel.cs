@@ -127,7 +127,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		private bool _UsingScummVm;
 
 		// Set once the first activation has queued the update check.
-		private bool regSchema;
+		private bool updateCheckQueued;
 
 		private readonly NavigationManager navigationManager = new NavigationManager();
 
