@@ -112,7 +112,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         public void HandleMouseMove(MouseEventArgs e)
         {
             // MouseMove can be raised without the pointer moving. Only a real position change
-            // shows the arrow cursor and, when the theme hides the cursor, restarts mapperService
+            // shows the arrow cursor and, when the theme hides the cursor, restarts hideCursorTimer
             // by stopping and starting it.
             if (!(m_ProcService == e.GetPosition(App.MainView)))
             {
@@ -120,8 +120,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 Mouse.OverrideCursor = Cursors.Arrow;
                 if (Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().HideMouseCursor)
                 {
-                    mapperService.Stop();
-                    mapperService.Start();
+                    hideCursorTimer.Stop();
+                    hideCursorTimer.Start();
                 }
             }
         }

@@ -59,14 +59,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     /// <summary>
     /// A disabled mouse hides the cursor. Otherwise the cursor shows, and when the theme hides an
-    /// idle cursor, mapperService hides it after 2 seconds without movement.
+    /// idle cursor, hideCursorTimer hides it after 2 seconds without movement.
     /// </summary>
     private void GetSchema()
     {
-      this.mapperService.Stop();
+      this.hideCursorTimer.Stop();
       System.Windows.Input.Mouse.OverrideCursor = this.MouseEnabled ? (System.Windows.Input.Cursor) null : System.Windows.Input.Cursors.None;
       if (this.MouseEnabled && Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().HideMouseCursor)
-        this.mapperService.Start();
+        this.hideCursorTimer.Start();
     }
 
     private void CloneSchema()
@@ -189,7 +189,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       }
     }
 
-    private static void MapperService_Elapsed(object reference, object b)
+    private static void HideCursorTimer_Elapsed(object reference, object b)
     {
       Threading.Invoke(new Action(MainViewModel.SetAuthentication), DispatcherPriority.Input);
     }

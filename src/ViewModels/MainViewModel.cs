@@ -20,7 +20,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 {
 	public partial class MainViewModel : PropertyChangedBase, IBigBoxMainViewModel
 	{
-		private readonly Timer mapperService;
+		private readonly Timer hideCursorTimer;
 
 		private readonly Timer m_SystemService;
 
@@ -633,13 +633,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			Root.CurrentBigBoxTheme = Root.DataManager.GetGlobalBigBoxSettings().Theme;
 			InitializeController();
 			// This is a one-shot 2 s timer. It fires once per Start, not repeatedly.
-			mapperService = new Timer(2000.0)
+			hideCursorTimer = new Timer(2000.0)
 			{
 				AutoReset = false
 			};
 			// No SynchronizingObject is set on these System.Timers timers, so Elapsed runs on a
 			// thread-pool thread rather than the UI thread.
-			mapperService.Elapsed += MapperService_Elapsed;
+			hideCursorTimer.Elapsed += HideCursorTimer_Elapsed;
 			InitializeMouse();
 			// This is a one-shot 4 s timer. Its Elapsed handler is attached further down.
 			m_SystemService = new Timer(4000.0)
