@@ -152,10 +152,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         return;
       this.MusicNotificationViewModel = new MusicNotificationViewModel(title, artist, album, track, total, image);
       this.NotifyOfPropertyChange((Expression<Func<UIElement>>) (() => this.MusicNotificationView));
-      // Stop is called before Start so m_SystemService is restarted even when it is already
+      // Stop is called before Start so m_MusicNotificationTimer is restarted even when it is already
       // running.
-      this.m_SystemService.Stop();
-      this.m_SystemService.Start();
+      this.m_MusicNotificationTimer.Stop();
+      this.m_MusicNotificationTimer.Start();
     }
 
     public void ShowMessageTimeout(string message, int milliseconds)

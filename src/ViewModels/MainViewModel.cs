@@ -22,7 +22,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 	{
 		private readonly Timer hideCursorTimer;
 
-		private readonly Timer m_SystemService;
+		private readonly Timer m_MusicNotificationTimer;
 
 		private readonly Timer m_WorkerService;
 
@@ -642,7 +642,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			hideCursorTimer.Elapsed += HideCursorTimer_Elapsed;
 			InitializeMouse();
 			// This is a one-shot 4 s timer. Its Elapsed handler is attached further down.
-			m_SystemService = new Timer(4000.0)
+			m_MusicNotificationTimer = new Timer(4000.0)
 			{
 				AutoReset = false
 			};
@@ -656,7 +656,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				m_WorkerService.Start();
 			}
 			Game.GameExited += GamePlayingFinished;
-			m_SystemService.Elapsed += (sender, e) => HideMusicNotification();
+			m_MusicNotificationTimer.Elapsed += (sender, e) => HideMusicNotification();
 			// AttractMode is created before App.MainViewModel is set to this instance below.
 			App.AttractMode = new AttractMode();
 			KeyboardAutomation.Initialize(currentThemeSpecificBigBoxSettings.EnableKeyboardAutomation, currentThemeSpecificBigBoxSettings.KeyboardAutomationHoldKey, currentThemeSpecificBigBoxSettings.KeyboardAutomationCloseKey, currentThemeSpecificBigBoxSettings.KeyboardAutomationStartKey, currentThemeSpecificBigBoxSettings.KeyboardAutomationVolumeUpKey, currentThemeSpecificBigBoxSettings.KeyboardAutomationVolumeDownKey, currentThemeSpecificBigBoxSettings.KeyboardGamePause, currentThemeSpecificBigBoxSettings.KeyboardAutomationGamePauseKey, GamePause, GamePauseValid, 0, currentThemeSpecificBigBoxSettings.KeyboardAutomationScreenshot);
