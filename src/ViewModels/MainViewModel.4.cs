@@ -114,9 +114,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             // MouseMove can be raised without the pointer moving. Only a real position change
             // shows the arrow cursor and, when the theme hides the cursor, restarts hideCursorTimer
             // by stopping and starting it.
-            if (!(m_ProcService == e.GetPosition(App.MainView)))
+            if (!(m_LastMousePosition == e.GetPosition(App.MainView)))
             {
-                m_ProcService = e.GetPosition(App.MainView);
+                m_LastMousePosition = e.GetPosition(App.MainView);
                 Mouse.OverrideCursor = Cursors.Arrow;
                 if (Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().HideMouseCursor)
                 {

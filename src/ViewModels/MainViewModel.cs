@@ -26,7 +26,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		private readonly Timer m_WorkerService;
 
-		private Point m_ProcService;
+		private Point m_LastMousePosition;
 
 		private string lastStatus;
 
