@@ -288,7 +288,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			{
 				// Forward is set only after the page accepts Enter, so the next page change plays
 				// as a forward transition.
-				var swappableTransition = m_WrapperSchema as ForwardBackwardTransitionSelector;
+				var swappableTransition = m_TransitionSelector as ForwardBackwardTransitionSelector;
 				if (swappableTransition != null)
 					swappableTransition.Forward = true;
 
@@ -308,7 +308,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 			if (navigationManager.OnEscape(false))
 			{
-				var swappableTransition = m_WrapperSchema as ForwardBackwardTransitionSelector;
+				var swappableTransition = m_TransitionSelector as ForwardBackwardTransitionSelector;
 				if (swappableTransition != null)
 					swappableTransition.Forward = false;
 
@@ -330,7 +330,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			{
 				// Unlike the other escape paths, the direction is set before the page handles the
 				// key, even if the page ignores it.
-				var swappableTransition = m_WrapperSchema as ForwardBackwardTransitionSelector;
+				var swappableTransition = m_TransitionSelector as ForwardBackwardTransitionSelector;
 				if (swappableTransition != null)
 					swappableTransition.Forward = false;
 

@@ -32,7 +32,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		private string currentTheme;
 
-		private TransitionSelector m_WrapperSchema;
+		private TransitionSelector m_TransitionSelector;
 
 		private bool isGameLaunching;
 
@@ -352,7 +352,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		/// Each read rebuilds the selector from the current theme's settings and stores it in the
 		/// field.
 		/// </summary>
-		public TransitionSelector TransitionSelector => m_WrapperSchema = Transitions.Transitions.GetTransitionSelector(Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().ScreenTransition);
+		public TransitionSelector TransitionSelector => m_TransitionSelector = Transitions.Transitions.GetTransitionSelector(Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().ScreenTransition);
 
 		public TransitionSelector ThemeDemoNotificationTransitionSelector => Transitions.Transitions.GetTransitionSelector("Fade");
 
