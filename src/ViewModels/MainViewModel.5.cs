@@ -99,10 +99,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     public void OnDeactivated()
     {
-      // Under Wine, the pause and ComputeSchema are skipped while importerSchema is less than 10
+      // Under Wine, the pause and ComputeSchema are skipped while startTime is less than 10
       // seconds old. For example, a value 5 s ago skips them and one 11 s ago runs them.
       // Everywhere else they always run.
-      if (!Root.IsLinuxWine || this.importerSchema < DateTime.Now.AddSeconds(-10.0))
+      if (!Root.IsLinuxWine || this.startTime < DateTime.Now.AddSeconds(-10.0))
       {
         this.ActiveViewModel?.PauseAllScrollableTextBlocks();
         this.ComputeSchema();
@@ -120,7 +120,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       if (GameTimeTracker.IsActive)
         GameTimeTracker.Stop((Action<string>) null);
       App.AttractMode.Initialize();
-      if (!Root.IsLinuxWine || this.importerSchema < DateTime.Now.AddSeconds(-10.0))
+      if (!Root.IsLinuxWine || this.startTime < DateTime.Now.AddSeconds(-10.0))
       {
         this.ActiveViewModel?.ResumeAllScrollableTextBlocks();
         this.CloneSchema();
@@ -140,7 +140,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       }
       // This is the same 10-second test as above, written as a negation, so resuming text and
       // calling OnActivated follow the same Wine rule.
-      if (!Root.IsLinuxWine || !(this.importerSchema >= DateTime.Now.AddSeconds(-10.0)))
+      if (!Root.IsLinuxWine || !(this.startTime >= DateTime.Now.AddSeconds(-10.0)))
       {
         // RefreshAction runs once and is then cleared. On that activation it replaces
         // ActiveViewModel.OnActivated rather than adding to it.

@@ -58,7 +58,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		private Guid selectedGameId;
 
-		private readonly DateTime importerSchema;
+		private readonly DateTime startTime;
 
 		private Guid lastGameId;
 
@@ -663,7 +663,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			// From here on, App and plugins can reach this instance through these globals.
 			App.MainViewModel = this;
 			PluginHelper.BigBoxMainViewModel = this;
-			importerSchema = DateTime.Now;
+			startTime = DateTime.Now;
 			BadgeManager.AddBadge(new AmazonGamesBadge());
 			BadgeManager.AddBadge(new BrokenBadge());
 			BadgeManager.AddBadge(new CompletedBadge());
