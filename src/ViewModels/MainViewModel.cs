@@ -74,7 +74,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		private int nondisposedChildViewsCount;
 
-		private int nondisposedVideoViewsCount_ChangedName;
+		private int nondisposedVideoViewsCount;
 
 		private DateTime? gameStartTime;
 
@@ -139,17 +139,17 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		{
 			get
 			{
-				return nondisposedVideoViewsCount_ChangedName;
+				return nondisposedVideoViewsCount;
 			}
 			set
 			{
 				// Equal values raise no change notification. The same rule applies to the counters
 				// and MemoryUsed below.
-				if (nondisposedVideoViewsCount_ChangedName == value)
+				if (nondisposedVideoViewsCount == value)
 				{
 					return;
 				}
-				nondisposedVideoViewsCount_ChangedName = value;
+				nondisposedVideoViewsCount = value;
 				NotifyOfPropertyChange(() => NondisposedVideoViewsCount);
 			}
 		}
