@@ -49,7 +49,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     public void InitializeController()
     {
-      Threading.Invoke(new Action(this.LogoutSchema), DispatcherPriority.Input);
+      Threading.Invoke(new Action(this.StartControllerPolling), DispatcherPriority.Input);
     }
 
     public void InitializeMouse()

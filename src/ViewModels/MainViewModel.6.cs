@@ -511,7 +511,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// the new thread waits for that loop to end before it polls; with the gamepad disabled
         /// no new loop starts.
         /// </summary>
-        private void LogoutSchema()
+        private void StartControllerPolling()
         {
             Guid id = m_ControllerLoopId = Guid.NewGuid();
             BigBoxSettings settings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings();
