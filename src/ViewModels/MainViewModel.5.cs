@@ -54,14 +54,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     public void InitializeMouse()
     {
-      Threading.Invoke(new Action(this.GetSchema), DispatcherPriority.Input);
+      Threading.Invoke(new Action(this.UpdateMouseCursor), DispatcherPriority.Input);
     }
 
     /// <summary>
     /// A disabled mouse hides the cursor. Otherwise the cursor shows, and when the theme hides an
     /// idle cursor, hideCursorTimer hides it after 2 seconds without movement.
     /// </summary>
-    private void GetSchema()
+    private void UpdateMouseCursor()
     {
       this.hideCursorTimer.Stop();
       System.Windows.Input.Mouse.OverrideCursor = this.MouseEnabled ? (System.Windows.Input.Cursor) null : System.Windows.Input.Cursors.None;
