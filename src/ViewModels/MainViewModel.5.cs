@@ -69,28 +69,28 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         this.hideCursorTimer.Start();
     }
 
-    private void CloneSchema()
+    private void ResumeScreenVideoOnUiThread()
     {
-      Threading.Invoke(new Action(this.SetSchema), DispatcherPriority.Input);
+      Threading.Invoke(new Action(this.ResumeScreenVideo), DispatcherPriority.Input);
     }
 
-    private void ComputeSchema()
+    private void PauseScreenVideoOnUiThread()
     {
-      Threading.Invoke(new Action(this.RevertSchema), DispatcherPriority.Input);
+      Threading.Invoke(new Action(this.PauseScreenVideo), DispatcherPriority.Input);
     }
 
     /// <summary>
-    /// Resume (SetSchema) or pause (RevertSchema) the videos of the screen under any popup, per
+    /// Resume (ResumeScreenVideo) or pause (PauseScreenVideo) the videos of the screen under any popup, per
     /// view type as NavigationManager does for the view it leaves.
     /// </summary>
-    private void SetSchema()
+    private void ResumeScreenVideo()
     {
       (this.NonPopupActiveViewModel as GamesViewModelBase)?.ResumeVideo();
       (this.NonPopupActiveViewModel as FiltersViewModelBase)?.ResumeVideo();
       (this.NonPopupActiveViewModel as DiscoveryPageViewModel)?.ResumeVideo();
     }
 
-    private void RevertSchema()
+    private void PauseScreenVideo()
     {
       (this.NonPopupActiveViewModel as GamesViewModelBase)?.PauseVideo();
       (this.NonPopupActiveViewModel as FiltersViewModelBase)?.PauseVideo();
@@ -99,13 +99,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     public void OnDeactivated()
     {
-      // Under Wine, the pause and ComputeSchema are skipped while startTime is less than 10
+      // Under Wine, the pause and PauseScreenVideoOnUiThread are skipped while startTime is less than 10
       // seconds old. For example, a value 5 s ago skips them and one 11 s ago runs them.
       // Everywhere else they always run.
       if (!Root.IsLinuxWine || this.startTime < DateTime.Now.AddSeconds(-10.0))
       {
         this.ActiveViewModel?.PauseAllScrollableTextBlocks();
-        this.ComputeSchema();
+        this.PauseScreenVideoOnUiThread();
       }
       Music.Pause();
       if (!Root.IsLinuxWine)
@@ -123,7 +123,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       if (!Root.IsLinuxWine || this.startTime < DateTime.Now.AddSeconds(-10.0))
       {
         this.ActiveViewModel?.ResumeAllScrollableTextBlocks();
-        this.CloneSchema();
+        this.ResumeScreenVideoOnUiThread();
       }
       Music.Resume();
       if (this.PopupViewModel == null || this.PopupViewModel is StartupViewModel)

@@ -133,7 +133,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             {
                 GameBeingPlayed = GameBeingPlayed;
 
-                RevertSchema();
+                PauseScreenVideo();
 
                 TogglePauseScreen(gameBeingPlayed, pauseScriptContents, resumeScriptContents, resetScriptContents, saveScriptContents, loadScriptContents, swapDiscsScriptContents, exitScriptContents, suspendProcess, forceScreenOpen);
             }, System.Windows.Threading.DispatcherPriority.Input);

@@ -184,7 +184,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 						}
 						App.AttractMode.Stop();
 						PauseFiltersVideo();
-						ComputeSchema();
+						PauseScreenVideoOnUiThread();
 						// The overrides are set before the theme plugins load, the XAML is copied
 						// and the view is shown, so the new theme and view apply to what ShowGames
 						// builds.
@@ -307,7 +307,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 						}
 						App.AttractMode.Stop();
 						PauseFiltersVideo();
-						ComputeSchema();
+						PauseScreenVideoOnUiThread();
 						Root.BigBoxThemeOverride = theme;
 						ThemeSettings.PlatformsListViewOverride = platformsListView;
 						App.AttractMode.AllowSwitchViews = false;
