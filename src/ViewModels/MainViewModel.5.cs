@@ -191,13 +191,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     private static void HideCursorTimer_Elapsed(object reference, object b)
     {
-      Threading.Invoke(new Action(MainViewModel.SetAuthentication), DispatcherPriority.Input);
+      Threading.Invoke(new Action(MainViewModel.HideCursor), DispatcherPriority.Input);
     }
 
     /// <summary>
     /// The idle cursor is hidden until the mouse moves again (HandleMouseMove).
     /// </summary>
-    private static void SetAuthentication() => System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.None;
+    private static void HideCursor() => System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.None;
 
     private static void DeleteSchema(object instance, object state)
     {
