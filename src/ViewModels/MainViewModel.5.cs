@@ -199,7 +199,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     /// </summary>
     private static void HideCursor() => System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.None;
 
-    private static void DeleteSchema(object instance, object state)
+    private static void HandlePauseViewInput(object instance, object state)
     {
       // At most one vertical and one horizontal move is made per call, and a held input wins over
       // a fresh press. The remaining buttons are checked on their own. The state must be a

@@ -60,12 +60,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     // binding is acted on in that pass.
                     if (!GameControllerHandler.ProcessControllerAutomation(gameControllerStatus, InputAction.IncreaseVolume, InputAction.DecreaseVolume, InputAction.ShowValtaLor, InputAction.DismissOverlay, InputAction.Return, new Action(GamePause), InputAction.ShowSystemPauseScreen))
                     {
-                        // While the pause view exists, every binding goes to DeleteSchema and none
+                        // While the pause view exists, every binding goes to HandlePauseViewInput and none
                         // of the main-screen handling below runs.
                         MainPauseView instance1 = MainPauseView.Instance;
                         if (instance1 != null)
                         {
-                            DeleteSchema(instance1, gameControllerStatus);
+                            HandlePauseViewInput(instance1, gameControllerStatus);
                             walkerSchema = DateTime.Now;
                             continue;
                         }
