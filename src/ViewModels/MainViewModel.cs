@@ -301,7 +301,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		/// <summary>
 		/// Memory testing: refreshes the figures of the memory overlay every second until exit.
 		/// </summary>
-		private void BackupView()
+		private void RefreshMemoryOverlay()
 		{
 			while (!App.Exiting)
 			{
@@ -708,7 +708,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				MemoryTestingVisibility = Visibility.Visible;
 				new Thread(delegate ()
 				{
-					BackupView();
+					RefreshMemoryOverlay();
 				}).Start();
 			}
 			else
