@@ -26,16 +26,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// assigning a new Guid ends this loop at its next pass, and a loop started with that new
         /// Guid takes over.
         /// </summary>
-        private void StopSchema(Guid param)
+        private void PollControllers(Guid loopId)
         {
-            DateTime walkerSchema = DateTime.Now;
+            DateTime lastPassEnd = DateTime.Now;
             while (!App.Exiting)
             {
-                if (m_ControllerLoopId != param)
+                if (m_ControllerLoopId != loopId)
                     return;
-                DateTime adapterImpl = DateTime.Now;
-                TimeSpan timeSpan = adapterImpl.Subtract(walkerSchema);
-                // walkerSchema is reset after every pass, so this measures only the gap since the
+                DateTime now = DateTime.Now;
+                TimeSpan timeSpan = now.Subtract(lastPassEnd);
+                // lastPassEnd is reset after every pass, so this measures only the gap since the
                 // previous pass ended. The sleep pads that gap out to 25 ms, about 40 passes a
                 // second when passes are quick. The cast truncates: 10.7 ms elapsed gives
                 // Thread.Sleep(15), and 24.9 ms gives Thread.Sleep(1).
@@ -46,13 +46,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     BigBoxSettings? bigBoxSettings = Root.DataManager?.GetCurrentThemeSpecificBigBoxSettings();
                     if (bigBoxSettings == null)
                     {
-                        walkerSchema = DateTime.Now;
+                        lastPassEnd = DateTime.Now;
                         continue;
                     }
                     GameControllerStatus gameControllerStatus = GameControllerHandler.GetStatus(bigBoxSettings.GamepadId, bigBoxSettings.GamepadName, bigBoxSettings.UseAllControllers, bigBoxSettings.ProblematicControllerCompatibility);
                     if (gameControllerStatus == null)
                     {
-                        walkerSchema = DateTime.Now;
+                        lastPassEnd = DateTime.Now;
                         continue;
                     }
                     // A false result means normal handling goes ahead below. A true result sends
@@ -66,7 +66,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         if (instance1 != null)
                         {
                             HandlePauseViewInput(instance1, gameControllerStatus);
-                            walkerSchema = DateTime.Now;
+                            lastPassEnd = DateTime.Now;
                             continue;
                         }
                         // When the main window is not active, only Return, which aborts the
@@ -79,7 +79,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 instance2.IsAborted = true;
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ScreenCapture) && ScreenCapture.CanCapture)
                                 ScreenCapture.CaptureActiveWindow();
-                            walkerSchema = DateTime.Now;
+                            lastPassEnd = DateTime.Now;
                             continue;
                         }
                         // A registered override gets the raw status and replaces all of the
@@ -486,23 +486,23 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             }
                             // Every path resets the timestamp after its work, so a slow pass never
                             // shortens the next sleep.
-                            walkerSchema = DateTime.Now;
+                            lastPassEnd = DateTime.Now;
                         }
                         else
                         {
                             App.ProcessGameControllersOverride(gameControllerStatus);
-                            walkerSchema = DateTime.Now;
+                            lastPassEnd = DateTime.Now;
                         }
                     }
                     else
                     {
                         // Automation handled this pass, so only StopAttractModeAndDemo runs here.
                         StopAttractModeAndDemo();
-                        walkerSchema = DateTime.Now;
+                        lastPassEnd = DateTime.Now;
                     }
                 }
                 else
-                    walkerSchema = DateTime.Now;
+                    lastPassEnd = DateTime.Now;
             }
         }
 

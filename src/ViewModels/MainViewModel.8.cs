@@ -376,7 +376,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
 		/// <summary>
 		/// Join blocks until the thread exits. The caller's field is cleared through ref.
-		/// StopSchema runs even when no thread was alive.
+		/// PollControllers runs even when no thread was alive.
 		/// </summary>
 		private void WaitForThreadAndStop(ref Thread thread, Guid id)
 		{
@@ -385,7 +385,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				thread.Join();
 				thread = null;
 			}
-			StopSchema(id);
+			PollControllers(id);
 		}
 
 		private void NextMusicTrack(BigBoxSettings settings)
