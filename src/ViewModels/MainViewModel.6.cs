@@ -519,7 +519,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 return;
             GameControllerHandler.Initialize(true, settings.UseAllControllers, settings.GamepadId, settings.GamepadName);
             Thread? previous = m_ControllerThread;
-            m_ControllerThread = new Thread(() => WaitForThreadAndStop(ref previous, id)) { IsBackground = true };
+            m_ControllerThread = new Thread(() => WaitForThreadThenPoll(ref previous, id)) { IsBackground = true };
             m_ControllerThread.Start();
         }
 

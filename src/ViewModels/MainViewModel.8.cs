@@ -378,7 +378,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		/// Join blocks until the thread exits. The caller's field is cleared through ref.
 		/// PollControllers runs even when no thread was alive.
 		/// </summary>
-		private void WaitForThreadAndStop(ref Thread thread, Guid id)
+		private void WaitForThreadThenPoll(ref Thread thread, Guid id)
 		{
 			if (thread != null && thread.IsAlive)
 			{
