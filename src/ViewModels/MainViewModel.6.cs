@@ -301,12 +301,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (!(ActiveViewModel is DiscoveryPageViewModel) && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.StartAttractMode))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => WriteVisitor()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => StartAttractMode()));
                             }
                             if (!(ActiveViewModel is DiscoveryPageViewModel) && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RandomGame))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => PatchVisitor()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => StartWheelSpin()));
                             }
                             // ChangeTheme is ignored while Big Box is locked.
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ChangeTheme) && !Root.StateManager.IsBigBoxLocked)
@@ -358,7 +358,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             // This runs on release in every view, including the discovery page
                             // where the press above is ignored.
                             if (gameControllerStatus.GetWasBindingJustReleasedForAction(InputAction.RandomGame))
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => RevertAuthentication()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => StopWheelSpin()));
                             // From here on, calls are made directly on this polling thread, not
                             // through Threading.Invoke. While a model preview is active, its
                             // translate, rotate and zoom replace the whole navigation chain below.
@@ -528,16 +528,16 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// <summary>
         /// Start attract mode at once (the keyboard's Start Attract Mode).
         /// </summary>
-        private void WriteVisitor()
+        private void StartAttractMode()
         {
             App.AttractMode.Initialize();
             App.AttractMode.TimerElapsed(this, null);
         }
 
         /// <summary>
-        /// Wheel spin: starts on the press and stops with the release (RevertAuthentication).
+        /// Wheel spin: starts on the press and stops with the release (StopWheelSpin).
         /// </summary>
-        private void PatchVisitor()
+        private void StartWheelSpin()
         {
             App.AttractMode.WheelSpinEnabled = true;
             App.AttractMode.WheelSpinPressed = true;
@@ -545,7 +545,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             App.AttractMode.TimerElapsed(this, null);
         }
 
-        private void RevertAuthentication() => App.AttractMode.WheelSpinPressed = false;
+        private void StopWheelSpin() => App.AttractMode.WheelSpinPressed = false;
 
         /// <summary>
         /// Achievements and star rating act on the selected game of a games view.
