@@ -317,7 +317,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewGameAchievements))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => InterruptVisitor()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSelectedGameAchievements()));
                             }
                             // These two only run when no popup is open.
                             // OpenAchievementProfileMenuAction.Go is called directly on this
@@ -335,7 +335,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.SetStarRating))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => DefineVisitor()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSelectedGameStarRating()));
                             }
                             // ZoomIn and ZoomOut dispatch these on the press in every view. In a
                             // model preview the same bindings also drive
@@ -550,14 +550,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// <summary>
         /// Achievements and star rating act on the selected game of a games view.
         /// </summary>
-        private void InterruptVisitor()
+        private void ShowSelectedGameAchievements()
         {
             Game? game = (ActiveViewModel as GamesViewModelBase)?.SelectedGame;
             if (game != null)
                 ShowAchievementsPopup(game);
         }
 
-        private void DefineVisitor()
+        private void ShowSelectedGameStarRating()
         {
             GamesViewModelBase? gamesViewModel = ActiveViewModel as GamesViewModelBase;
             if (gamesViewModel?.SelectedGame != null)
