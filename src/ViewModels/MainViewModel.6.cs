@@ -343,12 +343,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ZoomIn))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => PostVisitor()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ZoomActiveViewIn()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ZoomOut))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => CustomizeVisitor()));
+                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ZoomActiveViewOut()));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Lock))
                             {
@@ -567,13 +567,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// <summary>
         /// Zoom goes to a web view or an achievements popup.
         /// </summary>
-        private void PostVisitor()
+        private void ZoomActiveViewIn()
         {
             (ActiveViewModel as WebViewModel)?.ZoomIn();
             (ActiveViewModel as AchievementsPopupViewModel)?.ZoomIn();
         }
 
-        private void CustomizeVisitor()
+        private void ZoomActiveViewOut()
         {
             (ActiveViewModel as WebViewModel)?.ZoomOut();
             (ActiveViewModel as AchievementsPopupViewModel)?.ZoomOut();
