@@ -132,11 +132,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // Keeping the screenshots only forgets them: setting LastGameLaunched again starts a new, empty set.
       if (ScreenCapture.HasScreenshots)
         this.Confirm(string.Format(Strings.MessageWouldYouLikeToKeepScreenshots, (object) ScreenCapture.ScreenshotCount, (object) ScreenCapture.LastGameLaunched.Title), Strings.LabelKeepScreenshotsQuestion, (Action) (() => ScreenCapture.LastGameLaunched = ScreenCapture.LastGameLaunched), true, new Action(ScreenCapture.ClearScreenshots));
-      // updateCheckQueued makes sure ResolveSchema is queued only on the first activation.
+      // updateCheckQueued makes sure QueueUpdateCheck is queued only on the first activation.
       if (!this.updateCheckQueued)
       {
         this.updateCheckQueued = true;
-        Threading.PriorityQueue(new Action(this.ResolveSchema));
+        Threading.PriorityQueue(new Action(this.QueueUpdateCheck));
       }
       // This is the same 10-second test as above, written as a negation, so resuming text and
       // calling OnActivated follow the same Wine rule.

@@ -583,20 +583,20 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         /// The updater checks for a newer release and calls back, on the UI thread, the popup that
         /// fits it.
         /// </summary>
-        private void CreateVisitor()
+        private void CheckForUpdates()
         {
             BackgroundUpdater.CheckForUpdates(ShowOfficialUpdatePopup, ShowBetaUpdatePopup, ShowOfficialUpdateExpiredPopup, ShowBetaUpdateExpiredPopup, ShowOfficialUpdateDownloadedPopup, ShowBetaUpdateDownloadedPopup);
         }
 
         /// <summary>
         /// Update checking is on unless the setting is explicitly false; an unset value counts as
-        /// enabled. CreateVisitor is queued, so this method returns without waiting for it.
+        /// enabled. CheckForUpdates is queued, so this method returns without waiting for it.
         /// </summary>
-        private void ResolveSchema()
+        private void QueueUpdateCheck()
         {
             if (!Root.DataManager.Settings.CheckForUpdates.HasValue || Root.DataManager.Settings.CheckForUpdates.Value)
             {
-                Threading.Queue(new Action(CreateVisitor));
+                Threading.Queue(new Action(CheckForUpdates));
             }
         }
 
