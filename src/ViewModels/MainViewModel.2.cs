@@ -68,13 +68,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       string newTheme = !Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().RememberViewForEachPlatform || filterType != FilterType.Platform || string.IsNullOrEmpty(platform?.BigBoxView) ? Root.DataManager.GetThemeSettings(themeName).GamesListView : Root.DataManager.GetThemeSettings(themeName).GetValidGamesListView(platform.BigBoxView);
       // When views are remembered per platform but this platform has none saved yet, the platform
       // is saved in the background. A Playlist is saved through WriteOrder and any other platform
-      // through PatchOrder.
+      // through Save.
       if (Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().RememberViewForEachPlatform && filterType == FilterType.Platform && (platform != null && string.IsNullOrEmpty(platform.BigBoxView)))
       {
         if (platform is Playlist)
           Root.DataManager.BackgroundReloadSave(() => ((Playlist) platform).WriteOrder());
         else
-          Root.DataManager.BackgroundReloadSave(() => platform.PatchOrder());
+          Root.DataManager.BackgroundReloadSave(() => platform.Save());
       }
       GamesViewModelBase gamesViewModelBase;
       // The view name must match one of these strings exactly. Any unknown or empty name falls

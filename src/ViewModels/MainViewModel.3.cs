@@ -657,7 +657,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				{
 					// The platform or playlist keeps its own theme, which ShowGames below reads.
 					platform.BigBoxTheme = theme;
-					Root.DataManager.BackgroundReloadSave(() => platform.PatchOrder());
+					Root.DataManager.BackgroundReloadSave(() => platform.Save());
 				}
 				else
 				{
@@ -755,7 +755,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			{
 				// Set at once, so the ShowGames below already opens the chosen view.
 				platform.BigBoxView = nextViewId;
-				Root.DataManager.BackgroundReloadSave(() => platform.PatchOrder());
+				Root.DataManager.BackgroundReloadSave(() => platform.Save());
 			}
 			else
 			{

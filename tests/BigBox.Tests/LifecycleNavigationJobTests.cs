@@ -56,7 +56,7 @@ namespace BigBox.Tests
             var arcade = (Platform)data.Platforms["Arcade"];
             arcade.BigBoxTheme = "Neon";
             arcade.BigBoxView = theme.GetNextGamesListView("Vertical Clear Logo Wheel");
-            data.BackgroundReloadSave(() => arcade.PatchOrder());
+            data.BackgroundReloadSave(() => arcade.Save());
             while (DataManager.SavingThreadStillAlive)
             {
                 Thread.Sleep(10);
