@@ -473,7 +473,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		/// closes, and every other argument is ignored. It opens only while the launched process is
 		/// still running and a game is given.
 		/// </summary>
-		private void TogglePauseScreen(Game game, string pauseHotkeyScript, string resumeHotkeyScript, string resetHotkeyScript, string saveStateHotkeyScript, string restoreStateHotkeyScript, string swapDiscsHotkeyScript, string changeDisplayString, bool firstOption, bool secondOption)
+		private void TogglePauseScreen(Game game, string pauseHotkeyScript, string resumeHotkeyScript, string resetHotkeyScript, string saveStateHotkeyScript, string restoreStateHotkeyScript, string swapDiscsHotkeyScript, string exitHotkeyScript, bool suspendProcess, bool forceActivation)
 		{
 			MainPauseView instance = MainPauseView.Instance;
 			Process launchingProcess = GameBase.LaunchingProcess;
@@ -494,7 +494,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 				}
 				// The view model is built from GameBeingPlayed. The game argument only decides
 				// whether the screen opens at all.
-				new WindowManager().ShowWindow(new MainPauseViewModel(new PauseViewModel(GameBeingPlayed), pauseHotkeyScript, resumeHotkeyScript, resetHotkeyScript, saveStateHotkeyScript, restoreStateHotkeyScript, swapDiscsHotkeyScript, changeDisplayString, firstOption, secondOption), null, null);
+				new WindowManager().ShowWindow(new MainPauseViewModel(new PauseViewModel(GameBeingPlayed), pauseHotkeyScript, resumeHotkeyScript, resetHotkeyScript, saveStateHotkeyScript, restoreStateHotkeyScript, swapDiscsHotkeyScript, exitHotkeyScript, suspendProcess, forceActivation), null, null);
 			}
 		}
 
@@ -502,13 +502,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		/// Checks dependencies for both the game and the add-on application. If any are missing,
 		/// nothing is launched and neither callback is passed on.
 		/// </summary>
-		private void PlayGameWhenDependenciesMet(Game game, AdditionalApplication additionalApplication, Action firstCallback, Action secondCallback, Emulator emulator, string launchOption)
+		private void PlayGameWhenDependenciesMet(Game game, AdditionalApplication additionalApplication, Action stopAction, Action refreshAction, Emulator emulator, string commandLine)
 		{
-			if (!Root.ApplicationSpecific.ShouldStopForMissingDependencies(game, additionalApplication, launchOption))
+			if (!Root.ApplicationSpecific.ShouldStopForMissingDependencies(game, additionalApplication, commandLine))
 			{
 				Threading.Invoke(delegate
 				{
-					PlayGame(game, additionalApplication, firstCallback, secondCallback, emulator, launchOption, true);
+					PlayGame(game, additionalApplication, stopAction, refreshAction, emulator, commandLine, true);
 				});
 			}
 		}
@@ -517,13 +517,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		/// Only the game's own dependencies are checked, yet the add-on application is still handed
 		/// to PlayGame.
 		/// </summary>
-		private void PlayGameWhenGameDependenciesMet(Game game, AdditionalApplication additionalApplication, Action firstCallback, Action secondCallback, Emulator emulator, string launchOption)
+		private void PlayGameWhenGameDependenciesMet(Game game, AdditionalApplication additionalApplication, Action stopAction, Action refreshAction, Emulator emulator, string commandLine)
 		{
-			if (!Root.ApplicationSpecific.ShouldStopForMissingDependencies(game, null, launchOption))
+			if (!Root.ApplicationSpecific.ShouldStopForMissingDependencies(game, null, commandLine))
 			{
 				Threading.Invoke(delegate
 				{
-					PlayGame(game, additionalApplication, firstCallback, secondCallback, emulator, launchOption, true);
+					PlayGame(game, additionalApplication, stopAction, refreshAction, emulator, commandLine, true);
 				});
 			}
 		}
