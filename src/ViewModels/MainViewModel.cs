@@ -249,7 +249,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 			{
 				App.Splash.Close(new TimeSpan(1000L));
 			}
-			ResolveSplashOrCleanup();
+			ReleaseSplash();
 			// Plugins hear about startup after the input hook is attached and the startup work is
 			// queued.
 			foreach (ISystemEventsPlugin plugin in Root.SystemEventsPlugins.Values)
@@ -285,7 +285,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		/// <summary>
 		/// The closed splash is dropped so it is neither closed again nor kept alive.
 		/// </summary>
-		private static void ResolveSplashOrCleanup()
+		private static void ReleaseSplash()
 		{
 			App.Splash = null;
 		}
