@@ -29,14 +29,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     private void ShowSwitchThemePopup()
     {
       string label = Strings.LabelSelectNewGlobalTheme;
-      string selectedTemplate = Root.CurrentBigBoxTheme;
+      string selectedTheme = Root.CurrentBigBoxTheme;
       if (this.NonPopupActiveViewModel is GamesViewModelBase nonPopupActiveViewModel)
       {
         Platform platform = nonPopupActiveViewModel.Platform;
         // The platform's own theme is preselected only under a platform filter and only when that
         // theme is set.
         if (nonPopupActiveViewModel.FilterType == FilterType.Platform && platform != null && !string.IsNullOrEmpty(platform.BigBoxTheme))
-          selectedTemplate = platform.BigBoxTheme;
+          selectedTheme = platform.BigBoxTheme;
         // No theme popup is shown while a text games view is in game details.
         if (this.NonPopupActiveViewModel is TextGamesViewModel nonPopupActiveViewModel1 && nonPopupActiveViewModel1.IsInGameDetails)
           return;
@@ -44,7 +44,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         if (nonPopupActiveViewModel.FilterType == FilterType.Platform)
           label = string.Format((IFormatProvider) CultureInfo.CurrentCulture, Strings.LabelSelectNewThemeFor, (object) (string.IsNullOrEmpty(nonPopupActiveViewModel.PlatformTitle) ? nonPopupActiveViewModel.Name : nonPopupActiveViewModel.PlatformTitle));
       }
-      this.ShowPopup((ChildViewModelBase) new SelectOptionPopupViewModel<string>(label, new Action<string>(this.OnSwitchTheme), (IEnumerable<string>) OptionsPages.Themes.Keys, selectedTemplate));
+      this.ShowPopup((ChildViewModelBase) new SelectOptionPopupViewModel<string>(label, new Action<string>(this.OnSwitchTheme), (IEnumerable<string>) OptionsPages.Themes.Keys, selectedTheme));
     }
 
     public void InitializeController()
