@@ -156,25 +156,24 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     private void SaveScreenshot()
     {
-      object nonPopupActiveViewModel = (object) this.NonPopupActiveViewModel;
-      string str1;
+      object nonPopupActiveViewModel = this.NonPopupActiveViewModel;
+      string viewName;
       if (nonPopupActiveViewModel == null)
       {
-        str1 = (string) null;
+        viewName = (string) null;
       }
       else
       {
         // The view model's type name, minus "Model", goes into the file name, e.g.
         // "TextGamesViewModel" becomes "TextGamesView". With no view model this part is null and
         // stays empty in the name.
-        str1 = nonPopupActiveViewModel.GetType().Name.Replace("Model", string.Empty);
+        viewName = nonPopupActiveViewModel.GetType().Name.Replace("Model", string.Empty);
       }
-      string str2 = str1;
-      string path2 = $"Big Box Screenshot - {this.currentTheme} - {str2} - {DateTime.Now.ToString("yyyy-MM-dd HH.mm.ss", (IFormatProvider) CultureInfo.InvariantCulture)}.jpg";
-      string destinationFileName = Path.Combine(NamingHelper.RootFolder, "Screenshots");
-      string path = Path.Combine(destinationFileName, path2);
-      if (!Directory.Exists(destinationFileName))
-        Directory.CreateDirectory(destinationFileName);
+      string fileName = $"Big Box Screenshot - {this.currentTheme} - {viewName} - {DateTime.Now.ToString("yyyy-MM-dd HH.mm.ss", (IFormatProvider) CultureInfo.InvariantCulture)}.jpg";
+      string screenshotsFolder = Path.Combine(NamingHelper.RootFolder, "Screenshots");
+      string path = Path.Combine(screenshotsFolder, fileName);
+      if (!Directory.Exists(screenshotsFolder))
+        Directory.CreateDirectory(screenshotsFolder);
       // The name changes only once a second, so a second capture within the same second is dropped
       // instead of overwriting the file.
       if (File.Exists(path))
