@@ -442,10 +442,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox
                 // for a view filtered by platform; otherwise the global theme is used, or
                 // "Default" when that is empty. A non-blank override beats both.
                 string text = Root.DataManager?.GetGlobalBigBoxSettings()?.Theme;
-                string plugin = null;
+                string telemetry = null;
                 if (childViewModelBase2 is GamesViewModelBase gamesViewModelBase3)
                 {
-                    plugin = (gamesViewModelBase3.PlatformTitle ?? gamesViewModelBase3.Name);
+                    telemetry = (gamesViewModelBase3.PlatformTitle ?? gamesViewModelBase3.Name);
                     if (gamesViewModelBase3.Platform is Platform platform && gamesViewModelBase3.FilterType == FilterType.Platform && !string.IsNullOrEmpty(platform.BigBoxTheme))
                     {
                         text = platform.BigBoxTheme;
@@ -453,7 +453,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
                 }
                 else if (childViewModelBase2 is PlatformFiltersViewModelBase platformFiltersViewModelBase)
                 {
-                    plugin = (platformFiltersViewModelBase.PlatformTitle ?? platformFiltersViewModelBase.Title);
+                    telemetry = (platformFiltersViewModelBase.PlatformTitle ?? platformFiltersViewModelBase.Title);
                 }
                 if (string.IsNullOrEmpty(text))
                 {
@@ -466,7 +466,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox
                 Telemetry.ThemeChanged(text);
                 // Reports the type name without "ViewModel"; for example, TextGamesViewModel
                 // becomes "TextGames".
-                Telemetry.ViewChanged(childViewModelBase2.GetType().Name.Replace("ViewModel", string.Empty), plugin);
+                Telemetry.ViewChanged(childViewModelBase2.GetType().Name.Replace("ViewModel", string.Empty), telemetry);
                 // Reverse lists the views bottom to top, for example "SystemViewModel >
                 // TextFiltersViewModel > TextGamesViewModel", with the active view last.
                 Root.Logging?.PublishInfo("New Navigation Manager stack: " + string.Join(" > ", from i in m_Stack.Reverse()
@@ -567,21 +567,21 @@ namespace Unbroken.ValtaLor.Windows.BigBox
         /// </summary>
         public void BackToGames()
         {
-            bool flag = false;
-            int num = 0;
+            bool foundGamesView = false;
+            int viewsAboveGames = 0;
             foreach (ChildViewModelBase item in m_Stack)
             {
                 if (item is GamesViewModelBase)
                 {
-                    flag = true;
+                    foundGamesView = true;
                     break;
                 }
-                num++;
+                viewsAboveGames++;
             }
-            if (flag)
+            if (foundGamesView)
             {
                 List<ChildViewModelBase> disposables = new List<ChildViewModelBase>();
-                for (int i = 0; i < num && m_Stack.TryPop(out ChildViewModelBase childViewModelBase); i++)
+                for (int i = 0; i < viewsAboveGames && m_Stack.TryPop(out ChildViewModelBase childViewModelBase); i++)
                 {
                     disposables.Add(childViewModelBase);
                     if (childViewModelBase is FiltersViewModelBase filtersViewModelBase)
