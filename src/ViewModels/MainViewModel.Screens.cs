@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Threading;
 using Unbroken.ValtaLor.Plugins.Data;
@@ -11,7 +10,6 @@ using Unbroken.ValtaLor.Windows.Controls;
 using Unbroken.ValtaLor.Windows.Data;
 using Unbroken.ValtaLor.Windows.Forms;
 using DataManager = Unbroken.ValtaLor.Windows.Data.DataManager;
-using ViewModelBase = Unbroken.ValtaLor.Windows.BigBox.ViewModels.ChildViewModelBase;
 
 namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 {
@@ -45,7 +43,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // PlaylistsOnly is set before Populate so that the list is filled with playlists alone.
       playlistsView.PlaylistsOnly = true;
       playlistsView.Populate(true);
-      return (FiltersViewModelBase) playlistsView;
+      return playlistsView;
     }
 
     internal GamesViewModelBase GetGamesView(FilterType filterType, Platform platform = null)
@@ -132,9 +130,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     public void HideMusicNotification()
     {
-      this.MusicNotificationViewModel = (MusicNotificationViewModel) null;
+      this.MusicNotificationViewModel = null;
       // Only MusicNotificationView is announced, so anything bound to it is refreshed.
-      this.NotifyOfPropertyChange((Expression<Func<UIElement>>) (() => this.MusicNotificationView));
+      this.NotifyOfPropertyChange(() => this.MusicNotificationView);
     }
 
     public void ShowMusicNotification(
@@ -151,7 +149,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       if (dataManager?.GetCurrentThemeSpecificBigBoxSettings()?.EnableMusicOnScreenDisplay != true)
         return;
       this.MusicNotificationViewModel = new MusicNotificationViewModel(title, artist, album, track, total, image);
-      this.NotifyOfPropertyChange((Expression<Func<UIElement>>) (() => this.MusicNotificationView));
+      this.NotifyOfPropertyChange(() => this.MusicNotificationView);
       // Stop is called before Start so m_MusicNotificationTimer is restarted even when it is already
       // running.
       this.m_MusicNotificationTimer.Stop();
@@ -161,14 +159,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     public void ShowMessageTimeout(string message, int milliseconds)
     {
       this.ShowMessage(message);
-      Threading.Queue((Action) (() =>
+      Threading.Queue(() =>
       {
         // The wait runs on queued work so the UI thread is never blocked, and a negative timeout
         // is clamped to 0. HidePopup closes the top layer, so a secondary popup opened during the
         // wait is closed instead of this message.
         System.Threading.Thread.Sleep(Math.Max(0, milliseconds));
         Threading.Invoke(new Action(this.HidePopup), DispatcherPriority.Input);
-      }));
+      });
     }
 
     public void ShowMessage(
@@ -181,13 +179,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       Action closeAction = null)
     {
       this.RefreshAction = refreshAction;
-      this.ShowPopup((ChildViewModelBase) new ErrorPopupViewModel(title, message, allowClose, percentageWidth, percentageHeight, closeAction));
+      this.ShowPopup(new ErrorPopupViewModel(title, message, allowClose, percentageWidth, percentageHeight, closeAction));
     }
 
     public void ShowPopup(ChildViewModelBase viewModel)
     {
       this.PopupViewModel = viewModel;
-      this.NotifyOfPropertyChange((Expression<Func<UIElement>>) (() => this.PopupView));
+      this.NotifyOfPropertyChange(() => this.PopupView);
     }
 
     public void ShowSecondaryPopup(
@@ -196,13 +194,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       float percentageHeight = 0.34f)
     {
       this.SecondaryPopupViewModel = viewModel;
-      this.NotifyOfPropertyChange((Expression<Func<UIElement>>) (() => this.SecondaryPopupView));
+      this.NotifyOfPropertyChange(() => this.SecondaryPopupView);
     }
 
     public void ShowTrialRestrictionPopup()
     {
       // Yes and No both open the account link, so either answer leads to the upgrade page.
-      this.Confirm(Strings.MessageWhoaThereValtaLorPremiumRequired, Strings.LabelUpgradeToValtaLorPremium, (Action) (() => Root.LicenseForm.ShowAccountLink()), hidePopupOnYes: true, noAction: (Action) (() => Root.LicenseForm.ShowAccountLink()));
+      this.Confirm(Strings.MessageWhoaThereValtaLorPremiumRequired, Strings.LabelUpgradeToValtaLorPremium, () => Root.LicenseForm.ShowAccountLink(), hidePopupOnYes: true, noAction: () => Root.LicenseForm.ShowAccountLink());
     }
 
     public void HidePopup()
@@ -213,14 +211,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       if (this.SecondaryPopupViewModel != null)
       {
         this.SecondaryPopupViewModel.Dispose();
-        this.SecondaryPopupViewModel = (ChildViewModelBase) null;
-        this.NotifyOfPropertyChange((Expression<Func<UIElement>>) (() => this.SecondaryPopupView));
+        this.SecondaryPopupViewModel = null;
+        this.NotifyOfPropertyChange(() => this.SecondaryPopupView);
       }
       else
       {
         this.PopupViewModel?.Dispose();
-        this.PopupViewModel = (ChildViewModelBase) null;
-        this.NotifyOfPropertyChange((Expression<Func<UIElement>>) (() => this.PopupView));
+        this.PopupViewModel = null;
+        this.NotifyOfPropertyChange(() => this.PopupView);
       }
     }
 
@@ -239,13 +237,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         return;
       }
       string pin = Root.DataManager.GetGlobalBigBoxSettings().LockPin ?? string.Empty;
-      this.ShowPopup((ChildViewModelBase) new PinPopupViewModel(Strings.LabelUnlock, (Action<string>) (entered =>
+      this.ShowPopup(new PinPopupViewModel(Strings.LabelUnlock, entered =>
       {
         if (entered != pin)
           return;
         Root.StateManager.IsBigBoxLocked = false;
         this.navigationManager.UpdateLockState();
-      })));
+      }));
     }
 
     public void Confirm(
@@ -257,14 +255,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     {
       // Confirmations always use a fixed 0.75 by 0.45 share of the screen, whatever size other
       // popups use.
-      this.ShowPopup((ChildViewModelBase) new ConfirmPopupViewModel(title, message, yesAction, hidePopupOnYes, noAction, percentageWidth: 0.75, percentageHeight: 0.45));
+      this.ShowPopup(new ConfirmPopupViewModel(title, message, yesAction, hidePopupOnYes, noAction, percentageWidth: 0.75, percentageHeight: 0.45));
     }
 
     /// <summary>
     /// The popup is raised through the dispatcher at Input priority, so this may be called from any
     /// thread.
     /// </summary>
-    private void ShowDetailsPopup(string text) => Threading.Invoke((Action) (() => App.MainViewModel.ShowSecondaryPopup((ChildViewModelBase) new CoverFlowGameDetailsPopupViewModel(text))), DispatcherPriority.Input);
+    private void ShowDetailsPopup(string text) => Threading.Invoke(() => App.MainViewModel.ShowSecondaryPopup(new CoverFlowGameDetailsPopupViewModel(text)), DispatcherPriority.Input);
 
     public void SetPin() => Threading.Invoke(new Action(this.ShowSetPinPopup), DispatcherPriority.Input);
 
@@ -274,181 +272,181 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     /// Both are reached from the options screen, which saves the settings when it closes. The PIN
     /// popup opens over the options screen.
     /// </summary>
-    private void ShowSetPinPopup() => this.ShowSecondaryPopup((ChildViewModelBase) new PinPopupViewModel(Strings.LabelSetPin, (Action<string>) (pin => Root.DataManager.GetGlobalBigBoxSettings().LockPin = pin)));
+    private void ShowSetPinPopup() => this.ShowSecondaryPopup(new PinPopupViewModel(Strings.LabelSetPin, pin => Root.DataManager.GetGlobalBigBoxSettings().LockPin = pin));
 
-    private void ClearLockPin() => Root.DataManager.GetGlobalBigBoxSettings().LockPin = (string) null;
+    private void ClearLockPin() => Root.DataManager.GetGlobalBigBoxSettings().LockPin = null;
 
-    private void ShowThemeSettingsForm(string theme) => Threading.Invoke((Action) (() =>
+    private void ShowThemeSettingsForm(string theme) => Threading.Invoke(() =>
     {
       // The settings form is shown modally with no owner window.
       new EditSettingsForm(theme).ShowDialog((System.Windows.Forms.IWin32Window) null);
-    }), DispatcherPriority.Input);
+    }, DispatcherPriority.Input);
 
-    private void ShowThemeSettingsFormWithDefaultTheme(string theme) => Threading.Invoke((Action) (() =>
+    private void ShowThemeSettingsFormWithDefaultTheme(string theme) => Threading.Invoke(() =>
     {
       new EditSettingsForm(theme, this.SetDefaultTheme()).ShowDialog((System.Windows.Forms.IWin32Window) null);
-    }), DispatcherPriority.Input);
+    }, DispatcherPriority.Input);
 
     /// <summary>
     /// Makes Default the global theme again and returns its name.
     /// </summary>
     private string SetDefaultTheme() => Root.DataManager.GetGlobalBigBoxSettings().Theme = "Default";
 
-    public void ShowWeb(string url, ChildViewModelBase fromViewModel) => this.ActiveViewModel = (ChildViewModelBase) new WebViewModel((string) null, url, fromViewModel);
+    public void ShowWeb(string url, ChildViewModelBase fromViewModel) => this.ActiveViewModel = new WebViewModel((string) null, url, fromViewModel);
 
     public void ShowImages(Game game, ChildViewModelBase fromViewModel)
     {
       ImagesViewModel imagesViewModel = new ImagesViewModel(this);
       // The view model is made active first and its content is loaded on queued work afterwards,
       // so the screen switches before the load runs.
-      this.ActiveViewModel = (ChildViewModelBase) imagesViewModel;
-      Threading.Queue((Action) (() => imagesViewModel.Init(game, fromViewModel)));
+      this.ActiveViewModel = imagesViewModel;
+      Threading.Queue(() => imagesViewModel.Init(game, fromViewModel));
     }
 
-    public void ShowFlowModelFullscreen(Game game) => this.ActiveViewModel = (ChildViewModelBase) new ModelPreviewViewModel(game);
+    public void ShowFlowModelFullscreen(Game game) => this.ActiveViewModel = new ModelPreviewViewModel(game);
 
     public void ShowPlatforms()
     {
       // Without advanced LED mode the LED list is cleared rather than named. The LED name
       // "PlatformCategories" differs from the navigation title "Platform Categories".
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Platforms" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Platforms" : null);
       FiltersViewModelBase platformsView = this.GetPlatformsView();
       // The view is shown through ShowViewModel first and only then told it is active.
-      this.ShowViewModel((ViewModelBase) platformsView, true, "Platforms");
-      ((ViewModelBase) platformsView).OnActivated();
+      this.ShowViewModel(platformsView, true, "Platforms");
+      platformsView.OnActivated();
     }
 
     public void ShowPlatforms(bool swap)
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Platforms" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Platforms" : null);
       FiltersViewModelBase platformsView = this.GetPlatformsView();
       // A swap replaces the current view through SwapViewModel, while the other path adds it
       // through ShowViewModel with false.
       if (swap)
-        this.SwapViewModel((ViewModelBase) platformsView, "Platforms");
+        this.SwapViewModel(platformsView, "Platforms");
       else
-        this.ShowViewModel((ViewModelBase) platformsView, false, "Platforms");
-      ((ViewModelBase) platformsView).OnActivated();
+        this.ShowViewModel(platformsView, false, "Platforms");
+      platformsView.OnActivated();
     }
 
     public void ShowPlaylists()
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Playlists" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Playlists" : null);
       FiltersViewModelBase playlistsView = this.GetPlaylistsView();
-      this.ShowViewModel((ViewModelBase) playlistsView, true, "Playlists");
-      ((ViewModelBase) playlistsView).OnActivated();
+      this.ShowViewModel(playlistsView, true, "Playlists");
+      playlistsView.OnActivated();
     }
 
     public void ShowPlaylists(bool swap)
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Playlists" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Playlists" : null);
       FiltersViewModelBase playlistsView = this.GetPlaylistsView();
       if (swap)
-        this.SwapViewModel((ViewModelBase) playlistsView, "Playlists");
+        this.SwapViewModel(playlistsView, "Playlists");
       else
-        this.ShowViewModel((ViewModelBase) playlistsView, false, "Playlists");
-      ((ViewModelBase) playlistsView).OnActivated();
+        this.ShowViewModel(playlistsView, false, "Playlists");
+      playlistsView.OnActivated();
     }
 
     public void ShowPlatformCategories()
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlatformCategories" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlatformCategories" : null);
       FiltersViewModelBase categoriesView = this.GetPlatformCategoriesView();
-      this.ShowViewModel((ViewModelBase) categoriesView, true, "Platform Categories");
-      ((ViewModelBase) categoriesView).OnActivated();
+      this.ShowViewModel(categoriesView, true, "Platform Categories");
+      categoriesView.OnActivated();
     }
 
     public void ShowPlatformCategories(bool swap)
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlatformCategories" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlatformCategories" : null);
       FiltersViewModelBase categoriesView = this.GetPlatformCategoriesView();
       if (swap)
-        this.SwapViewModel((ViewModelBase) categoriesView, "Platform Categories");
+        this.SwapViewModel(categoriesView, "Platform Categories");
       else
-        this.ShowViewModel((ViewModelBase) categoriesView, false, "Platform Categories");
-      ((ViewModelBase) categoriesView).OnActivated();
+        this.ShowViewModel(categoriesView, false, "Platform Categories");
+      categoriesView.OnActivated();
     }
 
     public void ShowGenres()
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Genres" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Genres" : null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Genre);
       filtersViewModel.Populate(true);
-      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Genres");
-      ((ViewModelBase) filtersViewModel).OnActivated();
+      this.ShowViewModel(filtersViewModel, true, "Genres");
+      filtersViewModel.OnActivated();
     }
 
     public void ShowDevelopers()
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Developers" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Developers" : null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Developer);
       filtersViewModel.Populate(true);
-      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Developers");
-      ((ViewModelBase) filtersViewModel).OnActivated();
+      this.ShowViewModel(filtersViewModel, true, "Developers");
+      filtersViewModel.OnActivated();
     }
 
     public void ShowPublishers()
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Publishers" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Publishers" : null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Publisher);
       filtersViewModel.Populate(true);
-      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Publishers");
-      ((ViewModelBase) filtersViewModel).OnActivated();
+      this.ShowViewModel(filtersViewModel, true, "Publishers");
+      filtersViewModel.OnActivated();
     }
 
     public void ShowRatings()
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Ratings" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Ratings" : null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Rating);
       filtersViewModel.Populate(true);
-      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Ratings");
-      ((ViewModelBase) filtersViewModel).OnActivated();
+      this.ShowViewModel(filtersViewModel, true, "Ratings");
+      filtersViewModel.OnActivated();
     }
 
     public void ShowPlayModes()
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlayModes" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlayModes" : null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.PlayMode);
       filtersViewModel.Populate(true);
-      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Play Modes");
-      ((ViewModelBase) filtersViewModel).OnActivated();
+      this.ShowViewModel(filtersViewModel, true, "Play Modes");
+      filtersViewModel.OnActivated();
     }
 
     public void ShowRegions()
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Regions" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Regions" : null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Region);
       filtersViewModel.Populate(true);
       filtersViewModel.Populate(true);
-      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Regions");
-      ((ViewModelBase) filtersViewModel).OnActivated();
+      this.ShowViewModel(filtersViewModel, true, "Regions");
+      filtersViewModel.OnActivated();
     }
 
     public void ShowSeries()
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Series" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Series" : null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Series);
       filtersViewModel.Populate(true);
-      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Series");
-      ((ViewModelBase) filtersViewModel).OnActivated();
+      this.ShowViewModel(filtersViewModel, true, "Series");
+      filtersViewModel.OnActivated();
     }
 
     public void ShowStatuses()
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Statuses" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Statuses" : null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Status);
       filtersViewModel.Populate(true);
-      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Statuses");
-      ((ViewModelBase) filtersViewModel).OnActivated();
+      this.ShowViewModel(filtersViewModel, true, "Statuses");
+      filtersViewModel.OnActivated();
     }
 
     public void ShowSources()
     {
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Sources" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Sources" : null);
       TextFiltersViewModel filtersViewModel = new TextFiltersViewModel(FilterType.Source);
       filtersViewModel.Populate(true);
-      this.ShowViewModel((ViewModelBase) filtersViewModel, true, "Sources");
-      ((ViewModelBase) filtersViewModel).OnActivated();
+      this.ShowViewModel(filtersViewModel, true, "Sources");
+      filtersViewModel.OnActivated();
     }
 
     public void ShowManageThemes(
@@ -465,7 +463,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // The popup is built through Queue and then Invoke at Input priority, not straight away.
       // This lets the please-wait message show first, and the filter popup then takes its place as
       // PopupViewModel.
-      Threading.Queue((Action) (() => Threading.Invoke((Action) (() =>
+      Threading.Queue(() => Threading.Invoke(() =>
       {
         string currentTheme = Root.CurrentBigBoxTheme;
         FilterItem filterItem = new FilterItem(new ManageThemesFilter(showInstalled, showAvailable, showInstalledWithUpdates, showAvailablePopular, showAvailableNewUpdated)
@@ -476,8 +474,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         // none, the current theme is just preselected.
         if (!string.IsNullOrEmpty(themeNameToSelect))
           filterItem.ExecuteInBackground();
-        this.ShowPopup((ChildViewModelBase) new SelectFilterItemPopupViewModel(Strings.LabelManageThemes, filterItem));
-      }), DispatcherPriority.Input)));
+        this.ShowPopup(new SelectFilterItemPopupViewModel(Strings.LabelManageThemes, filterItem));
+      }, DispatcherPriority.Input));
     }
 
     public void ShowManageStartupThemes(
@@ -491,7 +489,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     {
       if (showPleaseWait)
         App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, allowClose: false);
-      Threading.Queue((Action) (() => Threading.Invoke((Action) (() =>
+      Threading.Queue(() => Threading.Invoke(() =>
       {
         // The startup theme stored in the global settings is preselected, not the theme currently
         // on screen.
@@ -503,8 +501,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         });
         if (!string.IsNullOrEmpty(themeNameToSelect))
           filterItem.ExecuteInBackground();
-        this.ShowPopup((ChildViewModelBase) new SelectFilterItemPopupViewModel(Strings.LabelManageStartupThemes, filterItem));
-      }), DispatcherPriority.Input)));
+        this.ShowPopup(new SelectFilterItemPopupViewModel(Strings.LabelManageStartupThemes, filterItem));
+      }, DispatcherPriority.Input));
     }
 
     public void ShowManagePauseThemes(
@@ -518,7 +516,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     {
       if (showPleaseWait)
         App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, allowClose: false);
-      Threading.Queue((Action) (() => Threading.Invoke((Action) (() =>
+      Threading.Queue(() => Threading.Invoke(() =>
       {
         // The pause theme stored in the global settings is preselected, not the theme currently on
         // screen.
@@ -530,8 +528,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         });
         if (!string.IsNullOrEmpty(themeNameToSelect))
           filterItem.ExecuteInBackground();
-        this.ShowPopup((ChildViewModelBase) new SelectFilterItemPopupViewModel(Strings.LabelManagePauseThemes, filterItem));
-      }), DispatcherPriority.Input)));
+        this.ShowPopup(new SelectFilterItemPopupViewModel(Strings.LabelManagePauseThemes, filterItem));
+      }, DispatcherPriority.Input));
     }
 
     public void ShowThemeSpecificOptions()
@@ -545,13 +543,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         if (nonPopupActiveViewModel.FilterType == FilterType.Platform && platform != null && !string.IsNullOrEmpty(platform.BigBoxTheme))
           currentBigBoxTheme = platform.BigBoxTheme;
       }
-      this.ShowPopup((ChildViewModelBase) new SelectOptionPopupViewModel<string>(Strings.LabelChangeOptionsForWhichTheme, new Action<string>(this.ShowThemeSpecificOptionsForTheme), (IEnumerable<string>) Data.OptionsPages.Themes.Keys, currentBigBoxTheme));
+      this.ShowPopup(new SelectOptionPopupViewModel<string>(Strings.LabelChangeOptionsForWhichTheme, new Action<string>(this.ShowThemeSpecificOptionsForTheme), (IEnumerable<string>) Data.OptionsPages.Themes.Keys, currentBigBoxTheme));
     }
 
     public void ShowThemeSpecificOptionsForTheme(string theme)
     {
       App.MainViewModel.ShowMessage(Strings.MessagePleaseWait, allowClose: false);
-      Threading.Queue((Action) (() =>
+      Threading.Queue(() =>
       {
         // The theme's settings file must exist before OptionsViewModel reads it for that theme.
         App.MainViewModel.GenerateThemeSpecificSettingsFileIfNotExists(theme);
@@ -560,8 +558,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         optionsViewModel.Reload();
         optionsViewModel.SelectedMenuItem = optionsViewModel.MenuItems[1];
         // Options is a navigated screen (its items open popups over it), shown in place of the message.
-        Threading.Invoke((Action) (() => { this.HidePopup(); this.ShowViewModel((ChildViewModelBase) optionsViewModel, false); }));
-      }));
+        Threading.Invoke(() => { this.HidePopup(); this.ShowViewModel(optionsViewModel, false); });
+      });
     }
 
     public void ShowOptions()
@@ -577,7 +575,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     {
       OptionsViewModel optionsViewModel = new OptionsViewModel(this);
       optionsViewModel.Reload();
-      Threading.Invoke((Action) (() => { this.HidePopup(); this.ShowViewModel((ChildViewModelBase) optionsViewModel, false); }));
+      Threading.Invoke(() => { this.HidePopup(); this.ShowViewModel(optionsViewModel, false); });
     }
 
     /// <summary>
@@ -588,8 +586,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     public void ShowSystem(bool rebuild = false)
     {
       // Sounds are reset to those with no platform before the system menu is shown.
-      this.Sound?.InitializeSounds((Unbroken.ValtaLor.Data.PlatformBase) null);
-      this.ShowViewModel((ViewModelBase) new SystemViewModel(this), rebuild);
+      this.Sound?.InitializeSounds(null);
+      this.ShowViewModel(new SystemViewModel(this), rebuild);
       // Without advanced LED mode nothing is sent here, so the LED list is left as it was, unlike
       // the other screens, which clear it.
       if (!Root.DataManager.Settings.LedBlinkyUseAdvanced)
@@ -600,9 +598,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     public void ShowVideo(Game game)
     {
       VideoViewModel videoViewModel = new VideoViewModel(this);
-      this.ActiveViewModel = (ChildViewModelBase) videoViewModel;
+      this.ActiveViewModel = videoViewModel;
       // The player is made active before the game is loaded into it on queued work.
-      Threading.Queue((Action) (() => videoViewModel.Init(game)));
+      Threading.Queue(() => videoViewModel.Init(game));
     }
 
     public void ShowGames()
@@ -610,7 +608,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       this.navigationManager.BackToGames();
       // In advanced LED mode the LED list is named after the filter title of the games view that
       // is now active. It is null if that view is not a games view.
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? (this.ActiveViewModel as GamesViewModelBase)?.FilterTitle : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? (this.ActiveViewModel as GamesViewModelBase)?.FilterTitle : null);
     }
 
     public void Back()
@@ -618,14 +616,14 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // Change notifications are raised only when the navigation manager actually went back.
       if (!this.navigationManager.Back())
         return;
-      this.NotifyOfPropertyChange((Expression<Func<ChildViewModelBase>>) (() => this.ActiveViewModel));
-      this.NotifyOfPropertyChange((Expression<Func<UIElement>>) (() => this.ActiveView));
-      this.NotifyOfPropertyChange((Expression<Func<ChildViewModelBase>>) (() => this.NonPopupActiveViewModel));
-      this.NotifyOfPropertyChange((Expression<Func<string>>) (() => this.PreviousViewModelTitle));
+      this.NotifyOfPropertyChange(() => this.ActiveViewModel);
+      this.NotifyOfPropertyChange(() => this.ActiveView);
+      this.NotifyOfPropertyChange(() => this.NonPopupActiveViewModel);
+      this.NotifyOfPropertyChange(() => this.PreviousViewModelTitle);
       // Without advanced LED mode the LED list is always cleared on Back.
       if (!Root.DataManager.Settings.LedBlinkyUseAdvanced)
       {
-        LedBlinky.ListChange((string) null);
+        LedBlinky.ListChange(null);
       }
       else
       {
@@ -650,7 +648,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         else if (this.ActiveViewModel is OptionsViewModel)
           LedBlinky.ListChange("Options");
         else if (!(this.ActiveViewModel is SystemViewModel))
-          LedBlinky.ListChange((string) null);
+          LedBlinky.ListChange(null);
         else
           LedBlinky.ListChange("Main Menu");
       }
@@ -659,42 +657,42 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
     public void ShowDiscoverPage()
     {
       // In advanced LED mode the discover page uses the PlatformCategories LED list.
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlatformCategories" : (string) null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlatformCategories" : null);
       DiscoveryPageViewModel detailsPageViewModel = new DiscoveryPageViewModel();
-      this.ShowViewModel((ViewModelBase) detailsPageViewModel, true, (string) null);
-      ((ViewModelBase) detailsPageViewModel).OnActivated();
+      this.ShowViewModel(detailsPageViewModel, true, null);
+      detailsPageViewModel.OnActivated();
     }
 
     public void ShowDiscoverPage(bool swap)
     {
       // The swap variant clears the active playlist and always clears the LED list, whatever the
       // LED mode.
-      this.ActivePlaylist = (Playlist) null;
+      this.ActivePlaylist = null;
       this.PauseFiltersVideo();
-      LedBlinky.ListChange((string) null);
+      LedBlinky.ListChange(null);
       DiscoveryPageViewModel detailsPageViewModel = new DiscoveryPageViewModel();
       if (swap)
-        this.SwapViewModel((ViewModelBase) detailsPageViewModel, (string) null);
+        this.SwapViewModel(detailsPageViewModel, null);
       else
-        this.ShowViewModel((ViewModelBase) detailsPageViewModel, false, (string) null);
-      ((ViewModelBase) detailsPageViewModel).OnActivated();
+        this.ShowViewModel(detailsPageViewModel, false, null);
+      detailsPageViewModel.OnActivated();
     }
 
     public void ShowAllGames()
     {
-      this.ActivePlaylist = (Playlist) null;
+      this.ActivePlaylist = null;
       this.PauseFiltersVideo();
-      GamesViewModelBase activeViewModel = this.GetGamesView(FilterType.Games, (Platform) null);
+      GamesViewModelBase activeViewModel = this.GetGamesView(FilterType.Games, null);
       // All games is shown by setting ActiveViewModel directly rather than through ShowViewModel. Its
       // filters are applied afterwards on queued work.
-      this.ActiveViewModel = (ChildViewModelBase) activeViewModel;
+      this.ActiveViewModel = activeViewModel;
       string str;
       if (Root.DataManager.Settings.LedBlinkyUseAdvanced)
       {
         GamesViewModelBase games = activeViewModel;
         if (games == null)
         {
-          str = (string) null;
+          str = null;
         }
         else
         {
@@ -702,13 +700,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         }
       }
       else
-        str = (string) null;
+        str = null;
       LedBlinky.ListChange(str);
-      Threading.Queue((Action) (() =>
+      Threading.Queue(() =>
       {
         activeViewModel.Init(FilterType.Games, string.Empty, (string) null, (Playlist) null);
         (activeViewModel as TextGamesViewModel)?.LoadDetails();
-      }));
+      });
     }
 
     public void ShowGames(FilterType filterType, string filterValue) => this.ShowGames(filterType, filterValue, (string) null, (Playlist) null);
@@ -720,30 +718,30 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       Playlist filters,
       bool swap = false)
     {
-      this.ActivePlaylist = (Playlist) null;
+      this.ActivePlaylist = null;
       this.PauseFiltersVideo();
       // The LED list follows the name only for Platform filters, and this includes a playlist
       // reached through a Platform filter. Every other filter type clears the list.
-      LedBlinky.ListChange(filterType == FilterType.Platform ? name : (string) null);
+      LedBlinky.ListChange(filterType == FilterType.Platform ? name : null);
       GamesViewModelBase gamesViewModelBase;
       if (filterType == FilterType.Platform)
       {
         Unbroken.ValtaLor.Data.PlatformBase platform;
-        if (!((Unbroken.ValtaLor.Data.DataManagerBase) Root.DataManager).Platforms.TryGetValue(name, out platform))
+        if (!Root.DataManager.Platforms.TryGetValue(name, out platform))
         {
           // A name not found among platforms is matched against playlist names. If several
           // playlists share the name, the first one found is used. With no match, the view falls
           // back to the global theme and the default sounds.
-          if (Enumerable.Any<Playlist>((IEnumerable<Playlist>) Root.DataManager.Playlists.Values, (Func<Playlist, bool>) (pl => pl.Name == name)))
+          if (Enumerable.Any<Playlist>(Root.DataManager.Playlists.Values, pl => pl.Name == name))
           {
-            Playlist playlist = Enumerable.FirstOrDefault<Playlist>((IEnumerable<Playlist>) Root.DataManager.Playlists.Values, (Func<Playlist, bool>) (pl => pl.Name == name));
-            gamesViewModelBase = this.GetGamesView(filterType, (Platform) playlist);
-            this.Sound?.InitializeSounds((Unbroken.ValtaLor.Data.PlatformBase) playlist);
+            Playlist playlist = Enumerable.FirstOrDefault<Playlist>(Root.DataManager.Playlists.Values, pl => pl.Name == name);
+            gamesViewModelBase = this.GetGamesView(filterType, playlist);
+            this.Sound?.InitializeSounds(playlist);
           }
           else
           {
-            gamesViewModelBase = this.GetGamesView(filterType, (Platform) null);
-            this.Sound?.InitializeSounds((Unbroken.ValtaLor.Data.PlatformBase) null);
+            gamesViewModelBase = this.GetGamesView(filterType, null);
+            this.Sound?.InitializeSounds(null);
           }
         }
         else
@@ -754,21 +752,21 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       }
       else
       {
-        gamesViewModelBase = this.GetGamesView(filterType, (Platform) null);
-        this.Sound?.InitializeSounds((Unbroken.ValtaLor.Data.PlatformBase) null);
+        gamesViewModelBase = this.GetGamesView(filterType, null);
+        this.Sound?.InitializeSounds(null);
       }
       if (swap)
-        this.SwapViewModel((ViewModelBase) gamesViewModelBase, string.Format("{0} - {1}", (object) filterType, (object) name));
+        this.SwapViewModel(gamesViewModelBase, string.Format("{0} - {1}", filterType, name));
       else
-        this.ShowViewModel((ViewModelBase) gamesViewModelBase, false, string.Format("{0} - {1}", (object) filterType, (object) name));
+        this.ShowViewModel(gamesViewModelBase, false, string.Format("{0} - {1}", filterType, name));
       // The games are loaded after the switch, on queued work, so the new view is already on
       // screen.
-      Threading.Queue((Action) (() =>
+      Threading.Queue(() =>
       {
         gamesViewModelBase.Init(filterType, name, query, filters);
         if (gamesViewModelBase.Platform == null)
           (gamesViewModelBase as TextGamesViewModel)?.LoadDetails();
-      }));
+      });
     }
   }
 }
