@@ -44,7 +44,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         if (nonPopupActiveViewModel.FilterType == FilterType.Platform)
           label = string.Format((IFormatProvider) CultureInfo.CurrentCulture, Strings.LabelSelectNewThemeFor, (object) (string.IsNullOrEmpty(nonPopupActiveViewModel.PlatformTitle) ? nonPopupActiveViewModel.Name : nonPopupActiveViewModel.PlatformTitle));
       }
-      this.ShowPopup((ChildViewModelBase) new SelectOptionPopupViewModel<string>(label, new Action<string>(this.OnSwitchTheme), (IEnumerable<string>) OptionsPages.Themes.Keys, selectedTheme));
+      this.ShowPopup(new SelectOptionPopupViewModel<string>(label, new Action<string>(this.OnSwitchTheme), (IEnumerable<string>) OptionsPages.Themes.Keys, selectedTheme));
     }
 
     public void InitializeController()
@@ -131,7 +131,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       this.ActiveViewModel?.Remeasure();
       // Keeping the screenshots only forgets them: setting LastGameLaunched again starts a new, empty set.
       if (ScreenCapture.HasScreenshots)
-        this.Confirm(string.Format(Strings.MessageWouldYouLikeToKeepScreenshots, (object) ScreenCapture.ScreenshotCount, (object) ScreenCapture.LastGameLaunched.Title), Strings.LabelKeepScreenshotsQuestion, (Action) (() => ScreenCapture.LastGameLaunched = ScreenCapture.LastGameLaunched), true, new Action(ScreenCapture.ClearScreenshots));
+        this.Confirm(string.Format(Strings.MessageWouldYouLikeToKeepScreenshots, ScreenCapture.ScreenshotCount, ScreenCapture.LastGameLaunched.Title), Strings.LabelKeepScreenshotsQuestion, () => ScreenCapture.LastGameLaunched = ScreenCapture.LastGameLaunched, true, new Action(ScreenCapture.ClearScreenshots));
       // updateCheckQueued makes sure QueueUpdateCheck is queued only on the first activation.
       if (!this.updateCheckQueued)
       {

@@ -93,7 +93,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Accept))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnEnter()));
+                                Threading.Invoke(DispatcherPriority.Send, () => OnEnter());
                             }
                             // Return works as a short press or a long hold. returnHoldStart stores
                             // when the hold began and m_ReturnHoldHandled makes the long-hold
@@ -107,7 +107,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Return))
                                 {
                                     StopAttractModeAndDemo();
-                                    Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnEscape()));
+                                    Threading.Invoke(DispatcherPriority.Send, () => OnEscape());
                                 }
                             }
                             else
@@ -132,19 +132,19 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                     {
                                         m_ReturnHoldHandled = true;
                                         StopAttractModeAndDemo();
-                                        Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnEscape(true)));
+                                        Threading.Invoke(DispatcherPriority.Send, () => OnEscape(true));
                                     }
                                 }
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Exit))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnExit()));
+                                Threading.Invoke(DispatcherPriority.Send, () => OnExit());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.FlipBoxArt))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnFlipBox()));
+                                Threading.Invoke(DispatcherPriority.Send, () => OnFlipBox());
                             }
                             // Paging fires on the press and again on every pass while held, so a
                             // held binding repeats at the poll rate, at most about 40 pages a
@@ -152,172 +152,172 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Next) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.Next))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnPageDown()));
+                                Threading.Invoke(DispatcherPriority.Send, () => OnPageDown());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Previous) || gameControllerStatus.GetIsBindingHeldForAction(InputAction.Previous))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnPageUp()));
+                                Threading.Invoke(DispatcherPriority.Send, () => OnPageUp());
                             }
                             // Play is skipped when Accept was also just pressed in the same pass,
                             // so a shared or simultaneous press runs only OnEnter.
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.PlaySelectedGame) && !gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Accept))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnPlay()));
+                                Threading.Invoke(DispatcherPriority.Send, () => OnPlay());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.PlaySelectedGameVideo))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnPlayMusic()));
+                                Threading.Invoke(DispatcherPriority.Send, () => OnPlayMusic());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ShowImages))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnViewImages()));
+                                Threading.Invoke(DispatcherPriority.Send, () => OnViewImages());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewModel))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnViewModel()));
+                                Threading.Invoke(DispatcherPriority.Send, () => OnViewModel());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ChangeView))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnSwitchView()));
+                                Threading.Invoke(DispatcherPriority.Send, () => OnSwitchView());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ChangeVideoImageMode))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnSwitchImageType()));
+                                Threading.Invoke(DispatcherPriority.Send, () => OnSwitchImageType());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayContextMenu))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => OnShowGameDetailsScreen()));
+                                Threading.Invoke(DispatcherPriority.Send, () => OnShowGameDetailsScreen());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Search))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSearchPopup()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowSearchPopup());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Filter))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowFilterPopup((ActiveViewModel as GamesViewModelBase)?.Filters)));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowFilterPopup((ActiveViewModel as GamesViewModelBase)?.Filters));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.NextVideo))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => NextMusicTrack(bigBoxSettings)));
+                                Threading.Invoke(DispatcherPriority.Send, () => NextMusicTrack(bigBoxSettings));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.PreviousVideo))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => PreviousMusicTrack(bigBoxSettings)));
+                                Threading.Invoke(DispatcherPriority.Send, () => PreviousMusicTrack(bigBoxSettings));
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.IncreaseVolume))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => NativeMethods.VolumeUp()));
+                                Threading.Invoke(DispatcherPriority.Send, () => NativeMethods.VolumeUp());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DecreaseVolume))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => NativeMethods.VolumeDown()));
+                                Threading.Invoke(DispatcherPriority.Send, () => NativeMethods.VolumeDown());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlatformHome))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowDiscoverPage()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowDiscoverPage());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlatforms))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPlatforms()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowPlatforms());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlatformCategories))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPlatformCategories()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowPlatformCategories());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlaylists))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPlaylists()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowPlaylists());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayAllGames))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowAllGames()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowAllGames());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayGenres))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowGenres()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowGenres());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayDevelopers))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowDevelopers()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowDevelopers());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPublishers))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPublishers()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowPublishers());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayRatings))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowRatings()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowRatings());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayPlayModes))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowPlayModes()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowPlayModes());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayRegions))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowRegions()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowRegions());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplaySeries))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSeries()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowSeries());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplayStatuses))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowStatuses()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowStatuses());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.DisplaySources))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSources()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowSources());
                             }
                             // StartAttractMode and RandomGame presses are ignored while the
                             // discovery page is active.
                             if (!(ActiveViewModel is DiscoveryPageViewModel) && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.StartAttractMode))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => StartAttractMode()));
+                                Threading.Invoke(DispatcherPriority.Send, () => StartAttractMode());
                             }
                             if (!(ActiveViewModel is DiscoveryPageViewModel) && gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.RandomGame))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => StartWheelSpin()));
+                                Threading.Invoke(DispatcherPriority.Send, () => StartWheelSpin());
                             }
                             // ChangeTheme is ignored while Big Box is locked.
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ChangeTheme) && !Root.StateManager.IsBigBoxLocked)
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSwitchThemePopup()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowSwitchThemePopup());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewGameAchievements))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSelectedGameAchievements()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowSelectedGameAchievements());
                             }
                             // These two only run when no popup is open.
                             // OpenAchievementProfileMenuAction.Go is called directly on this
@@ -330,12 +330,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ViewCommunityHighScores) && App.MainViewModel.PopupViewModel == null)
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSelectedGameHighScores()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowSelectedGameHighScores());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.SetStarRating))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ShowSelectedGameStarRating()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ShowSelectedGameStarRating());
                             }
                             // ZoomIn and ZoomOut dispatch these on the press in every view. In a
                             // model preview the same bindings also drive
@@ -343,22 +343,22 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ZoomIn))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ZoomActiveViewIn()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ZoomActiveViewIn());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.ZoomOut))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => ZoomActiveViewOut()));
+                                Threading.Invoke(DispatcherPriority.Send, () => ZoomActiveViewOut());
                             }
                             if (gameControllerStatus.GetWasBindingJustPressedForAction(InputAction.Lock))
                             {
                                 StopAttractModeAndDemo();
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => { Sound?.PlaySelect(); LockUnlock(); }));
+                                Threading.Invoke(DispatcherPriority.Send, () => { Sound?.PlaySelect(); LockUnlock(); });
                             }
                             // This runs on release in every view, including the discovery page
                             // where the press above is ignored.
                             if (gameControllerStatus.GetWasBindingJustReleasedForAction(InputAction.RandomGame))
-                                Threading.Invoke(DispatcherPriority.Send, (Action)(() => StopWheelSpin()));
+                                Threading.Invoke(DispatcherPriority.Send, () => StopWheelSpin());
                             // From here on, calls are made directly on this polling thread, not
                             // through Threading.Invoke. While a model preview is active, its
                             // translate, rotate and zoom replace the whole navigation chain below.
