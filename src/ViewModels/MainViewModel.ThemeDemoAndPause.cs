@@ -216,7 +216,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 							{
 								currentProcess.Refresh();
 								Root.Logging.PublishInfo($"Big Box Themes Demo: Memory Usage - {currentProcess.PrivateMemorySize64:n0}");
-								Root.Logging.PublishInfo($"Big Box Themes Demo: {(string)theme} theme's {BigBoxGamesListViews.GetDictionary()[gamesView]} for platform {platform.Name}...");
+								Root.Logging.PublishInfo($"Big Box Themes Demo: {theme} theme's {BigBoxGamesListViews.GetDictionary()[gamesView]} for platform {platform.Name}...");
 							}
 						}
 						if (globalBigBoxSettings.ThemesDemoShowDetailsNotification)
@@ -332,7 +332,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 							{
 								currentProcess2.Refresh();
 								Root.Logging.PublishInfo($"Big Box Themes Demo: Memory Usage - {currentProcess2.PrivateMemorySize64:n0}");
-								Root.Logging.PublishInfo($"Big Box Themes Demo: {(string)theme} theme's {BigBoxPlatformsListViews.GetDictionary()[platformsListView]}...");
+								Root.Logging.PublishInfo($"Big Box Themes Demo: {theme} theme's {BigBoxPlatformsListViews.GetDictionary()[platformsListView]}...");
 							}
 						}
 						if (globalBigBoxSettings.ThemesDemoShowDetailsNotification)
@@ -532,9 +532,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 		{
 			// Unknown ids are ignored. Only an add-on application whose Id equals gameId is
 			// updated, and the game record itself is left unchanged.
-			if (((DataManagerBase)Root.DataManager).Games.ContainsKey(gameId))
+			if (Root.DataManager.Games.ContainsKey(gameId))
 			{
-				AdditionalApplicationBase additionalApplicationBase = ((DataManagerBase)Root.DataManager).Games[gameId].AdditionalApplications.FirstOrDefault((AdditionalApplicationBase a) => a.Id == gameId);
+				AdditionalApplicationBase additionalApplicationBase = Root.DataManager.Games[gameId].AdditionalApplications.FirstOrDefault((AdditionalApplicationBase a) => a.Id == gameId);
 				if (additionalApplicationBase != null)
 				{
 					// LastPlayed uses local time.
