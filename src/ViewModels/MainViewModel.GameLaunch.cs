@@ -181,9 +181,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                         flag = emulatorId != null ? new bool?(emulatorId.Equals(Guid.Empty.ToString())) : null;
                     }
-                    bool? flag2 = flag;
-
-                    bool valueOrDefault = flag2.GetValueOrDefault();
+                    bool valueOrDefault = flag.GetValueOrDefault();
 
                     if (valueOrDefault)
                     {
@@ -224,9 +222,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         {
                             flag = new bool?(emulatorId.Equals(Guid.Empty.ToString()));
                         }
-                        bool? flag2 = flag;
-
-                        valueOrDefault = flag2.GetValueOrDefault();
+                        valueOrDefault = flag.GetValueOrDefault();
                     }
 
                     if (valueOrDefault)
@@ -329,10 +325,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     {
                         // Music is paused and stopAction runs before the plugins are notified.
                         Music.Pause();
-                        Action action = stopAction;
-                        if (action != null)
+                        if (stopAction != null)
                         {
-                            action();
+                            stopAction();
                         }
                         foreach (IGameLaunchingPlugin gameLaunchingPlugin in Root.GameLaunchingPlugins.Values)
                         {
@@ -351,28 +346,24 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         // Startup screen precedence: the theme setting off means off. When it is
                         // on, a game override decides; otherwise the emulator decides, and with no
                         // emulator the screen is on.
-                        bool flag3 = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().UseStartupScreen;
-                        if (flag3 && game.OverrideDefaultStartupScreenSettings)
+                        bool useStartupScreen = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().UseStartupScreen;
+                        if (useStartupScreen && game.OverrideDefaultStartupScreenSettings)
                         {
-                            flag3 = game.UseStartupScreen;
+                            useStartupScreen = game.UseStartupScreen;
                         }
-                        else if (flag3)
+                        else if (useStartupScreen)
                         {
                             Unbroken.ValtaLor.Windows.Data.Emulator emulator3 = EmulatorBeingRun;
 
-                            bool flag4;
-
-                            flag4 = emulator3 == null || emulator3.UseStartupScreen;
-
-                            flag3 = flag4;
+                            useStartupScreen = emulator3 == null || emulator3.UseStartupScreen;
                         }
                         if (app != null && !app.UseEmulator && !app.UseDosBox && !string.IsNullOrEmpty(app.ApplicationPath) && !app.ApplicationPath.Trim().StartsWith("steam://", StringComparison.OrdinalIgnoreCase) && !app.ApplicationPath.Trim().EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
                         {
-                            flag3 = false;
+                            useStartupScreen = false;
                         }
                         // Without a startup screen, the menu action matching the launch kind
                         // performs the launch directly.
-                        if (!flag3)
+                        if (!useStartupScreen)
                         {
                             if (app != null)
                             {
