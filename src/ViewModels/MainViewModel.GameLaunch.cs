@@ -423,10 +423,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                                 aggressiveWindowHiding = EmulatorBeingRun.AggressiveWindowHiding;
                                 startupLoadDelay = EmulatorBeingRun.StartupLoadDelay;
                             }
-                            Unbroken.ValtaLor.Windows.Data.BigBoxSettings globalBigBoxSettings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings();
+                            Unbroken.ValtaLor.Windows.Data.BigBoxSettings themeBigBoxSettings = Root.DataManager.GetCurrentThemeSpecificBigBoxSettings();
                             // The startup screen hides the mouse only when the system cursor is
                             // not already disabled theme-wide.
-                            new WindowManager().ShowWindow(new MainStartupViewModel(new StartupViewModel(game, app, emulator, commandLine, globalBigBoxSettings.MinimumStartupScreenDisplayTime, aggressiveWindowHiding, startupLoadDelay, true), disableMinimizeAnim, startupLoadDelay, !globalBigBoxSettings.DisableSystemMouseCursor && globalBigBoxSettings.HideMouseCursorOnStartupScreens, hideMouse, globalBigBoxSettings.MinimumShutdownScreenDisplayTime, hideShutdownScreen, aggressiveWindowHiding, this.SteamBeingRun), null, null);
+                            new WindowManager().ShowWindow(new MainStartupViewModel(new StartupViewModel(game, app, emulator, commandLine, themeBigBoxSettings.MinimumStartupScreenDisplayTime, aggressiveWindowHiding, startupLoadDelay, true), disableMinimizeAnim, startupLoadDelay, !themeBigBoxSettings.DisableSystemMouseCursor && themeBigBoxSettings.HideMouseCursorOnStartupScreens, hideMouse, themeBigBoxSettings.MinimumShutdownScreenDisplayTime, hideShutdownScreen, aggressiveWindowHiding, this.SteamBeingRun), null, null);
                             return;
                         }
                     }
