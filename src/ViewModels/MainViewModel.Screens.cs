@@ -65,12 +65,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
       // through GetValidGamesListView before it is used.
       string newTheme = !Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().RememberViewForEachPlatform || filterType != FilterType.Platform || string.IsNullOrEmpty(platform?.BigBoxView) ? Root.DataManager.GetThemeSettings(themeName).GamesListView : Root.DataManager.GetThemeSettings(themeName).GetValidGamesListView(platform.BigBoxView);
       // When views are remembered per platform but this platform has none saved yet, the platform
-      // is saved in the background. A Playlist is saved through WriteOrder and any other platform
-      // through Save.
+      // is saved in the background. A Playlist and any other platform are both
+      // saved through Save.
       if (Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().RememberViewForEachPlatform && filterType == FilterType.Platform && (platform != null && string.IsNullOrEmpty(platform.BigBoxView)))
       {
         if (platform is Playlist)
-          Root.DataManager.BackgroundReloadSave(() => ((Playlist) platform).WriteOrder());
+          Root.DataManager.BackgroundReloadSave(() => ((Playlist) platform).Save());
         else
           Root.DataManager.BackgroundReloadSave(() => platform.Save());
       }
