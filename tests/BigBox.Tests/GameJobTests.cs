@@ -24,7 +24,7 @@ namespace BigBox.Tests
         {
         }
 
-        // Play (J19): a missing emulator stops the launch; a present one runs, its end is reported, and the play time
+        // Play: a missing emulator stops the launch; a present one runs, its end is reported, and the play time
         // tracked from the launch to the return is saved.
         [Fact]
         public void PlayRunsThePresentEmulatorAndTheTimePlayedIsSaved()
@@ -61,9 +61,9 @@ namespace BigBox.Tests
             Assert.True(Load().Games["a1"].PlayTime >= 1);
         }
 
-        // The game's media are found by its title: the manual (J24), else a manual among its additional
-        // applications; its music (J27); the images of the full-screen viewer in image type order, and the flip box
-        // offered only with a back image (J26).
+        // The game's media are found by its title: the manual, else a manual among its additional
+        // applications; its music; the images of the full-screen viewer in image type order, and the flip box
+        // offered only with a back image.
         [Fact]
         public void ManualMusicAndImagesAreTheGamesOwnFiles()
         {
@@ -84,8 +84,8 @@ namespace BigBox.Tests
             Assert.Equal("Docs/Alpha JP.pdf", game.GetManualPath());
         }
 
-        // Marking a game (J28) refills the auto-populated playlists that filter on the flag; a playlist made, filled
-        // and emptied by hand (J30) is saved each time.
+        // Marking a game refills the auto-populated playlists that filter on the flag; a playlist made, filled
+        // and emptied by hand is saved each time.
         [Fact]
         public void FlagsRefillAutoPlaylistsAndHandMadePlaylistsAreSaved()
         {
@@ -121,7 +121,7 @@ namespace BigBox.Tests
             Assert.Empty(Load().Playlists[mine.PlaylistId].PlaylistGames);
         }
 
-        // The community high scores (J32) come from the games database, best first.
+        // The community high scores come from the games database, best first.
         [Fact]
         public void HighScoresAreReadBestFirst()
         {

@@ -28,7 +28,7 @@ namespace BigBox.Tests
         private static T Item<T>(OptionsPage page, string name) where T : IOptionsItem =>
             page.MenuItems.OfType<T>().First(i => (string)i.GetType().GetProperty("Name").GetValue(i) == name);
 
-        // Options (J35): the pages write the settings the key handler, attract mode and the controller loop read;
+        // Options: the pages write the settings the key handler, attract mode and the controller loop read;
         // the theme lists hold folder names; the themes demo items stay premium-only.
         [Fact]
         public void OptionsPagesWriteWhatTheProgramReads()
@@ -92,7 +92,7 @@ namespace BigBox.Tests
             Assert.Equal("5||", File.ReadAllText(args));
         }
 
-        // Recordings (J43): the videos OBS wrote into its profile's folder after the launch are the new ones.
+        // Recordings: the videos OBS wrote into its profile's folder after the launch are the new ones.
         [Fact]
         public void RecordingsMadeSinceTheLaunchAreFound()
         {
@@ -121,7 +121,7 @@ namespace BigBox.Tests
             }
         }
 
-        // Backups (J46): the data folder is zipped and only the ten newest backups of a name are kept.
+        // Backups: the data folder is zipped and only the ten newest backups of a name are kept.
         [Fact]
         public void AutomaticBackupZipsTheDataAndKeepsTheNewestTen()
         {
