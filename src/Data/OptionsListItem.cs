@@ -106,10 +106,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
       }
       else if (m_Values.Count > 0)
       {
-        // When Value is missing from the list, each key is assigned in turn. Value ends on the
-        // last key in dictionary order, and every change along the way calls the save action.
+        // When Value is missing from the list, this takes the first key in dictionary order,
+        // without sorting.
         foreach (string key in m_Values.Keys)
+        {
           Value = key;
+          break;
+        }
       }
       else
         Value = null;

@@ -335,8 +335,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 
 		private static Dictionary<string, string> GetFrameRates()
 		{
-			// Keys are frames per second. Entries are listed in insertion order, so 60 appears
-			// before 50.
+			// Keys are frames per second. Entries are listed in insertion order, lowest first.
 			return new Dictionary<string, string>
 			{
 				{
@@ -348,12 +347,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.Data
 					Strings.ValueFrameRate30
 				},
 				{
-					60.ToString(),
-					Strings.ValueFrameRate60
-				},
-				{
 					50.ToString(),
 					Strings.ValueFrameRate50
+				},
+				{
+					60.ToString(),
+					Strings.ValueFrameRate60
 				},
 				{
 					72.ToString(),

@@ -690,7 +690,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             get
             {
                 if (!string.IsNullOrWhiteSpace(this.CustomFieldsString) &&
-                    (this._BigBoxSettings?.ShowGameSource ?? false))
+                    (this._BigBoxSettings?.ShowDetailsCustomFields ?? false))
                 {
                     return Visibility.Visible;
                 }
@@ -768,7 +768,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         {
             get
             {
-                if (this._BigBoxSettings?.ShowGamePlayCount ?? false)
+                if (this._BigBoxSettings?.ShowDetailsPlayTime ?? false)
                 {
                     return Visibility.Visible;
                 }

@@ -621,9 +621,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
         public void ShowStarRatingPopup(Game game, Action<float> updateAction)
         {
-            // Unlike the image-type and view checks, this lock setting is read from the current
-            // theme's settings, not the global ones.
-            if (Root.StateManager.IsBigBoxLocked && !Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().AllowSettingStarRatingsWhileLocked)
+            if (Root.StateManager.IsBigBoxLocked && !Root.DataManager.GetGlobalBigBoxSettings().AllowSettingStarRatingsWhileLocked)
             {
                 ShowMessage(Strings.ErrorStarRatingCannotBeSet, null, true, 0.5f, .34f, null, null);
             }

@@ -199,8 +199,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     public void ShowTrialRestrictionPopup()
     {
-      // Yes and No both open the account link, so either answer leads to the upgrade page.
-      this.Confirm(Strings.MessageWhoaThereValtaLorPremiumRequired, Strings.LabelUpgradeToValtaLorPremium, () => Root.LicenseForm.ShowAccountLink(), hidePopupOnYes: true, noAction: () => Root.LicenseForm.ShowAccountLink());
+      this.Confirm(Strings.MessageWhoaThereValtaLorPremiumRequired, Strings.LabelUpgradeToValtaLorPremium, () => Root.LicenseForm.ShowAccountLink(), hidePopupOnYes: true);
     }
 
     public void HidePopup()

@@ -124,7 +124,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 						using (IEnumerator<TextGameViewModel> enumerator = gamesListViewModel.Items.OfType<TextGameViewModel>().Where<TextGameViewModel>((Func<TextGameViewModel, bool>)(game =>
 						{
 
-							if (Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().ShowFavoritedGamesFirst && game.FavoriteVisibility == Visibility.Visible)
+							if (Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().ShowFavoritedGamesFirst && game.Game.Favorite)
 								return false;
 
 							return string.Compare(game.Game.SortTitleOrTitle, selectedIndexItem.Text, StringComparison.CurrentCultureIgnoreCase) >= 0;

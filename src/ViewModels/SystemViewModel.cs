@@ -113,9 +113,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
             if (!Root.StateManager.IsBigBoxLocked || bigBoxSettings.AllowViewAchievementProfileWhileLocked)
             {
-                // Either a username or an API key is enough to show the profile entry; both being
-                // blank hides it.
-                if (!string.IsNullOrWhiteSpace(Root.DataManager.Settings.RetroAchievementsUsername) || !string.IsNullOrWhiteSpace(Root.DataManager.Settings.RetroAchievementsApiKey))
+                // The profile entry needs both a username and an API key.
+                if (!string.IsNullOrWhiteSpace(Root.DataManager.Settings.RetroAchievementsUsername) && !string.IsNullOrWhiteSpace(Root.DataManager.Settings.RetroAchievementsApiKey))
                     MenuItems.Add(new MenuItemViewModel(Properties.Strings.LabelViewAchievementsProfile, new MethodMenuAction(() => OpenAchievementProfileMenuAction.Go())));
             }
 

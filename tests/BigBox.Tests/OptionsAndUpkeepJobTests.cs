@@ -77,6 +77,18 @@ namespace BigBox.Tests
             }
         }
 
+        // Change settings: Right on a row whose value is not in the list takes the first key and saves once.
+        [Fact]
+        public void NextFromAMissingValueTakesTheFirstKeyWithOneSave()
+        {
+            var saves = 0;
+            var item = new OptionsListItem("Device", i => saves++, i => { }, () => new System.Collections.Generic.Dictionary<string, string> { ["a"] = "A", ["b"] = "B", ["c"] = "C" });
+            item.Value = "gone";
+            saves = 0;
+            item.Next();
+            Assert.Equal(("a", 1), (item.Value, saves));
+        }
+
         // Background upkeep: without advanced LED mode the views pass null, which sends LEDBlinky the cleared list.
         [Fact]
         public void LedListChangeWithoutANameSendsTheClearedList()
