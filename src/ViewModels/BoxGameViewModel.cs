@@ -74,9 +74,11 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 							if (!s_PendingImages.Contains(imagePath))
 							{
 								s_PendingImages.Add(imagePath);
+								string imageGroup = ImageGroup;
+								Game game = Game;
 								Threading.Queue(new System.Action(() =>
 								{
-									ThumbnailManager.CreateThumbnail(ImageGroup, Game, imagePath, int.Parse(Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().CoverFlowImageQuality), -1, 0, null);
+									ThumbnailManager.CreateThumbnail(imageGroup, game, imagePath, int.Parse(Root.DataManager.GetCurrentThemeSpecificBigBoxSettings().CoverFlowImageQuality), -1, 0, null);
 									// Only the first tile queued the build, so back on the UI
 									// thread every tile with the same path is refreshed.
 									Threading.Invoke(new System.Action(() =>

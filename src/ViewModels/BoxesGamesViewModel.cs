@@ -308,7 +308,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                 App.MainViewModel.ShowGame(SelectedGameViewModel.Game, filterType, platform);
 
-                return false;
+                return true;
             }
 
             return false;

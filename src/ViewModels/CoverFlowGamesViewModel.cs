@@ -288,9 +288,10 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             set
             {
                 _selectedGame = value;
-                // Every set marks navigation in progress, with no equality check. Init clears the
-                // flag once loading finishes.
+                // Every set marks navigation in progress, with no equality check, and restarts
+                // the details load, which clears the flag when it runs.
                 NavigationInProgress = true;
+                LoadSelectedGameDetails(850);
                 NotifyOfPropertyChange(() => GameTitle);
                 NotifyOfPropertyChange(() => SelectedGame);
             }
@@ -812,8 +813,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 // Index is active, all we need to do is change index.
                 int selectedIndexPos;
                 // IndexOf returns -1 when the current entry is not in the list, so that case also
-                // wraps to the last entry. When held at the first entry nothing wraps, and
-                // execution falls through to moving the carousel.
+                // wraps to the last entry. When held at the first entry nothing wraps.
                 if ((selectedIndexPos = Index.IndexOf(SelectedIndex)) > 0)
                 {
                     SelectedIndex = Index[selectedIndexPos - 1];
@@ -826,6 +826,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     SelectedIndex = Index[Index.Count - 1];
                     return true;
                 }
+
+                return false;
             }
 
             Threading.Invoke(() =>
@@ -883,7 +885,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 // Index is active, all we need to do is change index.
                 int selectedIndexPos;
                 // A missing entry (-1) moves to Index[0]. When held at the last entry nothing
-                // wraps, and execution falls through to moving the carousel.
+                // wraps.
                 if ((selectedIndexPos = Index.IndexOf(SelectedIndex)) < Index.Count - 1)
                 {
                     SelectedIndex = Index[selectedIndexPos + 1];
@@ -896,6 +898,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                     SelectedIndex = Index[0];
                     return true;
                 }
+
+                return false;
             }
 
             Threading.Invoke(() =>
@@ -1326,7 +1330,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             }
 
             _logoLoading = true;
-            ImageLoader.Enqueue(_logoPath, src => Threading.Invoke(() => _logo.Source = src));
+            var logo = _logo;
+            ImageLoader.Enqueue(_logoPath, src => Threading.Invoke(() => logo.Source = src));
         }
 
         #endregion

@@ -849,8 +849,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                 foreach (var game in sortedGames)
                 {
-                    // The first game becomes SelectedGame only when nothing is selected yet.
-                    if (_selectedGame == null)
+                    if (index == 0)
                     {
                         SelectedGame = game;
                     }
@@ -1561,12 +1560,13 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 if (_filterLogo != null && !string.IsNullOrEmpty(FilterLogoPath))
                 {
                     imageLoading = true;
+                    var filterLogo = _filterLogo;
 
                     ImageLoader.Enqueue(FilterLogoPath, item =>
                     {
                         Threading.Invoke(() =>
                         {
-                            _filterLogo.Source = item;
+                            filterLogo.Source = item;
                         });
                     });
                 }

@@ -2284,7 +2284,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
                     if (bigBoxSettings.AutoPlayMusicGameDetails && (!Music.IsManuallyPlaying || Music.LastGame != game))
                     {
-                        if (!string.IsNullOrEmpty(game.MusicPath))
+                        if (!string.IsNullOrEmpty(game.GetMusicPath()))
                         {
                             ImageVideoViewModel?.Mute();
 

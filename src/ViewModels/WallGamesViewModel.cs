@@ -710,8 +710,8 @@ public class WallGamesViewModel : GamesViewModelBase
         OnMusicStopped();
         DisposeVideo(true);
 
-        // if the preceding model is the system menu, don't dispose this one so it can be returned to
-        if (shouldBackToSystem)
+        // A held return to the system menu shows it again; otherwise this goes back.
+        if (shouldBackToSystem && requireHoldToBackToSystem)
         {
             App.MainViewModel.ShowSystem(false);
             return true;

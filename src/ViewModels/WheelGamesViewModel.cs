@@ -804,6 +804,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
             {
                 if (this.m_SelectedGame == null)
                     return false;
+                Music.StopAndResumeBackground();
+                OnMusicStopped();
                 this.PauseVideo();
                 App.MainViewModel.ShowGame((IGame)this.m_SelectedGame, this.filterType, (PlatformBase)this.platform);
                 return true;
