@@ -572,11 +572,8 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 while (!calllbackResult)
                 {
                     int num;
-                    // Sleeps for the time elapsed so far, not the time remaining. With input 100
-                    // ms ago it sleeps 100, then 200, then 400, and stops near 800 ms. If the
-                    // elapsed time rounds to 0 ms the loop exits at once and the outer loop tries
-                    // again.
-                    while ((DateTime.Now - this.LastUpdateFinished_).TotalMilliseconds < 450.0 && (num = (int) (DateTime.Now - this.LastUpdateFinished_).TotalMilliseconds) > 0)
+                    // Sleeps for the time remaining until 450 ms after the last input.
+                    while ((DateTime.Now - this.LastUpdateFinished_).TotalMilliseconds < 450.0 && (num = 450 - (int) (DateTime.Now - this.LastUpdateFinished_).TotalMilliseconds) > 0)
                         Thread.Sleep(num);
                     Threading.Invoke(() =>
                     {

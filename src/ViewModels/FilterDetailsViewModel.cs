@@ -829,10 +829,9 @@ public class FilterDetailsViewModel : PropertyChangedBase, IDisposable, IViewAwa
             details.AppendLine(this.PlayCountString);
         }
 
-        // Here ties on PlayCount go only to list order, since there is no PlayTime tiebreak. Two
-        // games at 5 plays give whichever comes first in the list.
         this.MostPlayedGame = gameList.Where(game => game.PlayCount > 0)
                                       .OrderByDescending(game => game.PlayCount)
+                                      .ThenByDescending(game => game.PlayTime)
                                       .FirstOrDefault();
         this.MostPlayed = string.Format(CultureInfo.CurrentCulture,
                                         Strings.LabelMostPlayedGame,

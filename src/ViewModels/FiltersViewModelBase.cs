@@ -668,9 +668,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 this.bottomBoxesLastFocus = false;
 
                 // PlatformTitle is the key GetImageType and OnSwitchImageType use to look up the
-                // platform. It holds the filter name for every filter type, but is only used when
-                // the type is Platform.
-                this.PlatformTitle = this.selectedFilter?.Name;
+                // platform. It holds the row's platform name, else the filter name, but is only
+                // used when the type is Platform.
+                this.PlatformTitle = this.selectedFilter?.Platform?.Name ?? this.selectedFilter?.Name;
                 LedBlinky.GameSelect(this.selectedFilter?.Name);
 
                 // 310 ms lets rapid up and down presses settle, so only the final filter loads.
@@ -1048,7 +1048,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                         default:
                             // Only plain platforms fall through to matching on each game's
                             // Platform value.
-                            games = games.Where(game => !Unbroken.ValtaLor.Windows.Data.DataManager.FilteredOutCheckStandardValue(game.Platform, "```" + this.selectedFilter.Name));
+                            games = games.Where(game => !Unbroken.ValtaLor.Windows.Data.DataManager.FilteredOutCheckStandardValue(game.Platform, "```" + (this.selectedFilter.Platform?.Name ?? this.selectedFilter.Name)));
                             break;
                     }
                     break;
@@ -1371,14 +1371,12 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
             this.OnPluginSelectionChanged(this.filterType, filter.Name, filter.Platform, null);
 
-            // IsLoaded goes true before the last token check. A load superseded here still counts
-            // as loaded.
-            this.IsLoaded = true;
             if (FiltersViewModelBase.detailsInstance != instance)
             {
                 this.detailsLoadAborted = true;
                 return;
             }
+            this.IsLoaded = true;
             // A Back press stored in escapeDelayed is replayed here once details are in. It runs
             // on the dispatcher at input priority, so it does not re-enter this load.
             if (this.escapeDelayed)

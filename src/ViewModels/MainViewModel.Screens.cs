@@ -655,8 +655,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
 
     public void ShowDiscoverPage()
     {
-      // In advanced LED mode the discover page uses the PlatformCategories LED list.
-      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "PlatformCategories" : null);
+      LedBlinky.ListChange(Root.DataManager.Settings.LedBlinkyUseAdvanced ? "Discovery" : null);
       DiscoveryPageViewModel detailsPageViewModel = new DiscoveryPageViewModel();
       this.ShowViewModel(detailsPageViewModel, true, null);
       detailsPageViewModel.OnActivated();

@@ -126,6 +126,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
         public PlatformMarqueeViewModel(Platform platform)
         {
             this.SelectedPlatform = platform;
+            this.m_IsActive = true;
         }
 
         /// <summary>

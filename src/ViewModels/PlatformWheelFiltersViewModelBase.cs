@@ -204,9 +204,9 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels
                 }
                 else if (SelectedParent == null)
                 {
-                    // Root categories come from the cache as they are, with no game filter or sort
-                    // here.
-                    list = App.GetCachedPlatformCategories().ToList<Platform>();
+                    // Root categories come from the cache in its own order, keeping those with games
+                    // to show.
+                    list = App.GetCachedPlatformCategories().Where<Platform>((Func<Platform, bool>) (platform => platform.HasGames(currentThemeSpecificBigBoxSettings.ShowHiddenGames, currentThemeSpecificBigBoxSettings.ShowBrokenGames, currentThemeSpecificBigBoxSettings.HideGamesMissingVideos, currentThemeSpecificBigBoxSettings.HideGamesMissingBoxFrontImage, currentThemeSpecificBigBoxSettings.HideGamesMissingScreenshotImage, currentThemeSpecificBigBoxSettings.HideGamesMissingClearLogoImage, currentThemeSpecificBigBoxSettings.HideGamesMissingBackgroundImage))).ToList<Platform>();
                 }
                 else
                 {

@@ -240,6 +240,7 @@ namespace Unbroken.ValtaLor.Windows.BigBox.ViewModels {
 					() => LaunchNetplayGame(Nickname, false, dataGrid?.SelectedItem as RetroArchNetplayLobbyGameFields),
 					false, () => LaunchNetplayGame(Nickname, true, dataGrid?.SelectedItem as RetroArchNetplayLobbyGameFields),
 					Strings.LabelJoinGame, Strings.LabelSpectateGame, 0.75, 0.45));
+				handled = true;
 			});
 			return handled;
 		}
